@@ -1,0 +1,27 @@
+using UnityEngine;
+
+/// <summary>
+/// Plays the black-bar closing animation and waits a fixed 1 s for it.
+/// </summary>
+public class CnCmdCinemaEnd : CnCmd {
+	
+	private float _endTime;
+	
+	public CnCmdCinemaEnd(CinemaPlayer cinemaPlayer) : base( null , cinemaPlayer) {
+		
+	}
+	
+	override public void Activate() {
+		Transform bg = _cinemaPlayer._storyGo.transform.Find( "Anchor/BlackBar");
+		bg.GetComponent<Animator>().Play("cinemaview_out");
+		_endTime = Time.time + 1.0f;
+	}
+	
+	override public void Deactivate() {
+	}
+	
+	override public bool IsEnd() {
+		if( Time.time >= _endTime ) return true;
+		return false;
+	}
+}

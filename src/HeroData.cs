@@ -1,0 +1,924 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Xml;
+using UnityEngine;
+
+public class HeroData
+{
+	public class ClothesData
+	{
+		public int personCode;
+		public int skinCode;
+	}
+
+	public class Hero
+	{
+		public uint _id;
+		public uint _code;
+		public int _clothesIndex;
+		public HeroArrange _arrange;
+		public int _level;
+		public uint _dispatchSlotId;
+		public int _exp;
+		public int _nextExp;
+		public int _gradeExp;
+		public int _nextGradeExp;
+		public bool _duringExpedition;
+		private int get_exp;
+		public int _hp;
+		public int _hpMax;
+		public int _sp;
+		public int _mp;
+		private Dictionary<ItemUtil.Atrb, int> _itemBonusDic;
+		public int _cherryBonusStr;
+		public int _cherryBonusSpd;
+		public int _cherryBonusSpr;
+		public int _cherryBonusInt;
+		public int _cherryBonusVit;
+		public int _cherryBonusExp1;
+		public int _cherryBonusExp2;
+		public int _cherryBonusExp3;
+		public Dictionary<string, int> _cherryStatProb;
+		public int _cherryReqStr;
+		public int _cherryReqSpd;
+		public int _cherryReqSpr;
+		public int _cherryReqInt;
+		public int _cherryReqVit;
+		public int _potentialDev;
+		public int _potentialLimit;
+		public ArrayList _skillDataList;
+		public int _classType;
+		public int _armType;
+		private Dictionary<string, int> _finalStatsBonusRate;
+		public int _get_exp
+		{
+			get
+			{
+				return get_exp;
+			}
+			set
+			{
+				int num = value;
+				// Clamps the gain so that a hero at its level cap stops one point short of
+				// _nextExp and never crosses into a level it cannot take. For example, with _exp
+				// 90, _nextExp 100 and a gain of 25 at the cap, the stored gain becomes 100 - 90 -
+				// 1 = 9. This reads _level, _exp, _nextExp and _code when the value is assigned,
+				// so set those first.
+				if (_level >= GetMaxLevel() && _exp + num >= _nextExp)
+				{
+					num = _nextExp - _exp - 1;
+				}
+				get_exp = num;
+			}
+		}
+
+		/// <summary>
+		/// The value -1 on level, exp and the cherry requirement counts marks "not yet filled in".
+		/// _code stays 0 here, and GetGrade asserts that it is not 0, so anything that reads grade
+		/// or level cap has to wait until _code is set.
+		/// </summary>
+		public Hero()
+		{
+			_level = -1;
+			_exp = -1;
+			_nextExp = -1;
+			_gradeExp = -1;
+			_nextGradeExp = -1;
+			get_exp = -1;
+			_hp = -1;
+			_hpMax = 100;
+			_sp = 100;
+			_mp = 100;
+			_itemBonusDic = new Dictionary<ItemUtil.Atrb, int>();
+			Dictionary<string, int> dictionary = new Dictionary<string, int>();
+			dictionary.Add("str", 0);
+			dictionary.Add("spd", 0);
+			dictionary.Add("spr", 0);
+			dictionary.Add("int", 0);
+			dictionary.Add("vit", 0);
+			_cherryStatProb = dictionary;
+			_cherryReqStr = -1;
+			_cherryReqSpd = -1;
+			_cherryReqSpr = -1;
+			_cherryReqInt = -1;
+			_cherryReqVit = -1;
+			_skillDataList = new ArrayList();
+			_finalStatsBonusRate = new Dictionary<string, int>();
+		}
+
+		/// <summary>
+		/// Returns the index of the first team that holds this hero, or -1 if no team does.
+		/// GetUnitList returns every team that holds it.
+		/// </summary>
+		public int GetUnit()
+		{
+			for (int i = 0; i < GameData._teamData._teamList.Count; i++)
+			{
+				TeamData.Team team = GameData._teamData._teamList[i];
+				if (team.GetDpHero(_id) != null)
+				{
+					return i;
+				}
+			}
+			return -1;
+		}
+
+		public void GetUnitList(out List<int> list)
+		{
+			list = new List<int>();
+			for (int i = 0; i < GameData._teamData._teamList.Count; i++)
+			{
+				TeamData.Team team = GameData._teamData._teamList[i];
+				if (team.GetDpHero(_id) != null)
+				{
+					list.Add(i);
+				}
+			}
+		}
+
+		public string GetGrade()
+		{
+			Util.Assert(_code != 0, string.Empty);
+			string str = TableData.GetStr("db_hero", _code.ToString(), "grade");
+			return str;
+		}
+
+		/// <summary>
+		/// The cap comes from the grade string in db_hero, from SS at 60 down to D at 35 in steps
+		/// of 5. Any other grade, including a missing one, gets 30.
+		/// </summary>
+		public int GetMaxLevel()
+		{
+			int result = 0;
+			string grade = GetGrade();
+			switch (grade)
+			{
+			case "SS":
+				result = 60;
+				break;
+			case "S":
+				result = 55;
+				break;
+			case "A":
+				result = 50;
+				break;
+			case "B":
+				result = 45;
+				break;
+			case "C":
+				result = 40;
+				break;
+			case "D":
+				result = 35;
+				break;
+			default:
+				result = 30;
+				break;
+			}
+			return result;
+		}
+
+		public int GetBaseStat(ItemUtil.Atrb atrb)
+		{
+			int result = 0;
+			switch (atrb)
+			{
+			case ItemUtil.Atrb.힘:
+				result = TableData.GetInt("db_hero", _code.ToString(), "str");
+				break;
+			case ItemUtil.Atrb.민:
+				result = TableData.GetInt("db_hero", _code.ToString(), "spd");
+				break;
+			case ItemUtil.Atrb.기:
+				result = TableData.GetInt("db_hero", _code.ToString(), "spr");
+				break;
+			case ItemUtil.Atrb.지:
+				result = TableData.GetInt("db_hero", _code.ToString(), "int");
+				break;
+			case ItemUtil.Atrb.체:
+				result = TableData.GetInt("db_hero", _code.ToString(), "vit");
+				break;
+			case ItemUtil.Atrb.회피:
+				result = TableData.GetInt("db_hero", _code.ToString(), "evd");
+				break;
+			case ItemUtil.Atrb.반격:
+				result = TableData.GetInt("db_hero", _code.ToString(), "cnt");
+				break;
+			case ItemUtil.Atrb.치명:
+				result = TableData.GetInt("db_hero", _code.ToString(), "crt");
+				break;
+			case ItemUtil.Atrb.폭주:
+				result = TableData.GetInt("db_hero", _code.ToString(), "rmp");
+				break;
+			default:
+				Util.Assert(false, string.Empty);
+				break;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Adds the leader, ultimate and magic skills from the hero row. An empty or "0" column
+		/// means that slot has no skill. A skill id that is already in the list is not added again,
+		/// so calling this more than once does not create duplicates.
+		/// </summary>
+		public void SetSkillData()
+		{
+			Util.Assert(_code != 0, string.Empty);
+			string[] array = new string[3]
+			{
+				"l_skill",
+				"u_skill",
+				"m_skill"
+			};
+			string[] array2 = new string[3]
+			{
+				"l_skillicon",
+				"u_skillicon",
+				"m_skillicon"
+			};
+			for (int i = 0; i < array.Length; i++)
+			{
+				string text = TableData.GetStr("db_hero", _code.ToString(), array[i]);
+				if (text != null && text != string.Empty && text != "0")
+				{
+					SkillData skillData = new SkillData();
+					skillData._id = Convert.ToUInt32(text);
+					skillData._iconId = TableData.GetStr("db_hero", _code.ToString(), array2[i]);
+					skillData._type = TableData.GetStr("db_skill", text, "type");
+					if (!CheckSkillData(skillData._id))
+					{
+						_skillDataList.Add(skillData);
+					}
+				}
+			}
+		}
+
+		public bool CheckSkillData(uint code)
+		{
+			bool result = false;
+			for (int i = 0; i < _skillDataList.Count; i++)
+			{
+				SkillData skillData = _skillDataList[i] as SkillData;
+				if (code == skillData._id)
+				{
+					result = true;
+					break;
+				}
+			}
+			return result;
+		}
+
+		public void AddItemBonus(ItemData.Item itemData, bool isSubtract = false)
+		{
+			string text = itemData._code.ToString();
+			string text2 = itemData._level.ToString();
+			string key = TableData.MakeKey(text, text2, null);
+			int intValue = ItemUtil.GetIntValue(text, ItemUtil.DbAtrbBase.mType);
+			int intValue2 = ItemUtil.GetIntValue(key, ItemUtil.DbAtrbUpgrade.main);
+			int intValue3 = ItemUtil.GetIntValue(text, ItemUtil.DbAtrbBase.sb1Type);
+			int intValue4 = ItemUtil.GetIntValue(key, ItemUtil.DbAtrbUpgrade.sb1);
+			int intValue5 = ItemUtil.GetIntValue(text, ItemUtil.DbAtrbBase.sb2Type);
+			int intValue6 = ItemUtil.GetIntValue(key, ItemUtil.DbAtrbUpgrade.sb2);
+			int intValue7 = ItemUtil.GetIntValue(text, ItemUtil.DbAtrbBase.sp1Type);
+			int intValue8 = ItemUtil.GetIntValue(key, ItemUtil.DbAtrbUpgrade.sp1);
+			int intValue9 = ItemUtil.GetIntValue(text, ItemUtil.DbAtrbBase.sp2Type);
+			int intValue10 = ItemUtil.GetIntValue(key, ItemUtil.DbAtrbUpgrade.sp2);
+			// Each item adds up to five bonuses: the main stat, two sb slots and two sp slots. The
+			// attribute type for each comes from the base item row keyed by the code, and the
+			// amount comes from the upgrade row keyed by both code and level. Passing isSubtract
+			// with the same item removes exactly what adding it put in, as long as the item's
+			// level and polish have not changed in between.
+			AddItemAtrbValue((ItemUtil.Atrb)intValue, intValue2, _itemBonusDic, isSubtract);
+			AddItemAtrbValue((ItemUtil.Atrb)intValue3, intValue4, _itemBonusDic, isSubtract);
+			AddItemAtrbValue((ItemUtil.Atrb)intValue5, intValue6, _itemBonusDic, isSubtract);
+			AddItemAtrbValue((ItemUtil.Atrb)intValue7, intValue8, _itemBonusDic, isSubtract);
+			AddItemAtrbValue((ItemUtil.Atrb)intValue9, intValue10, _itemBonusDic, isSubtract);
+
+			// The polish bonuses go into the same per-attribute totals as the table bonuses.
+			List<Polish> pList = itemData.GetPolish();
+			for (int i = 0; i < pList.Count; i++)
+			{
+				AddItemAtrbValue((ItemUtil.Atrb)pList[i].Type, pList[i].Value, _itemBonusDic, isSubtract);
+			}
+		}
+
+		private static void AddItemAtrbValue(ItemUtil.Atrb atrbKey, int value, Dictionary<ItemUtil.Atrb, int> itemAtrbValueDic, bool isSubtract)
+		{
+			// Slots with no attribute in the item table come through as None and are skipped, so
+			// they never show up as a key.
+			if (atrbKey == ItemUtil.Atrb.None)
+			{
+				return;
+			}
+            if (!itemAtrbValueDic.ContainsKey(atrbKey))
+            {
+                itemAtrbValueDic[atrbKey] = 0;
+            }
+			if (isSubtract)
+			{
+				itemAtrbValueDic[atrbKey] -= value;
+			}
+			else
+			{
+				itemAtrbValueDic[atrbKey] += value;
+			}
+			// The sum is never left below zero. If more is subtracted than was added, for example
+			// by unequipping an item whose bonus was never added, it asserts and then resets to 0.
+			// It does not go negative, so a later add starts again from 0.
+			if (itemAtrbValueDic[atrbKey] < 0)
+			{
+				Util.Assert(false, string.Empty);
+				itemAtrbValueDic[atrbKey] = 0;
+			}
+		}
+
+		/// <summary>
+		/// Asking for an attribute that is not there adds a 0 entry for it. This means a read can
+		/// change the dictionary, so do not call this while iterating _itemBonusDic.
+		/// </summary>
+		public int GetItemBonus(ItemUtil.Atrb atrbKey)
+		{
+            if (!_itemBonusDic.ContainsKey(atrbKey))
+            {
+                _itemBonusDic[atrbKey] = 0;
+                return _itemBonusDic[atrbKey];
+            }
+            else
+				return _itemBonusDic[atrbKey];
+		}
+
+		/// <summary>
+		/// Rebuilds the totals from scratch using every equipped item whose _heroId matches this
+		/// hero. This avoids the drift that add and subtract pairs can build up over time.
+		/// </summary>
+		public void RecalcItemBonus()
+		{
+			_itemBonusDic.Clear();
+			foreach (ItemData.Item eqItemData in GameData._itemData._eqItemDataList)
+			{
+				if (eqItemData._heroId == _id)
+				{
+					AddItemBonus(eqItemData);
+				}
+			}
+		}
+
+		public void ClearItemBonus()
+		{
+			_itemBonusDic = new Dictionary<ItemUtil.Atrb, int>();
+		}
+
+		/// <summary>
+		/// The Korean single-letter keys and the English keys are two names for the same stat. Each
+		/// result is the table base value plus the cherry bonus plus the item bonus.
+		/// </summary>
+		public int GetFinalStatValue(string statStr)
+		{
+			int result = 0;
+			switch (statStr)
+			{
+			case "검":
+			case "str":
+				result = GetBaseStat(ItemUtil.Atrb.힘) + _cherryBonusStr + GetItemBonus(ItemUtil.Atrb.힘);
+				break;
+			case "속":
+			case "spd":
+				result = GetBaseStat(ItemUtil.Atrb.민) + _cherryBonusSpd + GetItemBonus(ItemUtil.Atrb.민);
+				break;
+			case "기":
+			case "spr":
+				result = GetBaseStat(ItemUtil.Atrb.기) + _cherryBonusSpr + GetItemBonus(ItemUtil.Atrb.기);
+				break;
+			case "지":
+			case "int":
+				result = GetBaseStat(ItemUtil.Atrb.지) + _cherryBonusInt + GetItemBonus(ItemUtil.Atrb.지);
+				break;
+			case "체":
+			case "vit":
+				result = GetBaseStat(ItemUtil.Atrb.체) + _cherryBonusVit + GetItemBonus(ItemUtil.Atrb.체);
+				break;
+			default:
+				Util.Assert(false, string.Empty);
+				break;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Class 1 and 2 weigh physical attack twice and add the 필공 value. Every other class uses
+		/// 마공 at full weight. Defences and 생명 are scaled by 0.33, and attack speed is added as it
+		/// is. The final result is cut to an int, not rounded. For example, with 물공 30, 필공 15, 공속
+		/// 10, defences 20 each and 생명 300: (60 + 15) * 0.33 + 10 + 60 * 0.33 + 300 * 0.33 = 24.75
+		/// + 10 + 19.8 + 99 = 153.55, which becomes 153.
+		/// </summary>
+		public int GetTotalPower(List<ItemData.Item> itemList = null)
+		{
+			Dictionary<ItemUtil.Atrb, string> htCoreFinalStat = Formula.GetHtCoreFinalStat(this, itemList, true, true, true);
+			if (_classType == 1 || _classType == 2)
+			{
+				float num = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.물공]);
+				float num2 = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.필공]);
+				float num3 = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.공속]);
+				float num4 = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.물방]);
+				float num5 = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.필방]);
+				float num6 = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.마방]);
+				float num7 = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.생명]);
+				float num8 = (num * 2f + num2) * 0.33f;
+				float num9 = num3;
+				float num10 = (num4 + num5 + num6) * 0.33f;
+				return (int)(num8 + num9 + num10 + num7 * 0.33f);
+			}
+			float num11 = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.마공]);
+			float num12 = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.공속]);
+			float num13 = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.물방]);
+			float num14 = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.필방]);
+			float num15 = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.마방]);
+			float num16 = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.생명]);
+			float num17 = num12;
+			float num18 = (num13 + num14 + num15) * 0.33f;
+			return (int)(num11 + num17 + num18 + num16 * 0.33f);
+		}
+
+		public void SetCherryBonusStatsValue(string stats, int value)
+		{
+			switch (stats)
+			{
+			case "str":
+				_cherryBonusStr = value;
+				break;
+			case "spd":
+				_cherryBonusSpd = value;
+				break;
+			case "spr":
+				_cherryBonusSpr = value;
+				break;
+			case "int":
+				_cherryBonusInt = value;
+				break;
+			case "vit":
+				_cherryBonusVit = value;
+				break;
+			default:
+				Util.Assert(false, string.Empty);
+				break;
+			}
+		}
+
+		public int GetCherryBonusStatValue(string statStr)
+		{
+			int result = 0;
+			switch (statStr)
+			{
+			case "검":
+			case "str":
+				result = _cherryBonusStr;
+				break;
+			case "속":
+			case "spd":
+				result = _cherryBonusSpd;
+				break;
+			case "기":
+			case "spr":
+				result = _cherryBonusSpr;
+				break;
+			case "지":
+			case "int":
+				result = _cherryBonusInt;
+				break;
+			case "체":
+			case "vit":
+				result = _cherryBonusVit;
+				break;
+			default:
+				Util.Assert(false, string.Empty);
+				break;
+			}
+			return result;
+		}
+
+		public int GetCherryReqCount(string statStr)
+		{
+			int result = 0;
+			switch (statStr)
+			{
+			case "검":
+			case "str":
+				result = _cherryReqStr;
+				break;
+			case "속":
+			case "spd":
+				result = _cherryReqSpd;
+				break;
+			case "기":
+			case "spr":
+				result = _cherryReqSpr;
+				break;
+			case "지":
+			case "int":
+				result = _cherryReqInt;
+				break;
+			case "체":
+			case "vit":
+				result = _cherryReqVit;
+				break;
+			default:
+				Util.Assert(false, string.Empty);
+				break;
+			}
+			return result;
+		}
+
+		public string GetClassString(int classCode)
+		{
+			string empty = null;
+			switch (classCode)
+			{
+			case 1:
+				empty = "기사";
+				break;
+			case 2:
+				empty = "궁수";
+				break;
+			case 3:
+				empty = "마법사";
+				break;
+			case 4:
+				empty = "보조";
+				break;
+			default:
+				Util.Assert(false, string.Empty);
+				break;
+			}
+			return empty;
+		}
+
+		/// <summary>
+		/// Returns the first equipped item on this hero for the given part, or null.
+		/// </summary>
+		public ItemData.Item GetItemData(string partStr)
+		{
+			foreach (ItemData.Item eqItemData in GameData._itemData._eqItemDataList)
+			{
+				if (eqItemData._heroId == _id && eqItemData._part == partStr)
+				{
+					return eqItemData;
+				}
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Returns the first skill whose db_skill type matches, or null if none does.
+		/// </summary>
+		public SkillData GetSkillData(string skillType)
+		{
+			Util.Assert(skillType == "leader" || skillType == "magic" || skillType == "ultimate", string.Empty);
+			for (int i = 0; i < _skillDataList.Count; i++)
+			{
+				SkillData skillData = _skillDataList[i] as SkillData;
+				if (skillData._type == skillType)
+				{
+					return skillData;
+				}
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// This stores the given dictionary itself and does not copy it, so later changes the
+		/// caller makes show up here.
+		/// </summary>
+		public void SetFinalStatsBonusRate(Dictionary<string, int> finalStatsBounusRate)
+		{
+			_finalStatsBonusRate = finalStatsBounusRate;
+		}
+
+		public void SetFinalStatsBonusRate(string key, int value)
+		{
+			_finalStatsBonusRate[key] = value;
+		}
+
+		public int GetFinalStatsBonusRate(string key)
+		{
+			if (!_finalStatsBonusRate.ContainsKey(key))
+			{
+				return 0;
+			}
+			return _finalStatsBonusRate[key];
+		}
+
+		public Dictionary<string, int> GetFinalStatsBonusRate()
+		{
+			return _finalStatsBonusRate;
+		}
+
+		/// <summary>
+		/// The dictionaries and the skill list are new containers, so changing the copy's totals
+		/// does not touch the original. The SkillData objects themselves are still shared between
+		/// the two.
+		/// </summary>
+		public Hero Copy()
+		{
+			Hero hero = new Hero();
+			hero._armType = _armType;
+			hero._arrange = _arrange;
+			hero._cherryBonusExp1 = _cherryBonusExp1;
+			hero._cherryBonusExp2 = _cherryBonusExp2;
+			hero._cherryBonusExp3 = _cherryBonusExp3;
+			hero._cherryBonusInt = _cherryBonusInt;
+			hero._cherryBonusSpd = _cherryBonusSpd;
+			hero._cherryBonusSpr = _cherryBonusSpr;
+			hero._cherryBonusStr = _cherryBonusStr;
+			hero._cherryBonusVit = _cherryBonusVit;
+			hero._cherryReqInt = _cherryReqInt;
+			hero._cherryReqSpd = _cherryReqSpd;
+			hero._cherryReqSpr = _cherryReqSpr;
+			hero._cherryReqStr = _cherryReqStr;
+			hero._cherryReqVit = _cherryReqVit;
+			hero._classType = _classType;
+			hero._code = _code;
+			hero._clothesIndex = _clothesIndex;
+			hero._exp = _exp;
+			// Goes through the _get_exp setter, so the copy's gain is clamped again against the
+			// fields copied above it. Keep this line after _level, _exp and _nextExp, and after
+			// _code, which GetMaxLevel needs through GetGrade.
+			hero._get_exp = _get_exp;
+			hero._gradeExp = _gradeExp;
+			hero._hp = _hp;
+			hero._hpMax = _hpMax;
+			hero._id = _id;
+			hero._level = _level;
+			hero._dispatchSlotId = _dispatchSlotId;
+			hero._nextExp = _nextExp;
+			hero._nextGradeExp = _nextGradeExp;
+			hero._potentialDev = _potentialDev;
+			hero._potentialLimit = _potentialLimit;
+			hero._sp = _sp;
+			hero._duringExpedition = _duringExpedition;
+			hero._mp = _mp;
+			hero._cherryStatProb = new Dictionary<string, int>();
+			foreach (KeyValuePair<string, int> item in _cherryStatProb)
+			{
+				hero._cherryStatProb[item.Key] = item.Value;
+			}
+			hero._itemBonusDic = new Dictionary<ItemUtil.Atrb, int>();
+			foreach (KeyValuePair<ItemUtil.Atrb, int> item2 in _itemBonusDic)
+			{
+				hero._itemBonusDic[item2.Key] = item2.Value;
+			}
+			hero._skillDataList = new ArrayList();
+			foreach (SkillData item3 in _skillDataList)
+			{
+				hero._skillDataList.Add(item3);
+			}
+			hero._finalStatsBonusRate = new Dictionary<string, int>();
+			foreach (KeyValuePair<string, int> item4 in _finalStatsBonusRate)
+			{
+				hero._finalStatsBonusRate[item4.Key] = item4.Value;
+			}
+			return hero;
+		}
+	}
+
+	public bool _heroDataListReceived;
+	public List<Hero> _regularHeroDataList = new List<Hero>();
+	public List<Hero> _irregularHeroDataList = new List<Hero>();
+	public List<string> _storyAddHero = new List<string>();
+	public List<string> _storyAddPic = new List<string>();
+	public List<ClothesData> _clothesList = new List<ClothesData>();
+	public const int kClassKnight = 1;
+	public const int kClassArcher = 2;
+	public const int kClassMagician = 3;
+	public const int kClassHelper = 4;
+	public const int kGrade_E = 1;
+	public const int kGrade_D = 2;
+	public const int kGrade_C = 3;
+	public const int kGrade_B = 4;
+	public const int kGrade_A = 5;
+	public const int kGrade_S = 6;
+	public const int kGrade_SS = 7;
+	public static int kMaxLevel = 60;
+	public int _heroPotenDevResetGold;
+
+	/// <summary>
+	/// The regular list is searched before the irregular one, so if a code is in both, the regular
+	/// hero is returned.
+	/// </summary>
+	public Hero GetHeroDataFromCode(uint heroCode)
+	{
+		foreach (Hero regularHeroData in _regularHeroDataList)
+		{
+			if (regularHeroData._code == heroCode)
+			{
+				return regularHeroData;
+			}
+		}
+		foreach (Hero irregularHeroData in _irregularHeroDataList)
+		{
+			if (irregularHeroData._code == heroCode)
+			{
+				return irregularHeroData;
+			}
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// Matches on the person code, so different codes that share a person code all find the same
+	/// hero. Pass isPersonCode true when heroCode is already a person code.
+	/// </summary>
+	public Hero GetHeroDataFromPersonCode(uint heroCode, bool isPersonCode = false)
+	{
+		if (!isPersonCode)
+		{
+			heroCode = Util.GetHeroPersonCode(heroCode);
+		}
+		foreach (Hero regularHeroData in _regularHeroDataList)
+		{
+			if (Util.GetHeroPersonCode(regularHeroData._code) == heroCode)
+			{
+				return regularHeroData;
+			}
+		}
+		foreach (Hero irregularHeroData in _irregularHeroDataList)
+		{
+			if (Util.GetHeroPersonCode(irregularHeroData._code) == heroCode)
+			{
+				return irregularHeroData;
+			}
+		}
+		return null;
+	}
+
+	public Hero GetHeroData(uint heroId)
+	{
+		foreach (Hero regularHeroData in _regularHeroDataList)
+		{
+			if (regularHeroData._id == heroId)
+			{
+				return regularHeroData;
+			}
+		}
+		foreach (Hero irregularHeroData in _irregularHeroDataList)
+		{
+			if (irregularHeroData._id == heroId)
+			{
+				return irregularHeroData;
+			}
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// Replaces the entry with the same id in each list. Nothing is added when the id is not found.
+	/// </summary>
+	public void UpdateHeroData(Hero hero)
+	{
+		for (int i = 0; i < _regularHeroDataList.Count; i++)
+		{
+			if (_regularHeroDataList[i]._id == hero._id)
+			{
+				_regularHeroDataList[i] = hero;
+				break;
+			}
+		}
+		for (int j = 0; j < _irregularHeroDataList.Count; j++)
+		{
+			if (_irregularHeroDataList[j]._id == hero._id)
+			{
+				_irregularHeroDataList[j] = hero;
+				break;
+			}
+		}
+	}
+
+	/// <summary>
+	/// New heroes always go into the regular list. addBookData also records the person code in the
+	/// book.
+	/// </summary>
+	public void AddHeroData(Hero heroData, bool addBookData = true)
+	{
+		_regularHeroDataList.Add(heroData);
+		if (addBookData)
+		{
+			GameData._bookData.AddPersonCode((int)Util.GetHeroPersonCode(heroData._code));
+		}
+	}
+
+	public void DeleteHeroData(Hero hero)
+	{
+		DeleteHeroData(hero._id);
+	}
+
+	/// <summary>
+	/// Removes only the first regular entry with this id. Irregular heroes are not touched.
+	/// </summary>
+	public void DeleteHeroData(uint heroId)
+	{
+		for (int i = 0; i < _regularHeroDataList.Count; i++)
+		{
+			if (_regularHeroDataList[i]._id == heroId)
+			{
+				_regularHeroDataList.RemoveAt(i);
+				break;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Looks the hero up by code, so it expects that code to be in the roster. It first recomputes
+	/// the item bonuses from equipped gear, so every value that follows is up to date.
+	/// </summary>
+	public static Dictionary<string, double> MakeHeroPropDict(uint heroCode)
+	{
+		Dictionary<string, double> dictionary = new Dictionary<string, double>();
+		Hero heroDataFromCode = GameData._heroData.GetHeroDataFromCode(heroCode);
+		heroDataFromCode.RecalcItemBonus();
+		dictionary["level"] = heroDataFromCode._level;
+		dictionary["class"] = heroDataFromCode._classType;
+		dictionary["arm_type"] = heroDataFromCode._armType;
+		dictionary["str"] = heroDataFromCode.GetBaseStat(ItemUtil.Atrb.힘);
+		dictionary["spd"] = heroDataFromCode.GetBaseStat(ItemUtil.Atrb.민);
+		dictionary["spr"] = heroDataFromCode.GetBaseStat(ItemUtil.Atrb.기);
+		dictionary["int"] = heroDataFromCode.GetBaseStat(ItemUtil.Atrb.지);
+		dictionary["vit"] = heroDataFromCode.GetBaseStat(ItemUtil.Atrb.체);
+		dictionary["str_bonus"] = heroDataFromCode._cherryBonusStr;
+		dictionary["spd_bonus"] = heroDataFromCode._cherryBonusSpd;
+		dictionary["spr_bonus"] = heroDataFromCode._cherryBonusSpr;
+		dictionary["int_bonus"] = heroDataFromCode._cherryBonusInt;
+		dictionary["vit_bonus"] = heroDataFromCode._cherryBonusVit;
+		dictionary["str_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.힘);
+		dictionary["spd_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.민);
+		dictionary["spr_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.기);
+		dictionary["int_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.지);
+		dictionary["vit_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.체);
+		dictionary["phy_atk_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.물공);
+		dictionary["phy_def_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.물방);
+		dictionary["spr_atk_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.필공);
+		dictionary["spr_def_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.필방);
+		dictionary["mag_atk_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.마공);
+		dictionary["mag_def_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.마방);
+		dictionary["hp_max_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.생명);
+		// This value is always written as zero, and the code has no source for it.
+		dictionary["ttc_item"] = 0.0;
+		dictionary["speed_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.공속);
+		dictionary["phy_atk_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_물공);
+		dictionary["mag_atk_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_마공);
+		dictionary["spr_atk_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_필공);
+		dictionary["phy_def_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_물방);
+		dictionary["mag_def_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_마방);
+		dictionary["spr_def_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_필방);
+		dictionary["hp_max_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_생명);
+		dictionary["str_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_힘);
+		dictionary["spd_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_민);
+		dictionary["spr_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_기);
+		dictionary["int_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_지);
+		dictionary["vit_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_체);
+		return dictionary;
+	}
+
+	/// <summary>
+	/// Each dictionary entry becomes one attribute. Double.ToString uses the current culture, so
+	/// the decimal separator depends on the device locale.
+	/// </summary>
+	public static void SetHeroProps(XmlElement heroNode, uint heroCode)
+	{
+		Dictionary<string, double> dictionary = MakeHeroPropDict(heroCode);
+		Dictionary<string, double>.Enumerator enumerator = dictionary.GetEnumerator();
+		while (enumerator.MoveNext())
+		{
+			heroNode.SetAttribute(enumerator.Current.Key, enumerator.Current.Value.ToString());
+		}
+	}
+
+	/// <summary>
+	/// Keyed by the monster id in db_dispatch. The stats come from the Korean-named columns and are
+	/// stored under English keys that match the hero's item keys.
+	/// </summary>
+	public static Dictionary<string, double> MakeMonsterPropDict(uint monsterId)
+	{
+		Dictionary<string, double> dictionary = new Dictionary<string, double>();
+		string key = monsterId.ToString();
+		dictionary["class"] = TableData.GetInt("db_dispatch", key, "class");
+		dictionary["phy_atk"] = TableData.GetDouble("db_dispatch", key, "물리공격");
+		dictionary["phy_def"] = TableData.GetDouble("db_dispatch", key, "물리방어");
+		dictionary["spr_atk"] = TableData.GetDouble("db_dispatch", key, "필살공격");
+		dictionary["spr_def"] = TableData.GetDouble("db_dispatch", key, "필살방어");
+		dictionary["mag_atk"] = TableData.GetDouble("db_dispatch", key, "마법공격");
+		dictionary["mag_def"] = TableData.GetDouble("db_dispatch", key, "마법방어");
+		dictionary["hp"] = TableData.GetDouble("db_dispatch", key, "체력");
+		return dictionary;
+	}
+
+	public static void SetMonsterProps(XmlElement monsterNode, uint monsterId)
+	{
+		Dictionary<string, double> dictionary = MakeMonsterPropDict(monsterId);
+		Dictionary<string, double>.Enumerator enumerator = dictionary.GetEnumerator();
+		while (enumerator.MoveNext())
+		{
+			monsterNode.SetAttribute(enumerator.Current.Key, enumerator.Current.Value.ToString());
+		}
+	}
+}
