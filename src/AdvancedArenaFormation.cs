@@ -20,7 +20,7 @@ public class AdvancedArenaFormation : FormationEdit
 		// label stays unset.
 		if (trsf_formation == null)
 		{
-			Util.Assert(condition: false, "AdvancedArenaFormation.cs/Init()/trsf_formation ? null");
+			Util.Assert(false, "AdvancedArenaFormation.cs/Init()/trsf_formation ? null");
 			return;
 		}
 		trsf_formation.gameObject.SetActive(value: true);

@@ -33,12 +33,12 @@ public class AdvancedArenaSeasonResult
 	public void Active(OnClickHandler onOkHandler, OnClickHandler onRewardHandler)
 	{
 		AdvancedArenaData.Tier old_tier = OptionConfig.GetAdvancedArenaTier();
-		// Nothing is shown when either tier is NONE; there is nothing to compare.
-		if(old_tier == AdvancedArenaData.Tier.NONE){
+		// Nothing is shown when either tier is Invalid; there is nothing to compare.
+		if(old_tier == AdvancedArenaData.Tier.Invalid){
 			return;
 		}
 		
-		if(GameData._advancedArenaData.MyTier == AdvancedArenaData.Tier.NONE){
+		if(GameData._advancedArenaData.MyTier == AdvancedArenaData.Tier.Invalid){
 			return;
 		}
 		

@@ -45,6 +45,7 @@ public abstract class BasePage
     {
         return _isActive;
     }
+    public bool IsInit() { return _isInit; }
 
     public virtual void Activate()
     {

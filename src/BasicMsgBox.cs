@@ -1,8 +1,8 @@
 using System.Collections;
 using System;
 using UnityEngine;
-using LORSANIA.Extensions;
-using FxPacket;
+// using LORSANIA.Extensions;
+// using FxPacket;
 
 public class BasicMsgBox
 {
@@ -20,6 +20,8 @@ public class BasicMsgBox
 		Button01,
 		Button02,
 		Close,
+		// Other names callers use: the left button is Button01, the right (accept) one Button02.
+		Button00 = Button01, Left = Button01, No = Button01, Cancel = Button01, Yes = Button02, YES = Button02, ButtonClosed = Close,
 	}
 	public enum Type
 	{
@@ -57,6 +59,11 @@ public class BasicMsgBox
 		원정선발 = 27,
 		상급투기장 = 28,
 	}
+
+	// db_popupString rows named by some callers: the row other callers pass for the same message, else (9, 17, 18, 20, 21) a row no other caller uses.
+	public static class Kind { public const int Dispatch_07 = 17, SystemCommon_StockCleanUp = 19, Normal_NotEnoughGold = 7, Dispatch_RefreshUsingGold = 18; }
+	public static class PopupType { public const int PopularType_BasicMsg = 8, PopupType_GoodsLackSilver = 13, PopupType_GoodsLackGold = 7, PopupType_GoodsLackGold_EnchantMissing = 42, PopupType_RemoveCooltimeReset = 9, PopupType_NoMoreEnchant = 20, PopupType_NotExistItem = 21; }
+	public static class StrKind { public const int Gold = 7; }
 
 	public delegate void ResultHandler(Button button, object customData01, object customData02);
 
@@ -222,7 +229,7 @@ public class BasicMsgBox
 	/// Shows the popup text with row index of db_popupString: column 0 is the message, 1 the first
 	/// button, 2 the optional second button. An empty row asserts and then throws on tableList[0].
 	/// </summary>
-	public void Activate(ResultHandler resultHandler, int index, string[] plusString, object customData01, object customData02, Icon icon = Icon.None, string iconText = null, Type _msgBox = Type.Basic, string additionalInfoForReport = null)
+	public void Activate(ResultHandler resultHandler, int index, string[] plusString = null, object customData01 = null, object customData02 = null, Icon icon = Icon.None, string iconText = null, Type _msgBox = Type.Basic, string additionalInfoForReport = null)
 	{
 		string str = null;
 		string btn01 = null;

@@ -197,7 +197,7 @@ public class BattlePlayer
 	/// </summary>
 	public int IsManualBattle()
 	{
-		if (_isBtManualPossible && GameData._userData._btPlayMode == GameData.UserData.BtPlayMode.Manual) {
+		if (_isBtManualPossible && GameData._userData._btPlayMode == UserData.BtPlayMode.Manual) {
 			return 1;
 		}
 		
@@ -861,7 +861,7 @@ public class BattlePlayer
 
 		
 		// pvp_dispatch 제외
-		if (Pj1._gameMgr._runType == GameMgr.RunType.Normal) {
+		if (Pj1._gameMgr._runType == GameMgr.RunType.Online) {
 			BtBattleEndProtocolState btBattleEndProtocolState = new BtBattleEndProtocolState(this);
 			btBattleEndProtocolState.Init();
 			_battlePlayerStateTable.Add(BtBaseState.Type.BattleEndProtocolState, btBattleEndProtocolState);
@@ -1297,7 +1297,7 @@ public class BattlePlayer
 			   _curState = _battlePlayerStateTable[newStateType] as BtBaseState;
 	           _curState.Activate();
 			} 
-			else if(Pj1._gameMgr._runType != GameMgr.RunType.Normal) {
+			else if(Pj1._gameMgr._runType != GameMgr.RunType.Online) {
 				DeactivateBattleSeq();
 			}
 		}

@@ -770,7 +770,7 @@ public class BattleUi
         
         if (visualOnly == false)
         {
-            Util.SetPlayTimeScale(BattleSetting.kNormalPlayTimeScale);    
+            Util.SetPlayTimeScale((float)BattleSetting.kNormalPlayTimeScale);    
         }
 
         if (isAuto)
@@ -781,7 +781,7 @@ public class BattleUi
             {
                 if (visualOnly == false)
                 {
-                    Util.SetPlayTimeScale(BattleSetting.kAutoFastPlayTimeScale);
+                    Util.SetPlayTimeScale((float)BattleSetting.kAutoFastPlayTimeScale);
                 }
             }
             else

@@ -744,7 +744,7 @@ public class BtActionSelectPage
 							actionNode = actionNodeList[0];
 							
 							curActionSkillCode = Convert.ToUInt32(actionNode.Attributes["skill_code"].Value);
-							if (Pj1._gameMgr != null && Pj1._gameMgr._runType == GameMgr.RunType.kMain)
+							if (Pj1._gameMgr != null && Pj1._gameMgr._runType == GameMgr.RunType.Online)
 							{
 								uint actHeroUSkillCode = TableData.GetUInt("db_hero", _actorHero._heroCode.ToString(), "u_skill");
 								Util.Assert(curActionSkillCode == actHeroUSkillCode, string.Format("_actorHero._heroCode({0}) curActionSkillCode({1}), dbHeroUSkillCode({2})", _actorHero._heroCode, curActionSkillCode, actHeroUSkillCode));

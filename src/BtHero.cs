@@ -109,7 +109,7 @@ public class BtHero
 		this._name = TableData.GetStr( "db_hero", _heroCode.ToString(), "name" );
 				
 		// Knight is the fallback when db_hero has no class row; _armType then stays 0.
-		this._classType = (int)Hero.Class.Knight;
+		this._classType = (int)HeroData.Class.Knight;
 		if (TableData.IsExist("db_hero", _heroCode.ToString(), "class"))
 		{
 			this._classType = TableData.GetInt("db_hero", _heroCode.ToString(), "class" );		
@@ -119,7 +119,7 @@ public class BtHero
 		}
 
 		this._clothed_index = skinCode;
-		string heroPersonCode = Util.GetHeroPersonCode(this._heroCode.ToString());
+		uint heroPersonCode = Util.GetHeroPersonCode(this._heroCode.ToString());
 		this._heroCmpt = BtHeroCmpt.Create(heroPersonCode, System.Convert.ToUInt32(this._iid), this._clothed_index);
 
 		// When x is present, y must be present too.
@@ -149,7 +149,7 @@ public class BtHero
 
 		// Knight/Warrior use sp and the u_skill column; every other class, and a Knight/Warrior
 		// without sp, falls through to mp and the m_skill column.
-		if ((this._classType == (int)Hero.Class.Knight || this._classType == (int)Hero.Class.Warrior) && heroNode.Attributes["sp"] != null)
+		if ((this._classType == (int)HeroData.Class.Knight || this._classType == (int)HeroData.Class.Warrior) && heroNode.Attributes["sp"] != null)
 		{
 			this.SetSp(Util.ToInt32(heroNode.Attributes["sp"].Value), true);
 			if (heroNode.Attributes["sp_max"] != null)
@@ -544,7 +544,7 @@ public class BtHero
 
     public void ApplyHitResultEtc(BtHero actHero, XmlNode targetHeroNode, float targetActEndTime)
     {
-        if ((this._classType == (int)Hero.Class.Knight || this._classType == (int)Hero.Class.Warrior) && targetHeroNode.Attributes["sp"] != null)
+        if ((this._classType == (int)HeroData.Class.Knight || this._classType == (int)HeroData.Class.Warrior) && targetHeroNode.Attributes["sp"] != null)
         {
             int newSp = Util.ToInt32(targetHeroNode.Attributes["sp"].Value);
             this.SetSp(newSp);
@@ -585,7 +585,7 @@ public class BtHero
 
 		this._sp = newSp;
 
-		if(this._classType == (int)Hero.Class.Knight || this._classType == (int)Hero.Class.Warrior)
+		if(this._classType == (int)HeroData.Class.Knight || this._classType == (int)HeroData.Class.Warrior)
         {
             if (setGaugeImmediately == false)
             {

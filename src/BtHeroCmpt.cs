@@ -318,7 +318,7 @@ public class BtHeroCmpt : MonoBehaviour
     /// between 0.5 s and 1.0 s after start, with the ratio clamped to 0..1 (e.g. 30/120 gives 0.25,
     /// -5/120 gives 0). Damage text is always prefixed with "-".
     /// </summary>
-    public float ShowHpChange(float showStartTimeSource, BtHero.HpVarType countType, int count, int exCount, bool isCritical, int targetResultHp = -1, int targetMaxHp = -1)
+    public float ShowHpChange(float showStartTimeSource, BtHero.HpVarType countType, int count, int exCount = 0, bool isCritical = false, int targetResultHp = -1, int targetMaxHp = -1)
     {
         GameObject heroHeaderUi = GetHeroHeaderUi();
         Transform countTransform = heroHeaderUi.transform.Find("Count");

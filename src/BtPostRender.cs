@@ -73,7 +73,7 @@ public class BtPostRender
     public void Update()
     {
         Camera mainCamera = GameObject.Find(GlobalConstants.kMainCameraPath).GetComponent<Camera>();
-        _postEffectPlane.transform.position = new Vector3(Util.GetScrPos(new BtPos(60, 0, -60)).x, Util.GetScrPos(new BtPos(60, 0, -60)).y, -1);
+        _postEffectPlane.transform.position = new Vector3(Util.GetScrPos(new BtPos(60, 0)).x, Util.GetScrPos(new BtPos(60, 0)).y, -1);
 
         if (_targetTexture == null)
         {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 
 public class BtUtil
 {
+	public const int kNearAtkHeroClassType = (int)HeroData.Class.Knight, kLongAtkHeroClassType = (int)HeroData.Class.Archer, kMagicAtkClassType = (int)HeroData.Class.Magician, kSupporterClassType = (int)HeroData.Class.God;
 	private static System.Collections.Generic.List<string> _attackEffectStrList = null;
 
 	/// <summary>

@@ -4,7 +4,9 @@ public class BuildConfig {
     public enum Platform {
         Unity,
         Android,
-        iPhone
+        iPhone,
+        Ralratia,	// purchases go straight to the game server (HtPurchaseRalratia)
+        Test	// test builds: no store, canned friend list
     }
 
     public enum Config {

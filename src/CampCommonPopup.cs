@@ -1,9 +1,9 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Data;
-using Pj1;
-using EventData;
+// using Data;
+using static Pj1;
+using static EventData;
 
 public class PopupMarkerScroll
 {
@@ -917,7 +917,7 @@ public class PopupTimeEvent
         return _isActive;
     }
 
-    public void Active(Event _event)
+    public void Active(EventData.Event _event)
     {
         _isActive = true;
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 using Protocol;
-using CallbackDef;
+// using CallbackDef;
 using System.Collections;
 
 /// <summary>

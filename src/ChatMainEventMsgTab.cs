@@ -340,7 +340,7 @@ public class ChatMainEventMsgTab
 
 		// On Windows a click only counts when press and release hit the same screen point and the
 		// same event. Touch input is checked after this on every platform.
-		if (BuildConfig._platform == BuildConfig.PlatformType.kWindows) {
+		if (BuildConfig._platform == BuildConfig.Platform.Unity) {
 			if (Input.GetMouseButtonDown(0)) {
 				_mouseDownPos = Input.mousePosition;
 				_touchEventMsgId = 0;
@@ -437,7 +437,7 @@ public class ChatMainEventMsgTab
 				string heroName = TableData.GetStr("db_hero", heroCode, "name");
 				CommonUi.TooltipClear();
 				CommonTooltip tooltip = new CommonTooltip();
-				tooltip.Init(Pj1._chatMgr.GetTooltipParent(), Vector3.zero, isTopmostEnable:true, isTweenEnable:true);
+				tooltip.Init(Pj1._chatMgr.GetTooltipParent(), Vector3.zero);
 				tooltip.SetFramePictureInfo(new CommonPictureInfo(), null, heroCode);
 			}
 			break;
@@ -470,7 +470,7 @@ public class ChatMainEventMsgTab
 				}
 				CommonUi.TooltipClear();
 				CommonTooltip tooltip = new CommonTooltip();
-				tooltip.Init(Pj1._chatMgr.GetTooltipParent(), CommonUi._tooltipRightPos, isTopmostEnable:false, isTweenEnable:false);
+				tooltip.Init(Pj1._chatMgr.GetTooltipParent(), CommonUi._tooltipRightPos);
 				tooltip.SetFrameItemInfo(new CommonItemInfo(), itemData);
 			}
 			break;
@@ -544,8 +544,8 @@ public class ChatMainEventMsgTab
 
 				CommonUi.TooltipClear();
 				CommonTooltip tooltip = new CommonTooltip();
-				tooltip.Init(Pj1._chatMgr.GetTooltipParent(), CommonUi._tooltipRightPos, isTopmostEnable:false, isTweenEnable:false);
-				tooltip.SetFrameHeroInfoWithItem(new CommonHeroInfo(), hero, itemList, isEquipInfoEnable:true, isStatusEnable:false);
+				tooltip.Init(Pj1._chatMgr.GetTooltipParent(), CommonUi._tooltipRightPos);
+				tooltip.SetFrameHeroInfoWithItem(new CommonHeroInfo(), hero, itemList);
 			}
 			break;
 		default:

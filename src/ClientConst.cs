@@ -66,6 +66,7 @@ public class CardUtil
 
 public class CherryUtil
 {
+	public enum CherryIndex { STR = 1, SPD, SPR, INT, VIT, EXP, RANDOM = 10 }	// the types GetCherryIndexSpriteName knows
 	public static string GetStrValue(string cherryType, string attributeName)
 	{
 		string data = TableData.GetStr ("db_cherry", cherryType, attributeName);

@@ -1,9 +1,9 @@
-using Holoville.HOTween;
+// using Holoville.HOTween;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Xml;
-using UI;
+// using UI;
 using UnityEngine;
 
 /// <summary>

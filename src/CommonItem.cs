@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
-using ItemData;
+using static ItemData;
 
 public class CommonItem
 {
@@ -451,7 +451,7 @@ public class CommonItem
         item = itemSlot;
     }
 
-	public static void CreatedBufferItem(GameObject slotParent, List<CommonItem> itemList, CommonItem.OnClickEventHandler onClickEventHandler, CommonItem.OnSelectEventHandler onSelectEventHandler, CommonItem.OnCreateItemFuntor onCreateItemFuntor, ArrayList arrayList)
+	public static void CreatedBufferItem(GameObject slotParent, List<CommonItem> itemList, CommonItem.OnClickEventHandler onClickEventHandler, CommonItem.OnSelectEventHandler onSelectEventHandler, CommonItem.OnCreateItemFuntor onCreateItemFuntor = null, ArrayList arrayList = null)
 	{
         // Cleared here, before the coroutine starts, so items from an earlier build are not mixed
         // with the new ones.

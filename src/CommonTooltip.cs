@@ -143,7 +143,7 @@ public class CommonTooltip {
 		Active ();
 	}
 
-	public void SetFrame(CommonUnit iFrameUnitInfo, TeamData.Team team, XmlNode teamNode, bool isReverse = false, bool isCompare = false, bool tooltipRemoveWhen_Bn_Hero_clicked = true) {
+	public void SetFrame(CommonUnit iFrameUnitInfo, TeamData.Team team, XmlNode teamNode = null, bool isReverse = false, bool isCompare = false, bool tooltipRemoveWhen_Bn_Hero_clicked = true) {
 				
 		_iFrameUnitInfo = iFrameUnitInfo;
 		_iFrameUnitInfo.Init(this, team, teamNode, isReverse, isCompare, tooltipRemoveWhen_Bn_Hero_clicked);

@@ -183,7 +183,7 @@ public class CommonTopUI
 			{
 				if (GameData._userData._food < GameData._userData._foodMax)
 				{
-					CommonUserData food = GameData._userData;
+					UserData food = GameData._userData;
 					food._food = food._food + 1;
 					if (GameData._userData._food > GameData._userData._foodMax)
 					{

@@ -3,6 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 
 public class CommonUi{
+	public enum PageSection { Popup = (int)UiUtil.LayerName.UI_2_1 }	// the layer PvpPrizePopup adds its popup on (20)
+	public enum FadeLayer { Message_0 = 1 }	// handed to Util.FadeIn as its start delay in frames (default 1)
 	public static GameObject _frameUi = null;
 	public static GameObject _fadeInOutUi = null;
 	public static GameObject _errorPopup = null;

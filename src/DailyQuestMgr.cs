@@ -4,6 +4,8 @@ using System.Xml;
 
 public class DailyQuestMgr
 {
+	// Quest codes of the picture shop: 303 gacha heroes, 302 and 304 the higher and lower grade gets (see Protocol/StageMapClearPrize).
+	public static class QUESTYPE { public const int PIC_DRAW = 303, PIC_EPIC = 302, PIC_GET = 304; }
 	public enum DAILYQUESTSTATE
 	{
 		NONE = 0,

@@ -358,7 +358,7 @@ public class DailyQuestUi
         if (_isQuestWindow)
             return;
 
-        long time = Util.GetUnixTimestampUtcNow(isUtc: true);
+        long time = Util.GetUnixTimestampUtcNow(true);
         DateTime dateTime = Util.GetDateTime(time);
 
         int campQuestIndex = -1;

@@ -42,8 +42,8 @@ public class NeTempleCardOpen : NodeEvent
         Pj1._gameMgr.RegisterGameEventHandler(this, OnGameEvent);
 
         {
-            uint curTurnNo = Pj1._dungeon._curTurnNo ;
-            uint dgId = Pj1._dungeon.GetCurNode().GetNodeId(0);
+            var curTurnNo = Pj1._dungeon._curTurnNo ;
+            var dgId = Pj1._dungeon.GetCurNode().GetNodeId(0);
 
             Pj1.RequestWww("dailydungeon_card_acquire", Protocol.DailyDungeonCardAcquire.MakeInput(curTurnNo, dgId), true);
         }
@@ -294,8 +294,8 @@ public class NeTempleCherryAcuqire : NodeEvent
         Pj1._gameMgr.RegisterGameEventHandler(this, OnGameEvent);
 
         {
-            uint curTurnNo = Pj1._dungeon._curTurnNo;
-            uint dgId = Pj1._dungeon.GetCurNode().GetNodeId(0);
+            var curTurnNo = Pj1._dungeon._curTurnNo;
+            var dgId = Pj1._dungeon.GetCurNode().GetNodeId(0);
 
             Pj1.RequestWww("dailydungeon_cherry_acquire", Protocol.DailyDungeonCherryAcquire.MakeInput(curTurnNo, dgId), true);
         }
@@ -647,8 +647,8 @@ public class NeTempleExp : NodeEvent
         Pj1._gameMgr.RegisterGameEventHandler( this, OnGameEvent );
 
         {
-            uint curTurnNo = Pj1._dungeon._curTurnNo ;
-            uint dgId = Pj1._dungeon.GetCurNode().GetNodeId(0);
+            var curTurnNo = Pj1._dungeon._curTurnNo ;
+            var dgId = Pj1._dungeon.GetCurNode().GetNodeId(0);
 
             Pj1.RequestWww("dailydungeon_exp", Protocol.DailyDungeonExp.MakeInput(curTurnNo, dgId), true);
         }
@@ -975,7 +975,7 @@ public class NeTempleMonsterMove : NodeEvent
             }
         }
 
-        List<DgNode> gotoNodeList = MarkerMove.ComposeMoveNodeList(TempleMonsterQtaData._monsterMarkerData, value);
+        ArrayList gotoNodeList = MarkerMove.ComposeMoveNodeList(TempleMonsterQtaData._monsterMarkerData, value);
         _markerMove.Activate(Pj1._dungeon.GetTempleMonsterEventData()._monsterMarkerData, gotoNodeList);
     }
 

@@ -1,13 +1,13 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using HeroData;
-using DebugTag;
+using static HeroData;
+// using DebugTag;
 using System.Xml;
-using DragonInfo;
-using Item;
-using MonsterV2;
-using MapData;
+// using DragonInfo;
+using static ItemData.Item;
+// using MonsterV2;
+// using MapData;
 
 /// <summary>
 /// Page that shows dispatch slots on a horizontally scrolling map and drives the prepare, battle
@@ -844,7 +844,7 @@ public class DispatchPage : BasePage
 				ResetDispatchList();
 			}
 		}
-		else if( Pj1.GameEvent.Update == gameEvent ) {
+		else if( Pj1.GameEvent.UnixTimeSecPass == gameEvent ) {
 			UpdateDispatchSlot();
 			UpdateRefreshTime();
 		}

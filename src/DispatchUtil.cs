@@ -3,10 +3,10 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Xml;
 
-using ItemValue = ItemUtil.ItemValue;
+// using ItemValue = ItemUtil.ItemValue;
 using Atrb = ItemUtil.Atrb;
 
-using DbtValue = DbtUtil.DbtValue2;
+// using DbtValue = DbtUtil.DbtValue2;
 
 public class DispatchUtil
 {

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using System;
-using DG;
+// using DG;
 
 /// <summary>
 /// 주사위 던전
@@ -141,7 +141,7 @@ public class Dungeon
 		}
 	}
 
-	public void PlayDungeonMusic(bool play)
+	public void PlayDungeonMusic(bool play = true)
 	{
 		if( play )
 		{

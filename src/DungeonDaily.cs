@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System;
 using System.Xml;
 using System.Xml.Serialization;
-using DG;
+// using DG;
 
 public class DungeonDaily : Dungeon
 {

@@ -307,7 +307,7 @@ public class DungeonExpedition : Dungeon
 			ObjectClickData	ocd = _btnObjectList[i] as ObjectClickData;
 			if (ocd._targetObject == obj)
 			{
-				Destroy(ocd._btnObject);
+				GameObject.Destroy(ocd._btnObject);
 				_btnObjectList.Remove(ocd);
 				// Leaving right after Remove stops the loop before the shifted indices can be
 				// read.

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using Episode;
+using static Episode;
 
 /// <summary>
 /// Shows the first-clear reward: region and difficulty banner, gold animation, then the gold

@@ -303,7 +303,7 @@ public class ExpeditionWorldMap : BasePage
 			StartBattle();
 			break;
 		case "Bn_Waive"	:
-			CommonUi._basicMsgBox.Activate(OnMsgBoxHandler, 106, null, null, "Waive", BasicMsgBox.Icon.None);
+			CommonUi._basicMsgBox.Activate(OnMsgBoxHandler, 106, null, (object)null, "Waive", BasicMsgBox.Icon.None);
 			break;
 		}
     }

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Pj1;
+using static Pj1;
 
 /// <summary>
 /// One slot of the formation grid. Every child lookup is optional, and a missing widget is simply
@@ -100,7 +100,7 @@ public class FormationCell
                 if (txur_thumb != null)
                 {
                     string res = Util.GetHeroThumbSpriteName(hero._code);
-                    Util.SetHeroThumb(txur_thumb, res, hero._clothesIndex, clipping: UIDrawCall.Clipping.None);
+                    Util.SetHeroThumb(txur_thumb, res, hero._clothesIndex, cliping: UIDrawCall.Clipping.None);
                 }
                 if (lbl_level != null)
                     lbl_level.text = string.Format("Lv{0}", hero._level);

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Pj1;
+using static Pj1;
 
 /// <summary>
 /// 3×3 formation editor for one team. Cells are stored row by row from objects named Hero_{y}_{x}.

@@ -218,7 +218,7 @@ public class FriendsInvite
 		// The friend list is fetched only once. Later activations reuse the cached list.
 		if (_facebookFriendInfoList == null)
 		{
-			if (BuildConfig._platform == BuildConfig.PlatformType.Sample)
+			if (BuildConfig._platform == BuildConfig.Platform.Test)
 			{
 				_facebookFriendInfoList = FriendsInviteTestData.GetFacebookFriendInfoList();
 
@@ -412,7 +412,7 @@ public class FriendsInvite
 	{
 		_cellDataList.Clear();
 
-		if (BuildConfig._platform != BuildConfig.PlatformType.Sample &&
+		if (BuildConfig._platform != BuildConfig.Platform.Test &&
 			!FacebookLogin.IsLoggedIn())
 		{
 			Util.Assert(_facebookFriendInfoList == null);

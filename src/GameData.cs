@@ -4,8 +4,8 @@ using System.Text;
 using System.Collections;
 using System.Xml;
 using System.Collections.Generic;
-using Holoville.HOTween;
-using Holoville.HOTween.Core;
+// using Holoville.HOTween;
+// using Holoville.HOTween.Core;
 
 /// <summary>
 /// Global static game state; ClearData rebuilds every sub-store, so references held elsewhere go
@@ -87,6 +87,8 @@ public class GameData
 
 
 
+	public enum HeroClass { AttackerMagicSingle = 1, AttackerMagicMulti = 2 }	// classes 1 and 2, which use 물공 and 필공 (HeroData.GetTotalPower)
+
 	public enum Cherry
 	{
 		Str,
@@ -97,6 +99,7 @@ public class GameData
 		Exp1,
 		Exp2,
 		Exp3,
+		Num,	// count of the kinds above
 	}
 
 	public	static readonly string[]
@@ -248,7 +251,7 @@ public class GameData
 
     public static ItemData.Item GetEqItemData(uint itemId)
     {
-        foreach (var item in _itemData._eqItemDataList)
+        foreach (ItemData.Item item in _itemData._eqItemDataList)
         {
             if (item._id == itemId) return item;
         }

@@ -6,7 +6,7 @@ using System.Text;
 using UnityEngine;
 using Spine;
 using GooglePlayGames;
-using AssemblyCSharp;
+// using AssemblyCSharp;
 using VELSABEX;
 using System.Threading;
 
@@ -42,6 +42,9 @@ public class GameMgr : MonoBehaviour
         BattleTest_ManualPlay,      // Battle Manual Play(Input Option Xml을 이용한 battle test.).
         BattleTest_SimResultPlay,   // Battle Sim Result Play(Battle Sim Result output.xml을 이용하여 전투 플레이해보는 것).
     };
+    // UI layers (UiUtil.LayerName) some pages are added on: pages on UI_1_0 like the others, the option popups above them.
+    public enum Page { Dev = (int)UiUtil.LayerName.UI_1_0 }
+    public enum UiPage { Option = (int)UiUtil.LayerName.UI_4_0, CouponPopup = (int)UiUtil.LayerName.UI_5_0 }
 
     public RunType _runType;
     public bool _isRequestWWW;
@@ -136,8 +139,8 @@ public class GameMgr : MonoBehaviour
     /// </summary>
     void OnDestroy()
     {
-        GameMgr.MostFrontTouchPanelForResume.Uninit();
-        GameMgr.MostFrontTouchPanelForSkip.Uninit();
+        MostFrontTouchPanelForResume.Uninit();
+        MostFrontTouchPanelForSkip.Uninit();
 
         Pj1._fullCinemaMgr.Uninit();
         Pj1._loadingWindow.Uninit();
@@ -300,7 +303,7 @@ public class GameMgr : MonoBehaviour
             }
             else if ((Pj1._dungeon != null) || ((Pj1._battlePlayer != null) && Pj1._battlePlayer.IsActiveBattleSeq()))
             {
-                GameMgr.MostFrontTouchPanelForResume.On();
+                MostFrontTouchPanelForResume.On();
             }
         }
         else
@@ -965,7 +968,7 @@ public class GameMgr : MonoBehaviour
             {
                 _errorReport = true;
 
-                if (BuildConfig._platform == BuildConfig.Platform.Editor || BuildConfig._config == BuildConfig.Config.DEV)
+                if (BuildConfig._platform == BuildConfig.Platform.Unity || BuildConfig._config == BuildConfig.Config.DEV)
                 {
                     CommonUi.SetDevExceptionPopup(e);
                 }
@@ -1219,7 +1222,7 @@ public class GameMgr : MonoBehaviour
                 Util.Assert(handlerCnt < kMaxHandlerCnt, "");
                 if (handlerCnt > kMaxHandlerCnt || (handlerCnt > _uiBtnOnClickHandlerTable.Values.Count || handlerCnt > _uiBtnOnClickHandlerArray.Length))
                 {
-                    if (BuildConfig._platform == BuildConfig.Platform.Editor)
+                    if (BuildConfig._platform == BuildConfig.Platform.Unity)
                     {
                         Debug.LogError("handlerCnt : " + handlerCnt);
                         Debug.LogError("_uiBtnOnClickHandlerTable Count : " + _uiBtnOnClickHandlerTable.Values.Count);
@@ -1275,7 +1278,7 @@ public class GameMgr : MonoBehaviour
         {
             // Click exceptions are reported but do not lead to the intro or exit popups that
             // Update raises.
-            if (BuildConfig._platform == BuildConfig.Platform.Editor || BuildConfig._config == BuildConfig.Config.DEV)
+            if (BuildConfig._platform == BuildConfig.Platform.Unity || BuildConfig._config == BuildConfig.Config.DEV)
             {
                 CommonUi.SetDevExceptionPopup(e);
             }
@@ -2200,7 +2203,7 @@ public class GameMgr : MonoBehaviour
             // Parse and dispatch exceptions are not sent as error reports. Editor or DEV builds
             // show them in a popup. Flow then continues to the retry check with isRetryProtocol as
             // it was before the exception.
-            if (BuildConfig._platform == BuildConfig.Platform.Editor || BuildConfig._config == BuildConfig.Config.DEV)
+            if (BuildConfig._platform == BuildConfig.Platform.Unity || BuildConfig._config == BuildConfig.Config.DEV)
             {
                 CommonUi.SetDevExceptionPopup(e);
             }
@@ -2266,7 +2269,7 @@ public class GameMgr : MonoBehaviour
         {
             if (_stageMgr._curStage != null)
             {
-                if (_stageMgr._curStage.GetStageType() == BaseStage.Type.Intro || _stageMgr._curStage.GetStageType() == BaseStage.Type.None)
+                if (_stageMgr._curStage.GetStageType() == BaseStage.Type.Intro || _stageMgr._curStage.GetStageType() == BaseStage.Type.Invalid)
                 {
                     return false;
                 }
@@ -2681,7 +2684,7 @@ public class GameMgr : MonoBehaviour
         }
     }
 
-    public void FxCallbackPlay(string key, List<FxCallBack> fxCallback) 
+    public void FxCallbackPlay(string key, List<FxCallBack> fxCallback = null) 
     {
         if (fxCallback != null)
         {

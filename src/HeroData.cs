@@ -6,6 +6,11 @@ using UnityEngine;
 
 public class HeroData
 {
+	// Hero class numbers of db_hero "class" (1 knight, 2 archer, 3 sorcerer, 4 support: see Util.GetHeroClassName); 1 and 2 use sp, 3 and 4 mp.
+	public enum Class { Knight = 1, Archer = 2, Warrior = 2, Magician = 3, God = 4 }
+	public enum TypeON { Archer = 2, Mage = 3 }
+	public static class ClassType { public const int Knight = 1, 기사 = 1, Friendship = 1, Archer = 2, 도적 = 2, Orb = 2, Challange = 2, Magic = 3, MAGIC = 3, 마법사 = 3, Support = 4, PRIEST = 4, 암흑기사 = 4; }
+
 	public class ClothesData
 	{
 		public int personCode;
@@ -306,9 +311,9 @@ public class HeroData
 
 		private static void AddItemAtrbValue(ItemUtil.Atrb atrbKey, int value, Dictionary<ItemUtil.Atrb, int> itemAtrbValueDic, bool isSubtract)
 		{
-			// Slots with no attribute in the item table come through as None and are skipped, so
+			// Slots with no attribute in the item table come through as Invalid and are skipped, so
 			// they never show up as a key.
-			if (atrbKey == ItemUtil.Atrb.None)
+			if (atrbKey == ItemUtil.Atrb.Invalid)
 			{
 				return;
 			}

@@ -70,8 +70,8 @@ public class HeroNaviPage
 				data._text = TableData.GetStr ("db_text_ui", "text_filter_all", "text");
 				filterDataList.Add(data);
 			}
-			else if( filter >= HeroNaviFilterPopup.FilterList.Team1
-			        && filter <= HeroNaviFilterPopup.FilterList.Team5 )
+			else if( filter >= HeroNaviFilterPopup.FilterList.Unit1
+			        && filter <= HeroNaviFilterPopup.FilterList.Unit5 )
 			{
 				data._id = ((int)filter).ToString();
 				// The team label uses the table's format string with the filter id as its
@@ -157,7 +157,7 @@ public class HeroNaviPage
 		// ids, where 0 means every regular hero.
 		int filterId = System.Convert.ToInt32(filterDataId);
 		HeroNaviFilterPopup.FilterList filterType = (HeroNaviFilterPopup.FilterList)filterId;
-		if (filterType <= HeroNaviFilterPopup.FilterList.Team5) {
+		if (filterType <= HeroNaviFilterPopup.FilterList.Unit5) {
 			heroCodeList = GetTeamHeroCodeList ((uint)filterId);
 		} else if (filterType >= HeroNaviFilterPopup.FilterList.Knight) {
 			int heroTableClass = (int)HeroNaviFilterPopup.GetFilterClassToHeroDataClass (filterType);
@@ -167,7 +167,7 @@ public class HeroNaviPage
 	}
 
 
-	public static List<uint> GetTeamHeroCodeList(uint teamId)
+	public static List<uint> GetTeamHeroCodeList(uint teamId = 0)
 	{
 		List<HeroData.Hero> heroDataList = null;
 		// Team 0 has no team data, so every regular hero is used instead.

@@ -415,7 +415,7 @@ public class HeroPageGradeUp
         // At the tutorial step the request is sent, and the method then goes on through the checks
         // below. If they pass, it can send a second request.
         if( Pj1._tutorialMgr != null && TutorialGlobalData._outGame_Tutorial_Server_Step.Equals( 4 ) )
-	        Pj1.RequestWww("pic_consume", Protocol.PicConsume.MakeInput( _heroPage.GetHero()._id, _costSilver, _selectedPicList ), isLoading: true );
+	        Pj1.RequestWww("pic_consume", Protocol.PicConsume.MakeInput( _heroPage.GetHero()._id, _costSilver, _selectedPicList ), showWaitingPopup: true );
 		else
 
 		if( _heroPage.GetHero()._id == ulong.MaxValue )
@@ -432,7 +432,7 @@ public class HeroPageGradeUp
             }
         } // foreach( var selectedPicData in _selectedPicList )
 
-        Pj1.RequestWww("pic_consume", Protocol.PicConsume.MakeInput( _heroPage.GetHero()._id, _costSilver, _selectedPicList ), isLoading: true );
+        Pj1.RequestWww("pic_consume", Protocol.PicConsume.MakeInput( _heroPage.GetHero()._id, _costSilver, _selectedPicList ), showWaitingPopup: true );
     }
 
     private void			RecieveGradeUP(XmlDocument outputDoc)

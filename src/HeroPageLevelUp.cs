@@ -455,12 +455,12 @@ public class HeroPageLevelUp {
 		tempHero[1] = tempHero[0].Copy();
 		tempHero[1]._level = _resultLevel;
 		for (int i = 0; i < finalStatDic.Length; i++) {
-			finalStatDic[i] = Formula.GetHtCoreFinalStat(tempHero[i], null, enableSkill: true, enableObject: true, applySkillGrowth: true);
+			finalStatDic[i] = Formula.GetHtCoreFinalStat(tempHero[i], null, true, true, true);
 		}
 
 		string[] statBuffer = new string[3];
 		statBuffer[0] = statBuffer[1] = statBuffer[2] = string.Empty;
-		// Both magic attacker classes show 물공 and 필공, and every other class shows 마공. The defense,
+		// Classes 1 and 2 show 물공 and 필공, and every other class shows 마공. The defense,
 		// speed and life stats follow for all classes.
 		if (_heroPage.GetHero()._classType == (byte)GameData.HeroClass.AttackerMagicSingle || _heroPage.GetHero()._classType == (byte)GameData.HeroClass.AttackerMagicMulti) {
 			statBuffer[0] += string.Format("[ffffff]{0}", Util.GetComma(finalStatDic[0][ItemUtil.Atrb.물공]));
@@ -648,7 +648,7 @@ public class HeroPageLevelUp {
 		for (int i = 0; i < buffer.Length; i++) {
 			buffer[i] = new Dictionary<ItemUtil.Atrb, string>();
 			// Uses tempHero from the Bn_UseExp click, not the hero's refreshed data.
-			buffer[i] = Formula.GetHtCoreFinalStat(tempHero[i], null, enableSkill: true, enableObject: true, applySkillGrowth: true);
+			buffer[i] = Formula.GetHtCoreFinalStat(tempHero[i], null, true, true, true);
 		}
 		foreach (ItemUtil.Atrb atrbTypeArr in new ItemUtil.Atrb[]{ItemUtil.Atrb.생명, ItemUtil.Atrb.공속, ItemUtil.Atrb.물공, ItemUtil.Atrb.마공, ItemUtil.Atrb.필공, ItemUtil.Atrb.물방, ItemUtil.Atrb.마방, ItemUtil.Atrb.필방}) {
 			// Only stats whose displayed string changed get a number. The strings must parse as

@@ -142,7 +142,7 @@ public class HiveLoginPage
 		if (_isActive == true &&
 		    _pageArranged == false)
 		{
-			if (Pj1._htHiveData._state != HtHiveMgr.State.NOP)
+			if (Pj1._htHiveData._state != HtHiveMgr.State.Invalid)
 			{
 				ArrangePage();
 				_pageArranged = true;

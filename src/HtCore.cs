@@ -36,7 +36,7 @@ public class HtCore
 	/// The version text is written into paramStream, so give it enough capacity first.
 	/// </summary>
 	[DllImport("HtCore", EntryPoint = "GetVersion")]
-	static public extern int GetVersion(StringBuilder paramStream);
+	static public extern int GetVersion(StringBuilder paramStream = null);
 
 	[DllImport("HtCore", EntryPoint = "Eval_exp_cherry_for_delete")]
 	static public extern int Eval_exp_cherry_for_delete(int hero_level);

@@ -436,12 +436,12 @@ public class HtPurchaseIOS
                         ErrorReport.SendErrorReportBugSnap(new Exception(), false);
                         return;
                     }
-                    string par = Protocol.GoldBuyiOS.MakeInput(result.ProductIdentifier, goldParms.Gold, goldParms.IsFirst, currencyCode, db_price, result.Receipt);
+                    var par = Protocol.GoldBuyiOS.MakeInput(result.ProductIdentifier, goldParms.Gold, goldParms.IsFirst, currencyCode, db_price, result.Receipt);
                     Pj1.RequestWww ("gold_buy_for_apple", par, true);
             } break;
             // デイリーゴールド購入.
             case HtPID.Name.specialpackage30: {
-                    string par = Protocol.DailyGoldBuyiOS.MakeInput(result.ProductIdentifier, currencyCode, db_price, result.Receipt);
+                    var par = Protocol.DailyGoldBuyiOS.MakeInput(result.ProductIdentifier, currencyCode, db_price, result.Receipt);
                     Pj1.RequestWww ("daily_gold_buy_for_apple", par, true);
             } break;
             // 限定セール購入
@@ -451,17 +451,17 @@ public class HtPurchaseIOS
             case HtPID.Name.specialpackage7:
             case HtPID.Name.specialpackage8:
             case HtPID.Name.specialpackage9: {
-                    string par = Protocol.LimitedSaleBuyiOS.MakeInput(result.ProductIdentifier, currencyCode, db_price, result.Receipt);
+                    var par = Protocol.LimitedSaleBuyiOS.MakeInput(result.ProductIdentifier, currencyCode, db_price, result.Receipt);
                     Pj1.RequestWww ("limited_sale_buy_for_apple", par, true);
             } break;
             // スタートパック.
             case HtPID.Name.gechardpackage1: {
-                    string par = Protocol.StarterPackBuyiOS.MakeInput(result.ProductIdentifier, currencyCode, db_price, result.Receipt);
+                    var par = Protocol.StarterPackBuyiOS.MakeInput(result.ProductIdentifier, currencyCode, db_price, result.Receipt);
                     Pj1.RequestWww ("starter_pack_buy_for_apple", par, true);
             } break;
             // 負け犬パック.
             case HtPID.Name.gechardpackage2: {
-                    string par = Protocol.LoserPackBuyiOS.MakeInput(result.ProductIdentifier, currencyCode, db_price, result.Receipt);
+                    var par = Protocol.LoserPackBuyiOS.MakeInput(result.ProductIdentifier, currencyCode, db_price, result.Receipt);
                     Pj1.RequestWww ("loser_pack_buy_for_apple", par, true);
             } break;
             // ギフトゲチャード
@@ -479,7 +479,7 @@ public class HtPurchaseIOS
             case HtPID.Name.gechardshady_skin_84_1:
             case HtPID.Name.gechardshady_skin_87_1:
             case HtPID.Name.gechardshady_skin_88_1: {
-                    string par = Protocol.GechardBuyiOS.MakeInput(result.ProductIdentifier, currencyCode, db_price, result.Receipt);
+                    var par = Protocol.GechardBuyiOS.MakeInput(result.ProductIdentifier, currencyCode, db_price, result.Receipt);
                     Pj1.RequestWww ("gechard_buy_for_apple", par, true);
             } break;
         }

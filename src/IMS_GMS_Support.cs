@@ -8,7 +8,7 @@ public class IMS_GMS_Support
     /// </summary>
     private static string GetPlatform()
     {
-        if (BuildConfig._platform == BuildConfig.Platform.DesktopCustom)
+        if (BuildConfig._platform == BuildConfig.Platform.Unity)
         {
             return "unity";
         }
@@ -20,7 +20,7 @@ public class IMS_GMS_Support
     /// </summary>
     private static string GetMarket()
     {
-        if (BuildConfig._platform == BuildConfig.Platform.DesktopCustom)
+        if (BuildConfig._platform == BuildConfig.Platform.Unity)
         {
             return string.Empty;
         }
@@ -32,7 +32,7 @@ public class IMS_GMS_Support
     /// </summary>
     private static string GetAPPID()
     {
-        if (BuildConfig._platform == BuildConfig.Platform.DesktopCustom)
+        if (BuildConfig._platform == BuildConfig.Platform.Unity)
         {
             return string.Empty;
         }

@@ -315,7 +315,7 @@ public class IntroStage : BaseStage
 			{
 				// Only general logins are handled here; login replies for other purposes are left
 				// to base handling.
-				if(Protocol.MemberLogin._loginPurpose == Protocol.MemberLogin.LoginPurpose.General)
+				if(Protocol.MemberLogin._loginPurpose == Protocol.MemberLogin.LoginPurpose.Play)
 				{
 					XmlDocument xmlDoc = (XmlDocument)eventData;
 					XmlNode root = xmlDoc.DocumentElement;

@@ -31,6 +31,8 @@ public class Polish
 
 public class ItemData
 {
+	// db_itemBase "type": the block of the item code (item_subtype_11 is 1, _170 is 17); both bows share block 5, so the crossbow (52) takes the free 4.
+	public enum Type { 한손검 = 1, 두손검 = 2, 방패 = 3, 석궁 = 4, 활 = 5, 투창 = 6, 완드 = 7, 지팡이 = 8, 수정 = 9, 판금투구 = 10, 가죽투구 = 11, 천투구 = 12, 판금갑옷 = 13, 가죽갑옷 = 14, 천갑옷 = 15, 망토 = 16, 장신구 = 17, 전술카드 = 18 }
 	public class Item
 	{
 		public enum ItemCategory

@@ -450,7 +450,7 @@ public class ItemEnchantPage
     /// </summary>
     private void CoolTimeReset()
     {
-        CommonUi._basicMsgBox.Activate(MsgBoxCallBack, BasicMsgBox.PopupType.PopupType_RemoveCooltimeReset, customData02: "Reset", icon: BasicMsgBox.Icon.Gold, cost: CooltimeReset.GetCooltimeResetGold(CoolTime).ToString());
+        CommonUi._basicMsgBox.Activate(MsgBoxCallBack, BasicMsgBox.PopupType.PopupType_RemoveCooltimeReset, customData02: "Reset", icon: BasicMsgBox.Icon.Gold, iconText: CooltimeReset.GetCooltimeResetGold(CoolTime).ToString());
     }
 
     /// <summary>

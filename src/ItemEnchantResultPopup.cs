@@ -1,9 +1,9 @@
 using UnityEngine;
 using System;
 using System.Xml;
-using ItemData;
-using CharData;
-using ShopData;
+using static ItemData;
+// using CharData;
+// using ShopData;
 
 /// <summary>
 /// Popup that confirms an enchant, sends the request and plays try, success or fail effects until

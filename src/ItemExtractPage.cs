@@ -1,9 +1,9 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using ItemData;
-using CharData;
-using ShopData;
+using static ItemData;
+// using CharData;
+// using ShopData;
 
 /// <summary>
 /// Extract tab: the player picks up to six unequipped items of grade 3 or more to melt into

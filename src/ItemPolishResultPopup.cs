@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using ItemType = ItemData.ItemType;
+using ItemType = ItemData.Type;
 
 /// <summary>
 /// Result popup for polishing. The page is built lazily on the first Active call and stays built

@@ -13,7 +13,7 @@ public class ItemPrizeIcon : ResultPrizeIcon
 		UILabel component3 = gameObject.transform.Find("Label_down").GetComponent<UILabel>();
 		gameObject.SetActive(true);
 		ItemUtil.SetItemIconFromCode(component, prize.Param1.ToString());
-		component2.spriteName = ItemUtil.GetItemGradeSpriteName((uint)prize.Param1, 0u);
+		component2.spriteName = ItemUtil.GetItemGradeSpriteName((uint)prize.Param1, 0);
 		// Shows the required level from the item database, e.g. "Lv 30".
 		component3.text = string.Format("Lv {0}", ItemUtil.GetStrValue(prize.Param1.ToString(), ItemUtil.DbAtrbBase.reqLv));
 	}

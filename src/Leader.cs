@@ -1,5 +1,5 @@
 using UnityEngine;
-using Pj1;
+using static Pj1;
 
 /// <summary>
 /// Panel showing one hero as leader. A null leader clears every field.
@@ -68,7 +68,7 @@ public class Leader
             if (leader != null)
             {
                 string res = Util.GetHeroThumbSpriteName(leader._code);
-                Util.SetHeroThumb(txur_Thum, res, leader._clothesIndex, clipping: UIDrawCall.Clipping.None);
+                Util.SetHeroThumb(txur_Thum, res, leader._clothesIndex, cliping: UIDrawCall.Clipping.None);
             }
             else
             {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Pj1;
+using static Pj1;
 
 /// <summary>
 /// Confirmation dialog showing the current leader next to the proposed one.

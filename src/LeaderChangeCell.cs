@@ -87,7 +87,7 @@ public class LeaderChangeCell
 
             // The thumbnail is set by hero code with AlphaClip clipping, unlike the formation
             // cell.
-            Util.SetHeroThumb(txur_hero, _hero._code, _hero._clothesIndex, clipping: UIDrawCall.Clipping.AlphaClip);
+            Util.SetHeroThumb(txur_hero, _hero._code, _hero._clothesIndex, cliping: UIDrawCall.Clipping.AlphaClip);
 
             lbl_level.text = string.Format("Lv{0}", _hero._level);
             sprt_class.spriteName = classSprite;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using IgaworksUnityPluginAOS;
+using static IgaworksUnityPluginAOS;
 
 /// <summary>
 /// Owner of the test and live login pages; on activation it picks one by login type.
@@ -87,7 +87,7 @@ public class LoginPage
     {
         switch( LoginConfig.GetLoginType() )
         {
-        case LoginConfig.LoginType.QA:
+        case LoginConfig.LoginType.DEV_ACCOUNT_AVAILABLE:
             _testLoginPage.Activate();
             break;
 

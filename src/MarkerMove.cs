@@ -51,7 +51,7 @@ public class MarkerMove {
 
         _scenePlayState = ScenePlayState.None;
 
-        if(_markerData._type == MarkerData.MarkerType.User) {
+        if(_markerData._type == MarkerData.Type.User) {
             // Only the user marker drives camera preparation; other markers just nudge the camera
             // while moving.
             Pj1._dungeon._mapCamController.PrepareMarkerMove((DgNode)_moveNodeList[0], (DgNode)_moveNodeList[_moveNodeList.Count-1]);
@@ -266,7 +266,7 @@ public class MarkerMove {
             _markerData._marker.transform.position = curPos;
 
 
-            if(_markerData._type == MarkerData.MarkerType.User) {
+            if(_markerData._type == MarkerData.Type.User) {
                 float totalCnt = _moveNodeList.Count - 1;
                 // Progress spans the whole walk, e.g. index 1 of 4 hops at rate 0.5 gives
                 // (1+0.5)/4 = 0.375.
@@ -288,7 +288,7 @@ public class MarkerMove {
             _prePosition = position;
 
 
-            if(_markerData._type == MarkerData.MarkerType.User) {
+            if(_markerData._type == MarkerData.Type.User) {
                 float totalCnt = _moveNodeList.Count - 1;
                 float progress = (float)_curNodeIdx / totalCnt;
 
@@ -302,7 +302,7 @@ public class MarkerMove {
 
             // Scenes trigger only on intermediate nodes; the final node is excluded, so landing
             // nodes never queue scenes here.
-            if (Pj1._dungeon._cinemaTrigger != null && _markerData._type == MarkerData.MarkerType.User && _curNodeIdx < _moveNodeList.Count - 1) {
+            if (Pj1._dungeon._cinemaTrigger != null && _markerData._type == MarkerData.Type.User && _curNodeIdx < _moveNodeList.Count - 1) {
                 for (int i = 0; i < nextNode.GetNodeIdCount(); ++i) {
                     ArrayList mapResIdList = Pj1._dungeon._cinemaTrigger.GetSceneNo(nextNode.GetNodeId(i), "node", -1, "necessary");
                     foreach (int sceneNo in mapResIdList)
@@ -370,7 +370,7 @@ public class MarkerMove {
             nextNode = nextNodeList[0] as DgNode;
         }
         else if(nextNodeList.Count == 2){
-            if (markerData._type == MarkerData.MarkerType.User && isFirstMove)
+            if (markerData._type == MarkerData.Type.User && isFirstMove)
             {
                 Util.Assert(markerData._pathChoiceSelNo == 1 || markerData._pathChoiceSelNo == 2, string.Empty);
                 
@@ -406,7 +406,7 @@ public class MarkerMove {
             if (curNode != null) {
                 moveNodeList.Add(curNode);
 
-                if(markerData._type == MarkerData.MarkerType.User && curNode.GetNodeType() == DgNode.Type.Monster && curNode._monsterNodeData._isBoss) {
+                if(markerData._type == MarkerData.Type.User && curNode.GetNodeType() == DgNode.Type.Monster && curNode._monsterNodeData._isBoss) {
                     break;
                 }
             }

@@ -198,7 +198,7 @@ public class NotificationManager
 	public void SetFreePicChargeNotify()
 	{
 		var currentTime = Util.GetUnixTimestampUtcNow(true);
-		long free_time = GameData._pictureData.next_time;
+		long free_time = (long)GameData._pictureData.next_time;
 		
 		if (currentTime < free_time)
 		{
@@ -223,7 +223,7 @@ public class NotificationManager
 	{
 		if (PvpData._curTicket < PvpData._maxTicket)
 		{
-			long plrTime = PvpData._lastUpdate + PvpData._interval;
+			long plrTime = (long)(PvpData._lastUpdate + PvpData._interval);
 			var currentTime = Util.GetUnixTimestampUtcNow(true);
 			var diffTime = plrTime - currentTime;
 			
@@ -255,7 +255,7 @@ public class NotificationManager
 	public void SetPvPSeasonUpdateNotify()
 	{
 		var currentTime = Util.GetUnixTimestampUtcNow(true);
-		long nextSeason = PvpData._nextSeason;
+		long nextSeason = (long)PvpData._nextSeason;
 		
 		if (currentTime < nextSeason)
 		{

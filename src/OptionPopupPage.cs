@@ -580,7 +580,7 @@ public class OptionPopupPage
                                 break;
 
                         case "Bn_PrivacyProvision":
-                                if (Pj1._languageCode == OptionConfig.kLanguageTextCodeString[(int)OptionConfig.kLanguageCode.KR])
+                                if (Pj1._languageCode == OptionConfig.kLanguageTextCodeString[(int)OptionConfig.LanguageTextCodeStringIdx.ko])
                                 {
                                         Application.OpenURL("http://legal-pages.example/page_002.html");
                                 }

@@ -28,7 +28,7 @@ public class PolicyMgr
 		
 		TextAsset infoTxt = ResourcesBundle.Load("Lobby/info_text", typeof(TextAsset)) as TextAsset;
 		
-		_pageUi = Pj1._titleMain.AddUiPage("Lobby/Ui_Provision", true);
+		_pageUi = titleMain.AddUiPage("Lobby/Ui_Provision", true);
 		UiUtil.SetUiLayer(_pageUi.transform,9);
 		_pageUi.SetActive(true);
 		

@@ -383,7 +383,7 @@ public class PopupConfirmLimitedSale {
 			Pj1._eventIconPage._isLock = false;
 		}
 
-		if( result == HtPurchase_gechard_buy.BuyResult.NoError )
+		if( result == HtPurchase_gechard_buy.BuyResult.Success )
 		{
 			// 지급후 스킨이 있다면 장착시킴.
 			if( skinEquipPersonId != 0 && skinEquipId != 0 && _skinAutoEquip )

@@ -1,11 +1,11 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Holoville.HOTween;
-using Holoville.HOTween.Core;
-using Holoville.HOTween.Plugins;
+// using Holoville.HOTween;
+// using Holoville.HOTween.Core;
+// using Holoville.HOTween.Plugins;
 using System.Xml;
-using UI;
+// using UI;
 
 
 /// <summary>

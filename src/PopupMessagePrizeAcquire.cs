@@ -1,11 +1,11 @@
-using ItemData;
+using static ItemData;
 using System;
 using System.Collections.Generic;
-using GameDefine;
+// using GameDefine;
 using System.Xml.Serialization;
 using SmoothMoves;
 using System.Linq;
-using NanoMiko;
+// using NanoMiko;
 using UnityEngine;
 
 /// <summary>
@@ -66,8 +66,8 @@ public class PopupMessagePrizeAcquire
             {
                 type = PopupType.Item_Fixed;
             }
-            else if(_popupType >= CommonPrize.CommonType.Item_Ran_Normal &&
-                    _popupType <= CommonPrize.CommonType.Item_Ran_All)
+            else if(_popupType >= CommonPrize.CommonType.Item_Ran &&
+                    _popupType <= CommonPrize.CommonType.Item_신물장신구)
             {            
                 type = PopupType.Item_Ran;
             }
@@ -76,8 +76,8 @@ public class PopupMessagePrizeAcquire
                 type = PopupType.HeroPic_Fixed;
             }
             else if(_popupType == CommonPrize.CommonType.Pic_Ran ||
-                   (_popupType >= CommonPrize.CommonType.Pic_Ran_Grade_1 &&
-                    _popupType <= CommonPrize.CommonType.Pic_Ran_Grade_6))
+                   (_popupType >= CommonPrize.CommonType.Pic_E &&
+                    _popupType <= CommonPrize.CommonType.Pic_S))
             {
                 type = PopupType.HeroPic_Ran;
             }
@@ -86,8 +86,8 @@ public class PopupMessagePrizeAcquire
             {
                 type = PopupType.ShopPic;
             }
-            else if(_popupType >= CommonPrize.CommonType.Grade_Pic_1 &&
-                    _popupType <= CommonPrize.CommonType.Grade_Pic_6)
+            else if(_popupType >= CommonPrize.CommonType.GradePic_GradeE &&
+                    _popupType <= CommonPrize.CommonType.GradePic_GradeS)
             {
                 type = PopupType.GradePic_Fixed;
             }

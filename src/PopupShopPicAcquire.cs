@@ -1,11 +1,11 @@
-using ItemData;
+using static ItemData;
 using System;
 using System.Collections.Generic;
-using GameDefine;
+// using GameDefine;
 using System.Xml.Serialization;
 using SmoothMoves;
 using System.Linq;
-using NanoMiko;
+// using NanoMiko;
 using UnityEngine;
 
 /// <summary>

@@ -185,7 +185,7 @@ public class PublicWanted {
 			return;
 		}
 		
-		TimeSpan time = Util.GetRemainingTimeSpan(_raid.date);
+		TimeSpan time = Util.GetRemainingTimeSpan((long)_raid.date);
 		
 		if (time.TotalSeconds > 0) {
 			// Only hours, minutes and seconds are shown; a remaining time of 1 day 2:03:04

@@ -1,6 +1,6 @@
 using UnityEngine;
-using Holoville.HOTween.Core;
-using Holoville.HOTween;
+// using Holoville.HOTween.Core;
+// using Holoville.HOTween;
 
 
 /// <summary>

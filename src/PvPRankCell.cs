@@ -1,8 +1,8 @@
 using UnityEngine;
 using System;
-using Holoville.HOTween;
-using Holoville.HOTween.Core;
-using Holoville.HOTween.Plugins;
+// using Holoville.HOTween;
+// using Holoville.HOTween.Core;
+// using Holoville.HOTween.Plugins;
 
 
 /// <summary>

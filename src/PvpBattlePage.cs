@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Xml;
-using Holoville.HOTween.Core;
-using Holoville.HOTween;
+// using Holoville.HOTween.Core;
+// using Holoville.HOTween;
 
 
 /// <summary>

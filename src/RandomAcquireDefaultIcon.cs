@@ -1,8 +1,8 @@
-using ItemData;
-using GameDefine;
+using static ItemData;
+// using GameDefine;
 using System.Xml.Serialization;
 using SmoothMoves;
-using NanoMiko;
+// using NanoMiko;
 using UnityEngine;
 
 
@@ -40,7 +40,7 @@ public class RandomAcquireDefaultIcon
             NGUITools.SetLayer(_go.transform.Find("Effect").gameObject, _go.layer + 1);
         }
 
-        if (BuildConfig._platform == RuntimePlatform.OSXEditor)
+        if (Application.platform == RuntimePlatform.OSXEditor)
         {
             Debug.LogWarning(string.Format("Callback time is longer than the end time ( callback : {0} / end : {1} )", _callBack_Time, _end_Time));
         }

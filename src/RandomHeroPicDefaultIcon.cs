@@ -1,8 +1,8 @@
-using ItemData;
-using GameDefine;
+using static ItemData;
+// using GameDefine;
 using System.Xml.Serialization;
 using SmoothMoves;
-using NanoMiko;
+// using NanoMiko;
 using UnityEngine;
 
 

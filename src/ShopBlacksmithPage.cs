@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using ItemType = ItemData.ItemType;
+using ItemType = ItemData.Type;
 
 /// <summary>
 /// Blacksmith shop page with enchant, extract and polish tabs, a hero picker, an item list and an

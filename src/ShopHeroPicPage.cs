@@ -394,10 +394,10 @@ public class ShopHeroPicPage : BasePage
 		}
 		else {
 			if (_selectPic==PicType.Normal) {
-				CommonUi._basicMsgBox		.Activate(OnMsgBoxHandler, 35, null, null, "Silver_Buy", BasicMsgBox.Icon.None);
+				CommonUi._basicMsgBox		.Activate(OnMsgBoxHandler, 35, null, (object)null, "Silver_Buy", BasicMsgBox.Icon.None);
 			}
 			else if (_selectPic==PicType.High) {
-				CommonUi._basicMsgBox		.Activate(OnMsgBoxHandler, 36, null, null, "Gold_Buy",   BasicMsgBox.Icon.None);
+				CommonUi._basicMsgBox		.Activate(OnMsgBoxHandler, 36, null, (object)null, "Gold_Buy",   BasicMsgBox.Icon.None);
 			}
 		}
 	}

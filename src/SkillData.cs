@@ -1,5 +1,5 @@
 using UnityEngine;
-using AssetBundles;
+// using AssetBundles;
 
 /// <summary>
 /// Plain skill record: id, icon id and type string.

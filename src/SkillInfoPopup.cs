@@ -1,5 +1,5 @@
 using UnityEngine;
-using LORSANIA.Extensions;
+// using LORSANIA.Extensions;
 
 /// <summary>
 /// One skill info popup; open and close assert on the current state, so calls must alternate.

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using Notice;
+using static Notice;
 using Spine.Unity;
 using Spine;
 

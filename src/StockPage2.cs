@@ -1,5 +1,5 @@
 using UnityEngine;
-using Pj1;
+using static Pj1;
 
 /// <summary>
 /// Storage page with an item tab and a card tab. Closing while a multi-sell is pending first sends

@@ -58,6 +58,14 @@ public class TableData
     public const string kSkillNameTextTableName = "db_text_skill_name";
     public const string kSkillDescTextTableName = "db_text_skill_desc";
     public const string kItemNameTextTableName = "db_text_item_name";
+    // Table, column and reply-node names some callers spell through these.
+    public static class DB { public const string hero = "db_hero", text_ui = "db_text_ui"; }
+    public static class DB_HeroFormat { public const string name = "name", character = "character"; }
+    public static class DB_PopupStringFormat { public const string text = "text"; }
+    public static class DB_AdvancedArenaFormat { public const string text = "text"; }
+    public enum eTableID { db_hero }
+    public enum eOutputNodeName { friend_recommend_list, friend_find }
+    public enum HERO_CLASS { Magician = 3, Priest = 4 }    // the db_hero class numbers of HeroData.Class
 
     /// <summary>
     /// Loads only the four text tables. LoadTable uses Dictionary.Add, so calling this twice throws
@@ -234,7 +242,7 @@ public class TableData
         return retObj;
     }
 
-    public static string GetStr(string tableName, string key, string colName)
+    public static string GetStr(string tableName, string key, string colName = "text")
     {
         // Every stored cell is a string, so this cast yields null only for the db_book null case.
         string retStr = GetObj(tableName, key, colName) as string;

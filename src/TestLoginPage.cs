@@ -43,9 +43,9 @@ public class TestLoginPage
         serverTr.Find("Checkbox_dev_server_release/Check").gameObject.SetActive((DevPage._server == DevPage.Server.Release) ? true : false);
         serverTr.Find("Checkbox_dev_server_test/Check").gameObject.SetActive((DevPage._server == DevPage.Server.Test) ? true : false);
         serverTr.Find("Checkbox_dev_server_dev/Check").gameObject.SetActive((DevPage._server == DevPage.Server.Dev) ? true : false);
-        serverTr.Find("Checkbox_dev_server_devuser2/Check").gameObject.SetActive((DevPage._server == DevPage.Server.Rimbaud) ? true : false);
-        serverTr.Find("Checkbox_dev_server_devuser1/Check").gameObject.SetActive((DevPage._server == DevPage.Server.Jkkwon) ? true : false);
-        serverTr.Find("Checkbox_dev_server_devDevuser1/Check").gameObject.SetActive((DevPage._server == DevPage.Server.DevJkkwon) ? true : false);
+        serverTr.Find("Checkbox_dev_server_devuser2/Check").gameObject.SetActive((DevPage._server == DevPage.Server.Fentemex) ? true : false);
+        serverTr.Find("Checkbox_dev_server_devuser1/Check").gameObject.SetActive((DevPage._server == DevPage.Server.Velmevex) ? true : false);
+        serverTr.Find("Checkbox_dev_server_devDevuser1/Check").gameObject.SetActive((DevPage._server == DevPage.Server.DevVelmevex) ? true : false);
         // Any stored nonzero value counts as enabled. The default of 0 leaves server debugging off
         // on first run.
         Util._serverDebug = (PlayerPrefs.GetInt("ServerDebug", 0) == 0) ? false : true;
@@ -125,17 +125,17 @@ public class TestLoginPage
                             break;
 
                         case "Checkbox_dev_server_devuser2":
-                            server = DevPage.Server.Rimbaud;
+                            server = DevPage.Server.Fentemex;
                             serverTr.Find("Checkbox_dev_server_devuser2/Check").gameObject.SetActive(true);
                             break;
 
                         case "Checkbox_dev_server_devuser1":
-                            server = DevPage.Server.Jkkwon;
+                            server = DevPage.Server.Velmevex;
                             serverTr.Find("Checkbox_dev_server_devuser1/Check").gameObject.SetActive(true);
                             break;
 
                         case "Checkbox_dev_server_devDevuser1":
-                            server = DevPage.Server.DevJkkwon;
+                            server = DevPage.Server.DevVelmevex;
                             serverTr.Find("Checkbox_dev_server_devDevuser1/Check").gameObject.SetActive(true);
                             break;
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using Protocol;
-using CallbackDef;
+// using CallbackDef;
 
 /// <summary>
 /// Camp NPC page with two tabs, hero fire and hero skin; it is rebuilt on each Activate and torn

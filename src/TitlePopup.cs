@@ -7,6 +7,7 @@ using UnityEngine;
 public class TitlePopup : MonoBehaviour
 {
 	public delegate void FeedBackFunc(GameObject uiObj);
+	public static class Select { public const int Ok = 2, YesOrNo = 3; }	// rows of the tables below: the download error, the download prompt
 
 	private const string kKoreaBtn = "확인";
 	private const string kChinaCnBtn = "确定";

@@ -12,7 +12,7 @@ public class TutorialEventPlayer
 	public delegate void FeedBackFunc();
 	public FeedBackFunc _endFeedBackFunc;
 
-	private BaseStage.Type _curStage = BaseStage.Type.NONE;
+	private BaseStage.Type _curStage = BaseStage.Type.Invalid;
 	private string _curPage = string.Empty;
 	
 	private TableOverLabKey _table;

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 /// </summary>
 public class TutorialGlobalData
 {
+	public enum OutGameTutorialnServerStep { STEP_FIVE = 5 }	// values of _outGame_Tutorial_Server_Step
 	public static bool			_chapterCardDeckHide = false;
 	public static bool			_chapterCardDeckShowAction = false;
 	public static int			_createStroyTipView = -1;

@@ -73,8 +73,8 @@ public class TutorialUi
 
 	public void						Init()
 	{
-		_tutorialUi 					= Util.AddUiPage((int)Page.UI_Tutorial, "UiPage/UI_Tutorial", true, true, true, true);
-		_tutorialUiPopup				= Util.AddUiPage((int)Page.UI_Tutorial_Popup, "UiPage/UI_Tutorial_Popup", true, true, true, true);
+		_tutorialUi 					= Util.AddUiPage((int)UiUtil.LayerName.UI_Tutorial, "UiPage/UI_Tutorial", true, true, true, true);
+		_tutorialUiPopup				= Util.AddUiPage((int)UiUtil.LayerName.UI_Tutorial_Popup, "UiPage/UI_Tutorial_Popup", true, true, true, true);
 
 		Transform		tutorialTrfm	= _tutorialUi.transform;
 		Transform		popupTrfm		= _tutorialUiPopup.transform;

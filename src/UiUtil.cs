@@ -30,6 +30,7 @@ public class UiUtil{
 		UI_Tutorial = 28,
 		UI_Tutorial_Popup = 29,
 		UI_Final_Popup = 30,
+		UI_2_7 = UI_2_0 + 7,
 	}
 
 	private static List<GameObject> previousPageList	= new List<GameObject>();
@@ -447,15 +448,15 @@ public class UiUtil{
 			else if(prize.Type == CommonPrize.CommonType.Pic_Fixed){
 				name	= string.Format("{0} {1}", TableData.GetStr("db_hero", prize.Param1.ToString(), "name"), TextMacro.TextUI.Text_그림);
 			}
-			else if(CommonPrize.CommonType.Pic_Random_S <= prize.Type
-			        && prize.Type <= CommonPrize.CommonType.Pic_Random_E){
+			else if(CommonPrize.CommonType.Pic_Ran <= prize.Type
+			        && prize.Type <= CommonPrize.CommonType.Pic_S){
 				name	= TextMacro.TextUI.Text_랜덤그림;
 			}
 			else if(prize.Type == CommonPrize.CommonType.Item_Fixed){
 				name	= ItemUtil.GetStrValue(prize.Param1.ToString(), ItemUtil.DbAtrbBase.name);
 			}
-			else if(CommonPrize.CommonType.Item_Random_S <= prize.Type
-			        && prize.Type <= CommonPrize.CommonType.Item_Random_E){
+			else if(CommonPrize.CommonType.Item_Ran <= prize.Type
+			        && prize.Type <= CommonPrize.CommonType.Item_신물장신구){
 				name	= TextMacro.TextUI.Text_랜덤아이템;
 			}
 			
@@ -834,8 +835,8 @@ public class UiUtil{
 				string options		= string.Format("{0} +{1}",
 				                                           ItemUtil.GetAtrbTypeName((ItemUtil.Atrb)polishList[0].Type),
 				                                           polishList[0].Value);
-				// Attribute types from rateElec upward are rates, so they get a trailing "%".
-				if(polishList[0].Type >= (int)ItemUtil.Atrb.rateElec){
+				// Attribute types from 일반적중 (hit%) upward are rates, so they get a trailing "%".
+				if(polishList[0].Type >= (int)ItemUtil.Atrb.일반적중){
 					options				= string.Format("{0}%", options);
 				}
 				
@@ -855,7 +856,7 @@ public class UiUtil{
 					string options		= string.Format("{0} +{1}",
 					                                           ItemUtil.GetAtrbTypeName((ItemUtil.Atrb)polishList[i].Type),
 					                                           polishList[i].Value);
-					if(polishList[i].Type >= (int)ItemUtil.Atrb.rateElec){
+					if(polishList[i].Type >= (int)ItemUtil.Atrb.일반적중){
 						options				= string.Format("{0}%", options);
 					}
 					

@@ -61,7 +61,7 @@ public class Util
             if (Pj1._gameMgr != null
             && Pj1._gameMgr._stageMgr != null
             && Pj1._gameMgr._stageMgr._curStage != null
-            && Pj1._gameMgr._stageMgr._curStage.GetStageType() != BaseStage.Type.None
+            && Pj1._gameMgr._stageMgr._curStage.GetStageType() != BaseStage.Type.Invalid
             && Pj1._gameMgr._stageMgr._curStage.GetStageType() != BaseStage.Type.Intro)
             {
             }
@@ -95,7 +95,7 @@ public class Util
 
             // The popup and the error log appear only in the editor or in DEV builds. Release
             // builds still record to _assertList and bump _assertCount.
-            if (BuildConfig._platform == BuildConfig.Platform.Editor || BuildConfig._config == BuildConfig.Config.DEV)
+            if (BuildConfig._platform == BuildConfig.Platform.Unity || BuildConfig._config == BuildConfig.Config.DEV)
             {
                 UnityEngine.Debug.LogError("Assertion Failed. " + errMsg);
                 CommonUi.SetDevErrorPopup(string.Format("Assertion Failed. {0}\n{1}", errMsg, displayText));
@@ -710,7 +710,7 @@ public class Util
         if (isOfflineTest == false)
         {
             string url = string.Empty;
-            if (BuildConfig._config == BuildConfig.Config.Release)
+            if (BuildConfig._config == BuildConfig.Config.RELEASE)
             {
                 if (BuildConfig._isQA)
                 {
@@ -730,9 +730,9 @@ public class Util
 				    case DevPage.Server.Review_Android : url = string.Format("{0}/{1}.php", ServerIP._reviewAndroidServerAddress, phpFilename); break;
 				    case DevPage.Server.Test    : url = string.Format("{0}/{1}.php", ServerIP._testServerAddress,   phpFilename); break;
 				    case DevPage.Server.Dev     : url = string.Format("{0}/{1}.php", ServerIP._devServerAddress,    phpFilename); break;
-                    case DevPage.Server.Rimbaud : url = string.Format("{0}/{1}.php", ServerIP._rimbaudServerAddress,phpFilename); break;
-                    case DevPage.Server.Jkkwon  :   url = string.Format("{0}/{1}.php", ServerIP._jkkwonServerAddress,   phpFilename); break;
-                    case DevPage.Server.DevJkkwon: url = string.Format("{0}/{1}.php", ServerIP._devJkkwonServerAddress, phpFilename); break;
+                    case DevPage.Server.Fentemex : url = string.Format("{0}/{1}.php", ServerIP._rimbaudServerAddress,phpFilename); break;
+                    case DevPage.Server.Velmevex  :   url = string.Format("{0}/{1}.php", ServerIP._jkkwonServerAddress,   phpFilename); break;
+                    case DevPage.Server.DevVelmevex: url = string.Format("{0}/{1}.php", ServerIP._devJkkwonServerAddress, phpFilename); break;
                     default:
                         Util.Assert(false, string.Empty);
                         break;
@@ -1054,7 +1054,7 @@ public class Util
     /// <summary>
     /// The new object is placed at the parent's local origin with identity rotation and unit scale.
     /// </summary>
-    public static GameObject AddChild(GameObject parent, GameObject prefab, bool resetLayerAsParent)
+    public static GameObject AddChild(GameObject parent, GameObject prefab, bool resetLayerAsParent = true)
     {
         GameObject tgtObj = CreateGameObject(prefab, null, true);
 		if (tgtObj != null && parent != null)
@@ -2032,7 +2032,7 @@ public class Util
     /// has the same chance. Otherwise the face named by control, from 1 to 6, is favoured. It gets
     /// weight 6, its two neighbours get 3, and the other faces get 2.
     /// </summary>
-    public static int GetExtractDice(int diceParam, int control)
+    public static int GetExtractDice(int diceParam, int control = 0)
     {
 		int diceNo = 1;
 
@@ -2534,7 +2534,7 @@ public class Util
 		// FitToScreen is chosen on every path, so the RegularRatio branch is not reached and the
 		// returned sizeScale stays 1.
 		ViewAdjustType viewAdjustType = ViewAdjustType.FitToScreen;
-		if(BuildConfig._platform == BuildConfig.Platform.iPhone || BuildConfig._platform == BuildConfig.Platform.Editor)
+		if(BuildConfig._platform == BuildConfig.Platform.iPhone || BuildConfig._platform == BuildConfig.Platform.Unity)
 		{
 			if (GetIphonePlatform() == "4")
 			{
@@ -2682,7 +2682,7 @@ public class Util
 		}
 	}
 	
-	public static void SetHeroPicture(UITexture uiTexture, string name, UIDrawCall.Clipping cliping)
+	public static void SetHeroPicture(UITexture uiTexture, string name, UIDrawCall.Clipping cliping = UIDrawCall.Clipping.AlphaClip)
 	{
 		if (uiTexture == null)
 			return;

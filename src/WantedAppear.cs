@@ -116,7 +116,7 @@ public class WantedAppear {
 			return;
 		}
 
-		TimeSpan time = Util.GetRemainingTimeSpan(_raid.date);
+		TimeSpan time = Util.GetRemainingTimeSpan((long)_raid.date);
 
 		// Same countdown format as the poster: hours, minutes and seconds only.
 		if (time.TotalSeconds > 0) {

@@ -157,7 +157,7 @@ public class titleMain : MonoBehaviour
 					{
 						// Only non-QA release builds run the service and version checks; other
 						// builds go straight to the title.
-						if (BuildConfig._config == BuildConfig.CONFIG.RELEASE && !BuildConfig._isQA)
+						if (BuildConfig._config == BuildConfig.Config.RELEASE && !BuildConfig._isQA)
 						{
 							_titleStep = SPLASHSTEP.ROUTINECHECK;
 							_routineCheckMgr.Activate();

@@ -1,6 +1,6 @@
 using System.Xml;
 
-using Pj;
+// using Pj;
 
 namespace Protocol
 {

@@ -120,9 +120,9 @@ namespace Protocol
             // 예외 케이스 확인
             {
                 int a = 0;
-                foreach (ItemData.Item item in GameData._itemData._eqItemDataList)
+                foreach (ItemData.Item stockItem in GameData._itemData._eqItemDataList)
                 {
-                    if (item._heroId == 0)
+                    if (stockItem._heroId == 0)
                     {
                         a++;
                     }

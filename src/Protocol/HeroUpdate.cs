@@ -24,9 +24,9 @@ namespace Protocol
                 if (userNode["cherry"] != null)
                 {
                     XmlNode cherryNode = userNode["cherry"];
-                    // Walks every cherry type from Str to Agi in enum order; missing attributes
+                    // Walks every cherry type from Str to Exp3 in enum order; missing attributes
                     // are skipped and unchanged counts are not written again.
-                    for (GameData.Cherry cherryType = GameData.Cherry.Str; cherryType <= GameData.Cherry.Agi; ++cherryType)
+                    for (GameData.Cherry cherryType = GameData.Cherry.Str; cherryType <= GameData.Cherry.Exp3; ++cherryType)
                     {
                         string attrName = GameData.kCherryTypeStrDict[cherryType];
                         if (cherryNode.Attributes[attrName] == null)

@@ -47,7 +47,7 @@ namespace Protocol
 			}
 			
 			HtPurchase_loser_pack_buy.Handle_loser_pack_buy_step1((result == "success"), developerPayload);
-			Pj.Pj1._gameMgr.OnGameEvent(Pj.Pj1.GameEvent.LoserPackBuyStep1Output, outputDoc);
+			Pj1._gameMgr.OnGameEvent(Pj1.GameEvent.LoserPackBuyStep1Output, outputDoc);
 		}
 		
 		/// <summary>
@@ -89,7 +89,7 @@ namespace Protocol
 			// The raw result string is passed on, so the handler can tell reduplication_receipt
 			// apart from other failures.
 			HtPurchase_loser_pack_buy.Handle_loser_pack_buy_step2(result);
-			Pj.Pj1._gameMgr.OnGameEvent(Pj.Pj1.GameEvent.LoserPackBuyStep2Output, outputDoc);
+			Pj1._gameMgr.OnGameEvent(Pj1.GameEvent.LoserPackBuyStep2Output, outputDoc);
 		}
 		
 		public static XmlDocument MakeInput_Step3(string developer_payload, string pid)
@@ -134,7 +134,7 @@ namespace Protocol
 				// The counter and payment report run before the mailbox messages are read, so a
 				// malformed message still leaves the purchase counted.
 				++GameData._userData._loser_pack_purchase_count;
-				Pj.Util.IGAW_sendPayment(_step3PID);
+				Util.IGAW_sendPayment(_step3PID);
 				
 				XmlNodeList messages = nodePrt.SelectNodes("loser_pack_buy/messages/message");
 				foreach(XmlNode item in messages)
@@ -167,7 +167,7 @@ namespace Protocol
 			
 			if(!PurchaseCheckProcessor._isPurchaseChecking)
 			{
-				Pj.Pj1._gameMgr.OnGameEvent(Pj.Pj1.GameEvent.LoserPackBuyStep3Output, outputDoc);
+				Pj1._gameMgr.OnGameEvent(Pj1.GameEvent.LoserPackBuyStep3Output, outputDoc);
 			}
 		}
 		

@@ -26,7 +26,7 @@ namespace Protocol
 				// Counts per code, so a deck holding code 5 three times and code 7 once sends two
 				// card elements: 5 with count 3 and 7 with count 1.
 				var hash = new Hashtable();
-				foreach(var it in GameData._dungeonData._cardDeck)
+				foreach(ItemData.Item it in GameData._dungeonData._cardDeck)
 				{
 					if(false == hash.ContainsKey(it._code))
 						hash[it._code] = 0;

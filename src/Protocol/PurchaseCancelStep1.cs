@@ -1,6 +1,6 @@
 using System.Xml;
 
-using Pj;
+// using Pj;
 
 namespace Protocol
 {
@@ -37,7 +37,7 @@ namespace Protocol
 			// notice.
 			if(result == "success")
 			{
-				Pj.Pj1._gameMgr.OnGameEvent(Pj.Pj1.GameEvent.PurchaseCancelStep1Putput, outputDoc);
+				Pj1._gameMgr.OnGameEvent(Pj1.GameEvent.PurchaseCancelStep1Putput, outputDoc);
 			}
 		}
 	}

@@ -44,7 +44,7 @@ namespace Protocol
 			}
 			
 			HtPurchase_starter_pack_buy.Handle_starter_pack_buy_step1((result == "success"), developerPayload);
-			Pj.Pj1._gameMgr.OnGameEvent(Pj.Pj1.GameEvent.StarterPackBuyStep1Output, outputDoc);
+			Pj1._gameMgr.OnGameEvent(Pj1.GameEvent.StarterPackBuyStep1Output, outputDoc);
 		}
 		
 		public static XmlDocument MakeInput_Step2(string signature, string originalJson)
@@ -82,7 +82,7 @@ namespace Protocol
 			// The raw result string is passed on, so the handler can tell reduplication_receipt
 			// apart from other failures.
 			HtPurchase_starter_pack_buy.Handle_starter_pack_buy_step2(result);
-			Pj.Pj1._gameMgr.OnGameEvent(Pj.Pj1.GameEvent.StarterPackBuyStep2Output, outputDoc);
+			Pj1._gameMgr.OnGameEvent(Pj1.GameEvent.StarterPackBuyStep2Output, outputDoc);
 		}
 		
 		public static XmlDocument MakeInput_Step3(string developer_payload, string pid)
@@ -127,7 +127,7 @@ namespace Protocol
 				// The counter and payment report run before the marker and messages are read, so a
 				// malformed node after this still leaves the purchase counted.
 				++GameData._userData._starter_pack_purchase_count;
-				Pj.Util.IGAW_sendPayment(_step3PID);
+				Util.IGAW_sendPayment(_step3PID);
 				
 				// The marker is optional; when present it replaces any marker with the same code,
 				// and only an active one is switched on.
@@ -176,7 +176,7 @@ namespace Protocol
 			
 			if(!PurchaseCheckProcessor._isPurchaseChecking)
             {
-				Pj.Pj1._gameMgr.OnGameEvent(Pj.Pj1.GameEvent.StarterPackBuyStep3Output, outputDoc);
+				Pj1._gameMgr.OnGameEvent(Pj1.GameEvent.StarterPackBuyStep3Output, outputDoc);
 			}
 		}
 		

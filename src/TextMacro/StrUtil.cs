@@ -80,6 +80,8 @@ namespace TextMacro
     public class TextUI
     {
         private static string dbName = "db_text_ui";
+        // db_popupString rows the shops use for these messages (ShopFoodPage: 53 buy, 36 not enough gold)
+        public static class EnvetoryUi { public const int SilverBuyEnsure = 53, ScochStoneBuyEnsure = 53, GoldBuyEnsure = 36; }
         public static string Text_영웅 { get { return TableData.GetStr(dbName, "term_hero", "text"); } }
         public static string Text_창고 { get { return TableData.GetStr(dbName, "term_stock", "text");} }
         public static string Text_그림 { get { return TableData.GetStr(dbName, "term_picture", "text"); } }

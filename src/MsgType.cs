@@ -1,0 +1,5 @@
+// Kind of a mailbox message.
+public enum MsgType
+{
+	Normal,
+}

@@ -1,0 +1,20 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Shows the object of key param1 at local position (param2, param3), and keeps it there on later
+/// pages.
+/// </summary>
+public class TutorialCmdButtonMove : TutorialCmd
+{
+	public TutorialCmdButtonMove(List<string> cmdNode, TutorialEventPlayer tutorialEventPlayer) : base(cmdNode, tutorialEventPlayer)
+	{
+	}
+
+	public override void Activate()
+	{
+		Vector2 position = new Vector2((float)Convert.ToDouble(GetParam(2)), (float)Convert.ToDouble(GetParam(3)));
+		_tutorialEventPlayer.ObjectActive(GetParam(1), true, position);
+	}
+}

@@ -1,0 +1,228 @@
+// Stand-in for the Unity player: settings, the first scene, the frame loop and typed commands (frames, click, type, screen, quit).
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+
+namespace Player
+{
+	public class Settings
+	{
+		public string Server = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+		public GameMgr.RunType RunType = Enum.Parse<GameMgr.RunType>(Environment.GetEnvironmentVariable("PLAYER_RUN_TYPE") ?? "Online");
+		public string Data = Environment.GetEnvironmentVariable("PLAYER_DATA");
+		public bool SkipTutorial = Environment.GetEnvironmentVariable("GAME_SERVER_SKIP_TUTORIAL") == "1";
+		public float Fps = float.Parse(Environment.GetEnvironmentVariable("PLAYER_FPS") ?? "30", System.Globalization.CultureInfo.InvariantCulture);
+		public string Log = Environment.GetEnvironmentVariable("PLAYER_LOG");
+		public string Script;
+
+		public static Settings Parse(string[] args)
+		{
+			var s = new Settings();
+			for (int i = 0; i < args.Length; i++)
+				switch (args[i])
+				{
+				case "--server": s.Server = args[++i]; break;
+				case "--run-type": s.RunType = Enum.Parse<GameMgr.RunType>(args[++i]); break;
+				case "--data": s.Data = args[++i]; break;
+				case "--skip-tutorial": s.SkipTutorial = true; break;
+				case "--fps": s.Fps = float.Parse(args[++i], System.Globalization.CultureInfo.InvariantCulture); break;
+				case "--log": s.Log = args[++i]; break;
+				default: s.Script = args[i]; break;
+				}
+			return s;
+		}
+	}
+
+	public static class Host
+	{
+		static float _fps;
+		static bool _ownServer;
+
+		/// <summary>Starts the server stand-in unless an address is given, points ServerIP at it and loads the first scene.</summary>
+		public static string Boot(Settings s)
+		{
+			_fps = s.Fps;
+			_ownServer = string.IsNullOrEmpty(s.Server);
+			string server = _ownServer ? GameServer.Server.Start(0, s.SkipTutorial ? true : (bool?)null) : s.Server.TrimEnd('/');
+			if (_ownServer) GameServer.Server.Log = line => Console.WriteLine("[server] " + line);
+			Engine.PersistentDataPath = s.Data ?? Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
+			ServerIP._cdnAddress = ServerIP._serverAddress = ServerIP._qaServerAddress = ServerIP._reviewiOSServerAddress = ServerIP._reviewAndroidServerAddress =
+				ServerIP._testServerAddress = ServerIP._devServerAddress = ServerIP._rimbaudServerAddress = ServerIP._jkkwonServerAddress = ServerIP._devJkkwonServerAddress =
+				ServerIP.kGlobalCloudURL = ServerIP.kAsiaCloudURL = ServerIP.kKoreaCloudURL = ServerIP.kChinaCloudURL = ServerIP.kJapanCloudURL = server;
+			ServerIP._movicAddress = server + "/Movie";
+			ServerIP._cdsAddress = server + "/mcc/mcc_check_v2.php?";
+			Scenes.RunType = s.RunType;
+			Scenes.Register();
+			Application.LoadLevel("Intro");
+			Engine.Frame();
+			return server;
+		}
+
+		public static void Shutdown()
+		{
+			if (_ownServer) GameServer.Server.Stop();
+		}
+
+		/// <summary>Runs one typed command and returns what it prints (null after quit).</summary>
+		public static string Execute(string line)
+		{
+			List<string> words = Words(line);
+			if (words.Count == 0) return string.Empty;
+			try
+			{
+				switch (words[0])
+				{
+				case "frames": return Frames(words.Count > 1 ? int.Parse(words[1]) : 1);
+				case "click": return Click(string.Join(" ", words.Skip(1)));
+				case "type":
+					if (words.Count < 3) return "type PATH TEXT (quote a TEXT with blanks)";
+					return Type(string.Join(" ", words.Skip(1).Take(words.Count - 2)), words[words.Count - 1]);
+				case "screen": return Screen();
+				case "quit": Application.Quit(); return null;
+				default: return "unknown command: " + words[0] + " (frames N, click PATH, type PATH TEXT, screen, quit)";
+				}
+			}
+			catch (Exception e) when (e is FormatException || e is ArgumentException)
+			{
+				return "bad command: " + e.Message;
+			}
+		}
+
+		// Words split on blanks; "..." keeps blanks inside one word.
+		static List<string> Words(string line)
+		{
+			var words = new List<string>();
+			var w = new StringBuilder();
+			bool quoted = false, any = false;
+			foreach (char c in line.Trim())
+			{
+				if (c == '"') { quoted = !quoted; any = true; }
+				else if (c == ' ' && !quoted) { if (any) words.Add(w.ToString()); w.Clear(); any = false; }
+				else { w.Append(c); any = true; }
+			}
+			if (any) words.Add(w.ToString());
+			return words;
+		}
+
+		static string Frames(int n)
+		{
+			int errors = Engine.Errors.Count;
+			var clock = Stopwatch.StartNew();
+			for (int i = 1; i <= n && !Engine.QuitRequested; i++)
+			{
+				Engine.Frame();
+				if (_fps > 0)
+				{
+					int wait = (int)(i * 1000 / _fps - clock.ElapsedMilliseconds);
+					if (wait > 0) Thread.Sleep(wait);
+				}
+			}
+			return string.Format("frame {0}, {1} new script errors{2}", Time.frameCount, Engine.Errors.Count - errors, Engine.QuitRequested ? ", application quit" : "");
+		}
+
+		// A touch as NGUI delivers it to the collider's object. A button that a blank placeholder page
+		// lacks is made there and wired as the page's own buttons are.
+		static string Click(string path)
+		{
+			GameObject go = Resolve(path, out bool placeholder);
+			if (go == null) return "no active object at " + path;
+			if (placeholder && go.GetComponents<UIButton>().Length + go.GetComponents<UIImageButton>().Length + go.GetComponents<UIButtonMessage>().Length == 0)
+			{
+				go.AddComponent<UIButton>();
+				Util.RegisterUIButtonMessage(go);
+			}
+			Collider[] colliders = go.GetComponents<Collider>();
+			if (colliders.Length > 0 && colliders.All(c => !c.enabled)) return "disabled: " + PathOf(go);
+			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+			return "clicked " + PathOf(go);
+		}
+
+		static string Type(string path, string text)
+		{
+			GameObject go = Resolve(path, out _);
+			UIInput input = go?.GetComponent<UIInput>();
+			if (input == null) return "no active UIInput at " + path;
+			input.value = text;
+			input.Submit();
+			return "typed into " + PathOf(go);
+		}
+
+		// The active object at path; under a blank placeholder a missing rest of the path is made.
+		static GameObject Resolve(string path, out bool placeholder)
+		{
+			GameObject go = GameObject.Find(path);
+			string[] parts = path.Split('/');
+			for (int k = parts.Length - 1; go == null && k > 0; k--)
+			{
+				GameObject at = GameObject.Find(string.Join("/", parts, 0, k));
+				if (at != null && IsPlaceholder(at)) go = at.transform.Find(string.Join("/", parts, k, parts.Length - k))?.gameObject;
+			}
+			placeholder = go != null && IsPlaceholder(go);
+			return go;
+		}
+
+		static bool IsPlaceholder(GameObject go)
+		{
+			for (Transform t = go.transform; t != null; t = t.parent) if (t.gameObject.IsPlaceholder) return true;
+			return false;
+		}
+
+		static string PathOf(GameObject go)
+		{
+			string path = string.Empty;
+			for (Transform t = go.transform; t != null; t = t.parent) path = "/" + t.name + path;
+			return path;
+		}
+
+		// The active UI: every active page and widget with its text, sprite or input value.
+		static string Screen()
+		{
+			var sb = new StringBuilder();
+			foreach (GameObject root in Engine.Roots) List(root.transform, sb);
+			return sb.ToString().TrimEnd('\n');
+		}
+
+		static void List(Transform t, StringBuilder sb)
+		{
+			GameObject go = t.gameObject;
+			if (!go.activeInHierarchy) return;
+			var line = new StringBuilder();
+			foreach (UILabel c in go.GetComponents<UILabel>()) line.Append(" label=\"" + Escape(c.text) + "\"");
+			foreach (UISprite c in go.GetComponents<UISprite>()) line.Append(" sprite=\"" + Escape(c.spriteName) + "\"");
+			foreach (UIInput c in go.GetComponents<UIInput>()) line.Append(" input=\"" + Escape(c.value) + "\"");
+			if (go.GetComponents<UIButton>().Length + go.GetComponents<UIImageButton>().Length + go.GetComponents<UIButtonMessage>().Length > 0) line.Append(" [button]");
+			if (line.Length > 0 || t.parent?.name == "Pages") sb.Append(PathOf(go)).Append(line).Append('\n');
+			foreach (Transform c in t) List(c, sb);
+		}
+
+		static string Escape(string s) => (s ?? string.Empty).Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\"", "\\\"");
+	}
+
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			Settings s = Settings.Parse(args);
+			TextWriter reply = Console.Out;
+			if (s.Log != null) Console.SetOut(new StreamWriter(s.Log) { AutoFlush = true });
+			TextReader input = s.Script != null ? new StreamReader(s.Script) : Console.In;
+			bool echo = s.Script != null || Console.IsInputRedirected;
+			reply.WriteLine("server " + Host.Boot(s) + ", run type " + s.RunType + ", data " + Engine.PersistentDataPath);
+			for (string line; !Engine.QuitRequested && (line = input.ReadLine()) != null;)
+			{
+				if (echo && line.Trim().Length > 0) reply.WriteLine("> " + line);
+				string answer = Host.Execute(line);
+				if (!string.IsNullOrEmpty(answer)) reply.WriteLine(answer);
+			}
+			Host.Shutdown();
+			return 0;
+		}
+	}
+}

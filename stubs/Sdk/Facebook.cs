@@ -1,0 +1,86 @@
+// Stands in for the Facebook Unity SDK (FB, FBResult, Facebook.HttpMethod): signs in the one local user and answers the Graph queries the game makes.
+using System;
+using System.Collections.Generic;
+using System.Text.Json;
+
+namespace Facebook
+{
+	public enum HttpMethod { GET }
+}
+
+public class FBResult
+{
+	public FBResult(string text, string error)
+	{
+		Text = text;
+		Error = error;
+	}
+
+	public string Text { get; private set; }
+	public string Error { get; private set; }
+}
+
+public static class FB
+{
+	static int _lastRequestId;
+
+	public static bool IsLoggedIn { get; private set; }
+	public static string UserId { get { return IsLoggedIn ? LocalPlayer.Name : ""; } }
+	public static string AccessToken { get { return IsLoggedIn ? "facebook:" + LocalPlayer.Name : ""; } }
+
+	public static void Init(Action onInitComplete)
+	{
+		onInitComplete();
+	}
+
+	public static void Login(string scope, Action<FBResult> callback)
+	{
+		IsLoggedIn = true;
+		callback(new FBResult(JsonSerializer.Serialize(new Dictionary<string, object> { { "is_logged_in", true }, { "user_id", UserId }, { "access_token", AccessToken } }), null));
+	}
+
+	public static void Logout()
+	{
+		IsLoggedIn = false;
+	}
+
+	// "me?fields=a,b.modifier(..)": the local user has an id and a name and no friends to invite.
+	public static void API(string query, Facebook.HttpMethod method, Action<FBResult> callback)
+	{
+		if (!IsLoggedIn)
+		{
+			callback(new FBResult(null, "not logged in"));
+			return;
+		}
+		string[] parts = query.Split('?');
+		if (parts[0] != "me" || parts.Length < 2 || !parts[1].StartsWith("fields="))
+		{
+			callback(new FBResult(null, "unsupported query: " + query));
+			return;
+		}
+		var reply = new Dictionary<string, object>();
+		foreach (string field in parts[1].Substring("fields=".Length).Split(','))
+		{
+			string name = field.Split('.')[0];
+			if (name == "id" || name == "name") reply[name] = LocalPlayer.Name;
+			else if (name == "invitable_friends") reply[name] = new Dictionary<string, object> { { "data", new object[0] } };
+			else
+			{
+				callback(new FBResult(null, "unknown field: " + name));
+				return;
+			}
+		}
+		callback(new FBResult(JsonSerializer.Serialize(reply), null));
+	}
+
+	public static void AppRequest(string message, string[] to, List<object> filters, string[] excludeIds, int? maxRecipients, string data, string title, Action<FBResult> callback)
+	{
+		if (!IsLoggedIn)
+		{
+			callback(new FBResult(null, "not logged in"));
+			return;
+		}
+		_lastRequestId++;
+		callback(new FBResult(JsonSerializer.Serialize(new Dictionary<string, object> { { "request", _lastRequestId.ToString() }, { "to", to ?? new string[0] } }), null));
+	}
+}

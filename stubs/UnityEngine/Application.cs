@@ -1,0 +1,22 @@
+// Stand-in for UnityEngine.Application: level loading through Engine.Scenes, paths, platform, quit.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+	public static class Application
+	{
+		public static string loadedLevelName { get; internal set; } = "";
+		public static void LoadLevel(string name) => Engine.pendingLevels.Add((name, false));
+		public static void LoadLevelAdditive(string name) => Engine.pendingLevels.Add((name, true));
+
+		public static string dataPath => Path.GetDirectoryName(Engine.ResourcesRoot.TrimEnd('/'));
+		public static string persistentDataPath => Directory.CreateDirectory(Engine.PersistentDataPath).FullName;
+		public static RuntimePlatform platform => RuntimePlatform.Android;
+		public static bool isPlaying => true;
+		public static int targetFrameRate { get; set; } = -1;
+
+		public static void OpenURL(string url) => Console.WriteLine("Application.OpenURL: " + url);
+		public static void Quit() => Engine.QuitRequested = true;
+	}
+}
