@@ -463,9 +463,8 @@ public class ItemExtractResultPopup
             var cherryNodeList = documentElement.SelectNodes("hero_delete/prize/cherry");
             foreach (XmlNode cherryNode in cherryNodeList)
             {
-                // Walks the enum from Str to Spd, so it depends on the enum order keeping the
-                // wanted stats in that range.
-                for (var cherry = GameData.Cherry.Str; cherry <= GameData.Cherry.Spd; ++cherry)
+                // Walks every cherry type from Str to Exp3 (a hero release pays exp cherries).
+                for (var cherry = GameData.Cherry.Str; cherry <= GameData.Cherry.Exp3; ++cherry)
                 {
                     var cherryStr = GameData.kCherryTypeStrDict[cherry];
                     if (cherryNode.Attributes[cherryStr] != null)

@@ -19,7 +19,7 @@ public class MessageData
 		{
 			_messageList.Add(msg);
 		 	//check new message
-		 	if(Pj1._gameMgr._stageMgr._curStage._curPage.GetPageName() == "CampMainPage")
+		 	if(Pj1._gameMgr._stageMgr._curStage._curPage?.GetPageName() == "CampMainPage")
 		 	{
 		 		CampMainPage campMainPage = Pj1._gameMgr._stageMgr._curStage._curPage as CampMainPage;
 		 		if(campMainPage != null)

@@ -6,8 +6,8 @@ public class Pj1 {
 	public const int	kMainCamLayerIdx	= -1;
 	public const int	kBgUiLayerIdx		= -2;
 	public const int	kPopupUiLayerIdx	= 10;
-	// Keys of _layerIdxToUnityLayerNoDict for the two UI cameras; the modal pages are put on the top UI layer.
-	public enum LayerIdx { Ui = kMainCamLayerIdx, Modal = kPopupUiLayerIdx, ModalFadeInOut = (int)UiUtil.LayerName.UI_Final_Popup, ModalWaiting = (int)UiUtil.LayerName.UI_Final_Popup }
+	// Keys of _layerIdxToUnityLayerNoDict for the two UI cameras (negative: the 3D cameras' keys are their layers 0-31); the modal pages are put on the top UI layer.
+	public enum LayerIdx { Ui = kMainCamLayerIdx, Modal = kBgUiLayerIdx - 1, ModalFadeInOut = (int)UiUtil.LayerName.UI_Final_Popup, ModalWaiting = (int)UiUtil.LayerName.UI_Final_Popup }
 	public enum Text { 영웅소환Pop = 402, 대장간가챠 = 403 }	// db_popupString rows no other caller uses
 	
 	public static HtHiveData			_htHiveData			= new HtHiveData();

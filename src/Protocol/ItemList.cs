@@ -105,9 +105,10 @@ namespace Protocol
             // 쿨타임 기본 정보
             ItemUpgradeConfig.CoolTimeResetConfig coolTimeResetConfig = new ItemUpgradeConfig.CoolTimeResetConfig();
 
+            if (cooltimeNode != null && cooltimeNode.Attributes["gold"] != null)
+                coolTimeResetConfig._gold = System.Convert.ToInt32(cooltimeNode.Attributes["gold"].Value);
             {
-                // A default cooldown reset config is added without reading the cooltime node
-                // above.
+                // One cooldown reset config, priced by the cooltime node's gold.
                 GameData._itemData._itemUpgradeConfig._coolTimeResetConfigList.Add(coolTimeResetConfig);
             }
 

@@ -6,8 +6,8 @@ using System.Xml.Linq;
 
 namespace GameServer
 {
-	public class Hero { public int Id, Code, Level = 1, Exp, SkinCode; public int PersonCode => Code / 100; }
-	public class Item { public int Id, Code, Level = 1, HeroId; public string Part = string.Empty; }
+	public class Hero { public int Id, Code, Level = 1, Exp, SkinCode, GradeExp, Dev; public int[] Bonus = new int[5]; public int PersonCode => Code / 100; }
+	public class Item { public int Id, Code, Level = 1, HeroId; public string Part = string.Empty; public List<(int Type, int Value, int Grade)> Polish = new List<(int, int, int)>(); }
 	public class TeamSlot { public int HeroId, X, Y; }
 	public class Team { public int Id, LeaderHeroId; public List<TeamSlot> Slots = new List<TeamSlot>(); }
 
@@ -25,11 +25,22 @@ namespace GameServer
 		public int AceTeam = 1, ItemSlots = 30, NextId = 1;
 		public string LastClearMapId;
 		public int TutorialState;
+		public MapRun Run;	// the dungeon map in play (Handlers.Dungeons.cs)
 		public SortedSet<int> PersonCodes = new SortedSet<int>(), EventPrizes = new SortedSet<int>();
 		public List<int> Friends = new List<int>(), FriendRequests = new List<int>();
 		public List<XElement> Messages = new List<XElement>(), HeroPics = new List<XElement>();
+		public SortedDictionary<int, int> GradePics = new SortedDictionary<int, int>();	// grade -> count
+		public HashSet<(int Person, int Skin)> Skins = new HashSet<(int, int)>();
+		public SortedSet<int> BookPrizes = new SortedSet<int>();
+		public Dictionary<int, long> PointSent = new Dictionary<int, long>();	// friend nid -> time this account last gave a friend point
+		public HashSet<int> PointGifts = new HashSet<int>();	// friends whose given point waits to be taken
+		public Dictionary<int, Quest> Quests = new Dictionary<int, Quest>();
+		public Dictionary<string, (long First, long Last)> Invites = new Dictionary<string, (long, long)>();
+		public HashSet<string> Coupons = new HashSet<string>();
+		public int ChatSeen;
 		public int AttendDays;
 		public DateTime LastAttend;
+		public PvpState Pvp = new PvpState();	// arena and dispatch (Handlers.Pvp.cs)
 
 		public const int FoodInterval = 600, FriendMax = 30, FriendPointMax = 100;
 		public static readonly string[] CherryNames = { "str", "spd", "spr", "int", "vit", "exp", "exp2", "exp3" };
@@ -96,6 +107,7 @@ namespace GameServer
 
 		public static Account Find(int platform, string key) => _byKey.TryGetValue(KeyOf(platform, key), out var a) ? a : null;
 		public static Account Get(int nid) => _byNid.TryGetValue(nid, out var a) ? a : null;
+		public static IEnumerable<Account> All => _byNid.Values;
 		public static Account ByName(string name) => _byNid.Values.FirstOrDefault(a => string.Equals(a.Name, name, StringComparison.OrdinalIgnoreCase));
 
 		public static Account Add(int platform, string key, string password)

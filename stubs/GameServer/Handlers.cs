@@ -6,7 +6,7 @@ using System.Xml.Linq;
 
 namespace GameServer
 {
-	public static class Handlers
+	public static partial class Handlers
 	{
 		public static readonly Dictionary<string, (bool NeedsToken, Func<Request, string> Run)> Table = new Dictionary<string, (bool, Func<Request, string>)>
 		{
@@ -30,10 +30,6 @@ namespace GameServer
 			["client_step_report"] = (true, r => "success"),
 			["gechard_info"] = (true, r => { r.Add(new XElement("gechard_info", new XAttribute("enable", 0), new XAttribute("end_datetime", Accounts.Now + 86400))); return "success"; }),
 			["event_attendance_check"] = (true, AttendanceCheck),
-			["event_bonus_info"] = (true, r => { r.Add(new XElement("event_bonuses")); return "success"; }),
-			["event_notice_info"] = (true, r => "success"),
-			["message_list"] = (true, r => { r.Add(new XElement("messages", r.Acc.Messages)); return "success"; }),
-			["quest_info"] = (true, r => "success"),
 		};
 
 		// Prices the client reads from camp_initialize's config/charge entries.
@@ -47,8 +43,20 @@ namespace GameServer
 			("hero_revive", "gold", 10), ("battle_retry", "gold", 10),
 		};
 
+		// Each job area registers its requests in its own file (Handlers.<Area>.cs).
+		static partial void RegisterHeroes();
+		static partial void RegisterItems();
+		static partial void RegisterDungeons();
+		static partial void RegisterPvp();
+		static partial void RegisterSocial();
+
 		static Handlers()
 		{
+			RegisterHeroes();
+			RegisterItems();
+			RegisterDungeons();
+			RegisterPvp();
+			RegisterSocial();
 			// Purchases: the store never confirms one, so no receipt verifies and nothing is granted.
 			foreach (string family in new[] { "gold_buy", "daily_gold_buy", "limited_sale_buy", "starter_pack_buy", "loser_pack_buy", "gechard_buy" })
 			{
@@ -136,9 +144,7 @@ namespace GameServer
 			return "success";
 		}
 
-		static XElement HeroNode(Hero h) => new XElement("hero", new XAttribute("id", h.Id), new XAttribute("code", h.Code), new XAttribute("skin_code", h.SkinCode),
-			new XAttribute("state", "regular"), new XAttribute("level", h.Level), new XAttribute("exp", h.Exp), new XAttribute("next_exp", Account.NextExp(h.Level)),
-			new XAttribute("grade_exp", 0), new XAttribute("next_grade_exp", 100), new XElement("cherry_bonus"), new XElement("potential", new XAttribute("dev", 0)));
+		static XElement HeroNode(Hero h) => HeroInfo(h);	// Handlers.Heroes.cs
 
 		static string CampInitialize(Request r)
 		{
@@ -160,12 +166,12 @@ namespace GameServer
 				new XElement("refresh_interval", new XAttribute("message_list_in_camp", 300), new XAttribute("message_list_explicit", 0),
 					new XAttribute("friend_list_in_camp", 300), new XAttribute("friend_list_explicit", 0)),
 				new XElement("herolist", a.Heroes.Select(HeroNode)),
-				new XElement("hero_skins"),
+				new XElement("hero_skins", a.Skins.Select(k => new XElement("hero_skin", new XAttribute("person_code", k.Person), new XAttribute("skin_code", k.Skin)))),
 				new XElement("teams", a.Teams.Select(t => new XElement("team", new XAttribute("id", t.Id), new XAttribute("leader_hero_id", t.LeaderHeroId),
 						t.Slots.Select(s => new XElement("hero", new XAttribute("id", s.HeroId), new XAttribute("x", s.X), new XAttribute("y", s.Y))))),
 					new XElement("team_ace", new XAttribute("id", a.AceTeam))),
 				new XElement("card_stock", a.Cards.Select(c => new XElement("card", new XAttribute("code", c.Key), new XAttribute("count", c.Value)))),
-				new XElement("config", Charges.Select(c => new XElement("charge", new XAttribute("name", c.Name), new XAttribute(c.Currency, c.Amount)))),
+				new XElement("config", Charges.Select(c => new XElement("charge", new XAttribute("name", c.Name), new XAttribute(c.Currency, c.Amount))), TeamAddCharge()),
 				new XElement("starter_pack_purchase_count", 0),
 				new XElement("loser_pack_purchase_count", 0));
 			return "success";
@@ -208,7 +214,7 @@ namespace GameServer
 				r.Acc.Friends.Select(Accounts.Get).Where(f => f != null).Select(f =>
 				{
 					var node = f.FriendNode("friend");
-					node.Add(new XAttribute("last_point_send", 0), new XAttribute("has_received_point", 0));
+					node.Add(new XAttribute("last_point_send", r.Acc.PointSent.GetValueOrDefault(f.Nid)), new XAttribute("has_received_point", r.Acc.PointGifts.Contains(f.Nid) ? 1 : 0));
 					return node;
 				})));
 			return "success";
@@ -222,7 +228,7 @@ namespace GameServer
 
 		static string PicList(Request r)
 		{
-			r.Add(new XElement("heropic_list", r.Acc.HeroPics), new XElement("gradepic_list"));
+			r.Add(new XElement("heropic_list", r.Acc.HeroPics), new XElement("gradepic_list", r.Acc.GradePics.Select(g => new XElement("gradepic", new XAttribute("grade", g.Key), new XAttribute("count", g.Value)))));
 			return "success";
 		}
 
@@ -237,7 +243,7 @@ namespace GameServer
 
 		static string HeroBookInfo(Request r)
 		{
-			r.Add(new XElement("acquired_person_codes", string.Join(",", r.Acc.PersonCodes)), new XElement("herobook_info"));
+			r.Add(new XElement("acquired_person_codes", string.Join(",", r.Acc.PersonCodes)), new XElement("herobook_info", BookPages(r.Acc)));
 			return "success";
 		}
 
@@ -247,8 +253,8 @@ namespace GameServer
 			if (r.Acc.LastAttend == today)
 				return "already_attend";
 			r.Acc.LastAttend = today;
-			r.Acc.AttendDays++;
-			r.Add(new XElement("event_attendance_check", new XAttribute("last_day", r.Acc.AttendDays), new XElement("attendance_prizes"), new XElement("messages")));
+			r.Acc.AttendDays = r.Acc.AttendDays % AttendancePrizes.Length + 1;
+			r.Add(new XElement("event_attendance_check", new XAttribute("last_day", r.Acc.AttendDays), AttendanceNodes(r.Acc)));
 			return "success";
 		}
 	}

@@ -106,7 +106,7 @@ namespace GameServer
 					body = string.Format("<?xml version=\"1.0\" encoding=\"UTF-8\"?><version><type devicetype=\"AD\" kind=\"service\" version=\"{0}\"/></version>", ClientVersion);
 				else if (path.EndsWith("/Android/crcCode.txt"))
 				{
-					body = "# no bundles: everything loads from Resources\n";
+					body = "none\n";	// no bundle lines (no "name:crc"): everything loads from Resources
 					type = "text/plain; charset=utf-8";
 				}
 				else

@@ -18,6 +18,7 @@ namespace Player
 		public bool SkipTutorial = Environment.GetEnvironmentVariable("GAME_SERVER_SKIP_TUTORIAL") == "1";
 		public float Fps = float.Parse(Environment.GetEnvironmentVariable("PLAYER_FPS") ?? "30", System.Globalization.CultureInfo.InvariantCulture);
 		public string Log = Environment.GetEnvironmentVariable("PLAYER_LOG");
+		public BuildConfig.Platform Platform = Enum.Parse<BuildConfig.Platform>(Environment.GetEnvironmentVariable("PLAYER_PLATFORM") ?? "iPhone");
 		public string Script;
 
 		public static Settings Parse(string[] args)
@@ -32,6 +33,7 @@ namespace Player
 				case "--skip-tutorial": s.SkipTutorial = true; break;
 				case "--fps": s.Fps = float.Parse(args[++i], System.Globalization.CultureInfo.InvariantCulture); break;
 				case "--log": s.Log = args[++i]; break;
+				case "--platform": s.Platform = Enum.Parse<BuildConfig.Platform>(args[++i]); break;
 				default: s.Script = args[i]; break;
 				}
 			return s;
@@ -42,23 +44,31 @@ namespace Player
 	{
 		static float _fps;
 		static bool _ownServer;
+		static string _tempData;
 
 		/// <summary>Starts the server stand-in unless an address is given, points ServerIP at it and loads the first scene.</summary>
 		public static string Boot(Settings s)
 		{
 			_fps = s.Fps;
 			_ownServer = string.IsNullOrEmpty(s.Server);
-			string server = _ownServer ? GameServer.Server.Start(0, s.SkipTutorial ? true : (bool?)null) : s.Server.TrimEnd('/');
+			string server = _ownServer ? GameServer.Server.Start(0, s.SkipTutorial) : s.Server.TrimEnd('/');
 			if (_ownServer) GameServer.Server.Log = line => Console.WriteLine("[server] " + line);
-			Engine.PersistentDataPath = s.Data ?? Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
+			_tempData = s.Data == null ? Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N")) : null;
+			Engine.PersistentDataPath = s.Data ?? _tempData;
 			ServerIP._cdnAddress = ServerIP._serverAddress = ServerIP._qaServerAddress = ServerIP._reviewiOSServerAddress = ServerIP._reviewAndroidServerAddress =
 				ServerIP._testServerAddress = ServerIP._devServerAddress = ServerIP._rimbaudServerAddress = ServerIP._jkkwonServerAddress = ServerIP._devJkkwonServerAddress =
 				ServerIP.kGlobalCloudURL = ServerIP.kAsiaCloudURL = ServerIP.kKoreaCloudURL = ServerIP.kChinaCloudURL = ServerIP.kJapanCloudURL = server;
 			ServerIP._movicAddress = server + "/Movie";
 			ServerIP._cdsAddress = server + "/mcc/mcc_check_v2.php?";
+			BuildConfig._platform = s.Platform;
+			BuildConfig.os = s.Platform == BuildConfig.Platform.iPhone ? "ios" : "android";
+			Application.platform = s.Platform == BuildConfig.Platform.iPhone ? RuntimePlatform.IPhonePlayer : s.Platform == BuildConfig.Platform.Unity ? RuntimePlatform.OSXEditor : RuntimePlatform.Android;
 			Scenes.RunType = s.RunType;
 			Scenes.Register();
-			Application.LoadLevel("Intro");
+			// the tool and test run types start in the Game scene alone, as when it is played on its own
+			bool intro = s.RunType == GameMgr.RunType.Online || s.RunType == GameMgr.RunType.Offline;
+			if (s.RunType.ToString().StartsWith("BattleTest") && !Directory.Exists("BattleTest")) Directory.SetCurrentDirectory(Engine.ResourcesRoot);
+			Application.LoadLevel(intro ? "Intro" : "Game");
 			Engine.Frame();
 			return server;
 		}
@@ -66,6 +76,7 @@ namespace Player
 		public static void Shutdown()
 		{
 			if (_ownServer) GameServer.Server.Stop();
+			if (_tempData != null && Directory.Exists(_tempData)) Directory.Delete(_tempData, true);
 		}
 
 		/// <summary>Runs one typed command and returns what it prints (null after quit).</summary>
@@ -181,7 +192,7 @@ namespace Player
 			return path;
 		}
 
-		// The active UI: every active page and widget with its text, sprite or input value.
+		// The active UI: every active page, button and widget with its text, sprite or input value (empty ones left out).
 		static string Screen()
 		{
 			var sb = new StringBuilder();
@@ -194,8 +205,8 @@ namespace Player
 			GameObject go = t.gameObject;
 			if (!go.activeInHierarchy) return;
 			var line = new StringBuilder();
-			foreach (UILabel c in go.GetComponents<UILabel>()) line.Append(" label=\"" + Escape(c.text) + "\"");
-			foreach (UISprite c in go.GetComponents<UISprite>()) line.Append(" sprite=\"" + Escape(c.spriteName) + "\"");
+			foreach (UILabel c in go.GetComponents<UILabel>()) if (!string.IsNullOrEmpty(c.text)) line.Append(" label=\"" + Escape(c.text) + "\"");
+			foreach (UISprite c in go.GetComponents<UISprite>()) if (!string.IsNullOrEmpty(c.spriteName)) line.Append(" sprite=\"" + Escape(c.spriteName) + "\"");
 			foreach (UIInput c in go.GetComponents<UIInput>()) line.Append(" input=\"" + Escape(c.value) + "\"");
 			if (go.GetComponents<UIButton>().Length + go.GetComponents<UIImageButton>().Length + go.GetComponents<UIButtonMessage>().Length > 0) line.Append(" [button]");
 			if (line.Length > 0 || t.parent?.name == "Pages") sb.Append(PathOf(go)).Append(line).Append('\n');
@@ -214,7 +225,7 @@ namespace Player
 			if (s.Log != null) Console.SetOut(new StreamWriter(s.Log) { AutoFlush = true });
 			TextReader input = s.Script != null ? new StreamReader(s.Script) : Console.In;
 			bool echo = s.Script != null || Console.IsInputRedirected;
-			reply.WriteLine("server " + Host.Boot(s) + ", run type " + s.RunType + ", data " + Engine.PersistentDataPath);
+			reply.WriteLine("server " + Host.Boot(s) + ", run type " + s.RunType + ", platform " + s.Platform + ", data " + Engine.PersistentDataPath);
 			for (string line; !Engine.QuitRequested && (line = input.ReadLine()) != null;)
 			{
 				if (echo && line.Trim().Length > 0) reply.WriteLine("> " + line);

@@ -32,7 +32,7 @@ namespace Player
 		static void Game()
 		{
 			GameObject root = Root("Root");
-			Camera(root, "Main Camera", (int)UiUtil.LayerName.Main).tag = "MainCamera";
+			Camera(root, "Main Camera", (int)UiUtil.LayerName.Main).AddComponent<Animator>().gameObject.tag = "MainCamera";	// its camera moves in battle
 			Child(Child(root, "Main"), "Objs");
 			GameObject uiRoot = Child(root, "UI Root (2D)");
 			Camera(uiRoot, "Camera_UI_Bg", 0);

@@ -172,8 +172,12 @@ public class SkeletonComponent : MonoBehaviour
 {
 	public bool reflashmaterial = true;
 
+	// Builds the skeleton's mesh: its renderer gets the atlas material (a blank one: no atlas is drawn).
 	public void Update()
 	{
+		Renderer r = GetComponent<Renderer>() ?? gameObject.AddComponent<MeshRenderer>();
+		if (r.sharedMaterial == null)
+			r.sharedMaterial = new Material((Shader)null);
 	}
 
 	public void ReflashMaterial()

@@ -12,7 +12,7 @@ namespace UnityEngine
 
 		public static string dataPath => Path.GetDirectoryName(Engine.ResourcesRoot.TrimEnd('/'));
 		public static string persistentDataPath => Directory.CreateDirectory(Engine.PersistentDataPath).FullName;
-		public static RuntimePlatform platform => RuntimePlatform.Android;
+		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 		public static bool isPlaying => true;
 		public static int targetFrameRate { get; set; } = -1;
 

@@ -26,7 +26,7 @@ namespace UnityEngine
 
 		static GameObject CopyNode(GameObject g, Transform parent, Dictionary<Object, Object> map)
 		{
-			var c = new GameObject(g.name, true) { tag = g.tag, layer = g.layer, isStatic = g.isStatic, IsPlaceholder = g.IsPlaceholder, _active = g.activeSelf };
+			var c = new GameObject(g.name, true) { tag = g.tag, layer = g.layer, isStatic = g.isStatic, IsPlaceholder = g.IsPlaceholder, closed = g.closed, _active = g.activeSelf };
 			if (parent != null) c.transform.SetParent(parent, false);
 			c.transform.localPosition = g.transform.localPosition;
 			c.transform.localRotation = g.transform.localRotation;

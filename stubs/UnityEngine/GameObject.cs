@@ -10,7 +10,7 @@ namespace UnityEngine
 	public sealed class GameObject : Object
 	{
 		internal readonly List<Component> components = new List<Component>();
-		internal bool asset, keepOnLoad;
+		internal bool asset, keepOnLoad, closed;
 		internal bool _active = true;
 		readonly Transform _transform;
 

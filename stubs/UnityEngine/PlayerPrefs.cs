@@ -16,13 +16,17 @@ namespace UnityEngine
 		}
 		static readonly JsonSerializerOptions options = new JsonSerializerOptions { NumberHandling = JsonNumberHandling.AllowNamedFloatingPointLiterals };
 		static Store store;
+		static string storePath;	// the data folder can change (a new Player boot): the keys follow it
 		static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
 		static Store Data
 		{
 			get
 			{
-				if (store == null)
-					store = File.Exists(FilePath) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(FilePath), options) : new Store();
+				if (store == null || storePath != FilePath)
+				{
+					storePath = FilePath;
+					store = File.Exists(storePath) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(storePath), options) : new Store();
+				}
 				return store;
 			}
 		}

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Resources: loads from Engine.ResourcesRoot; missing prefabs and art are blank placeholders.
+// Stand-in for UnityEngine.Resources: loads from Engine.ResourcesRoot; prefabs from .prefab files (PrefabFile), an untyped load with a .mat file is a Material, missing ones and art are blank placeholders.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -32,9 +32,11 @@ namespace UnityEngine
 				}
 				if (type == typeof(TextAsset)) return null;
 			}
+			if (type == typeof(Object) && FindFile(path + ".mat") != null) type = typeof(Material);
 			if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
-				var go = new GameObject(name, true) { IsPlaceholder = true };
+				string prefab = FindFile(path + ".prefab");
+				GameObject go = prefab != null ? PrefabFile.Read(prefab, name) : new GameObject(name, true) { IsPlaceholder = true };
 				return type == typeof(Object) || type == typeof(GameObject) ? go : (Object)go.GetComponent(type);
 			}
 			if (!typeof(Object).IsAssignableFrom(type) || type.IsAbstract) return null;

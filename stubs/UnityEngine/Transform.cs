@@ -80,7 +80,7 @@ namespace UnityEngine
 
 		public Transform GetChild(int index)
 		{
-			if (go.UnderPlaceholder) while (children.Count <= index) MakeChild("Child" + children.Count);
+			if (go.UnderPlaceholder && !go.closed) while (children.Count <= index) MakeChild("Child" + children.Count);
 			return children[index];
 		}
 		public Transform FindChild(string name) => Find(name);
@@ -91,7 +91,7 @@ namespace UnityEngine
 			{
 				Transform next = null;
 				foreach (Transform c in t.children) if (c.name == part && !c.go.destroyed) { next = c; break; }
-				if (next == null && part.Length > 0 && go.UnderPlaceholder) next = t.MakeChild(part);
+				if (next == null && part.Length > 0 && go.UnderPlaceholder && !t.go.closed) next = t.MakeChild(part);
 				if (next == null) return null;
 				t = next;
 			}

@@ -1,0 +1,263 @@
+// Stand-in game server: the normal dice-board dungeon (map start, node events, node battles, clear and prizes).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+
+namespace GameServer
+{
+	/// <summary>The map an account is playing: its board (node pos -> type), the rolls ahead and what was gained.</summary>
+	public class MapRun
+	{
+		public string MapId;
+		public int Episode, Chapter, Level, TeamId, Battles;
+		public readonly SortedDictionary<string, string> Nodes = new SortedDictionary<string, string>();
+		public readonly HashSet<string> Done = new HashSet<string>();
+		public readonly Dictionary<int, int> Hand = new Dictionary<int, int>();	// cards carried (code -> count)
+		public readonly Random Dice = new Random();
+		public string Battle;		// pos of the battle in progress
+		public bool Lost, Cleared;
+		public int Picks;		// reward boxes opened
+	}
+
+	public static partial class Handlers
+	{
+		public const int MapFoodCost = 5, MapNodes = 8, ExpNode = 30, BattleExp = 20, ClearSilver = 500, FirstClearGold = 5, PrizeAddGold = 10;
+		// Node types along path 0 of every chapter map (MapData/Data/<ep><ch>0: one row of MapNodes nodes); 0 is the start.
+		static readonly string[] Board = { null, "exp", "battle", "chest", "card", "cure", "battle", "boss" };
+
+		static partial void RegisterDungeons()
+		{
+			Table["map_initialize"] = (true, MapInitialize);
+			Table["node_exp"] = (true, NodeExp);
+			Table["card_acquire"] = (true, CardAcquire);
+			Table["node_battle_start"] = (true, NodeBattleStart);
+			Table["node_battle_end"] = (true, NodeBattleEnd);
+			Table["node_battle_retry"] = (true, NodeBattleRetry);
+			Table["node_revive"] = (true, NodeRevive);
+			Table["map_fail"] = (true, r => { r.Acc.Run = null; return "success"; });
+			Table["map_clear"] = (true, MapClear);
+			Table["map_clear_prize"] = (true, MapClearPrize);
+		}
+
+		// Episode 1 progress: level (0 and 1 are one tier) * 100 + chapter; a map is open up to the one after the last cleared.
+		static int ProgressKey(string mapId) => mapId == "0" ? 0 : Math.Max(int.Parse(mapId) % 10, 1) * 100 + int.Parse(mapId) / 10 % 100;
+		static int NextKey(int key) => key == 0 ? 101 : key % 100 < 7 ? key + 1 : (key / 100 + 1) * 100 + 1;
+
+		static string Rolls(Random rnd, int count) => string.Concat(Enumerable.Range(0, count).Select(_ => rnd.Next(100).ToString("00")));
+
+		static XElement CardStock(Account a) => new XElement("card_stock", a.Cards.Select(c => new XElement("card", new XAttribute("code", c.Key), new XAttribute("count", c.Value))));
+
+		static string MapInitialize(Request r)
+		{
+			var a = r.Acc;
+			var map = r.In.Element("map");
+			if (map == null || !int.TryParse((string)map.Attribute("episode"), out int ep) || !int.TryParse((string)map.Attribute("chapter"), out int ch)
+				|| !int.TryParse((string)map.Attribute("level"), out int level) || !int.TryParse(r.Attr("team", "id"), out int teamId))
+				return "invalid";
+			string mapId = string.Format("{0}{1:00}{2}", ep, ch, level);
+			if (ep != 1 || ch < 1 || ch > 7 || level < 0 || level > 3 || a.Teams.All(t => t.Id != teamId))
+				return "invalid";
+			if (ProgressKey(mapId) > NextKey(ProgressKey(a.LastClearMapId)))
+				return "locked_map";	// not "invalid": the game answers that one by going back to the intro
+			var deck = (r.In.Element("cards")?.Elements("card") ?? Enumerable.Empty<XElement>())
+				.Select(c => (Code: (int)c.Attribute("code"), Count: (int)c.Attribute("count"))).ToList();
+			if (deck.Any(c => c.Count < 1 || !a.Cards.TryGetValue(c.Code, out int have) || have < c.Count))
+				return "invalid";
+			a.FoodNode();
+			if (a.Food < MapFoodCost)
+			{
+				r.Add(a.FoodNode());
+				return "not_enough_food";
+			}
+			a.Food -= MapFoodCost;
+			var run = a.Run = new MapRun { MapId = mapId, Episode = ep, Chapter = ch, Level = level, TeamId = teamId };
+			foreach (var c in deck)
+			{
+				a.Cards[c.Code] -= c.Count;
+				run.Hand[c.Code] = c.Count;
+			}
+			for (int i = 1; i < MapNodes; i++)
+				run.Nodes["0:" + i] = Board[i];
+			r.Add(new XElement("type", "normal"),
+				new XElement("map", new XAttribute("id", mapId), new XAttribute("episode", ep), new XAttribute("chapter", ch), new XAttribute("level", level)),
+				new XElement("node_map", new XElement("path", new XAttribute("id", 0), new XAttribute("from", "0:0"), new XAttribute("length", MapNodes))),
+				new XElement("nodes", run.Nodes.Select(n => new XElement("node", new XAttribute("pos", n.Key), new XAttribute("type", n.Value),
+					n.Value == "exp" ? new XAttribute("exp", ExpNode) : null, n.Value == "card" ? new XAttribute("card_code", Codes.Cards[0]) : null))),
+				new XElement("chest_prizes", Enumerable.Range(1, 10).Select(l => new XElement("prize", new XAttribute("level", l), new XAttribute("silver", 100 * l)))),
+				new XElement("dice", Rolls(run.Dice, 30)),
+				new XElement("map_clear_config", new XElement("prize_add", new XAttribute("gold", PrizeAddGold))),
+				new XElement("estimation_popup", 0),
+				a.FoodNode(), CardStock(a));
+			return "success";
+		}
+
+		/// <summary>The run and the node the request names, when that node is on the board, of the type and not yet used.</summary>
+		static MapRun RunNode(Request r, string element, string attr, out string pos, params string[] types)
+		{
+			pos = r.Attr(element, attr);
+			var run = r.Acc.Run;
+			return run != null && run.Nodes.TryGetValue(pos, out string type) && types.Contains(type) && !run.Done.Contains(pos) ? run : null;
+		}
+
+		static IEnumerable<Hero> TeamHeroes(Account a, int teamId) =>
+			a.Teams.First(t => t.Id == teamId).Slots.Select(s => a.Heroes.FirstOrDefault(h => h.Id == s.HeroId)).Where(h => h != null);
+
+		/// <summary>Adds exp to a hero, levelling up while it reaches the next level's exp.</summary>
+		static void GiveExp(Hero h, int exp)
+		{
+			h.Exp += exp;
+			while (h.Exp >= Account.NextExp(h.Level))
+				h.Exp -= Account.NextExp(h.Level++);
+		}
+
+		static string NodeExp(Request r)
+		{
+			var run = RunNode(r, "node_exp", "pos", out string pos, "exp");
+			if (run == null)
+				return "invalid";
+			run.Done.Add(pos);
+			foreach (var h in TeamHeroes(r.Acc, run.TeamId))
+				GiveExp(h, ExpNode);
+			return "success";
+		}
+
+		// The card node's card goes into the hand the run carries (the deck taken from stock at map_initialize).
+		static string CardAcquire(Request r)
+		{
+			var run = RunNode(r, "card_acquire", "pos", out string pos, "card");
+			if (run == null)
+				return "invalid";
+			run.Done.Add(pos);
+			int code = Codes.Cards[0];
+			run.Hand[code] = run.Hand.GetValueOrDefault(code) + 1;
+			r.Add(new XElement("card_stock", new XElement("card", new XAttribute("code", code), new XAttribute("count", r.Acc.Cards.GetValueOrDefault(code)))));
+			return "success";
+		}
+
+		// The monsters of a battle node: the account's own hero codes at the chapter's level, one more for the boss.
+		static XElement MonsterTeam(MapRun run, bool boss) => new XElement("team", new XAttribute("side", "right"),
+			Codes.Heroes.Take(boss ? 3 : 2).Select((code, i) => new XElement("hero", new XAttribute("hero_id", 0), new XAttribute("hero_code", code),
+				new XAttribute("level", run.Chapter), new XAttribute("x", 3 + i % 2), new XAttribute("y", i), new XAttribute("skin_code", 0), new XElement("items"))));
+
+		static string NodeBattleStart(Request r)
+		{
+			var a = r.Acc;
+			var run = RunNode(r, "node_battle_start", "pos", out string pos, "battle", "boss");
+			if (run == null || run.Lost)
+				return "invalid";
+			run.Battle = pos;
+			var team = a.Teams.First(t => t.Id == run.TeamId);
+			var left = new XElement("team", new XAttribute("side", "left"), team.Slots.Select(s => (Slot: s, Hero: a.Heroes.First(h => h.Id == s.HeroId))).Select(x =>
+				new XElement("hero", new XAttribute("hero_id", x.Hero.Id), new XAttribute("hero_code", x.Hero.Code), new XAttribute("level", x.Hero.Level),
+					new XAttribute("x", x.Slot.X), new XAttribute("y", x.Slot.Y), new XAttribute("skin_code", x.Hero.SkinCode),
+					new XElement("items", a.Items.Where(i => i.HeroId == x.Hero.Id).Select(i => new XElement("item", new XAttribute("item_code", i.Code), new XAttribute("level", i.Level)))))));
+			r.Add(new XElement("node_battle_start", new XElement("init_stat", left, MonsterTeam(run, run.Nodes[pos] == "boss")),
+				new XElement("battle_sequence", new XAttribute("idx", 0), new XAttribute("total_cnt", 1))));
+			return "success";
+		}
+
+		static string NodeBattleEnd(Request r)
+		{
+			var a = r.Acc;
+			var run = a.Run;
+			var end = r.In.Element("node_battle_end");
+			if (run?.Battle == null || end == null)
+				return "invalid";
+			bool win = (string)end.Attribute("lose") != "1" && (string)end.Descendants("fin_stat").FirstOrDefault()?.Element("winner")?.Attribute("team") == "left";
+			var heroes = TeamHeroes(a, run.TeamId).ToList();
+			// the heroes' HP after the battle, from the result the client's core computed
+			var hp = end.Descendants("fin_stat").Elements("team").Where(t => (string)t.Attribute("side") == "left").Elements("hero")
+				.ToDictionary(h => (string)h.Attribute("hero_id"), h => (string)h.Attribute("hp"));
+			if (win)
+			{
+				run.Done.Add(run.Battle);
+				run.Battles++;
+				foreach (var h in heroes)
+					GiveExp(h, BattleExp);
+			}
+			else
+				run.Lost = true;
+			run.Battle = win ? null : run.Battle;
+			r.Add(new XElement("dice", Rolls(run.Dice, 30)),
+				new XElement("node_battle_end", new XElement("battle_result", new XElement("result", win ? "win" : "lose"),
+					new XElement("herolist", heroes.Select(h => new XElement("hero", new XAttribute("id", h.Id), new XAttribute("level", h.Level), new XAttribute("exp", h.Exp),
+						new XAttribute("next_exp", Account.NextExp(h.Level)), new XAttribute("get_exp", win ? BattleExp : 0),
+						hp.TryGetValue(h.Id.ToString(), out string v) ? new XAttribute("hp", v) : null))))));
+			return "success";
+		}
+
+		static string NodeBattleRetry(Request r)
+		{
+			var a = r.Acc;
+			var run = a.Run;
+			if (run == null || !run.Lost || run.Battle != r.Attr("node_battle_retry", "pos"))
+				return "invalid";
+			int cost = Charge("battle_retry");
+			if (a.Gold < cost)
+				return "no_gold";
+			a.Gold -= cost;
+			run.Lost = false;
+			r.Add(User(a, new XElement("gold", a.Gold)));
+			return "success";
+		}
+
+		static string NodeRevive(Request r)
+		{
+			var a = r.Acc;
+			if (a.Run == null || !int.TryParse(r.Attr("node_revive", "hero_id"), out int id) || TeamHeroes(a, a.Run.TeamId).All(h => h.Id != id))
+				return "invalid";
+			int cost = Charge("hero_revive");
+			if (a.Gold < cost)
+				return "no_gold";
+			a.Gold -= cost;
+			r.Add(User(a, new XElement("gold", a.Gold)));
+			return "success";
+		}
+
+		static string MapClear(Request r)
+		{
+			var a = r.Acc;
+			var run = a.Run;
+			if (run == null || run.Lost || run.Cleared || run.Nodes.Any(n => (n.Value == "battle" || n.Value == "boss") && !run.Done.Contains(n.Key)))
+				return "invalid";
+			run.Cleared = true;
+			bool first = ProgressKey(run.MapId) > ProgressKey(a.LastClearMapId);
+			if (first)
+				a.LastClearMapId = run.MapId;
+			var taken = new List<Item>();
+			foreach (var code in r.In.Element("take_items")?.Elements("item").Select(i => (int)i.Attribute("code")) ?? Enumerable.Empty<int>())
+				taken.Add(new Item { Id = a.NextId++, Code = code });
+			a.Items.AddRange(taken);
+			foreach (var c in run.Hand)
+				a.Cards[c.Key] = a.Cards.GetValueOrDefault(c.Key) + c.Value;
+			a.Silver += ClearSilver;
+			if (first)
+				a.Gold += FirstClearGold;
+			r.Add(new XElement("item_stock", taken.Select(ItemNode)), CardStock(a),
+				first ? new XElement("prize_regular", new XElement("gold", FirstClearGold)) : null,
+				User(a, new XElement("silver", a.Silver), new XElement("gold", a.Gold)));
+			return "success";
+		}
+
+		static string MapClearPrize(Request r)
+		{
+			var a = r.Acc;
+			var run = a.Run;
+			var option = r.In.Element("option");
+			// the first box is free; each further one (option level 1, 2) costs the prize_add gold of map_initialize
+			int level = (int?)option?.Attribute("level") ?? 0;
+			if (run == null || !run.Cleared || level != run.Picks || level > 2 || (level > 0 && (int?)option.Attribute("gold") != PrizeAddGold))
+				return "invalid";
+			if (level > 0 && a.Gold < PrizeAddGold)
+				return "not_enough_gold";
+			a.Gold -= level > 0 ? PrizeAddGold : 0;
+			run.Picks++;
+			int silver = 200 * (level + 1);
+			a.Silver += silver;
+			r.Add(User(a, new XElement("silver", a.Silver), new XElement("gold", a.Gold)),
+				new XElement("prize", new XElement("silver", silver)));
+			return "success";
+		}
+	}
+}

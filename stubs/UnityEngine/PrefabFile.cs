@@ -1,0 +1,76 @@
+// Part of the UnityEngine stand-in: reads a prefab shipped as a plain XML file (<path>.prefab under Resources).
+// <GameObject name active layer closed> nests; <Component type> holds <field name value|ref> or <item> lists;
+// ref is a path from the prefab's root, resolved to the object, its transform or a component by the field's type.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
+using System.Xml.Linq;
+
+namespace UnityEngine
+{
+	static class PrefabFile
+	{
+		internal static GameObject Read(string file, string name)
+		{
+			XElement top = XDocument.Load(file).Root;
+			var fields = new List<(Component c, XElement f)>();
+			GameObject root = Node(top, null, fields);
+			root.name = name;
+			foreach (var (c, f) in fields)
+			{
+				FieldInfo info = null;
+				for (Type t = c.GetType(); info == null && t != null; t = t.BaseType)
+					info = t.GetField((string)f.Attribute("name"), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+				if (info == null) throw new FormatException(file + ": no field " + (string)f.Attribute("name") + " on " + c.GetType().Name);
+				info.SetValue(c, Value(f, info.FieldType, root));
+			}
+			return root;
+		}
+
+		static GameObject Node(XElement e, Transform parent, List<(Component, XElement)> fields)
+		{
+			var go = new GameObject((string)e.Attribute("name") ?? "GameObject", true) { IsPlaceholder = true, closed = (string)e.Attribute("closed") == "1" };
+			go._active = (string)e.Attribute("active") != "0";
+			go.layer = e.Attribute("layer") != null ? (int)e.Attribute("layer") : parent != null ? parent.gameObject.layer : 0;
+			if (parent != null) go.transform.SetParent(parent, false);
+			foreach (XElement c in e.Elements("Component"))
+			{
+				Type type = FindType((string)c.Attribute("type"));
+				Component comp = go.GetComponent(type) ?? go.AddComponent(type);
+				foreach (XElement f in c.Elements("field")) fields.Add((comp, f));
+			}
+			foreach (XElement child in e.Elements("GameObject")) Node(child, go.transform, fields);
+			return go;
+		}
+
+		static Type FindType(string name)
+		{
+			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+				if (a.GetType(name) is Type t) return t;
+			throw new TypeLoadException("prefab component type " + name);
+		}
+
+		static object Value(XElement e, Type type, GameObject root)
+		{
+			if (e.Attribute("ref") is XAttribute r)
+			{
+				Transform t = string.IsNullOrEmpty(r.Value) ? root.transform : root.transform.Find(r.Value);
+				return type == typeof(GameObject) ? t.gameObject : type == typeof(Transform) ? t : (object)t.gameObject.GetComponent(type);
+			}
+			if (type.IsArray || typeof(IList).IsAssignableFrom(type))
+			{
+				Type item = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+				var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(item));
+				foreach (XElement i in e.Elements("item")) list.Add(Value(i, item, root));
+				if (!type.IsArray) return list;
+				Array arr = Array.CreateInstance(item, list.Count);
+				list.CopyTo(arr, 0);
+				return arr;
+			}
+			string v = (string)e.Attribute("value") ?? e.Value;
+			return type.IsEnum ? Enum.Parse(type, v) : Convert.ChangeType(v, type, CultureInfo.InvariantCulture);
+		}
+	}
+}

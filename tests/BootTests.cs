@@ -1,0 +1,105 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// Issue 11: one boot through the Player's frame loop and typed commands, from the intro to CampMainPage (server stand-in set past the tutorial).
+public class BootFixture : IDisposable
+{
+	public BootFixture()
+	{
+		Engine.Reset();
+		Pj1._gameMgr = null;
+		TableData._tables.Clear();
+		int reports = Bugsnag.Reports.Count;
+		Player.Host.Boot(Player.Settings.Parse(new[] { "--skip-tutorial", "--fps", "0" }));
+		Click("Ui_Provision(Clone)/Anchor/button/OkButton_001");
+		Click("Ui_Provision(Clone)/Anchor/button/OkButton_002");
+		Click("Ui_TitleMsgBox_Basic(Clone)/Bn_MsgBox_01");
+		Click("UI_Intro_HiveLoginPage(Clone)/Anchor/PagePanel/LoginPage/LoginAccount/OtherAccountLoginButton");
+		Click("UI_Intro_HiveLoginPage(Clone)/Anchor/PagePanel/LoginPage/Beginer_Login/GuestLoginButton");
+		Click("UI_Intro_Message(Clone)/Anchor/PagePanel/TouchMessageSprite");
+		Click("UI_Intro_GuestLoginPage(Clone)/Anchor/Bn_LoginGuestActually");
+		Until(() => Player.Host.Execute("type UI_Intro_UsernamePage(Clone)/Anchor/PagePanel/UsernamePage/UsernameInput Tester1").StartsWith("typed"), "the username page");
+		Click("UI_Intro_UsernamePage(Clone)/Anchor/button/OkButton");
+		Click("UI_Intro_UsernamePage(Clone)/Anchor/button_002/OkButton");
+		Until(() => Stage?._curPage is CampMainPage && GameObject.Find("UI_Camp_MainPage_Temp(Clone)") != null && !Pj1._gameMgr._isRequestWWW, "CampMainPage");
+		Player.Host.Execute("frames 10");
+		CampScreen = Player.Host.Execute("screen");
+		BootErrors = string.Join("\n", Engine.Errors.Select(e => e.ToString()).Concat(Bugsnag.Reports.Skip(reports)));
+	}
+
+	public readonly string CampScreen, BootErrors;
+
+	public static CampStage Stage => Pj1._gameMgr?._stageMgr?._curStage as CampStage;
+
+	// Frames (each a millisecond apart, so the server's replies come in) until done.
+	public static void Until(Func<bool> done, string what)
+	{
+		var clock = Stopwatch.StartNew();
+		bool ok;
+		while (!(ok = done()) && clock.ElapsedMilliseconds < 20000)
+		{
+			Player.Host.Execute("frames 1");
+			Thread.Sleep(1);
+		}
+		Assert.True(ok, "no " + what + " after " + Time.frameCount + " frames: " + string.Join("\n", Engine.Errors) + "\n" + Player.Host.Execute("screen"));
+	}
+
+	// A click as soon as the object is there (on a blank page the Player makes it).
+	public static void Click(string path)
+	{
+		Until(() => Player.Host.Execute("click " + path).StartsWith("clicked"), path);
+		Player.Host.Execute("frames 5");
+	}
+
+	public void Dispose()
+	{
+		Player.Host.Shutdown();
+		Engine.Reset();
+		BuildConfig._platform = BuildConfig.Platform.Android;
+		BuildConfig.os = "android";
+		Application.platform = RuntimePlatform.Android;
+	}
+}
+
+public class BootTests : IClassFixture<BootFixture>
+{
+	readonly BootFixture _boot;
+	public BootTests(BootFixture boot) => _boot = boot;
+
+	[Fact]
+	public void GuestBootReachesCampWithTheAccountsNameAndCurrencies()
+	{
+		GameServer.Account account = GameServer.Accounts.Get(int.Parse(GameData._userData._userNid));
+		Assert.Equal("Tester1", account.Name);
+		string screen = _boot.CampScreen;
+		Assert.Contains("UI_Top_CampPage(Clone)/Anchor/Camp/Label label=\"Lv" + account.Level + " Tester1\"", screen);
+		Assert.Contains("UI_Top_CampPage(Clone)/Anchor/Cash/Silver/Label_Count label=\"" + account.Silver.ToString("N0") + "\"", screen);
+		Assert.Contains("UI_Top_CampPage(Clone)/Anchor/Cash/Gold/Label_Count label=\"" + account.Gold.ToString("N0") + "\"", screen);
+		Assert.Contains("UI_Top_CampPage(Clone)/Anchor/Cash/Food/Label_Count label=\"" + account.Food + "\"", screen);
+		Assert.Equal(string.Empty, _boot.BootErrors);
+	}
+
+	// Issue 8: ShopCashPage from CampStage's page table, opened on a tab, then another tab's button.
+	[Fact]
+	public void ShopCashPageOpensOnItsTabAndSwitchesOnATabClick()
+	{
+		var shop = (ShopCashPage)BootFixture.Stage._pageTable["ShopCashPage"];
+		shop._tabPage = ShopCashPage.Tab.Silver;
+		BootFixture.Stage._curPage.SetNextPage("ShopCashPage");
+		Player.Host.Execute("frames 5");
+		Assert.Same(shop, BootFixture.Stage._curPage);
+		Assert.True(shop.IsActive());
+		Assert.NotNull(GameObject.Find("UI_Shop_Cash(Clone)/Anchor/Tab_Silver"));
+		Assert.Null(GameObject.Find("UI_Shop_Cash(Clone)/Anchor/Tab_Gold"));
+
+		BootFixture.Click("UI_Shop_Cash(Clone)/Anchor/Tab_Bn/Bn_Food_Off");
+		Assert.NotNull(GameObject.Find("UI_Shop_Cash(Clone)/Anchor/Tab_Food"));
+		Assert.Null(GameObject.Find("UI_Shop_Cash(Clone)/Anchor/Tab_Silver"));
+		Assert.NotNull(GameObject.Find("UI_Shop_Cash(Clone)/Anchor/Tab_Bn/Bn_Silver_Off"));
+		Assert.Null(GameObject.Find("UI_Shop_Cash(Clone)/Anchor/Tab_Bn/Bn_Food_Off"));
+	}
+}

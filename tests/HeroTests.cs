@@ -1,0 +1,270 @@
+using System;
+using System.Linq;
+using System.Xml.Linq;
+using UnityEngine;
+using Xunit;
+
+// Heroes and pictures (J12-J18, J66-J67): the game's requests for a logged-in camp account against the server stand-in.
+public class HeroTests : IDisposable
+{
+	readonly GameClient _game = new GameClient();
+	readonly GameServer.Account _acc;
+
+	// A signed-in account (login itself is the login jobs' part): the server's session in the game's token.
+	public HeroTests()
+	{
+		_acc = GameServer.Accounts.Add(1, Guid.NewGuid().ToString("N"), "pw");
+		_acc.Session = Guid.NewGuid().ToString("N");
+		GameData._userData._tokenNid = GameData._userData._userNid = _acc.Nid.ToString();
+		GameData._userData._tokenSid = _acc.Session;
+		Pj1._gameMgr._stageMgr._curStage = null;	// the intro stage would run its own login chain on each reply
+	}
+
+	public void Dispose() => _game.Dispose();
+
+	void Camp()
+	{
+		_game.Send("camp_initialize", Protocol.CampInitialize.MakeInput());
+		_game.Send("item_list", Protocol.ItemList.MakeInput(true, true));
+		_game.Send("pic_list", Protocol.PicList.MakeInput());
+	}
+
+	HeroData.Hero Hero(int i) => GameData._heroData.GetHeroData((uint)_acc.Heroes[i].Id);
+	GameServer.Hero ServerHero(int i) => _acc.Heroes[i];
+	ItemData.Item Item(int i) => GameData._itemData._eqItemDataList.Cast<ItemData.Item>().First(x => x._id == _acc.Items[i].Id);
+	XElement Pic(int code) { var p = new XElement("heropic", new XAttribute("id", _acc.NextId++), new XAttribute("hero_code", code)); _acc.HeroPics.Add(p); return p; }
+
+	// J12: equip a stock item on a hero (HeroPage's hero_equip), then take it off (hero_unequip).
+	[Fact]
+	public void EquipAndUnequipMoveTheItemBetweenStockAndHero()
+	{
+		Camp();
+		_game.Send("hero_equip", Protocol.HeroEquip.EquipItem(Hero(0), Item(0), "weapon"));
+		Assert.True(_game.Raised(Pj1.GameEvent.HeroEquipOutput));
+		Assert.Equal((Hero(0)._id, "weapon"), (Item(0)._heroId, Item(0)._part));
+		Assert.Equal((_acc.Heroes[0].Id, "weapon"), (_acc.Items[0].HeroId, _acc.Items[0].Part));
+
+		_game.Send("hero_unequip", Protocol.HeroUnequip.UnequipItem(Item(0)));
+		Assert.True(_game.Raised(Pj1.GameEvent.HeroUnequipOutput));
+		Assert.Equal(0u, Item(0)._heroId);
+		Assert.Equal(0, _acc.Items[0].HeroId);
+	}
+
+	[Fact]
+	public void EquipOnATakenPartSwapsTheOldItemBackToWhereTheNewOneWas()
+	{
+		Camp();
+		_game.Send("hero_equip", Protocol.HeroEquip.EquipItem(Hero(0), Item(0), "weapon"));
+		_game.Send("hero_equip", Protocol.HeroEquip.EquipItem(Hero(0), Item(1), "weapon"));
+		Assert.Equal(0u, Item(0)._heroId);
+		Assert.Equal(Hero(0)._id, Item(1)._heroId);
+		Assert.Equal(new[] { 0, _acc.Heroes[0].Id }, _acc.Items.Take(2).Select(i => i.HeroId));
+	}
+
+	[Fact]
+	public void UnequipWithAFullStockIsRefusedAndTheItemStaysOn()
+	{
+		Camp();
+		_game.Send("hero_equip", Protocol.HeroEquip.EquipItem(Hero(0), Item(0), "weapon"));
+		_acc.ItemSlots = 2;
+		_game.Send("hero_unequip", Protocol.HeroUnequip.UnequipItem(Item(0)));
+		Assert.False(_game.Raised(Pj1.GameEvent.HeroUnequipOutput));
+		Assert.Equal(_acc.Heroes[0].Id, _acc.Items[0].HeroId);
+	}
+
+	// J13: exp cherries raise the hero's level by the HtCore curve, capped by the user's level.
+	[Fact]
+	public void ExpCherriesLevelTheHeroUpToTheUsersLevel()
+	{
+		_acc.Cherries[5] = 3;
+		_acc.Level = 10;
+		Camp();
+		_game.Send("hero_develop_exp", Protocol.HeroDevelopExp.MakeInput(Hero(0)._id, "exp", 1));
+		Assert.True(_game.Raised(Pj1.GameEvent.HeroDevelopExpOutput));
+		Assert.Equal((4, 0, 1000), (Hero(0)._level, Hero(0)._exp, Hero(0)._nextExp));
+		Assert.Equal(2u, GameData._userData._cherryCntDict[GameData.Cherry.Exp1]);
+
+		_acc.Level = 4;
+		_game.Send("hero_develop_exp", Protocol.HeroDevelopExp.MakeInput(Hero(0)._id, "exp", 2));
+		Assert.Equal((4, 999, 0), (Hero(0)._level, Hero(0)._exp, _acc.Cherries[5]));
+	}
+
+	[Fact]
+	public void UsingMoreExpCherriesThanOwnedChangesNothing()
+	{
+		_acc.Cherries[5] = 1;
+		Camp();
+		_game.Send("hero_develop_exp", Protocol.HeroDevelopExp.MakeInput(Hero(0)._id, "exp", 2));
+		Assert.False(_game.Raised(Pj1.GameEvent.HeroDevelopExpOutput));
+		Assert.Equal((1, 0, 1), (ServerHero(0).Level, ServerHero(0).Exp, _acc.Cherries[5]));
+	}
+
+	// J14: a stat cherry spends one potential point; the first try at a stat always succeeds.
+	[Fact]
+	public void StatTrainingRaisesTheCherryBonusAndAResetCostsGold()
+	{
+		_acc.Cherries[0] = 2;
+		Camp();
+		var hero = Hero(0);
+		_game.Send("hero_develop", Protocol.HeroDevelop.MakeInput(hero._id, hero._code, "str"));
+		Assert.True(_game.Raised(Pj1.GameEvent.UpdateHero));
+		Assert.Equal((1, 1, 90), (hero._cherryBonusStr, hero._potentialDev, hero._cherryStatProb["str"]));
+		Assert.Equal(1u, GameData._userData._cherryCntDict[GameData.Cherry.Str]);
+
+		_game.Events.Clear();
+		_game.Send("hero_reset", Protocol.HeroReset.MakeInput(hero._id));
+		Assert.False(_game.Raised(Pj1.GameEvent.UpdateHero));
+		Assert.Equal(1, ServerHero(0).Dev);
+
+		_acc.Gold = 150;
+		_game.Send("hero_reset", Protocol.HeroReset.MakeInput(hero._id));
+		Assert.Equal((0, 0, 50), (hero._cherryBonusStr, hero._potentialDev, GameData._userData._gold));
+	}
+
+	[Fact]
+	public void StatTrainingStopsAtThePotentialLimitAndWithoutCherries()
+	{
+		Camp();
+		var hero = Hero(0);
+		_game.Send("hero_develop", Protocol.HeroDevelop.MakeInput(hero._id, hero._code, "vit"));
+		Assert.False(_game.Raised(Pj1.GameEvent.UpdateHero));
+
+		_acc.Cherries[4] = 5;
+		ServerHero(0).Dev = GameServer.Handlers.Potential;
+		_game.Send("hero_develop", Protocol.HeroDevelop.MakeInput(hero._id, hero._code, "vit"));
+		Assert.False(_game.Raised(Pj1.GameEvent.UpdateHero));
+		Assert.Equal(5u, GameData._userData._cherryCntDict[GameData.Cherry.Vit]);
+	}
+
+	// J15: pictures give grade exp for silver; enough exp raises the hero's grade (its code).
+	[Fact]
+	public void ConsumingPicturesGradesTheHeroUpForSilver()
+	{
+		_acc.GradePics[6] = 2;
+		_acc.GradePics[5] = 1;
+		_acc.Silver = 8100;
+		Camp();
+		var keys = GameData._pictureData._gradePicList.Keys.ToList();
+		_game.Send("pic_consume", Protocol.PicConsume.MakeInput(Hero(0)._id, 8000, new() { keys[0], keys[0], keys[1] }));
+		Assert.True(_game.Raised(Pj1.GameEvent.PicConsumeOutput));
+		// 2 x 3600 + 2500 exp: grade C's 9000 spent, 700 toward grade B's 16000; 2 x 3200 + 1600 silver
+		Assert.Equal((10104, 700, 100), (ServerHero(0).Code, ServerHero(0).GradeExp, _acc.Silver));
+		Assert.Empty(_acc.GradePics);
+	}
+
+	[Fact]
+	public void PicturesWithTooLittleSilverAreKept()
+	{
+		var pic = Pic(10203);
+		_acc.Silver = 399;
+		Camp();
+		_game.Send("pic_consume", Protocol.PicConsume.MakeInput(Hero(0)._id, 400, GameData._pictureData._heroPicList.ToList()));
+		Assert.False(_game.Raised(Pj1.GameEvent.PicConsumeOutput));
+		Assert.Equal((10103, 0, 399), (ServerHero(0).Code, ServerHero(0).GradeExp, _acc.Silver));
+		Assert.Contains(pic, _acc.HeroPics);
+	}
+
+	// J16: the edited formation is saved; an extra team costs the gold camp_initialize announces.
+	[Fact]
+	public void TeamEditSavesTheFormationAndTeamAddBuysATeam()
+	{
+		Camp();
+		var team = GameData._teamData._teamList[0];
+		team._dpHeroList.RemoveAt(2);
+		team._dpHeroList[1]._pos._x = 2;
+		team._leaderHeroId = team._dpHeroList[1]._id;
+		_game.Send("team_edit", Protocol.TeamEdit.MakeInput(-1));
+		var saved = _acc.Teams[0];
+		Assert.Equal((2, (int)team._leaderHeroId, 2), (saved.Slots.Count, saved.LeaderHeroId, saved.Slots[1].X));
+
+		Assert.Equal(100, GameData._teamData.GetCurTeamAddGold());
+		_game.Send("team_add", Protocol.TeamAdd.MakeInput());
+		Assert.False(_game.Raised(Pj1.GameEvent.TeamAddOutput));
+		_acc.Gold = 120;
+		_game.Send("team_add", Protocol.TeamAdd.MakeInput());
+		Assert.Equal(2, GameData._teamData._teamList.Count);
+		Assert.Equal((20, 20, 2), (GameData._userData._gold, _acc.Gold, _acc.Teams.Count));
+	}
+
+	[Fact]
+	public void TeamEditWithAHeroTheAccountLacksIsRefused()
+	{
+		Camp();
+		GameData._teamData._teamList[0]._dpHeroList[0]._id = 9999;
+		_game.Send("team_edit", Protocol.TeamEdit.MakeInput(-1));
+		Assert.Equal(_acc.Heroes.Select(h => h.Id), _acc.Teams[0].Slots.Select(s => s.HeroId));
+	}
+
+	// J17: releasing a hero outside every team pays exp cherries by level and frees its items.
+	[Fact]
+	public void ReleasingAHeroPaysExpCherriesAndIsRefusedWhileInATeam()
+	{
+		var hero = ServerHero(2);
+		hero.Level = 4;
+		_acc.Items[0].HeroId = hero.Id;
+		_acc.Items[0].Part = "weapon";
+		_game.Send("hero_delete", Protocol.HeroDelete.MakeInput(hero.Id.ToString()));
+		Assert.False(_game.Raised(Pj1.GameEvent.HeroDeleteOutput));
+		Assert.Contains(hero, _acc.Heroes);
+
+		_acc.Teams[0].Slots.RemoveAt(2);
+		_game.Send("hero_delete", Protocol.HeroDelete.MakeInput(hero.Id.ToString()));
+		Assert.True(_game.Raised(Pj1.GameEvent.HeroDeleteOutput));
+		Assert.DoesNotContain(hero, _acc.Heroes);
+		Assert.Equal((200, 0), (_acc.Cherries[5], _acc.Items[0].HeroId));
+	}
+
+	// J18: only a skin the account owns can be worn; taking it off goes back to skin 0.
+	[Fact]
+	public void OnlyAnOwnedSkinCanBeWorn()
+	{
+		Camp();
+		_game.Send("hero_skin_equip", Protocol.SkinEquip.MakeInput(Hero(0)._id, 1));
+		Assert.False(_game.Raised(Pj1.GameEvent.SkinEquipOutput));
+
+		_acc.Skins.Add((101, 1));
+		_game.Send("hero_skin_equip", Protocol.SkinEquip.MakeInput(Hero(0)._id, 1));
+		Assert.True(_game.Raised(Pj1.GameEvent.SkinEquipOutput));
+		Assert.Equal(1, ServerHero(0).SkinCode);
+		_game.Send("hero_skin_unequip", Protocol.SkinUnEquip.MakeInput(Hero(0)._id));
+		Assert.True(_game.Raised(Pj1.GameEvent.SkinUnEquipOutput));
+		Assert.Equal(0, ServerHero(0).SkinCode);
+	}
+
+	// J66: a completed collection page pays its gold once; an incomplete one pays nothing.
+	[Fact]
+	public void ACompletedBookPagePaysItsGoldOnce()
+	{
+		Camp();
+		_game.Send("herobook_info", Protocol.HeroBookInfo.MakeInput());
+		Assert.Equal(3, GameData._bookData.CollectedCount);
+		Assert.Equal(50, GameData._bookData.GetCollectedEpisodeInfo("1", "prize_gold"));
+
+		_game.Send("herobook_page_prize", Protocol.HeroBookPrize.MakeInput("1"));
+		Assert.Equal((1, 50), (GameData._bookData.GetCollectedEpisodeInfo("1", "prize_acquired"), GameData._userData._gold));
+		_game.Events.Clear();
+		_game.Send("herobook_page_prize", Protocol.HeroBookPrize.MakeInput("1"));
+		_game.Send("herobook_page_prize", Protocol.HeroBookPrize.MakeInput("2"));
+		Assert.False(_game.Raised(Pj1.GameEvent.HeroBookPrizeOutput));
+		Assert.Equal(50, _acc.Gold);
+	}
+
+	// J67: a picture of a new person summons that hero; a picture sells for silver by grade.
+	[Fact]
+	public void APictureSummonsANewHeroOrSellsForSilver()
+	{
+		Pic(54407);
+		var knight = Pic(10103);
+		Camp();
+		Assert.True(GameData._pictureData.CanCallFromId(int.Parse(GameData._pictureData._heroPicList[0].id)));
+		_game.Send("heropic2_use", Protocol.HeroPicUse.MakeInput(GameData._pictureData._heroPicList[0].id));
+		Assert.NotNull(GameData._heroData.GetHeroDataFromCode(54407));
+		Assert.Contains(544, _acc.PersonCodes);
+
+		_game.Send("heropic2_use", Protocol.HeroPicUse.MakeInput((string)knight.Attribute("id")));
+		Assert.Equal(4, _acc.Heroes.Count);
+		_game.Send("heropic2_sell", Protocol.HeropicSell.MakeInput((string)knight.Attribute("id")));
+		Assert.Equal((5800, 5800), (GameData._userData._silver, _acc.Silver));
+		Assert.Empty(_acc.HeroPics);
+	}
+}

@@ -1,0 +1,288 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml;
+using Protocol;
+using Xunit;
+
+// Storage, blacksmith, shops and gamble house: the game's own requests and reply handling against the server stand-in,
+// prices as the client computes them (HtCore, camp_initialize's charges) checked against what the server takes.
+public class ItemTests : IDisposable
+{
+	readonly GameClient _game = new GameClient();
+	readonly GameServer.Account _acc;
+
+	// A signed-in account as HeroTests makes it (login is the login jobs' part), with camp_initialize and item_list answered.
+	public ItemTests()
+	{
+		_acc = GameServer.Accounts.Add(1, Guid.NewGuid().ToString("N"), "pw");
+		_acc.Session = Guid.NewGuid().ToString("N");
+		GameData._userData._tokenNid = GameData._userData._userNid = _acc.Nid.ToString();
+		GameData._userData._tokenSid = _acc.Session;
+		Pj1._gameMgr._stageMgr._curStage = null;	// the intro stage would run its own login chain on each reply
+		(_acc.Gold, _acc.Silver, _acc.ScochStone) = (1000, 50000, 20);
+		Send("camp_initialize", CampInitialize.MakeInput());
+		Send("item_list", ItemList.MakeInput(true, true));
+	}
+
+	// GameClient.Send, then frames until the requests the game queued meanwhile are answered too.
+	void Send(string php, XmlDocument input)
+	{
+		_game.Send(php, input);
+		Settle();
+	}
+
+	static void Settle()
+	{
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		while ((Pj1._phpName.Length > 0 || Pj1._updateProtocolDic.Count > 0 || Pj1._gameMgr._isRequestWWW) && clock.ElapsedMilliseconds < 10000)
+		{
+			UnityEngine.Engine.Frame();
+			System.Threading.Thread.Sleep(1);
+		}
+	}
+
+	public void Dispose() => _game.Dispose();
+
+	static List<ItemData.Item> Stock => GameData._itemData._eqItemDataList.Cast<ItemData.Item>().Where(i => i._heroId == 0).ToList();
+	static int Price(ItemData.Item i) => (int)HtCore.EvalItemPrice(ItemUtil.GetIntValue(i._code.ToString(), ItemUtil.DbAtrbBase.reqLv), ItemUtil.GetIntValue(i._code.ToString(), ItemUtil.DbAtrbBase.grade));
+	void AssertWallet(int gold, int silver) { Assert.Equal((gold, silver), (_acc.Gold, _acc.Silver)); Assert.Equal((gold, silver), (GameData._userData._gold, GameData._userData._silver)); }
+
+	// J19
+	[Fact]
+	public void SellingStockItemsPaysTheClientsPriceAndRemovesThem()
+	{
+		var sold = Stock.Take(2).ToList();
+		Send("item_sell", ItemSell.MakeInput(sold));
+		Assert.True(_game.Raised(Pj1.GameEvent.ItemSellOutput));
+		AssertWallet(1000, 50000 + sold.Sum(Price));
+		Assert.All(sold, i => Assert.True(i._isInvalid));
+		Assert.Single(Stock);
+		Assert.Single(_acc.Items);
+	}
+
+	[Fact]
+	public void StockExpansionCostsTheShownGoldAndIsRefusedWhenShort()
+	{
+		int gold = GameData._itemData.GetCurStockSlotGold();
+		Assert.True(gold > 0);
+		Send("item_stock_buy", StockBuy.MakeInput(gold.ToString()));
+		Assert.Equal(35, GameData._itemData._eqItemStockSlotCount);
+		Assert.Equal(1000 - gold, GameData._userData._gold);
+
+		_acc.Gold = 0;
+		Send("item_stock_buy", StockBuy.MakeInput(GameData._itemData.GetCurStockSlotGold().ToString()));
+		Assert.Equal(35, GameData._itemData._eqItemStockSlotCount);
+		Assert.Equal(35, _acc.ItemSlots);
+	}
+
+	// J20
+	[Fact]
+	public void SellingCardsPaysAFifthOfTheirPrice()
+	{
+		Send("card_sell", CardSell.MakeInput(1, 2));
+		Assert.Equal(1, (int)GameData._itemData._cardCntTable[1u]);
+		Assert.Equal(50000 + 2 * CardUtil.GetCardPrice(1) / 5, _acc.Silver);
+
+		Send("card_sell", CardSell.MakeInput(1, 2));
+		Assert.Equal(1, _acc.Cards[1]);
+		Assert.Equal(1, (int)GameData._itemData._cardCntTable[1u]);
+	}
+
+	// J21: pray3 lifts the level-2 chance (95%) to 100%.
+	[Fact]
+	public void EnchantWithPrayScrollRaisesTheLevelForTheShownPrice()
+	{
+		var item = Stock[0];
+		var pray = new ItemEnchantMaterialPopup.Material((UnityEngine.GameObject)UnityEngine.Resources.Load("UiPage/Popup/Popup_Enchant")) { Key = "pray3" };
+		int silver = (int)HtCore.evalUpgradePrice(2, ItemUtil.GetIntValue(item._code.ToString(), ItemUtil.DbAtrbBase.reqLv), item._grade);
+		Send("item_upgrade", ItemUpgrade.MakeInput(item, new[] { pray, null }, silver, GameData._itemData._itemUpgradeConfig._pray3Gold));
+		Assert.Equal(2, item._level);
+		AssertWallet(1000 - GameData._itemData._itemUpgradeConfig._pray3Gold, 50000 - silver);
+	}
+
+	[Fact]
+	public void EnchantShortOfSilverChangesNothing()
+	{
+		_acc.Silver = 10;
+		Send("item_upgrade", ItemUpgrade.MakeInput(Stock[0], new ItemEnchantMaterialPopup.Material[2]));
+		Assert.True(_game.Raised(Pj1.GameEvent.ItemUpgradeOutput));
+		Assert.Equal(1, Stock[0]._level);
+		Assert.Equal((1000, 10), (_acc.Gold, _acc.Silver));
+	}
+
+	[Fact]
+	public void CooltimeResetIsPricedByTheItemListConfigAndRefusedWithoutACooldown()
+	{
+		Assert.Equal(10, CooltimeReset.GetCooltimeResetGold(0));
+		Send("cooltime_reset", CooltimeReset.MakeInput());
+		Assert.Equal(1000, _acc.Gold);
+	}
+
+	// J22
+	[Fact]
+	public void ExtractMeltsItemsIntoExpCherriesAndScochStones()
+	{
+		var melted = Stock.Take(2).ToList();
+		Send("item_melt", ItemMelt.MakeInput(melted));
+		Assert.True(_game.Raised(Pj1.GameEvent.ItemExtractOutput));
+		Assert.Single(Stock);
+		Assert.Equal(22, GameData._userData.ScochStone);
+		Assert.Equal(2u, GameData._userData._cherryCntDict[GameData.Cherry.Exp1]);
+	}
+
+	// J23
+	[Fact]
+	public void PolishTakesTheHtCorePriceAndGivesOneOrTwoOptions()
+	{
+		var item = Stock[0];
+		int silver = (int)HtCore.evalPriceSilverForPolish(item._grade), stone = (int)HtCore.evalPriceScochStoneForPolish(item._grade);
+		Send("item_polish", ItemPolish.MakeInput(item, stone, silver));
+		Assert.InRange(item.GetPolish().Count, 1, 2);
+		Assert.Equal(50000 - silver, GameData._userData._silver);
+		Assert.Equal(20 - stone, GameData._userData.ScochStone);
+	}
+
+	[Fact]
+	public void PolishShortOfScochStonesIsRefused()
+	{
+		_acc.ScochStone = 0;
+		Send("item_polish", ItemPolish.MakeInput(Stock[0], 4, 4000));
+		Assert.False(_game.Raised(Pj1.GameEvent.ItemPolishOutput));
+		Assert.Empty(Stock[0].GetPolish());
+		Assert.Equal(50000, _acc.Silver);
+	}
+
+	// J24
+	[Fact]
+	public void CashShopPackagesAreBoughtWithGold()
+	{
+		var silver = GameData._cashData._silverList[1];
+		Send("silver_buy", SilverBuy.MakeInput(silver.type.ToString(), silver.gold.ToString()));
+		Assert.Equal((1000 - silver.gold, 50000 + silver.number + silver.bonus), (_acc.Gold, _acc.Silver));
+
+		var food = GameData._cashData._foodList.First(f => !f.fpoint);
+		int foodBefore = GameData._userData._food;
+		Send("food_buy", FoodBuy.MakeInput(food.type.ToString(), food.gold.ToString()));
+		Assert.Equal(foodBefore + food.number + food.bonus, GameData._userData._food);
+
+		var stone = GameData._cashData._scochStoneList[0];
+		Send("scoch_stone_buy", ScochStoneBuy.MakeInput(stone.type.ToString(), stone.gold.ToString()));
+		Assert.Equal(20 + stone.number + stone.bonus, GameData._userData.ScochStone);
+		Assert.Equal(1000 - silver.gold - food.gold - stone.gold, GameData._userData._gold);
+	}
+
+	[Fact]
+	public void PackageShortOfGoldOrAtAnotherPriceIsRefused()
+	{
+		_acc.Gold = 5;
+		var silver = GameData._cashData._silverList[0];
+		Send("silver_buy", SilverBuy.MakeInput(silver.type.ToString(), silver.gold.ToString()));
+		Send("scoch_stone_buy", ScochStoneBuy.MakeInput("1", "1"));
+		Assert.Equal((5, 50000, 20), (_acc.Gold, _acc.Silver, _acc.ScochStone));
+		Assert.False(_game.Raised(Pj1.GameEvent.SilverBuyOutput) || _game.Raised(Pj1.GameEvent.ScochStoneBuyOutput));
+	}
+
+	// J26
+	[Fact]
+	public void MarkerBoughtAtTheTablePriceCanBeActivated()
+	{
+		Send("marker_buy", MarkerBuy.MakeInput("101", "7", false));
+		Assert.Equal(1000 - TableData.GetInt("db_marker_price", TableData.MakeKey("101", "7"), "price"), _acc.Gold);
+		Send("marker_buy", MarkerBuy.MakeInput("101", "30", false));
+		Assert.Equal(50000 - 30000, _acc.Silver);
+		Send("marker_active", MarkerActive.MakeInput("101"));
+		var reply = (XmlDocument)_game.Events.Last(e => e.Event == Pj1.GameEvent.MarkerActiveOutput).Data;
+		Assert.Equal("1", reply.SelectSingleNode("//marker_active/marker[@code='101']/@active").Value);
+		Send("marker_active", MarkerActive.MakeInput("102"));
+		Assert.Single(_game.Events, e => e.Event == Pj1.GameEvent.MarkerActiveOutput);
+	}
+
+	// J27
+	[Fact]
+	public void ItemStoreListsItemsToBuyWithSilver()
+	{
+		Send("item_store", ItemStore.MakeInput(false));
+		var goods = GameData._shopItemData._itemNormalData._itemList;
+		Assert.Equal(6, goods.Count);
+		var first = goods[0];
+		Send("item_buy", ItemBuy.MakeInput(first._code));
+		Assert.Equal(50000 - first._price, _acc.Silver);
+		Assert.Equal(4, Stock.Count);
+		Assert.Equal(5, GameData._shopItemData._itemNormalData._itemList.Count);
+	}
+
+	// J29
+	[Fact]
+	public void PictureShopSellsAPictureForSilverAndRefusesAnEarlyFreeOne()
+	{
+		Send("heropic2_buy", ShopHeroPic.MakeInput(ShopHeroPicPage.PicType.Normal, GameData._pictureData.cost_silver));
+		Assert.Equal(50000 - GameData._pictureData.cost_silver, _acc.Silver);
+		Assert.Single(_acc.HeroPics);
+		Send("heropic2_buy", ShopHeroPic.MakeInput(ShopHeroPicPage.PicType.Free, 0));
+		Assert.Single(_acc.HeroPics);
+	}
+
+	// J30
+	[Fact]
+	public void ItemGambleDrawsFromTheSlotsTypeAndRefusesAMismatch()
+	{
+		Send("item_gamble_list", ItemGambleList.MakeInput(false));
+		var slots = GameData._gambleData._gambleItemList;
+		Assert.Equal(5, slots.Count);
+		var slot = slots[0];
+		Send("item_gamble", ItemGamble.MakeInput(slot));
+		Assert.Equal(4, Stock.Count);
+		Assert.Equal(slot._silver, 50000 - _acc.Silver);
+		Assert.Equal(slot._type, _acc.Items.Last().Code / 100000);
+		Assert.Contains(Stock, i => i._id == _acc.Items.Last().Id);
+
+		var other = slots[1];
+		other._type += 1;
+		Send("item_gamble", ItemGamble.MakeInput(other));
+		Assert.True(_game.Raised(Pj1.GameEvent.ItemGambleMissMatchOutput));
+		Assert.Equal(4, _acc.Items.Count);
+	}
+
+	[Fact]
+	public void PaidGambleRefreshTakesTheResetGold()
+	{
+		Send("item_gamble_list", ItemGambleList.MakeInput(false));
+		Send("item_gamble_list", ItemGambleList.MakeInput(true));
+		Assert.Equal(1000 - GameData._gambleData._itemGambleUpdateCooltimeResetGold, GameData._userData._gold);
+	}
+
+	// J31
+	[Fact]
+	public void CardGambleAndCardBuyAddCardsForSilver()
+	{
+		var random = GameData._gambleData._gambleCardList.Single(c => c.code == 0);
+		Send("card_gamble", CardGamble.MakeInput(random.cost));
+		Assert.Equal(10, new uint[] { 1, 2, 5 }.Sum(c => (int)GameData._itemData._cardCntTable[c]));
+		var card = GameData._gambleData._gambleCardList.First(c => c.code == 5);
+		Send("card_buy", CardBuy.MakeInput(card.code, card.cost));
+		Assert.Equal(50000 - random.cost - card.cost, GameData._userData._silver);
+		Assert.Equal(_acc.Cards[5], (int)GameData._itemData._cardCntTable[5u]);
+	}
+
+	// J25, J32-J34: every real-money product goes through the store, which answers unpaid (the Player's iPhone store here).
+	[Fact]
+	public void GoldPurchaseFailsAsTheStoreAnswersUnpaidAndGrantsNothing()
+	{
+		BuildConfig._platform = BuildConfig.Platform.iPhone;
+		try
+		{
+			HtPurchaseIOS.Init();
+			HtPurchase_gold_buy.GoldBuyResult? result = null;
+			HtPurchaseIOS.RequestProductBuy(HtPID.Name.gold30, null, r => result = r);
+			Settle();
+			// the game's failure path: no result callback, the purchase flag and the waiting popup cleared, no receipt sent
+			Assert.Null(result);
+			Assert.False(HtPurchaseIOS.IsPurchasing);
+			Assert.False(CommonUi._waitingPopup.activeSelf);
+			Assert.False(_game.Raised(Pj1.GameEvent.GoldBuyOutput));
+			Assert.Equal(1000, _acc.Gold);
+		}
+		finally { BuildConfig._platform = BuildConfig.Platform.Android; }
+	}
+}

@@ -1,0 +1,116 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using System.Xml;
+using UnityEngine;
+using Xunit;
+
+// The Player's "Game" scene (GameMgr under Root) against the game server stand-in; requests go out as the game sends them.
+public class GameClient : IDisposable
+{
+	public readonly List<(Pj1.GameEvent Event, object Data)> Events = new List<(Pj1.GameEvent, object)>();
+
+	public GameClient()
+	{
+		string url = GameServer.Server.Start();
+		ServerIP._cdnAddress = ServerIP._serverAddress = ServerIP._qaServerAddress = ServerIP._reviewiOSServerAddress = ServerIP._reviewAndroidServerAddress =
+			ServerIP._testServerAddress = ServerIP._devServerAddress = ServerIP._rimbaudServerAddress = ServerIP._jkkwonServerAddress = ServerIP._devJkkwonServerAddress = url;
+		Pj1._phpName = string.Empty;
+		Pj1._updateProtocolDic.Clear();
+		Game.Start(GameMgr.RunType.Online, null);
+		Game.RunUntil(() => Pj1._gameMgr.IsInit(), 100);
+		Pj1._gameMgr.RegisterGameEventHandler(this, (e, data) => { Events.Add((e, data)); return false; });
+	}
+
+	/// <summary>Pj1.RequestWww, then frames until GameMgr's reply handling is done.</summary>
+	public void Send(string php, XmlDocument input)
+	{
+		Pj1.RequestWww(php, input, false);
+		var clock = Stopwatch.StartNew();
+		while ((Pj1._gameMgr._isRequestWWW || Pj1._updateProtocolDic.Count > 0) && clock.ElapsedMilliseconds < 10000)
+		{
+			Engine.Frame();
+			Thread.Sleep(1);
+		}
+		Assert.False(Pj1._gameMgr._isRequestWWW, php + " got no reply");
+	}
+
+	public bool Raised(Pj1.GameEvent e) => Events.Any(x => x.Event == e);
+
+	public void Dispose()
+	{
+		GameServer.Server.Stop();
+		Game.Stop();
+	}
+}
+
+// Issue 12: signup, login and camp_initialize through the game's Protocol classes and GameMgr's reply handling, against the server stand-in.
+public class ServerTests : IDisposable
+{
+	readonly GameClient _game = new GameClient();
+
+	public void Dispose() => _game.Dispose();
+
+	[Fact]
+	public void GuestSignupLoginAndCampInitializeFillGameData()
+	{
+		_game.Send("member_signup", Protocol.MemberSignUp.MakeInput_Guest());
+		Assert.True(_game.Raised(Pj1.GameEvent.MemberSignupOutput));
+		Assert.Equal(HtLocalLoginData.kGuestPlatformNo, HtLocalLoginData.LoadLastLoginedPlatform());
+		Assert.Equal(128, HtLocalLoginData.LoadGuestId().Length);
+
+		_game.Send("member_login", Protocol.MemberLogin.MakeInput());
+		Assert.True(Protocol.MemberLogin._success);
+		Assert.Equal(GameData._userData._tokenNid, GameData._userData._userNid);
+		var account = GameServer.Accounts.Get(int.Parse(GameData._userData._userNid));
+		Assert.Equal(account.Session, GameData._userData._tokenSid);
+		Assert.Equal("CS" + account.Nid, GameData._userData._userCSCode);
+		Assert.Equal(-1, GameData._userData._symbolIndex);
+
+		account.Gold = 250;
+		account.Silver = 4321;
+		account.ScochStone = 7;
+		account.Level = 3;
+		_game.Send("camp_initialize", Protocol.CampInitialize.MakeInput());
+		Assert.Equal(250, GameData._userData._gold);
+		Assert.Equal(4321, GameData._userData._silver);
+		Assert.Equal(7, GameData._userData.ScochStone);
+		Assert.Equal(3, GameData._userData._level);
+		Assert.Equal(GameServer.Codes.Heroes, GameData._heroData._regularHeroDataList.Select(h => (int)h._code));
+		Assert.All(GameServer.Codes.Cards, code => Assert.Equal(3, (int)GameData._itemData._cardCntTable[(uint)code]));
+		Assert.Equal(GameServer.Codes.NewMapId, MapUtil.lastClearMapId);
+	}
+
+	[Fact]
+	public void LoginWithAWrongPasswordShowsLoginFailedAndGetsNoToken()
+	{
+		_game.Send("member_signup", Protocol.MemberSignUp.MakeInput_Guest());
+		HtLocalLoginData.SaveGuestLoginData(HtLocalLoginData.LoadGuestId(), "0");
+
+		_game.Send("member_login", Protocol.MemberLogin.MakeInput());
+
+		Assert.False(_game.Raised(Pj1.GameEvent.MemberLoginOutput));
+		Assert.False(Protocol.MemberLogin._success);
+		Assert.Equal(string.Empty, GameData._userData._tokenSid);
+		Assert.Equal(901, CommonUi._basicMsgBox._msgIndex);
+	}
+
+	[Fact]
+	public void AnOldTokenAfterANewerLoginIsRefusedWithTheExitPopup()
+	{
+		_game.Send("member_signup", Protocol.MemberSignUp.MakeInput_Guest());
+		_game.Send("member_login", Protocol.MemberLogin.MakeInput());
+		string oldSid = GameData._userData._tokenSid;
+		_game.Send("member_login", Protocol.MemberLogin.MakeInput());
+		GameData._userData._tokenSid = oldSid;
+		GameServer.Accounts.Get(int.Parse(GameData._userData._userNid)).Gold = 250;
+
+		_game.Send("camp_initialize", Protocol.CampInitialize.MakeInput());
+
+		Assert.Equal(-1, GameData._userData._gold);
+		Assert.Empty(GameData._heroData._regularHeroDataList);
+		Assert.Equal(607, CommonUi._basicMsgBox._msgIndex);
+	}
+}

@@ -1,0 +1,231 @@
+using System;
+using System.Linq;
+using System.Xml;
+using System.Xml.Linq;
+using GameServer;
+using Xunit;
+
+// Friends, mail, chat events, notices, daily quests, attendance, coupons and invites: the game's requests and reply handling against the server stand-in.
+public class SocialTests : IDisposable
+{
+	readonly GameClient _game = new GameClient();
+	readonly Account _me, _bob;
+
+	public SocialTests()
+	{
+		Send("member_signup", Protocol.MemberSignUp.MakeInput_Guest());
+		Send("member_login", Protocol.MemberLogin.MakeInput());
+		for (int i = 0; i < 2000 && (GameData._userData._userNid.Length == 0 || Pj1._gameMgr._isRequestWWW); i++) { UnityEngine.Engine.Frame(); System.Threading.Thread.Sleep(2); }	// a request the intro sent first may hold the login back
+		_me = Accounts.Get(int.Parse(GameData._userData._userNid));
+		_me.Name = "Ann";
+		_bob = Accounts.Add(1, "bob-device", "pw");
+		_bob.Name = "Bob";
+		Friend.AllClear();
+		GameData._messageData.Clear();
+	}
+
+	public void Dispose()
+	{
+		Handlers.Notices.Clear(); Handlers.Coupons.Clear(); Handlers.ChatLog.Clear();
+		_game.Dispose();
+	}
+
+	XmlElement LastDoc() => _game.Events.Select(e => e.Data as XmlDocument).Last(d => d != null).DocumentElement;
+
+	// GameClient.Send, then until the requests queued behind it (the game's own follow-ups) are answered too.
+	void Send(string php, XmlDocument input)
+	{
+		_game.Send(php, input);
+		for (int i = 0; i < 2000 && (Pj1._updateProtocolDic.Count > 0 || Pj1._gameMgr._isRequestWWW); i++) { UnityEngine.Engine.Frame(); System.Threading.Thread.Sleep(2); }
+	}
+
+	void MakeFriends() { _me.Friends.Add(_bob.Nid); _bob.Friends.Add(_me.Nid); }
+
+	// ---- J53 friends
+	[Fact]
+	public void FindRequestAndAcceptMakeBothFriendsInTheFriendList()
+	{
+		Send("friend_find", Protocol.FriendFind.MakeInput("bob"));
+		Assert.Equal(_bob.Nid.ToString(), LastDoc().SelectSingleNode("friend_find/friend/@nid").Value);
+
+		Send("friend_request", Protocol.FriendRequest.MakeInput(_bob.Nid.ToString()));
+		Assert.True(_game.Raised(Pj1.GameEvent.FriendRequestOutput));
+		Assert.Contains(_me.Nid, _bob.FriendRequests);
+
+		_bob.FriendRequests.Remove(_me.Nid);
+		_me.FriendRequests.Add(_bob.Nid);
+		Send("friend_request_list", Protocol.FriendRequestList.MakeInput());
+		Assert.Equal("Bob", Friend.GetFriendData(0, Friend.FRIEND_TYPE.FRIEND_REQ)._sid);
+		Send("friend_accept", Protocol.FriendAccept.MakeInput(_bob.Nid.ToString()));
+		Send("friend_list", Protocol.FriendList.MakeInput());
+
+		Assert.Equal("Bob", Friend.GetFriendData(0, Friend.FRIEND_TYPE.FRIEND)._sid);
+		Assert.Equal(1, Friend._curFriendCount);
+		Assert.Contains(_me.Nid, _bob.Friends);
+		Assert.Empty(_me.FriendRequests);
+	}
+
+	[Theory]
+	[InlineData("friend", 23)]
+	[InlineData("requested", 22)]
+	[InlineData("full", 31)]
+	public void AFriendRequestTheServerRefusesShowsItsMessage(string state, int msg)
+	{
+		if (state == "friend") MakeFriends();
+		if (state == "requested") _bob.FriendRequests.Add(_me.Nid);
+		if (state == "full") _bob.Friends.AddRange(Enumerable.Range(1, Account.FriendMax));
+
+		Send("friend_request", Protocol.FriendRequest.MakeInput(_bob.Nid.ToString()));
+
+		Assert.False(_game.Raised(Pj1.GameEvent.FriendRequestOutput));
+		Assert.Equal(msg, CommonUi._basicMsgBox._msgIndex);
+	}
+
+	[Fact]
+	public void AGivenPointWaitsForTheFriendAndGivingAgainTheSameDayFails()
+	{
+		MakeFriends();
+		_me.PointGifts.Add(_bob.Nid);	// bob gave ann a point
+		Send("friend_list", Protocol.FriendList.MakeInput());
+		Assert.True(Friend.GetFriendData(0, Friend.FRIEND_TYPE.FRIEND)._has_received_point);
+
+		Send("friend_point_take", Protocol.FriendPointTake.MakeInput(_bob.Nid.ToString()));
+		Assert.Equal(Handlers.FriendGift, _me.FriendPoint);
+
+		Send("friend_point_give", Protocol.FriendPointGive.MakeInput(_bob.Nid.ToString()));
+		Assert.Contains(_me.Nid, _bob.PointGifts);
+		Assert.Equal(2 * Handlers.FriendGift, _me.FriendPoint);
+		_game.Events.Clear();
+		Send("friend_point_give", Protocol.FriendPointGive.MakeInput(_bob.Nid.ToString()));
+		Assert.Equal(2 * Handlers.FriendGift, _me.FriendPoint);
+	}
+
+	// ---- J54 invite
+	[Fact]
+	public void AnInviteIsRecordedWithItsRewardMailAndTheDailyLimitStopsTheEleventh()
+	{
+		Send("external_friend_invite", Protocol.ExternalFriendInvite.MakeInput(GameData.ExternalFriendInvitePlatform.facebook, "fb1"));
+		Assert.NotNull(GameData.GetExternalFriendInviteData(GameData.ExternalFriendInvitePlatform.facebook, "fb1"));
+		Assert.Equal(1, GameData._messageData.GetCount());
+
+		for (int i = 2; i <= Handlers.InviteDaily + 1; i++)
+			Send("external_friend_invite", Protocol.ExternalFriendInvite.MakeInput(GameData.ExternalFriendInvitePlatform.facebook, "fb" + i));
+		Assert.Equal("daily_invite_limit", ((XmlNode)_game.Events.Last(e => e.Event == Pj1.GameEvent.ExternalFriendInviteOutput).Data)["result"].InnerText);
+		Assert.Equal(Handlers.InviteDaily, _me.Invites.Count);
+	}
+
+	// ---- J56 mailbox
+	[Fact]
+	public void AMailListedAndAcquiredGivesItsPrizeOnce()
+	{
+		Handlers.Mail(_me, Handlers.TitleCoupon, 2, 700, 0);
+		int silver = _me.Silver;
+		Send("message_list", Protocol.MessageList.MakeInput());
+		Assert.Equal(1, GameData._messageData.GetCount());
+		var msg = GameData._messageData.GetMsg(0);
+		GameData._userData._silver = silver;
+
+		Send("message_acquire", Protocol.MessageAcquire.MakeInput(msg.Id));
+		Assert.Equal(silver + 700, GameData._userData._silver);
+		Assert.Equal(silver + 700, _me.Silver);
+		Assert.Empty(_me.Messages);
+
+		_game.Events.Clear();
+		Send("message_acquire", Protocol.MessageAcquire.MakeInput(msg.Id));
+		Assert.False(_game.Raised(Pj1.GameEvent.MessageAcquireOutput));
+		Assert.Equal(silver + 700, _me.Silver);
+	}
+
+	// ---- J57 chat events, J58 notices
+	[Fact]
+	public void ChatEventsAndNoticesOfAReplyReachTheTickerAndTheBanner()
+	{
+		Handlers.Notices.Add(new XElement("notice", new XAttribute("id", 5), new XElement("message", new XAttribute("language", 4), new XAttribute("message", "Server news"))));
+		var mail = Handlers.Mail(_bob, Handlers.TitleCoupon, 201, 1, 10103);
+		Handlers.Table["message_acquire"].Run(new Request { In = new XElement("res", new XElement("message_acquire", new XElement("message", new XAttribute("id", (string)mail.Attribute("id"))))), Out = new XElement("res"), Acc = _bob });
+		Handlers.ChatLog[0] = (Accounts.Now - 200, Handlers.ChatLog[0].Text);
+
+		var ticker = Pj1._chatMgr._chatMainWindow._chatPanelTr.parent.Find("Message/ChatMinWindowMsg/Label").GetComponent<UILabel>();
+
+		Send("event_notice_info", Protocol.EventNoticeInfo.MakeInput());
+		Game.RunUntil(() => !string.IsNullOrEmpty(ticker.text), 100);
+
+		Assert.Equal("Server news", GameData._notificationData.GetNoticeFromId(5).Note);
+		Assert.Equal(ChatUtil.ComposeChatEventLabelStr(new ChatMgr.ChatEvent("0", Handlers.ChatLog[0].Text)), ticker.text);
+	}
+
+	// ---- J61 daily quests
+	[Fact]
+	public void AnAcceptedNpcRequestPaysOnceAndCountsForThessia()
+	{
+		new CampMainPage().Init();	// the camp page builds the quest UI the quest replies refresh
+		Send("quest_info", Protocol.QuestInfo.MakeInput());
+		Assert.Equal(DailyQuestMgr.DAILYQUESTSTATE.READY, Pj1._dailyQuestMgr.GetThessiaQuest()._state);
+		Assert.Equal(2, Pj1._dailyQuestMgr.GetThessiaQuest()._questData.Count);
+
+		Pj1._dailyQuestMgr.SendThessiaQuestAccept();
+		Send("quest_npc_accept", Protocol.QuestNpcAccept.MakeInput(1, new[] { 11 }));
+		Send("quest_npc_prize", Protocol.QuestNpcPrize.MakeInput(1, new[] { 11 }));
+		Send("quest_info", Protocol.QuestInfo.MakeInput());	// the game drops a php repeated back to back
+		Assert.Equal(2, _me.Quests[1].State);	// not done yet: no prize
+		_me.Quests[1].Counts[0] = 1; _me.Quests[1].State = 4;	// the summon was made
+		int silver = _me.Silver;
+
+		for (int i = 0; i < 2; i++)
+		{
+			Send("quest_npc_prize", Protocol.QuestNpcPrize.MakeInput(1, new[] { 11 }));
+			Send("quest_info", Protocol.QuestInfo.MakeInput());
+		}
+
+		Assert.Equal(silver + 500, _me.Silver);
+		Assert.Equal((int)DailyQuestMgr.DAILYQUESTSTATE.PRIZEACQUIRED, _me.Quests[1].State);
+		Assert.Equal(new[] { 0, 1 }, _me.Quests[0].Counts);	// the NPC request done counts for Thessia
+	}
+
+	// ---- J62 attendance
+	[Fact]
+	public void TheFirstAttendanceOfTheDayShowsTheCalendarAndMailsTheDaysPrize()
+	{
+		Send("event_attendance_check", Protocol.AttendanceCheck.MakeInput());
+		Assert.Equal(1, GameData._attendanceData.LastDay);
+		Assert.Equal(7, GameData._attendanceData.GetAttendancePrizeCount);
+		Assert.Equal(1, GameData._messageData.GetCount());
+
+		Send("event_attendance_check", Protocol.AttendanceCheck.MakeInput());
+		Assert.True(_game.Raised(Pj1.GameEvent.AttendanceAlreadyCheck));
+		Assert.Single(_me.Messages);
+	}
+
+	// ---- J63 event bonuses
+	[Fact]
+	public void EventBonusesOfTheServerFillTheEventData()
+	{
+		long now = Accounts.Now;
+		Handlers.EventBonuses.Add(new XElement("event_bonus", new XAttribute("start_datetime", now - 60), new XAttribute("end_datetime", now + 3600), new XAttribute("silver_r", 200)));
+		try
+		{
+			Send("event_bonus_info", Protocol.EventInfo.MakeInput());
+			Assert.True(_game.Raised(Pj1.GameEvent.EventInfoOutput));
+			Assert.Equal(1, GameData._eventData.Count);
+		}
+		finally { Handlers.EventBonuses.Clear(); }
+	}
+
+	// ---- J65 coupons
+	[Fact]
+	public void ACouponMailsItsPrizeOnceAndOncePerEvent()
+	{
+		Handlers.Coupons["AAAABBBBCCCCDDDD"] = (7, Accounts.Now + 3600, 2, 300);
+		Handlers.Coupons["AAAABBBBCCCCEEEE"] = (7, Accounts.Now + 3600, 2, 300);
+		Handlers.Coupons["OLDOLDOLDOLDOLD1"] = (8, Accounts.Now - 1, 2, 300);
+		string Use(string code) { Send("coupon_use", Protocol.CouponUse.MakeInput(code)); return LastDoc()["result"].InnerText; }
+
+		Assert.Equal("success", Use("AAAABBBBCCCCDDDD"));
+		Assert.Equal(1, GameData._messageData.GetCount());
+		Assert.Equal("acquired_coupon", Use("AAAABBBBCCCCDDDD"));
+		Assert.Equal("acquired_event", Use("AAAABBBBCCCCEEEE"));
+		Assert.Equal("expired_coupon", Use("OLDOLDOLDOLDOLD1"));
+		Assert.Equal("invalid_coupon", Use("ZZZZZZZZZZZZZZZZ"));
+		Assert.Single(_me.Messages);
+	}
+}
