@@ -91,7 +91,6 @@ static class Game
 	public static void Start(GameMgr.RunType runType, Action onTablesLoaded)
 	{
 		Stop();
-		Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "battle-test-data-" + Guid.NewGuid().ToString("N"));
 		Player.Scenes.RunType = runType;
 		Player.Scenes.Register();
 		Application.LoadLevel("Game");
@@ -100,16 +99,22 @@ static class Game
 		onTablesLoaded?.Invoke();
 	}
 
-	// The statics a finished game leaves behind, which GameMgr.Start and Init add to.
+	// What a new process starts with: an empty scene, a fresh persistent data folder, and the game's statics that a run
+	// fills (scene objects, tables, queued requests, login and friend state) as a new process has them.
 	public static void Stop()
 	{
 		Engine.Reset();
-		Pj1._gameMgr = null;
-		Pj1._battlePlayer = null;
-		Pj1._tutorialMgr = null;
+		Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "battle-test-data-" + Guid.NewGuid().ToString("N"));
+		(Pj1._gameMgr, Pj1._battlePlayer, Pj1._tutorialMgr, Pj1._titleMain, Pj1._dungeon, Pj1._mapGo, Pj1._toolCinema, Pj1._chatMgr, Pj1._battleUiMgr) = (null, null, null, null, null, null, null, null, null);
+		(Pj1._phpName, Pj1._inputProtocol) = (string.Empty, null);
+		Pj1._updateProtocolDic.Clear();
 		Pj1._layerIdxToUnityLayerNoDict.Clear();
 		Pj1._unityLayerNoToLayerIdxDict.Clear();
 		TableData._tables.Clear();
+		foreach (Type t in new[] { typeof(CommonUi), typeof(Friend), typeof(UiUtil), typeof(HtHiveMgr), typeof(Protocol.MemberLogin), typeof(Protocol.MemberSignUp) })
+			t.TypeInitializer.Invoke(null, null);
+		Util._uiPageBuffer = Util._root = null;
+		GameData.ClearData();
 	}
 
 	public static bool RunUntil(Func<bool> done, int maxFrames)

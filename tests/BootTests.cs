@@ -10,9 +10,7 @@ public class BootFixture : IDisposable
 {
 	public BootFixture()
 	{
-		Engine.Reset();
-		Pj1._gameMgr = null;
-		TableData._tables.Clear();
+		Game.Stop();
 		int reports = Bugsnag.Reports.Count;
 		Player.Host.Boot(Player.Settings.Parse(new[] { "--skip-tutorial", "--fps", "0" }));
 		Click("Ui_Provision(Clone)/Anchor/button/OkButton_001");

@@ -9,7 +9,7 @@ using Xunit;
 public class ProtocolTests : IDisposable
 {
 	readonly GameClient _game = new GameClient();
-	readonly List<string> _answered = new List<string>();
+	readonly Dictionary<string, (bool, Func<GameServer.Request, string>)> _replaced = new Dictionary<string, (bool, Func<GameServer.Request, string>)>();	// the server's own handlers, back after the test
 	readonly Dictionary<string, XElement> _received = new Dictionary<string, XElement>();
 
 	public ProtocolTests()
@@ -20,14 +20,16 @@ public class ProtocolTests : IDisposable
 
 	public void Dispose()
 	{
-		foreach (string php in _answered) GameServer.Handlers.Table.Remove(php);
+		foreach (var h in _replaced)
+			if (h.Value.Item2 == null) GameServer.Handlers.Table.Remove(h.Key);
+			else GameServer.Handlers.Table[h.Key] = h.Value;
 		_game.Dispose();
 	}
 
 	// The server stand-in answers php with this result and these nodes, and keeps the request it got.
 	void Answer(string php, Func<string> result, params XElement[] nodes)
 	{
-		_answered.Add(php);
+		if (!_replaced.ContainsKey(php)) _replaced[php] = GameServer.Handlers.Table.GetValueOrDefault(php);
 		GameServer.Handlers.Table[php] = (false, r => { _received[php] = r.In; r.Add(nodes); return result(); });
 	}
 

@@ -24,16 +24,8 @@ public class RunModeTests : IDisposable
 	static void StartBattleTest(GameMgr.RunType runType)
 	{
 		Directory.SetCurrentDirectory(Engine.ResourcesRoot);
-		Game.Start(runType, NoVoices);
+		Game.Start(runType, null);
 		Assert.True(Game.RunUntil(() => Pj1._battlePlayer != null && Pj1._battlePlayer.IsActiveBattleSeq(), 300), Errors);
-	}
-
-	// The winners' voice lookup probes Sound/<name>_ver3, _ver4 ... until one is missing, and the engine
-	// stand-in answers a blank clip for every missing one: heroes without a voice character skip it.
-	static void NoVoices()
-	{
-		Table t = TableData._tables["db_hero"];
-		foreach (List<string> row in t._rows.Values) row[t._colNames.IndexOf("character")] = string.Empty;
 	}
 
 	// Codes of the right side's heroes in each battle the player plays, until it is dropped at the end.
@@ -65,9 +57,7 @@ public class RunModeTests : IDisposable
 		Assert.Empty(Engine.Errors);
 	}
 
-	// Engine.Call invokes Update by reflection; Util.Assert's stack walk (BattlePlayer.IsEnd, asserted by
-	// GameMgr.Update after the battle ends) meets the invoke stub's frame, whose ReflectedType is null.
-	[Fact(Skip = "engine stand-in: a failing Util.Assert three frames under Update throws (reflection invoke frame)")]
+	[Fact]
 	public void SimResultPlayReplaysTheRecordedTurnsToTheRecordedWinner()
 	{
 		StartBattleTest(GameMgr.RunType.BattleTest_SimResultPlay);

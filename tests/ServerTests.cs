@@ -15,28 +15,37 @@ public class GameClient : IDisposable
 	public GameClient()
 	{
 		string url = GameServer.Server.Start();
+		GameServer.Server.Log = l => Console.WriteLine("DBG server " + l + " frame " + Time.frameCount + " test-sent " + DbgLast);
 		ServerIP._cdnAddress = ServerIP._serverAddress = ServerIP._qaServerAddress = ServerIP._reviewiOSServerAddress = ServerIP._reviewAndroidServerAddress =
 			ServerIP._testServerAddress = ServerIP._devServerAddress = ServerIP._rimbaudServerAddress = ServerIP._jkkwonServerAddress = ServerIP._devJkkwonServerAddress = url;
-		Pj1._phpName = string.Empty;
-		Pj1._updateProtocolDic.Clear();
 		Game.Start(GameMgr.RunType.Online, null);
-		Game.RunUntil(() => Pj1._gameMgr.IsInit(), 100);
+		Assert.True(Until(() => Pj1._gameMgr.IsInit()), "GameMgr.Init did not end: " + string.Join("\n", Engine.Errors));	// Init waits on replies too: frames alone do not end it
 		Pj1._gameMgr.RegisterGameEventHandler(this, (e, data) => { Events.Add((e, data)); return false; });
 	}
 
-	/// <summary>Pj1.RequestWww, then frames until GameMgr's reply handling is done.</summary>
+	/// <summary>Pj1.RequestWww, then frames until GameMgr's reply handling is done and the requests the game sent or
+	/// queued meanwhile (its own follow-ups, such as the login page's login after a signup) are answered too.</summary>
 	public void Send(string php, XmlDocument input)
 	{
-		Pj1.RequestWww(php, input, false);
+		DbgLast = php; Pj1.RequestWww(php, input, false);
+		// Pj1._phpName marks a request in flight until its reply comes; GameMgr._isRequestWWW is cleared after a reply's handling even when that handling sent the next request
+		Assert.True(Until(() => !Pj1._gameMgr._isRequestWWW && Pj1._phpName == string.Empty && Pj1._updateProtocolDic.Count == 0), php + " got no reply");
+		Console.WriteLine("DBG after " + php + " nid=" + GameData._userData._userNid + " ud=" + GameData._userData.GetHashCode() + " stage=" + Pj1._gameMgr._stageMgr?._curStage + " frame " + Time.frameCount + " ev=" + string.Join(",", Events.Select(e => e.Event)));
+	}
+
+	// Frames a millisecond apart (so the server's replies come in) until done, for at most ten seconds.
+	static bool Until(Func<bool> done)
+	{
 		var clock = Stopwatch.StartNew();
-		while ((Pj1._gameMgr._isRequestWWW || Pj1._updateProtocolDic.Count > 0) && clock.ElapsedMilliseconds < 10000)
+		while (!done() && clock.ElapsedMilliseconds < 10000)
 		{
 			Engine.Frame();
 			Thread.Sleep(1);
 		}
-		Assert.False(Pj1._gameMgr._isRequestWWW, php + " got no reply");
+		return done();
 	}
 
+	public static string DbgLast;
 	public bool Raised(Pj1.GameEvent e) => Events.Any(x => x.Event == e);
 
 	public void Dispose()

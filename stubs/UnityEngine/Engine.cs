@@ -100,7 +100,14 @@ namespace UnityEngine
 				methods[(type, method)] = m;
 			}
 			if (m == null) return null;
-			try { return m.Invoke(mb, null); }
+			// a delegate rather than MethodInfo.Invoke, so the script's callers see no reflection frame (one whose type is null) on the stack
+			if (!mb.messages.TryGetValue(method, out Func<object> call))
+			{
+				if (m.ReturnType == typeof(void)) { var action = (Action)Delegate.CreateDelegate(typeof(Action), mb, m); call = () => { action(); return null; }; }
+				else call = (Func<object>)Delegate.CreateDelegate(typeof(Func<object>), mb, m);
+				mb.messages[method] = call;
+			}
+			try { return call(); }
 			catch (Exception e) { Report(e); return null; }
 		}
 

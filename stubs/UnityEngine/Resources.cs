@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Resources: loads from Engine.ResourcesRoot; prefabs from .prefab files (PrefabFile), an untyped load with a .mat file is a Material, missing ones and art are blank placeholders.
+// Stand-in for UnityEngine.Resources: loads from Engine.ResourcesRoot; prefabs from .prefab files (PrefabFile), an untyped load with a .mat file is a Material, missing ones and art are blank placeholders, a missing sound clip is null.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -39,7 +39,7 @@ namespace UnityEngine
 				GameObject go = prefab != null ? PrefabFile.Read(prefab, name) : new GameObject(name, true) { IsPlaceholder = true };
 				return type == typeof(Object) || type == typeof(GameObject) ? go : (Object)go.GetComponent(type);
 			}
-			if (!typeof(Object).IsAssignableFrom(type) || type.IsAbstract) return null;
+			if (!typeof(Object).IsAssignableFrom(type) || type.IsAbstract || type == typeof(AudioClip)) return null;	// a sound with no file is missing
 			var blank = (Object)Activator.CreateInstance(type, true);
 			blank.name = name;
 			return blank;
