@@ -53,7 +53,6 @@ namespace GameServer
 			Table["dispatch_complete"] = (true, DispatchComplete);
 		}
 
-		static int Cost(string name) => Charges.First(c => c.Name == name).Amount;
 		static XAttribute At(string name, object value) => new XAttribute(name, value);
 		static Hero HeroOf(Account a, int id) => a.Heroes.FirstOrDefault(h => h.Id == id);
 
@@ -346,7 +345,7 @@ namespace GameServer
 			var slots = Slots(a);
 			if (r.In.Element("dispatch_list")?.Attribute("gold") != null)
 			{
-				int gold = Cost("dispatch_refresh");
+				int gold = Charge("dispatch_refresh");
 				if (a.Gold < gold)
 					return "not_enough_gold";
 				a.Gold -= gold;
@@ -388,7 +387,7 @@ namespace GameServer
 			var s = SlotOf(r, "dispatch_reduce_time");
 			if (s == null || s.State != 3)
 				return "invalid";
-			int gold = Cost("dispatch_30min_reduction");
+			int gold = Charge("dispatch_30min_reduction");
 			if (a.Gold < gold)
 				return "not_enough_gold";
 			a.Gold -= gold;
@@ -405,7 +404,7 @@ namespace GameServer
 			var s = SlotOf(r, "dispatch_giveup");
 			if (s == null || s.State != 3)
 				return "invalid";
-			int silver = Cost("dispatch_giveup");
+			int silver = Charge("dispatch_giveup");
 			if (a.Silver < silver)
 				return "not_enough_silver";
 			a.Silver -= silver;
