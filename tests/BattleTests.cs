@@ -106,7 +106,7 @@ static class Game
 		Engine.Reset();
 		Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "battle-test-data-" + Guid.NewGuid().ToString("N"));
 		(Pj1._gameMgr, Pj1._battlePlayer, Pj1._tutorialMgr, Pj1._titleMain, Pj1._dungeon, Pj1._mapGo, Pj1._toolCinema, Pj1._chatMgr, Pj1._battleUiMgr) = (null, null, null, null, null, null, null, null, null);
-		(Pj1._phpName, Pj1._inputProtocol) = (string.Empty, null);
+		(Pj1._phpName, Pj1._inputProtocol, Pj1._loadingWindow) = (string.Empty, null, new LoadingWindow());
 		Pj1._updateProtocolDic.Clear();
 		Pj1._layerIdxToUnityLayerNoDict.Clear();
 		Pj1._unityLayerNoToLayerIdxDict.Clear();

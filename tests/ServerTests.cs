@@ -103,7 +103,7 @@ public class ServerTests : IDisposable
 		Assert.Equal(901, CommonUi._basicMsgBox._msgIndex);
 	}
 
-	[Fact(Skip = "flaky: the login page's own member_login after a signup races the test's logins")]
+	[Fact]
 	public void AnOldTokenAfterANewerLoginIsRefusedWithTheExitPopup()
 	{
 		_game.Send("member_signup", Protocol.MemberSignUp.MakeInput_Guest());

@@ -63,6 +63,9 @@ namespace UnityEngine
 				return;
 			}
 			done = true;
+			// As in Unity, a coroutine waiting on this one resumes in the same frame.
+			foreach (Coroutine w in Engine.coroutines.ToArray())
+				if (w.wait == this && !w.done && !w.owner.destroyed && w.owner.gameObject.activeInHierarchy) w.Step();
 		}
 	}
 }
