@@ -49,6 +49,10 @@ namespace GameServer
 		static partial void RegisterDungeons();
 		static partial void RegisterPvp();
 		static partial void RegisterSocial();
+		static partial void RegisterTemple();
+		static partial void RegisterExpedition();
+		static partial void RegisterRaid();
+		static partial void RegisterCamp();
 
 		static Handlers()
 		{
@@ -57,6 +61,10 @@ namespace GameServer
 			RegisterDungeons();
 			RegisterPvp();
 			RegisterSocial();
+			RegisterTemple();
+			RegisterExpedition();
+			RegisterRaid();
+			RegisterCamp();
 			// Purchases: the store never confirms one, so no receipt verifies and nothing is granted.
 			foreach (string family in new[] { "gold_buy", "daily_gold_buy", "limited_sale_buy", "starter_pack_buy", "loser_pack_buy", "gechard_buy" })
 			{
