@@ -117,15 +117,6 @@ namespace GameServer
 			return u;
 		}
 
-		static XElement ItemXml(Item i)
-		{
-			var x = ItemNode(i);
-			for (int n = 0; n < i.Polish.Count; n++)
-				x.Add(new XAttribute("pol" + (n + 1) + "_type", i.Polish[n].Type), new XAttribute("pol" + (n + 1) + "_value", i.Polish[n].Value),
-					new XAttribute("pol" + (n + 1) + "_grade", i.Polish[n].Grade));
-			return x;
-		}
-
 		/// <summary>The item an input node names, by id or by hero_id and part.</summary>
 		static Item FindItem(Account a, XElement n)
 		{
@@ -227,7 +218,7 @@ namespace GameServer
 			if (_rng.Next(100) < prob)
 			{
 				item.Level++;
-				r.Add(new XElement("item_upgrade", ItemXml(item)));
+				r.Add(new XElement("item_upgrade", ItemNode(item)));
 				return "success";
 			}
 			s.UpgradeCooltimeEnd = Accounts.Now + UpgradeCooltime;
@@ -273,7 +264,7 @@ namespace GameServer
 			// One or two new options on the base stats (ItemUtil.Atrb str..vit); an item with two keeps two.
 			int count = item.Polish.Count == 2 ? 2 : 1 + _rng.Next(2);
 			item.Polish = Enumerable.Range(0, count).Select(_ => (8 + _rng.Next(5), 1 + _rng.Next((grade + reqLv) * 2), 1 + _rng.Next(3))).ToList();
-			r.Add(Wallet(a, "silver", "scoch_stone"), new XElement(item.HeroId == 0 ? "item_stock" : "item_hero", ItemXml(item)));
+			r.Add(Wallet(a, "silver", "scoch_stone"), new XElement(item.HeroId == 0 ? "item_stock" : "item_hero", ItemNode(item)));
 			return "success";
 		}
 
@@ -444,7 +435,7 @@ namespace GameServer
 				return "not_enough_silver";
 			a.Silver -= price;
 			s.Store[at] = 0;
-			r.Add(Wallet(a, "silver"), new XElement("item_stock", ItemXml(NewItem(a, code))), new XElement("item_store", StoreNodes(s)));
+			r.Add(Wallet(a, "silver"), new XElement("item_stock", ItemNode(NewItem(a, code))), new XElement("item_store", StoreNodes(s)));
 			return "success";
 		}
 
@@ -478,7 +469,7 @@ namespace GameServer
 				return slot == 4 ? "not_enough_friend_point" : "not_enough_silver";
 			if (slot == 4) a.FriendPoint -= GambleFPoint; else a.Silver -= GambleSilver;
 			s.Gamble[slot] = 0;
-			r.Add(Wallet(a, "silver", "friend_point"), new XElement("item_stock", ItemXml(NewItem(a, code))), new XElement("item_gamble_store", GambleNodes(s)));
+			r.Add(Wallet(a, "silver", "friend_point"), new XElement("item_stock", ItemNode(NewItem(a, code))), new XElement("item_gamble_store", GambleNodes(s)));
 			return "success";
 		}
 

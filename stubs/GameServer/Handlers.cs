@@ -201,7 +201,9 @@ namespace GameServer
 		}
 
 		static XElement ItemNode(Item i) => new XElement("item", new XAttribute("id", i.Id), new XAttribute("code", i.Code), new XAttribute("level", i.Level),
-			i.HeroId == 0 ? null : new[] { new XAttribute("hero_id", i.HeroId), new XAttribute("part", i.Part) });
+			i.HeroId == 0 ? null : new[] { new XAttribute("hero_id", i.HeroId), new XAttribute("part", i.Part) },
+			i.Polish.SelectMany((p, n) => new[] { new XAttribute("pol" + (n + 1) + "_type", p.Type), new XAttribute("pol" + (n + 1) + "_value", p.Value),
+				new XAttribute("pol" + (n + 1) + "_grade", p.Grade) }));
 
 		static string ItemList(Request r)
 		{
