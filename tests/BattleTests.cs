@@ -106,14 +106,19 @@ static class Game
 		Engine.Reset();
 		Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "battle-test-data-" + Guid.NewGuid().ToString("N"));
 		(Pj1._gameMgr, Pj1._battlePlayer, Pj1._tutorialMgr, Pj1._titleMain, Pj1._dungeon, Pj1._mapGo, Pj1._toolCinema, Pj1._chatMgr, Pj1._battleUiMgr) = (null, null, null, null, null, null, null, null, null);
-		(Pj1._phpName, Pj1._inputProtocol, Pj1._loadingWindow) = (string.Empty, null, new LoadingWindow());
+		(Pj1._phpName, Pj1._inputProtocol, Pj1._loadingWindow, Pj1._htHiveData, Pj1._fullCinemaMgr) = (string.Empty, null, new LoadingWindow(), new HtHiveData(), new FullCinemaMgr());
+		(Pj1._soundMgr, Pj1._fxMgr, Pj1._btTriggerMgr, Pj1._battleFxMgr, Pj1._dailyQuestMgr, Pj1._optionPopupPage, Pj1._backBtnMgr) =
+			(new SoundMgr(), new FxMgr(), new BtTriggerMgr(), new BattleFxMgr(), new DailyQuestMgr(), new OptionPopupPage(), new BackButtonMgr());
+		(Pj1._eventIconPage, Pj1._popupGechild, Pj1._notificationPage, Pj1._popupPrizeAcquire, Pj1._tutorialTipViewUi) =
+			(new EventIconPage(), new PopupGechild(), new NotificationPage(), new PopupMessagePrizeAcquire(), new TutorialTipViewUi());
 		Pj1._updateProtocolDic.Clear();
 		Pj1._layerIdxToUnityLayerNoDict.Clear();
 		Pj1._unityLayerNoToLayerIdxDict.Clear();
 		TableData._tables.Clear();
-		foreach (Type t in new[] { typeof(CommonUi), typeof(Friend), typeof(UiUtil), typeof(HtHiveMgr), typeof(Protocol.MemberLogin), typeof(Protocol.MemberSignUp) })
+		foreach (Type t in new[] { typeof(CommonUi), typeof(OptionConfig), typeof(Friend), typeof(UiUtil), typeof(HtHiveMgr), typeof(Protocol.MemberLogin), typeof(Protocol.MemberSignUp) })
 			t.TypeInitializer.Invoke(null, null);
 		Util._uiPageBuffer = Util._root = null;
+		Util._applicationQuit = false;
 		GameData.ClearData();
 	}
 

@@ -89,6 +89,7 @@ public class BootTests : IClassFixture<BootFixture>
 		shop._tabPage = ShopCashPage.Tab.Silver;
 		BootFixture.Stage._curPage.SetNextPage("ShopCashPage");
 		Player.Host.Execute("frames 5");
+		BootFixture.Until(() => !Pj1._gameMgr._isRequestWWW && Pj1._phpName == string.Empty, "the shop's replies");
 		Assert.Same(shop, BootFixture.Stage._curPage);
 		Assert.True(shop.IsActive());
 		Assert.NotNull(GameObject.Find("UI_Shop_Cash(Clone)/Anchor/Tab_Silver"));

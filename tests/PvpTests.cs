@@ -61,7 +61,17 @@ public class PvpTests : IDisposable
 		Settle();
 	}
 
+	// The set-up leaves the intro's sign-in waiting; its answer (about 6 s on) finds the login page gone: not this area's fault.
+	static Exception[] Errors => Engine.Errors.Where(e => !e.StackTrace.Contains("GoogleLogin")).ToArray();
+
 	static void Click(BasePage page, string name) => page.OnClick(new GameObject(name));
+
+	// A tap as the game takes it: the stage and every registered handler see it; one a frame.
+	static void Tap(GameObject go)
+	{
+		Pj1._gameMgr.OnClick(go);
+		Engine.Frame();
+	}
 
 	[Fact]
 	public void PvpPageShowsTheServersRankScoreAndTickets()
@@ -85,6 +95,24 @@ public class PvpTests : IDisposable
 		Assert.Equal(1, _acc.Pvp.Ticket);
 	}
 
+	// J50: Bn_Fight -> pvp_battle_start -> the battle through the native core -> pvp_battle_end: the server scores the core's winner.
+	[Fact]
+	public void ANormalArenaFightIsPlayedThroughTheCoreAndScoredByTheServer()
+	{
+		Open("PvpPage");
+		Click(Page<PvpPage>(), "Bn_Fight");
+		Assert.True(RunUntil(() => Pj1._battlePlayer != null && Pj1._battlePlayer.IsActiveBattleSeq(), 600), string.Join("\n", Engine.Errors));
+		if (GameData._userData._btPlayMode == UserData.BtPlayMode.Manual)
+			Tap(GameObject.Find("UI_Battle(Clone)").transform.Find("Anchor/Battle/Bn_BtPlay_Auto").gameObject);
+		Assert.True(RunUntil(() => Pj1._battlePlayer._battleEndOutput_battleResultNode != null, 40000), string.Join("\n", Engine.Errors));
+		bool win = Pj1._battlePlayer._battleEndOutput_battleResultNode["result"].InnerText == "win";
+		Assert.Equal(Pj1._battlePlayer.GetWinTeam() == BattlePlayer.Team.left, win);
+		Assert.Equal(GameServer.Handlers.PvpBaseScore + (win ? 20 : -10), _acc.Pvp.Score);
+		Assert.Equal(GameServer.Handlers.TicketMax - GameServer.Handlers.PvpCost, _acc.Pvp.Ticket);
+		Assert.Null(_acc.Pvp.Target);
+		Assert.Empty(Errors);
+	}
+
 	// A season's end ranks every account; the claim pays once.
 	[Fact]
 	public void TheLastSeasonPrizeIsPaidOnceForTheRankReached()
@@ -101,6 +129,148 @@ public class PvpTests : IDisposable
 		Assert.Equal(silver + 9000, GameData._userData._silver);
 		Assert.Equal("no_prize", Answer("pvp_last_season_prize", Protocol.PvpLastSeasonPrize.MakeInput()));
 		Assert.Equal(GameServer.Handlers.PvpBaseScore, other.Pvp.Score);
+	}
+
+	// J60: a map monster's prepare popup, one hero placed from the bottom list, Bn_Dispatch: the server takes the slot's food.
+	[Fact]
+	public void AHeroIsDispatchedAfterAMapMonsterForItsFood()
+	{
+		Open("DispatchPage");
+		var page = Page<DispatchPage>();
+		Assert.Equal(3, page._slotDict.Values.Count(s => s._state == DispatchSlot.State.Standby));
+		var slot = page._slotDict[1];
+		int food = _acc.Food;
+		Tap(slot._monsterGo);
+		Assert.True(page._dispatchPreparePopup.IsActive());
+		var list = page._heroNaviPage._heroNaviScrollList._htHorScrollList;
+		list.OnClick(list._uiHeroList[0]._go);
+		Tap(page._dispatchInfoFrame._dispatchInfoPopupTr.Find("HeroList/PrepareHeroSlot_0").gameObject);
+		Assert.True(page._dispatchPreparePopup._dispatchInfoReqTime > 0);
+		Tap(new GameObject("Bn_Dispatch"));
+		Assert.True(RunUntil(() => !page._dispatchPreparePopup.IsActive(), 600));	// the food cost animation, then the list again
+		Settle();
+		Assert.Equal(3, _acc.Pvp.Slots[0].State);
+		Assert.Equal(food - slot._food, _acc.Food);
+		Assert.Equal(DispatchSlot.State.Dispatch, page._slotDict[1]._state);
+		Assert.Empty(Errors);
+	}
+
+	// A running dispatch cut by gold to its end is completed at once: the server pays bounty, exp and prize, and the result popup follows.
+	[Fact]
+	public void AGoldTimeCutFinishesADispatchWhichPaysItsPrize()
+	{
+		var s = RunningDispatch();
+		var hero = _acc.Heroes[0];
+		_acc.Gold = GameData._userData._gold = 20;
+		int silver = _acc.Silver, items = _acc.Items.Count;
+		var page = OpenRunningDispatch();
+		page._dispatchBattlePopup.OnResultMsgBox(BasicMsgBox.Button.Button02, "ReductTimeUseGold", null);
+		Assert.True(RunUntil(() => page._pageState == DispatchPage.PageState.ResultPopup, 600), string.Join("\n", Engine.Errors));
+		Assert.Equal(15, _acc.Gold);
+		Assert.Equal(15, GameData._userData._gold);
+		Assert.True(_acc.Silver > silver);
+		Assert.Equal(items + 1, _acc.Items.Count);
+		Assert.True(hero.Exp > 0);
+		Assert.Equal(2, s.State);
+		Assert.Empty(Errors);
+	}
+
+	// A give-up costs the silver the popup names; the heroes come back and the slot waits with a monster again.
+	[Fact]
+	public void GivingUpADispatchCostsSilverAndFreesTheSlot()
+	{
+		var s = RunningDispatch();
+		int silver = _acc.Silver;
+		var page = OpenRunningDispatch();
+		page._dispatchBattlePopup.OnResultMsgBox(BasicMsgBox.Button.Button02, "GiveupDispatch", null);
+		Settle();
+		Assert.Equal(silver - GameData._gambleData._dispatchGiveupSilver, _acc.Silver);
+		Assert.Equal(_acc.Silver, GameData._userData._silver);
+		Assert.Equal((2, 0), (s.State, s.HeroIds.Count));
+		Assert.Equal(DispatchSlot.State.Standby, page._slotDict[1]._state);
+		Assert.False(page._dispatchBattlePopup.IsActive());
+	}
+
+	// Slot 1 of the account out after its monster with the first hero for ten minutes.
+	GameServer.DispatchSlotState RunningDispatch()
+	{
+		Answer("dispatch_list", Protocol.DispatchList.MakeInput(0));
+		var s = _acc.Pvp.Slots[0];
+		(s.State, s.Start, s.Complete, s.Initial) = (3, GameServer.Accounts.Now, GameServer.Accounts.Now + 600, GameServer.Accounts.Now + 600);
+		s.HeroIds.Add(_acc.Heroes[0].Id);
+		return s;
+	}
+
+	// The dispatch page with slot 1's battle popup open.
+	DispatchPage OpenRunningDispatch()
+	{
+		Open("DispatchPage");
+		var page = Page<DispatchPage>();
+		Tap(page._slotDict[1]._monsterGo);
+		Assert.True(page._dispatchBattlePopup.IsActive());
+		return page;
+	}
+
+	// Both accounts at the advanced arena's level, each hero a team of its own.
+	GameServer.Account AdvOpponent(int level)
+	{
+		var other = NewAccount("hero2");
+		foreach (var a in new[] { _acc, other })
+		{
+			a.Level = GameServer.Handlers.AdvLevel;
+			a.Pvp.AdvTeams = a.Heroes.Select((h, i) => new GameServer.Team { Id = i + 1, LeaderHeroId = h.Id, Slots = { new GameServer.TeamSlot { HeroId = h.Id, X = 1, Y = 1 } } }).ToList();
+		}
+		other.Heroes.ForEach(h => h.Level = level);
+		return other;
+	}
+
+	// J51: Bn_Fight -> adv_pvp_battle (the server plays the three teams through the core) -> the battle page replays each battle -> result page.
+	[Fact]
+	public void AnAdvancedArenaFightReplaysTheServersBattlesToTheResultPage()
+	{
+		var other = AdvOpponent(10);
+		Open("PvPLobbyPage");
+		Click(Page<PvPLobbyPage>(), "Bn_PvP_Advanced_Open");
+		Assert.True(RunUntil(() => Stage._curPage is AdvancedArenaPage && Stage._curPage.IsActive(), 300), string.Join("\n", Engine.Errors));
+		Settle();
+		Click(Page<AdvancedArenaPage>(), "Bn_Fight");
+		Assert.True(RunUntil(() => Stage._curPage is AdvancedArenaBattleResult, 40000), string.Join("\n", Engine.Errors));
+		Assert.Equal(BattlePlayer.Team.right, GameData._advancedArenaData.BattleWinTeam);
+		Assert.True(GameData._advancedArenaData.GetTotalActionCount() > 0);	// the statistics of every battle's turns
+		Assert.Equal(GameServer.Handlers.AdvBaseScore - 10, _acc.Pvp.AdvScore);
+		Assert.Equal(GameServer.Handlers.AdvBaseScore + 20, other.Pvp.AdvScore);
+		Assert.Equal(_acc.Pvp.AdvScore, GameData._advancedArenaData.Point);
+		Assert.Empty(Errors);
+	}
+
+	// A defence lost to a stronger attacker: its record replays the stored battle and allows one revenge.
+	[Fact]
+	public void ALostDefenceIsReplayedAndRevengedOnce()
+	{
+		var other = AdvOpponent(10);
+		Assert.Equal("success", Answer("adv_pvp_battle", As(other, () => Protocol.AdvancedArenaBattle.MakeInput())));
+		_game.Send("adv_pvp_info", Protocol.AdvancedArenaInfo.MakeInput());
+		var rec = GameData._advancedArenaData.GetRecord(0);
+		Assert.False(rec.IsDirectPlay);
+		Assert.True(rec.PossibleRevenge);
+		Assert.True(rec.SameBattleVersion);	// the replay button is on
+		Assert.Equal(AdvancedArenaData.Result.패, rec.BattleResult);
+		_game.Send("adv_pvp_battle_replay", Protocol.AdvancedArenaReplay.MakeInput(rec.Id));
+		var replay = Page<AdvancedArenaBattlePage>().GetBattleDoc().DocumentElement;
+		Assert.Equal("left", replay.SelectSingleNode("adv_pvp_battle_replay/battle_list/battle[last()]/fin_stat/winner/@team").Value);
+		_game.Send("adv_pvp_battle", Protocol.AdvancedArenaBattle.MakeInput(rec.Id));
+		Assert.Equal(4, _acc.Pvp.AdvRecords.Last().Result);	// revenge lost
+		_acc.Pvp.AdvLastBattle = 0;
+		Assert.Equal("invalid", Answer("adv_pvp_battle", Protocol.AdvancedArenaBattle.MakeInput(rec.Id)));
+	}
+
+	// A request made with another account's token.
+	static XmlDocument As(GameServer.Account a, Func<XmlDocument> make)
+	{
+		var u = GameData._userData;
+		var (nid, sid) = (u._tokenNid, u._tokenSid);
+		(u._tokenNid, u._tokenSid) = (a.Nid.ToString(), a.Session);
+		try { return make(); } finally { (u._tokenNid, u._tokenSid) = (nid, sid); }
 	}
 
 	static string Answer(string php, XmlDocument input) => System.Xml.Linq.XElement.Parse(GameServer.Server.Answer(php, input.OuterXml).Substring(38)).Element("result").Value;

@@ -20,6 +20,8 @@ public class GameClient : IDisposable
 		Game.Start(GameMgr.RunType.Online, null);
 		Assert.True(Until(() => Pj1._gameMgr.IsInit()), "GameMgr.Init did not end: " + string.Join("\n", Engine.Errors));	// Init waits on replies too: frames alone do not end it
 		Pj1._gameMgr.RegisterGameEventHandler(this, (e, data) => { Events.Add((e, data)); return false; });
+		// a player acts once the intro's login page is up, after its Google sign-in has answered
+		Assert.True(Until(() => GameObject.Find("UI_Intro_HiveLoginPage(Clone)") != null), "no login page");
 	}
 
 	/// <summary>Pj1.RequestWww, then frames until GameMgr's reply handling is done and the requests the game sent or
@@ -92,8 +94,8 @@ public class ServerTests : IDisposable
 	[Fact]
 	public void LoginWithAWrongPasswordShowsLoginFailedAndGetsNoToken()
 	{
-		_game.Send("member_signup", Protocol.MemberSignUp.MakeInput_Guest());
-		HtLocalLoginData.SaveGuestLoginData(HtLocalLoginData.LoadGuestId(), "0");
+		GameServer.Accounts.Add(1, "guest-device", "pw");	// a guest account whose saved password is not the server's
+		HtLocalLoginData.SaveGuestLoginData("guest-device", "0");
 
 		_game.Send("member_login", Protocol.MemberLogin.MakeInput());
 

@@ -26,6 +26,7 @@ namespace GameServer
 		public string LastClearMapId;
 		public int TutorialState;
 		public MapRun Run;	// the dungeon map in play (Handlers.Dungeons.cs)
+		public TempleRun Temple; public DateTime TempleDay; public int TempleTriesToday;	// the weekday temple run and today's tries (Handlers.Temple.cs)
 		public SortedSet<int> PersonCodes = new SortedSet<int>(), EventPrizes = new SortedSet<int>();
 		public List<int> Friends = new List<int>(), FriendRequests = new List<int>();
 		public List<XElement> Messages = new List<XElement>(), HeroPics = new List<XElement>();
@@ -41,6 +42,9 @@ namespace GameServer
 		public int AttendDays;
 		public DateTime LastAttend;
 		public PvpState Pvp = new PvpState();	// arena and dispatch (Handlers.Pvp.cs)
+		public ExpeditionRun Expedition;	// Handlers.Expedition.cs
+		public List<Raid> Raids = new List<Raid>(); public RaidFight Fight; public Dictionary<int, long> Helped = new Dictionary<int, long>();	// wanted raids (Handlers.Raid.cs); helper nid -> end of its cool time
+		public Dictionary<string, (long Start, long End, DateTime Claimed)> Supplies = new Dictionary<string, (long, long, DateTime)>();	// daily supply contracts: gold, food, heropic (Handlers.Camp.cs)
 
 		public const int FoodInterval = 600, FriendMax = 30, FriendPointMax = 100;
 		public static readonly string[] CherryNames = { "str", "spd", "spr", "int", "vit", "exp", "exp2", "exp3" };

@@ -13,7 +13,9 @@ namespace GameServer
 		public int Episode, Chapter, Level, TeamId, Battles;
 		public readonly SortedDictionary<string, string> Nodes = new SortedDictionary<string, string>();
 		public readonly HashSet<string> Done = new HashSet<string>();
-		public readonly Dictionary<int, int> Hand = new Dictionary<int, int>();	// cards carried (code -> count)
+		public readonly Dictionary<int, int> Hand = new Dictionary<int, int>();	// cards carried (code -> count), still counted in the stock until used
+		public readonly Dictionary<int, (int Hp, int Max)> Hp = new Dictionary<int, (int, int)>();	// team heroes' HP after their last battle
+		public int ThiefHp, ThiefMax;	// the thief of the harder maps (ThiefMax 0: none)
 		public readonly Random Dice = new Random();
 		public string Battle;		// pos of the battle in progress
 		public bool Lost, Cleared;
@@ -22,7 +24,8 @@ namespace GameServer
 
 	public static partial class Handlers
 	{
-		public const int MapFoodCost = 5, MapNodes = 8, ExpNode = 30, BattleExp = 20, ClearSilver = 500, FirstClearGold = 5, PrizeAddGold = 10;
+		public const int MapFoodCost = 5, MapNodes = 8, ExpNode = 30, BattleExp = 20, ClearSilver = 500, FirstClearGold = 5, PrizeAddGold = 10, ThiefTurn = 2, ThiefSilver = 100;
+		public const string ThiefNode = "0:3";
 		// Node types along path 0 of every chapter map (MapData/Data/<ep><ch>0: one row of MapNodes nodes); 0 is the start.
 		static readonly string[] Board = { null, "exp", "battle", "chest", "card", "cure", "battle", "boss" };
 
@@ -38,6 +41,8 @@ namespace GameServer
 			Table["map_fail"] = (true, r => { r.Acc.Run = null; return "success"; });
 			Table["map_clear"] = (true, MapClear);
 			Table["map_clear_prize"] = (true, MapClearPrize);
+			Table["card_use"] = (true, CardUse);
+			Table["node_thief"] = (true, NodeThief);
 		}
 
 		// Episode 1 progress: level (0 and 1 are one tier) * 100 + chapter; a map is open up to the one after the last cleared.
@@ -73,10 +78,9 @@ namespace GameServer
 			a.Food -= MapFoodCost;
 			var run = a.Run = new MapRun { MapId = mapId, Episode = ep, Chapter = ch, Level = level, TeamId = teamId };
 			foreach (var c in deck)
-			{
-				a.Cards[c.Code] -= c.Count;
 				run.Hand[c.Code] = c.Count;
-			}
+			// a thief (one more hit point per level) roams the maps above the first level, a prize for each catch
+			run.ThiefHp = run.ThiefMax = level > 0 ? level + 1 : 0;
 			for (int i = 1; i < MapNodes; i++)
 				run.Nodes["0:" + i] = Board[i];
 			r.Add(new XElement("type", "normal"),
@@ -88,6 +92,9 @@ namespace GameServer
 				new XElement("dice", Rolls(run.Dice, 30)),
 				new XElement("map_clear_config", new XElement("prize_add", new XAttribute("gold", PrizeAddGold))),
 				new XElement("estimation_popup", 0),
+				level > 0 ? new XElement("thief_event", new XElement("thief", new XAttribute("grade", "abc"[level - 1].ToString()), new XAttribute("hp", run.ThiefHp),
+					new XAttribute("hp_max", run.ThiefMax), new XAttribute("turn", ThiefTurn), new XAttribute("node", ThiefNode), new XAttribute("dice", ThiefDice(run))),
+					new XElement("prizes", Enumerable.Range(1, run.ThiefMax).Select(l => new XElement("prize", new XAttribute("level", l), new XAttribute("silver", ThiefSilver * l))))) : null,
 				a.FoodNode(), CardStock(a));
 			return "success";
 		}
@@ -131,6 +138,7 @@ namespace GameServer
 			run.Done.Add(pos);
 			int code = Codes.Cards[0];
 			run.Hand[code] = run.Hand.GetValueOrDefault(code) + 1;
+			r.Acc.Cards[code] = r.Acc.Cards.GetValueOrDefault(code) + 1;
 			r.Add(new XElement("card_stock", new XElement("card", new XAttribute("code", code), new XAttribute("count", r.Acc.Cards.GetValueOrDefault(code)))));
 			return "success";
 		}
@@ -169,6 +177,9 @@ namespace GameServer
 			// the heroes' HP after the battle, from the result the client's core computed
 			var hp = end.Descendants("fin_stat").Elements("team").Where(t => (string)t.Attribute("side") == "left").Elements("hero")
 				.ToDictionary(h => (string)h.Attribute("hero_id"), h => (string)h.Attribute("hp"));
+			foreach (var f in end.Descendants("fin_stat").Elements("team").Where(t => (string)t.Attribute("side") == "left").Elements("hero"))
+				if (int.TryParse((string)f.Attribute("hero_id"), out int id) && heroes.Any(h => h.Id == id) && (int?)f.Attribute("hp") is int now && (int?)f.Attribute("hp_max") is int max)
+					run.Hp[id] = (now, max);
 			if (win)
 			{
 				run.Done.Add(run.Battle);
@@ -198,6 +209,8 @@ namespace GameServer
 				return "no_gold";
 			a.Gold -= cost;
 			run.Lost = false;
+			foreach (var id in run.Hp.Keys.ToList())	// the team fights again at full HP
+				run.Hp[id] = (run.Hp[id].Max, run.Hp[id].Max);
 			r.Add(User(a, new XElement("gold", a.Gold)));
 			return "success";
 		}
@@ -205,21 +218,25 @@ namespace GameServer
 		static string NodeRevive(Request r)
 		{
 			var a = r.Acc;
-			if (a.Run == null || !int.TryParse(r.Attr("node_revive", "hero_id"), out int id) || TeamHeroes(a, a.Run.TeamId).All(h => h.Id != id))
+			// only a fallen hero of the run's team, for the gold the camp data quoted
+			if (a.Run == null || !int.TryParse(r.Attr("node_revive", "hero_id"), out int id) || !a.Run.Hp.TryGetValue(id, out var s) || s.Hp > 0)
 				return "invalid";
 			int cost = Charge("hero_revive");
 			if (a.Gold < cost)
 				return "no_gold";
 			a.Gold -= cost;
-			r.Add(User(a, new XElement("gold", a.Gold)));
+			a.Run.Hp[id] = (s.Max, s.Max);
+			r.Add(new XElement("heroes", HeroState(a.Run, id, 0)));
 			return "success";
 		}
+
+		static bool BoardWon(MapRun run) => run != null && !run.Lost && !run.Cleared && run.Nodes.All(n => n.Value != "battle" && n.Value != "boss" || run.Done.Contains(n.Key));
 
 		static string MapClear(Request r)
 		{
 			var a = r.Acc;
 			var run = a.Run;
-			if (run == null || run.Lost || run.Cleared || run.Nodes.Any(n => (n.Value == "battle" || n.Value == "boss") && !run.Done.Contains(n.Key)))
+			if (!BoardWon(run))
 				return "invalid";
 			run.Cleared = true;
 			bool first = ProgressKey(run.MapId) > ProgressKey(a.LastClearMapId);
@@ -229,8 +246,6 @@ namespace GameServer
 			foreach (var code in r.In.Element("take_items")?.Elements("item").Select(i => (int)i.Attribute("code")) ?? Enumerable.Empty<int>())
 				taken.Add(new Item { Id = a.NextId++, Code = code });
 			a.Items.AddRange(taken);
-			foreach (var c in run.Hand)
-				a.Cards[c.Key] = a.Cards.GetValueOrDefault(c.Key) + c.Value;
 			a.Silver += ClearSilver;
 			if (first)
 				a.Gold += FirstClearGold;
@@ -245,9 +260,9 @@ namespace GameServer
 			var a = r.Acc;
 			var run = a.Run;
 			var option = r.In.Element("option");
-			// the first box is free; each further one (option level 1, 2) costs the prize_add gold of map_initialize
+			// boxes are picked on the won board before map_clear; the first is free, each further one (option level 1, 2) costs the prize_add gold of map_initialize
 			int level = (int?)option?.Attribute("level") ?? 0;
-			if (run == null || !run.Cleared || level != run.Picks || level > 2 || (level > 0 && (int?)option.Attribute("gold") != PrizeAddGold))
+			if (!BoardWon(run) || level != run.Picks || level > 2 || (level > 0 && (int?)option.Attribute("gold") != PrizeAddGold))
 				return "invalid";
 			if (level > 0 && a.Gold < PrizeAddGold)
 				return "not_enough_gold";
@@ -257,6 +272,85 @@ namespace GameServer
 			a.Silver += silver;
 			r.Add(User(a, new XElement("silver", a.Silver), new XElement("gold", a.Gold)),
 				new XElement("prize", new XElement("silver", silver)));
+			return "success";
+		}
+
+		static string ThiefDice(MapRun run) => string.Concat(Enumerable.Range(0, 4).Select(_ => run.Dice.Next(1, 3)));
+
+		static XElement HeroState(MapRun run, int id, int sp = -1) => new XElement("hero", new XAttribute("id", id), new XAttribute("hp", run.Hp[id].Hp), new XAttribute("hp_max", run.Hp[id].Max),
+			sp >= 0 ? new XAttribute("sp", sp) : null, sp >= 0 ? new XAttribute("mp", sp) : null);
+
+		/// <summary>A catch (or the thief card) takes one HP off the thief and pays the prize of that catch; dice for its next moves while it lasts.</summary>
+		static XElement ThiefHit(Account a, MapRun run)
+		{
+			run.ThiefHp--;
+			a.Silver += ThiefSilver * (run.ThiefMax - run.ThiefHp);
+			return new XElement("thief_event", new XElement("thief", new XAttribute("hp", run.ThiefHp), new XAttribute("hp_max", run.ThiefMax),
+				run.ThiefHp > 0 ? new XAttribute("dice", ThiefDice(run)) : null));
+		}
+
+		static string NodeThief(Request r)
+		{
+			var run = r.Acc.Run;
+			if (run == null || run.ThiefHp < 1 || !run.Nodes.ContainsKey(r.Attr("node_thief", "pos")) || !int.TryParse(r.Attr("node_thief", "turn"), out int turn) || turn < ThiefTurn)
+				return "invalid";
+			r.Add(ThiefHit(r.Acc, run), new XElement("dice", Rolls(run.Dice, 30)));
+			return "success";
+		}
+
+		// A card of the run's hand: heal (1, 10: the living by 30/60%; 16: all to full), fill SP (2, 11), revive the hero param (9 full, 13 half),
+		// free dice (12: the next roll is param), pick the stock card param into the hand (14), hit the thief (15); the others act in battle.
+		static string CardUse(Request r)
+		{
+			var a = r.Acc;
+			var run = a.Run;
+			string pos = r.Attr("card_use", "node");
+			if (run == null || run.Lost || !int.TryParse(r.Attr("card_use", "code"), out int code) || run.Hand.GetValueOrDefault(code) < 1 || pos != "0:0" && !run.Nodes.ContainsKey(pos))
+				return "invalid";
+			int param = int.TryParse(r.Attr("card_use", "param"), out int p) ? p : -1;
+			var heroes = new List<XElement>();
+			XElement extra = null, move = null;
+			switch (code)
+			{
+				case 1: case 10: case 16:
+					foreach (var id in run.Hp.Where(h => (h.Value.Hp > 0 || code == 16) && h.Value.Hp < h.Value.Max).Select(h => h.Key).ToList())
+					{
+						var s = run.Hp[id];
+						run.Hp[id] = (Math.Min(s.Max, s.Hp + s.Max * (code == 1 ? 30 : code == 10 ? 60 : 100) / 100), s.Max);
+						heroes.Add(HeroState(run, id));
+					}
+					if (heroes.Count == 0)
+						return "invalid";
+					break;
+				case 2: case 11:
+					heroes.AddRange(run.Hp.Where(h => h.Value.Hp > 0).Select(h => HeroState(run, h.Key, 100)));
+					break;
+				case 9: case 13:
+					if (!run.Hp.TryGetValue(param, out var dead) || dead.Hp > 0)
+						return "invalid";
+					run.Hp[param] = (code == 9 ? dead.Max : dead.Max / 2, dead.Max);
+					heroes.Add(HeroState(run, param));
+					break;
+				case 12:
+					if (param < 1 || param > 6)
+						return "invalid";
+					extra = new XElement("dice", (param - 1).ToString("00") + Rolls(run.Dice, 29));
+					move = new XElement("move", param);
+					break;
+				case 14:
+					if (param == 14 || a.Cards.GetValueOrDefault(param) <= run.Hand.GetValueOrDefault(param))
+						return "invalid";
+					run.Hand[param] = run.Hand.GetValueOrDefault(param) + 1;
+					break;
+				case 15:
+					if (run.ThiefHp < 1)
+						return "invalid";
+					extra = ThiefHit(a, run);
+					break;
+			}
+			run.Hand[code]--;
+			a.Cards[code]--;
+			r.Add(heroes.Count > 0 ? new XElement("heroes", heroes) : null, extra, move);
 			return "success";
 		}
 	}

@@ -2,12 +2,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.InteropServices;
+using System.Text;
 using System.Xml.Linq;
 
 namespace GameServer
 {
 	public class DispatchSlotState { public int Id, State, MonsterId, Food; public long Start, Complete, Initial; public List<int> HeroIds = new List<int>(); }
-	public class ArenaRecord { public int Id, Result, OldScore, OldMax, OpponentNid, OppOldScore, OppOldMax; public long Time; public bool Revenged; }
+	public class ArenaRecord { public int Id, Result, OldScore, OldMax, OpponentNid, OppOldScore, OppOldMax; public long Time; public bool Revenged, Direct; public XElement Battle; }
 
 	// An account's arena and dispatch state.
 	public class PvpState
@@ -26,7 +28,7 @@ namespace GameServer
 
 	public static partial class Handlers
 	{
-		public const int PvpBaseScore = 1000, TicketMax = 10, TicketInterval = 1800, PvpCost = 2, AdvBaseScore = 1000, AdvLevel = 37, SeasonLength = 7 * 86400;
+		public const int PvpBaseScore = 1000, TicketMax = 10, TicketInterval = 1800, PvpCost = 2, AdvBaseScore = 1000, AdvLevel = 37, AdvCoolTime = 600, SeasonLength = 7 * 86400;
 		public static long SeasonEnd = Accounts.Now + SeasonLength;
 		// db_dispatch rows (gen.py): id, level, food to start, silver bounty, hero exp, prize item
 		static readonly (int Id, int Level, int Food, int Silver, int Exp, int Item)[] Monsters = { (1, 1, 2, 100, 20, 100301), (2, 3, 3, 200, 40, 300101), (3, 5, 4, 400, 80, 1500101) };
@@ -46,6 +48,8 @@ namespace GameServer
 			Table["adv_pvp_team_edit"] = (true, AdvTeamEdit);
 			Table["adv_pvp_team_info"] = (true, AdvTeamInfo);
 			Table["adv_pvp_ranking"] = (true, AdvRanking);
+			Table["adv_pvp_battle"] = (true, AdvBattle);
+			Table["adv_pvp_battle_replay"] = (true, AdvReplay);
 			Table["dispatch_list"] = (true, DispatchList);
 			Table["dispatch_start"] = (true, DispatchStart);
 			Table["dispatch_reduce_time"] = (true, DispatchReduceTime);
@@ -249,7 +253,7 @@ namespace GameServer
 				{
 					var o = Accounts.Get(rec.OpponentNid);
 					return new XElement("record", At("id", rec.Id), At("battle_id", rec.Id), At("datetime", rec.Time), At("type", rec.Result), At("old_pvp_score", rec.OldScore),
-						At("old_max_pvp_score", rec.OldMax), At("is_direct", rec.Result <= 2 ? 1 : 0), At("battle_version", 0), At("possible_to_revenge", rec.Result == 2 && !rec.Revenged ? 1 : 0),
+						At("old_max_pvp_score", rec.OldMax), At("is_direct", rec.Direct ? 1 : 0), At("battle_version", GetVersion(null)), At("possible_to_revenge", rec.Result == 2 && !rec.Direct && !rec.Revenged ? 1 : 0),
 						At("league", AdvLeague(rec.OldScore)), At("level", a.Level),
 						new XElement("opponent", At("user_id", o.Nid), At("username", o.Name), At("league", AdvLeague(rec.OppOldScore)), At("level", o.Level),
 							At("old_pvp_score", rec.OppOldScore), At("old_max_pvp_score", rec.OppOldMax), At("person_code", o.LeaderPersonCode)));
@@ -298,6 +302,97 @@ namespace GameServer
 				Accounts.All.Where(x => x.Level >= AdvLevel && AdvLeague(x.Pvp.AdvScore) == league).OrderByDescending(x => x.Pvp.AdvScore).ThenBy(x => x.Nid).Take(50)
 					.Select(x => new XElement("ranking", At("rank", AdvRank(x)), At("pvp_score", x.Pvp.AdvScore), At("person_code", x.LeaderPersonCode), At("skin_code", Skin(x)),
 						At("user_id", x.Nid), At("username", x.Name))))));
+			return "success";
+		}
+
+		// The client's native battle core, which plays a recorded battle (init_stat, turn_list, fin_stat) to its end.
+		[DllImport("HtCore")] static extern void SimulateBattle(StringBuilder battleInfo, StringBuilder db, StringBuilder result);
+		[DllImport("HtCore")] static extern int GetVersion(StringBuilder text);
+		static int _battleIds;
+
+		static XElement AdvHero(Account a, Team t, TeamSlot s, string side) => new XElement("hero", At("hero_id", s.HeroId), At("hero_code", HeroOf(a, s.HeroId).Code),
+			At("level", HeroOf(a, s.HeroId).Level), At("skin_code", HeroOf(a, s.HeroId).SkinCode), At("leader", s.HeroId == t.LeaderHeroId ? 1 : 0), At("x", side == "left" ? s.X : 5 - s.X), At("y", s.Y));
+
+		/// <summary>The three teams of each side fight in order: the winner's team stays with the HP it has left, the loser's next team comes in, until a side has none.</summary>
+		static XElement AdvSimulate(Account a, Account o, out bool win)
+		{
+			var sides = new[] { (a, "left"), (o, "right") };
+			var list = new XElement("battle_list");
+			var hp = new Dictionary<string, string>();
+			int[] cur = { 0, 0 };
+			for (int order = 0; cur[0] < 3 && cur[1] < 3; order++)
+			{
+				var info = new XElement("init_stat", sides.Select((x, i) => new XElement("team", At("side", x.Item2), x.Item1.Pvp.AdvTeams[cur[i]].Slots.Select(s =>
+				{
+					var h = AdvHero(x.Item1, x.Item1.Pvp.AdvTeams[cur[i]], s, x.Item2);
+					if (hp.TryGetValue(x.Item2 + s.HeroId, out string left)) h.Add(At("hp", left));
+					return h;
+				}))));
+				var res = new StringBuilder(1024 * 1024);
+				SimulateBattle(new StringBuilder(info.ToString(SaveOptions.DisableFormatting)), new StringBuilder(), res);
+				var battle = XElement.Parse(res.ToString());
+				battle.SetAttributeValue("battle_order", order);
+				var fin = battle.Element("fin_stat");
+				string winner = (string)fin.Element("winner").Attribute("team");
+				// the statistics the result page sums per hero code, counted from the turns
+				var turns = battle.Element("turn_list").Elements("turn").Select(t => t.Element("action")).ToList();
+				var hits = turns.SelectMany(t => t.Descendants("hero").Select(x => (By: (string)t.Attribute("iid"), On: (string)x.Attribute("iid"), Dmg: (int)x.Attribute("damage"), Hp: (int)x.Attribute("hp")))).ToList();
+				foreach (var team in fin.Elements("team"))
+				{
+					team.SetAttributeValue("team", (string)team.Attribute("side"));
+					foreach (var h in team.Elements("hero"))
+					{
+						string iid = (string)h.Attribute("iid");
+						h.Add(At("action_count", turns.Count(t => (string)t.Attribute("iid") == iid)), At("total_deal", hits.Where(x => x.By == iid).Sum(x => x.Dmg)),
+							At("total_damage", hits.Where(x => x.On == iid).Sum(x => x.Dmg)), At("kill_count", hits.Count(x => x.By == iid && x.Hp == 0)), At("total_heal", 0));
+						hp[(string)team.Attribute("side") + (string)h.Attribute("hero_id")] = (string)h.Attribute("hp");
+					}
+				}
+				cur[winner == "left" ? 1 : 0]++;
+				list.Add(battle);
+			}
+			win = cur[1] == 3;
+			return list;
+		}
+
+		static XElement AdvStart(Account a, Account o) => new XElement("node_battle_start", new XElement("init_stat", new[] { (a, "left"), (o, "right") }.SelectMany(x =>
+			x.Item1.Pvp.AdvTeams.Select((t, i) => new XElement("team", At("side", x.Item2), At("order", i), t.Slots.Select(s => AdvHero(x.Item1, t, s, x.Item2)))))));
+
+		/// <summary>A battle against the nearest advanced-arena score with three teams, or a revenge on the one who beat this account; both sides keep a record for replays.</summary>
+		static string AdvBattle(Request r)
+		{
+			var a = r.Acc;
+			var p = a.Pvp;
+			string recordId = r.Attr("adv_pvp_battle", "record_id");
+			var revenge = r.Attr("adv_pvp_battle", "revenge") == "1" ? p.AdvRecords.FirstOrDefault(x => x.Id.ToString() == recordId && x.Result == 2 && !x.Direct && !x.Revenged) : null;
+			var o = revenge != null ? Accounts.Get(revenge.OpponentNid) : Accounts.All.Where(x => x != a && x.Level >= AdvLevel && x.Pvp.AdvTeams.Count == 3)
+				.OrderBy(x => Math.Abs(x.Pvp.AdvScore - p.AdvScore)).ThenBy(x => x.Nid).FirstOrDefault();
+			if (a.Level < AdvLevel || p.AdvTeams.Count != 3 || Accounts.Now < p.AdvLastBattle || (r.Attr("adv_pvp_battle", "revenge") == "1" && revenge == null) || o == null || o.Pvp.AdvTeams.Count != 3)
+				return "invalid";
+			var q = o.Pvp;
+			var body = new XElement("adv_pvp_battle", AdvStart(a, o), AdvSimulate(a, o, out bool win));
+			int old = p.AdvScore, oldMax = p.AdvMax, oppOld = q.AdvScore, oppMax = q.AdvMax, id = ++_battleIds;
+			p.AdvScore = Math.Max(0, p.AdvScore + (win ? 20 : -10));
+			q.AdvScore = Math.Max(0, q.AdvScore + (win ? -10 : 20));
+			p.AdvMax = Math.Max(p.AdvMax, p.AdvScore);
+			q.AdvMax = Math.Max(q.AdvMax, q.AdvScore);
+			if (win) { p.AdvWin++; q.AdvLose++; } else { p.AdvLose++; q.AdvWin++; }
+			if (revenge != null) { revenge.Revenged = true; if (win) p.AdvRevenge++; }
+			p.AdvLastBattle = Accounts.Now + AdvCoolTime;
+			p.AdvRecords.Add(new ArenaRecord { Id = id, Result = (revenge != null ? 3 : 1) + (win ? 0 : 1), OldScore = old, OldMax = oldMax, OpponentNid = o.Nid, OppOldScore = oppOld, OppOldMax = oppMax, Time = Accounts.Now, Direct = true, Battle = body });
+			q.AdvRecords.Add(new ArenaRecord { Id = id, Result = win ? 2 : 1, OldScore = oppOld, OldMax = oppMax, OpponentNid = a.Nid, OppOldScore = old, OppOldMax = oldMax, Time = Accounts.Now, Battle = body });
+			r.Add(new XElement(body.Name, At("rank", AdvRank(a)), At("old_pvp_score", old), At("pvp_score", p.AdvScore), At("cur_season_end", SeasonEnd), At("next_season_start", SeasonEnd + 3600),
+				new XElement("opponent", At("user_id", o.Nid), At("username", o.Name), At("level", o.Level), At("old_pvp_score", oppOld), At("old_max_pvp_score", oppMax), At("league", AdvLeague(oppOld))),
+				body.Elements()));
+			return "success";
+		}
+
+		static string AdvReplay(Request r)
+		{
+			var rec = r.Acc.Pvp.AdvRecords.FirstOrDefault(x => x.Id.ToString() == r.Attr("adv_pvp_battle_replay", "record_id"));
+			if (rec == null)
+				return "invalid";
+			r.Add(new XElement("adv_pvp_battle_replay", rec.Battle.Elements()));
 			return "success";
 		}
 

@@ -169,6 +169,7 @@ namespace GameServer
 					new XElement("goldpic", new XAttribute("last_buy_time", 0), new XAttribute("interval", 86400)),
 					new XElement("markers", new XElement("marker", new XAttribute("code", Codes.Marker), new XAttribute("active", 1), new XAttribute("expired_date", 0)))),
 				new XElement("acquired_person_codes", string.Join(",", a.PersonCodes)),
+				SupplyNodes(a),
 				new XElement("gold_purchase_count", 0),
 				new XElement("acquired_event_prizes", a.EventPrizes.Select(c => new XElement("event", new XAttribute("code", c)))),
 				new XElement("refresh_interval", new XAttribute("message_list_in_camp", 300), new XAttribute("message_list_explicit", 0),
@@ -180,6 +181,7 @@ namespace GameServer
 					new XElement("team_ace", new XAttribute("id", a.AceTeam))),
 				new XElement("card_stock", a.Cards.Select(c => new XElement("card", new XAttribute("code", c.Key), new XAttribute("count", c.Value)))),
 				new XElement("config", Charges.Select(c => new XElement("charge", new XAttribute("name", c.Name), new XAttribute(c.Currency, c.Amount))), TeamAddCharge()),
+				RaidList(LiveRaids(a)),
 				new XElement("starter_pack_purchase_count", 0),
 				new XElement("loser_pack_purchase_count", 0));
 			return "success";
@@ -244,10 +246,7 @@ namespace GameServer
 
 		static string ExpeditionInfo(Request r)
 		{
-			long now = Accounts.Now;
-			r.Add(new XElement("expedition_info", new XAttribute("id", 1), new XAttribute("start", 0), new XAttribute("finish", 0), new XAttribute("level", 1),
-				new XAttribute("last_clear_stage", 0), new XAttribute("next_refresh_time", now + 86400), new XAttribute("start_date", 0),
-				new XAttribute("next_season_time", now + 7 * 86400)));
+			r.Add(ExpeditionNode(r.Acc, "expedition_info"));	// Handlers.Expedition.cs
 			return "success";
 		}
 

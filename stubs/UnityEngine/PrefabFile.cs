@@ -38,7 +38,9 @@ namespace UnityEngine
 			foreach (XElement c in e.Elements("Component"))
 			{
 				Type type = FindType((string)c.Attribute("type"));
-				Component comp = go.GetComponent(type) ?? go.AddComponent(type);
+				// a second component of a type is one more, as a prefab can hold several
+				bool again = System.Linq.Enumerable.Any(c.ElementsBeforeSelf("Component"), p => (string)p.Attribute("type") == (string)c.Attribute("type"));
+				Component comp = again ? go.AddComponent(type) : go.GetComponent(type) ?? go.AddComponent(type);
 				foreach (XElement f in c.Elements("field")) fields.Add((comp, f));
 			}
 			foreach (XElement child in e.Elements("GameObject")) Node(child, go.transform, fields);

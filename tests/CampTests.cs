@@ -1,0 +1,185 @@
+using System;
+using System.Linq;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+// The Player's boot to the camp (as BootFixture), the new account given all three supply contracts before its camp data
+// loads, and the gold shop's rows (db_gold and db_product have none) under the game's own product ids.
+public class CampFixture : IDisposable
+{
+	public static readonly string[] Golds = { "gold30", "gold50", "gold110", "gold340", "gold580", "gold1200" };
+
+	public CampFixture()
+	{
+		Game.Stop();
+		Player.Host.Boot(Player.Settings.Parse(new[] { "--skip-tutorial", "--fps", "0" }));
+		BootFixture.Click("Ui_Provision(Clone)/Anchor/button/OkButton_001");
+		BootFixture.Click("Ui_Provision(Clone)/Anchor/button/OkButton_002");
+		BootFixture.Click("Ui_TitleMsgBox_Basic(Clone)/Bn_MsgBox_01");
+		BootFixture.Click("UI_Intro_HiveLoginPage(Clone)/Anchor/PagePanel/LoginPage/LoginAccount/OtherAccountLoginButton");
+		BootFixture.Click("UI_Intro_HiveLoginPage(Clone)/Anchor/PagePanel/LoginPage/Beginer_Login/GuestLoginButton");
+		BootFixture.Click("UI_Intro_Message(Clone)/Anchor/PagePanel/TouchMessageSprite");
+		BootFixture.Click("UI_Intro_GuestLoginPage(Clone)/Anchor/Bn_LoginGuestActually");
+		BootFixture.Until(() => Player.Host.Execute("type UI_Intro_UsernamePage(Clone)/Anchor/PagePanel/UsernamePage/UsernameInput Tester2").StartsWith("typed"), "the username page");
+		long now = Accounts.Now;
+		foreach (string kind in new[] { "gold", "food", "heropic" })
+			Accounts.Get(int.Parse(GameData._userData._userNid)).Supplies[kind] = (now - 86400, now + 9 * 86400 + 3600, default);
+		for (int i = 0; i < Golds.Length; i++)
+			Game.AddRow("db_gold", Golds[i], ("id", Golds[i]), ("index", i.ToString()), ("gold", Golds[i].Substring(4)), ("bonus", "0"));
+		foreach (string id in Golds.Append("specialpackage30"))
+			Game.AddRow("db_product", id, ("id", id), ("pid_google", HtPID.kGooglePIDList[(int)Enum.Parse<HtPID.Name>(id)]), ("USD", "0.99"));
+		BootFixture.Click("UI_Intro_UsernamePage(Clone)/Anchor/button/OkButton");
+		BootFixture.Click("UI_Intro_UsernamePage(Clone)/Anchor/button_002/OkButton");
+		BootFixture.Until(() => BootFixture.Stage?._curPage is CampMainPage && GameObject.Find("UI_Camp_MainPage_Temp(Clone)") != null && !Busy, "CampMainPage");
+	}
+
+	public static bool Busy => Pj1._gameMgr._isRequestWWW || Pj1._phpName != string.Empty || Pj1._updateProtocolDic.Count > 0;
+
+	public void Dispose()
+	{
+		Player.Host.Shutdown();
+		Engine.Reset();
+		GooglePlayGames.PlayGamesPlatform.Instance.SignOut();	// the options test signs in
+		BuildConfig._platform = BuildConfig.Platform.Android;
+		BuildConfig.os = "android";
+		Application.platform = RuntimePlatform.Android;
+	}
+}
+
+// Camp jobs on the booted camp: daily supply contracts (J11), the gold tab's contract (J25), the options popup's account link (J73).
+public class CampPageTests : IClassFixture<CampFixture>
+{
+	public CampPageTests(CampFixture camp) => BackToCamp();
+
+	static Account Me => Accounts.Get(int.Parse(GameData._userData._userNid));
+
+	static void BackToCamp()
+	{
+		if (Pj1._optionPopupPage.IsActive()) Pj1._optionPopupPage.Deactivate();
+		int tries = 0;
+		BootFixture.Until(() =>
+		{
+			if (!(BootFixture.Stage._curPage is CampMainPage) && tries++ % 30 == 0) BootFixture.Stage._curPage.SetNextPage("CampMainPage");	// again while a page change is under way
+			return BootFixture.Stage._curPage is CampMainPage && !CampFixture.Busy;
+		}, "the camp");
+	}
+
+	static int[] MailTitles() => Enumerable.Range(0, GameData._messageData.GetCount()).Select(i => ((MessageNormal)GameData._messageData.GetMsg(i)).Title.Code).ToArray();
+
+	[Fact]
+	public void ContractsSendTheirDaysGoodsToTheMailboxOnceADay()
+	{
+		// on arrival the camp's event info reply made CampMainPage claim each running contract
+		Assert.True(GameData._goldSupplyContractData.IsTodayAcquire && GameData._foodSupplyContractData.IsTodayAcquire && GameData._heroPicSupplyContractData.IsTodayAcquire);
+		var gold = GameData._messageData.GetMsg(Array.IndexOf(MailTitles(), Handlers.TitleGoldSupply));
+		Assert.Equal(Handlers.SupplyGold, gold.Prize.GetParam(CommonPrize.ParamType.count));
+		Assert.Contains(Handlers.TitleFoodSupply, MailTitles());
+		Assert.Contains(Handlers.TitleHeroPicSupply, MailTitles());
+		int mails = Me.Messages.Count;
+
+		Pj1.RequestWww("event_bonus_info", Protocol.EventInfo.MakeInput(), false);	// the page claims again: today's goods were sent already
+		BootFixture.Until(() => !CampFixture.Busy, "the claims answered");
+		Assert.Equal(mails, Me.Messages.Count);
+		Assert.Equal(1, MailTitles().Count(t => t == Handlers.TitleGoldSupply));
+	}
+
+	[Fact]
+	public void GoldTabShowsARunningContractsDaysLeftInsteadOfItsBuyButton()
+	{
+		BuildConfig._platform = BuildConfig.Platform.Android;	// prices from the Android price list (the iOS store stand-in lists no products)
+		var shop = (ShopCashPage)BootFixture.Stage._pageTable["ShopCashPage"];
+		shop._tabPage = ShopCashPage.Tab.Gold;
+		BootFixture.Stage._curPage.SetNextPage("ShopCashPage");
+		Player.Host.Execute("frames 5");
+
+		string product = "UI_Shop_Cash(Clone)/Anchor/Tab_Gold/Bn_Gold_6";	// after the six gold packs
+		Assert.StartsWith("10", GameObject.Find(product + "/Contract/Label_Text").GetComponent<UILabel>().text);
+		Assert.Null(GameObject.Find(product + "/Bn_Buy"));
+	}
+
+	[Fact]
+	public void OptionsGoogleSignInLinksTheGuestAccountToGoogle()
+	{
+		// the camp's option button (its placeholder's button message has no target: the click goes to GameMgr as NGUI would send it)
+		Pj1._gameMgr.OnClick(GameObject.Find("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_OpenDevMenu"));
+		Assert.True(Pj1._optionPopupPage.IsActive());
+		Player.Host.Execute("frames 1");	// one click a frame
+		Pj1._gameMgr.OnClick(GameObject.Find("UI_Option(Clone)/Anchor/Option/Tab_Menu_Bn/Bn_Account_OFF"));
+		Assert.NotNull(GameObject.Find("UI_Option(Clone)/Anchor/Option/Tab_Account/Hive/Bn_guest_Login"));
+		Player.Host.Execute("frames 1");
+		Pj1._gameMgr.OnClick(new GameObject("GoogleLoginButton"));	// the account tab's sign-in button (not in the page's prefab)
+		var me = Me;
+		BootFixture.Until(() => me.Platform == 3 && !Pj1._gameMgr._isRequestWWW, "member_platform_change answered");
+
+		Assert.Equal("3", HtLocalLoginData.LoadLastLoginedPlatform());
+		Assert.Same(me, Accounts.Find(3, me.Key));
+		Assert.NotNull(GameObject.Find("UI_Option(Clone)/Anchor/Option/Tab_Account/Hive/Bn_Google_Login"));
+	}
+}
+
+// Camp requests through the game's Protocol classes against a fresh account: the rules and refusals.
+public class CampTests : IDisposable
+{
+	readonly GameClient _game = new GameClient();
+	readonly Account _me;
+
+	public CampTests()
+	{
+		_game.Send("member_signup", Protocol.MemberSignUp.MakeInput_Guest());
+		_game.Send("member_login", Protocol.MemberLogin.MakeInput());
+		_me = Accounts.Get(int.Parse(GameData._userData._userNid));
+	}
+
+	public void Dispose() => _game.Dispose();
+
+	[Fact]
+	public void AClaimWithoutARunningContractIsRefusedAndSendsNothing()
+	{
+		_me.Supplies["food"] = (Accounts.Now - 30 * 86400, Accounts.Now - 1, default);	// ended
+		_game.Send("camp_initialize", Protocol.CampInitialize.MakeInput());
+		Assert.False(GameData._foodSupplyContractData.IsContract);
+
+		_game.Send("daily_gold_acquire", Protocol.GoldSupplyAcquire.MakeInput());
+		_game.Send("daily_food_acquire", Protocol.FoodSupplyAcquire.MakeInput());
+
+		Assert.False(_game.Raised(Pj1.GameEvent.GoldSupplyAcquireOutput) || _game.Raised(Pj1.GameEvent.FoodSupplyAcquireOutput));
+		Assert.Empty(_me.Messages);
+		Assert.Equal(0, GameData._messageData.GetCount());
+	}
+
+	// J64: the live sender (the Hive login prize) names event_code; the retired CBT survey's event_id request claims nothing.
+	[Fact]
+	public void AnEventPrizeIsRecordedOnceAndTheSurveysEventIdClaimsNothing()
+	{
+		_game.Send("event_prize_acquire", Protocol.CbtSurvey.MakeInput());
+		Assert.Empty(_me.EventPrizes);
+		Assert.Empty(GameData._eventPrize_EventCodeList);
+
+		_game.Send("event_prize_acquire", Protocol.EventPrizeAcquire.MakeInput(GameData.EventPrize_EventCode.HiveLoginPrize));
+		_game.Send("event_prize_acquire", Protocol.EventPrizeAcquire.MakeInput(GameData.EventPrize_EventCode.HiveLoginPrize));
+
+		Assert.Equal(new[] { GameData.EventPrize_EventCode.HiveLoginPrize }, GameData._eventPrize_EventCodeList);
+		Assert.Equal(new[] { 1 }, _me.EventPrizes);
+		Assert.Equal(2, _game.Events.Count(e => e.Event == Pj1.GameEvent.EventPrizeAcquireOutput));	// success, then already_acquired
+	}
+
+	// J55: a friend's unit info (the friend request cell's Bn_UnitInfo) asks team_info and fills the grid with the friend's ace team.
+	[Fact]
+	public void AFriendsUnitInfoShowsTheirAceTeamWithItsLeader()
+	{
+		_game.Send("camp_initialize", Protocol.CampInitialize.MakeInput());
+		var bob = Accounts.Add(1, "bob-device", "pw");
+		bob.Heroes[1].Level = 7;
+		var tooltip = new CommonTooltip();
+		tooltip.Init(new GameObject("Tooltips"), CommonUi._tooltipRightPos, true, false);
+		tooltip.SetFrame(new CommonUnit(), bob.Nid.ToString(), "Bob", "1", false, false, true);
+		for (int i = 0; i < 2000 && (Pj1._phpName.Length > 0 || Pj1._gameMgr._isRequestWWW); i++) { Engine.Frame(); System.Threading.Thread.Sleep(2); }
+
+		var cells = tooltip.GetTooltipGo().GetComponentsInChildren<Transform>(true).Where(t => t.name.StartsWith("Bn_Hero_")).ToDictionary(t => t.name);
+		Assert.Equal(new[] { "Bn_Hero_0_0", "Bn_Hero_0_1", "Bn_Hero_0_2" }, cells.Keys.OrderBy(k => k));
+		Assert.Equal("Lv7", cells["Bn_Hero_0_1"].Find("Info/Label_Level").GetComponent<UILabel>().text);
+		Assert.True(cells["Bn_Hero_0_0"].Find("Info/Sprite_Leader").gameObject.activeSelf);
+		Assert.False(cells["Bn_Hero_0_1"].Find("Info/Sprite_Leader").gameObject.activeSelf);
+	}
+}
