@@ -114,8 +114,8 @@ namespace GameServer
 		static void GiveExp(Hero h, int exp)
 		{
 			h.Exp += exp;
-			while (h.Exp >= Account.NextExp(h.Level))
-				h.Exp -= Account.NextExp(h.Level++);
+			while (h.Exp >= HeroNextExp(h.Level))
+				h.Exp -= HeroNextExp(h.Level++);
 		}
 
 		static string NodeExp(Request r)
@@ -193,7 +193,7 @@ namespace GameServer
 			r.Add(new XElement("dice", Rolls(run.Dice, 30)),
 				new XElement("node_battle_end", new XElement("battle_result", new XElement("result", win ? "win" : "lose"),
 					new XElement("herolist", heroes.Select(h => new XElement("hero", new XAttribute("id", h.Id), new XAttribute("level", h.Level), new XAttribute("exp", h.Exp),
-						new XAttribute("next_exp", Account.NextExp(h.Level)), new XAttribute("get_exp", win ? BattleExp : 0),
+						new XAttribute("next_exp", HeroNextExp(h.Level)), new XAttribute("get_exp", win ? BattleExp : 0),
 						hp.TryGetValue(h.Id.ToString(), out string v) ? new XAttribute("hp", v) : null))))));
 			return "success";
 		}

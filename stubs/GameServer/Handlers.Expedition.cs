@@ -134,7 +134,7 @@ namespace GameServer
 			r.Add(new XElement("node_battle_end", new XElement("battle_result", new XElement("result", win ? "win" : "lose"),
 					new XElement("herolist", members.Select(m => (M: m, H: HeroOf(a, m.Id))).Select(x => new XElement("hero", new XAttribute("id", x.M.Id), new XAttribute("hp", x.M.Hp),
 						new XAttribute("mp", x.M.Mp), new XAttribute("sp", x.M.Sp), hp.TryGetValue(x.M.Id.ToString(), out var f) ? f.Attribute("hp_max") : null,
-						new XAttribute("level", x.H.Level), new XAttribute("exp", x.H.Exp), new XAttribute("next_exp", Account.NextExp(x.H.Level)), new XAttribute("get_exp", win && x.M.Hp != 0 ? BattleExp : 0)))))),
+						new XAttribute("level", x.H.Level), new XAttribute("exp", x.H.Exp), new XAttribute("next_exp", HeroNextExp(x.H.Level)), new XAttribute("get_exp", win && x.M.Hp != 0 ? BattleExp : 0)))))),
 				new XElement("expedition_battle_end", new XElement("stages", new XElement("stage", new XAttribute("id", stage),
 					new XElement("monster_team", monsters.Select(m => new XElement("hero", new XAttribute("id", m.Id), new XAttribute("hp", m.Hp)))))), prize));
 			return "success";

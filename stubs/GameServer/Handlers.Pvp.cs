@@ -203,7 +203,7 @@ namespace GameServer
 		static void GainExp(Hero h, int exp)
 		{
 			h.Exp += exp;
-			while (h.Exp >= Account.NextExp(h.Level)) { h.Exp -= Account.NextExp(h.Level); h.Level++; }
+			while (h.Exp >= HeroNextExp(h.Level)) { h.Exp -= HeroNextExp(h.Level); h.Level++; }
 		}
 
 		/// <summary>Ends the battle begun by pvp_battle_start: the left side's win (by the client's core result) raises score and pays more silver; a give-up is a loss.</summary>
@@ -228,7 +228,7 @@ namespace GameServer
 				var f = left?.Elements("hero").FirstOrDefault(x => (string)x.Attribute("hero_id") == h.Id.ToString());
 				GainExp(h, exp);
 				return new XElement("hero", At("id", h.Id), At("hp", (string)f?.Attribute("hp") ?? "0"), At("hp_max", (string)f?.Attribute("hp_max") ?? "1"), At("mp", 0),
-					At("level", h.Level), At("get_exp", exp), At("exp", h.Exp), At("next_exp", Account.NextExp(h.Level)));
+					At("level", h.Level), At("get_exp", exp), At("exp", h.Exp), At("next_exp", HeroNextExp(h.Level)));
 			})))),
 				new XElement("pvp_battle_end", new XElement("pvp_info", At("rank", PvpRank(a))), new XElement("prize", new XElement("pvp_score", p.Score), new XElement("silver", silver))));
 			return "success";

@@ -183,7 +183,7 @@ namespace GameServer
 				GiveExp(h, BattleExp);
 			r.Add(new XElement("node_battle_end", new XElement("battle_result", new XElement("result", win ? "win" : "lose"),
 				new XElement("herolist", heroes.Select(h => new XElement("hero", new XAttribute("id", h.Id), new XAttribute("level", h.Level), new XAttribute("exp", h.Exp),
-					new XAttribute("next_exp", Account.NextExp(h.Level)), new XAttribute("get_exp", win ? BattleExp : 0)))))));
+					new XAttribute("next_exp", HeroNextExp(h.Level)), new XAttribute("get_exp", win ? BattleExp : 0)))))));
 			return "success";
 		}
 
