@@ -1,3 +1,4 @@
+using static GameClient;
 using System;
 using System.Linq;
 using System.Xml;
@@ -12,50 +13,22 @@ public class ExpeditionTests : IDisposable
 
 	public ExpeditionTests()
 	{
-		_acc = GameServer.Accounts.Add(1, "exp1", "pw");
-		_acc.Name = "exp1";
-		_acc.Session = "exp1-session";
+		_acc = NewAccount("exp1");
 		_acc.Level = 25;
 		_acc.Heroes.ForEach(h => h.Level = 40);
-		GameData._userData._tokenNid = GameData._userData._userNid = _acc.Nid.ToString();
-		GameData._userData._tokenSid = _acc.Session;
-		GameData._userData._userSid = _acc.Name;
-		_game.Send("camp_initialize", Protocol.CampInitialize.MakeInput());
-		Settle();
-		Stage.SetNextStage(BaseStage.Type.Camp, "CampMainPage");
-		Assert.True(RunUntil(() => Stage is CampStage && Stage._curPage is CampMainPage && Stage._curPage._isInit, 600), Errors);
-		Settle();
+		_game.ToCamp(_acc);
 	}
 
 	public void Dispose() => _game.Dispose();
 
 	static string Errors => string.Join("\n", Engine.Errors);
-	static BaseStage Stage => Pj1._gameMgr._stageMgr._curStage;
-
 	static bool RunUntil(Func<bool> done, int frames)
 	{
 		for (int i = 0; i < frames && !done(); i++) { Engine.Frame(); System.Threading.Thread.Sleep(1); }
 		return done();
 	}
 
-	static void Settle()
-	{
-		var clock = System.Diagnostics.Stopwatch.StartNew();
-		for (int idle = 0; idle < 5 && clock.ElapsedMilliseconds < 10000; )
-		{
-			Engine.Frame();
-			System.Threading.Thread.Sleep(1);
-			idle = Pj1._gameMgr._isRequestWWW || Pj1._updateProtocolDic.Count > 0 ? 0 : idle + 1;
-		}
-	}
-
-	// A button click as NGUI delivers it: GameMgr hands it to the page and every registered handler (one per frame).
-	static void Click(GameObject go)
-	{
-		Pj1._gameMgr.OnClick(go);
-		Settle();
-	}
-	static void Click(string name) { var go = new GameObject(name); go.transform.parent = new GameObject("Anchor").transform; Click(go); }
+	static void Click(string name) { var go = new GameObject(name); go.transform.parent = new GameObject("Anchor").transform; GameClient.Click(go); }
 
 	static GameObject FindUnder(Transform t, Func<GameObject, bool> match)
 	{
@@ -88,8 +61,8 @@ public class ExpeditionTests : IDisposable
 			var item = FindUnder(page.Find("Anchor/HeroNavi_Expedition"), g => g.name.StartsWith("HtScrollList") && g.name.Contains("Item_") && g.activeInHierarchy
 				&& !team.Any(h => g.name.EndsWith("_" + h._id) || g.name.EndsWith("_" + h._code)));
 			Assert.NotNull(item);
-			Click(item);
-			Click(page.Find(string.Format("Anchor/EditView/Hero_{0}_1/Sprite_Slot", i)).gameObject);
+			GameClient.Click(item);
+			GameClient.Click(page.Find(string.Format("Anchor/EditView/Hero_{0}_1/Sprite_Slot", i)).gameObject);
 			Assert.True(GameData._expeditionData.GetCurTeam()._dpHeroList.Count == i + 1, item.name + " " + item.transform.parent?.name + Errors);
 		}
 	}

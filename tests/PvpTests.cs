@@ -1,3 +1,4 @@
+using static GameClient;
 using System;
 using System.Linq;
 using System.Xml;
@@ -13,46 +14,13 @@ public class PvpTests : IDisposable
 	public PvpTests()
 	{
 		_acc = NewAccount("hero1");
-		GameData._userData._tokenNid = GameData._userData._userNid = _acc.Nid.ToString();
-		GameData._userData._tokenSid = _acc.Session;
-		GameData._userData._userSid = _acc.Name;
-		_game.Send("camp_initialize", Protocol.CampInitialize.MakeInput());
-		Settle();
-		Pj1._gameMgr._stageMgr._curStage.SetNextStage(BaseStage.Type.Camp, "CampMainPage");
-		Assert.True(RunUntil(() => Stage is CampStage && Stage._curPage is CampMainPage && Stage._curPage._isInit, 600), string.Join("\n", Engine.Errors));
-		Settle();
+		_game.ToCamp(_acc);
 	}
 
 	public void Dispose() => _game.Dispose();
 
-	static GameServer.Account NewAccount(string name)
-	{
-		var a = GameServer.Accounts.Add(1, name, "pw");
-		a.Name = name;
-		a.Session = name + "-session";
-		return a;
-	}
-
-	static bool RunUntil(Func<bool> done, int frames)
-	{
-		for (int i = 0; i < frames && !done(); i++) Engine.Frame();
-		return done();
-	}
-
-	static BaseStage Stage => Pj1._gameMgr._stageMgr._curStage;
 	static T Page<T>() where T : BasePage => (T)Stage._pageTable[typeof(T).Name];
 
-	// Frames until no request has been in flight or waiting for a few frames.
-	static void Settle()
-	{
-		var clock = System.Diagnostics.Stopwatch.StartNew();
-		for (int idle = 0; idle < 5 && clock.ElapsedMilliseconds < 10000; )
-		{
-			Engine.Frame();
-			System.Threading.Thread.Sleep(1);
-			idle = Pj1._gameMgr._isRequestWWW || Pj1._updateProtocolDic.Count > 0 ? 0 : idle + 1;
-		}
-	}
 
 	void Open(string page)
 	{

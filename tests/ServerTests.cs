@@ -47,6 +47,55 @@ public class GameClient : IDisposable
 
 	public bool Raised(Pj1.GameEvent e) => Events.Any(x => x.Event == e);
 
+	public static BaseStage Stage => Pj1._gameMgr._stageMgr._curStage;
+
+	public static GameServer.Account NewAccount(string name)
+	{
+		var a = GameServer.Accounts.Add(1, name, "pw");
+		a.Name = name;
+		a.Session = name + "-session";
+		return a;
+	}
+
+	// The game logged in as the account, its camp data loaded and CampMainPage up.
+	public void ToCamp(GameServer.Account a)
+	{
+		GameData._userData._tokenNid = GameData._userData._userNid = a.Nid.ToString();
+		GameData._userData._tokenSid = a.Session;
+		GameData._userData._userSid = a.Name;
+		Send("camp_initialize", Protocol.CampInitialize.MakeInput());
+		Settle();
+		Stage.SetNextStage(BaseStage.Type.Camp, "CampMainPage");
+		Assert.True(Settle(() => Stage is CampStage && Stage._curPage is CampMainPage && Stage._curPage._isInit), string.Join("\n", Engine.Errors));
+		Settle();
+	}
+
+	public static bool RunUntil(Func<bool> done, int frames)
+	{
+		for (int i = 0; i < frames && !done(); i++) Engine.Frame();
+		return done();
+	}
+
+	// Frames a millisecond apart until done, or without done until no request is in flight or waiting for five frames; at most 20 s.
+	public static bool Settle(Func<bool> done = null)
+	{
+		var clock = Stopwatch.StartNew();
+		for (int idle = 0; (done != null ? !done() : idle < 5) && clock.ElapsedMilliseconds < 20000; )
+		{
+			Engine.Frame();
+			Thread.Sleep(1);
+			idle = Pj1._gameMgr._isRequestWWW || Pj1._updateProtocolDic.Count > 0 ? 0 : idle + 1;
+		}
+		return done == null || done();
+	}
+
+	// A button click as NGUI delivers it: GameMgr hands it to the page and every registered handler.
+	public static void Click(GameObject go)
+	{
+		Pj1._gameMgr.OnClick(go);
+		Settle();
+	}
+
 	public void Dispose()
 	{
 		GameServer.Server.Stop();

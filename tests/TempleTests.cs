@@ -1,3 +1,4 @@
+using static GameClient;
 using System;
 using System.Linq;
 using System.Xml;
@@ -27,25 +28,6 @@ public class TempleTests : IDisposable
 
 	public void Dispose() => _game.Dispose();
 
-	static BaseStage Stage => Pj1._gameMgr._stageMgr._curStage;
-
-	static bool Settle(Func<bool> done = null)
-	{
-		var clock = System.Diagnostics.Stopwatch.StartNew();
-		for (int idle = 0; (done != null ? !done() : idle < 5) && clock.ElapsedMilliseconds < 20000; )
-		{
-			Engine.Frame();
-			System.Threading.Thread.Sleep(1);
-			idle = Pj1._gameMgr._isRequestWWW || Pj1._updateProtocolDic.Count > 0 ? 0 : idle + 1;
-		}
-		return done == null || done();
-	}
-
-	static void Click(GameObject go)
-	{
-		Pj1._gameMgr.OnClick(go);
-		Settle();
-	}
 
 	// The episode page with the temple (episode 5) selected: dailydungeon_info answered, its day nodes built.
 	void OpenTemple()
