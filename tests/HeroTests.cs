@@ -10,15 +10,7 @@ public class HeroTests : IDisposable
 	readonly GameClient _game = new GameClient();
 	readonly GameServer.Account _acc;
 
-	// A signed-in account (login itself is the login jobs' part): the server's session in the game's token.
-	public HeroTests()
-	{
-		_acc = GameServer.Accounts.Add(1, Guid.NewGuid().ToString("N"), "pw");
-		_acc.Session = Guid.NewGuid().ToString("N");
-		GameData._userData._tokenNid = GameData._userData._userNid = _acc.Nid.ToString();
-		GameData._userData._tokenSid = _acc.Session;
-		Pj1._gameMgr._stageMgr._curStage = null;	// the intro stage would run its own login chain on each reply
-	}
+	public HeroTests() => _acc = _game.SignIn();
 
 	public void Dispose() => _game.Dispose();
 

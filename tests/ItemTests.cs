@@ -12,25 +12,16 @@ public class ItemTests : IDisposable
 	readonly GameClient _game = new GameClient();
 	readonly GameServer.Account _acc;
 
-	// A signed-in account as HeroTests makes it (login is the login jobs' part), with camp_initialize and item_list answered.
+	// A signed-in account, with camp_initialize and item_list answered.
 	public ItemTests()
 	{
-		_acc = GameServer.Accounts.Add(1, Guid.NewGuid().ToString("N"), "pw");
-		_acc.Session = Guid.NewGuid().ToString("N");
-		GameData._userData._tokenNid = GameData._userData._userNid = _acc.Nid.ToString();
-		GameData._userData._tokenSid = _acc.Session;
-		Pj1._gameMgr._stageMgr._curStage = null;	// the intro stage would run its own login chain on each reply
+		_acc = _game.SignIn();
 		(_acc.Gold, _acc.Silver, _acc.ScochStone) = (1000, 50000, 20);
 		Send("camp_initialize", CampInitialize.MakeInput());
 		Send("item_list", ItemList.MakeInput(true, true));
 	}
 
-	// GameClient.Send, then frames until the requests the game queued meanwhile are answered too.
-	void Send(string php, XmlDocument input)
-	{
-		_game.Send(php, input);
-		Settle();
-	}
+	void Send(string php, XmlDocument input) => _game.Send(php, input);	// it waits for the requests queued meanwhile too
 
 	static void Settle()
 	{

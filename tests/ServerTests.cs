@@ -57,11 +57,27 @@ public class GameClient : IDisposable
 		return a;
 	}
 
-	// The game logged in as the account, its camp data loaded and CampMainPage up.
-	public void ToCamp(GameServer.Account a)
+	// The server's session in the game's token (login itself is the login jobs' part).
+	static void UseSession(GameServer.Account a)
 	{
 		GameData._userData._tokenNid = GameData._userData._userNid = a.Nid.ToString();
 		GameData._userData._tokenSid = a.Session;
+	}
+
+	// A signed-in account with no stage: the intro stage would run its own login chain on each reply.
+	public GameServer.Account SignIn()
+	{
+		var a = GameServer.Accounts.Add(1, Guid.NewGuid().ToString("N"), "pw");
+		a.Session = Guid.NewGuid().ToString("N");
+		UseSession(a);
+		Pj1._gameMgr._stageMgr._curStage = null;
+		return a;
+	}
+
+	// The game logged in as the account, its camp data loaded and CampMainPage up.
+	public void ToCamp(GameServer.Account a)
+	{
+		UseSession(a);
 		GameData._userData._userSid = a.Name;
 		Send("camp_initialize", Protocol.CampInitialize.MakeInput());
 		Settle();

@@ -32,12 +32,7 @@ public class SocialTests : IDisposable
 
 	XmlElement LastDoc() => _game.Events.Select(e => e.Data as XmlDocument).Last(d => d != null).DocumentElement;
 
-	// GameClient.Send, then until the requests queued behind it (the game's own follow-ups) are answered too.
-	void Send(string php, XmlDocument input)
-	{
-		_game.Send(php, input);
-		for (int i = 0; i < 2000 && (Pj1._updateProtocolDic.Count > 0 || Pj1._gameMgr._isRequestWWW); i++) { UnityEngine.Engine.Frame(); System.Threading.Thread.Sleep(2); }
-	}
+	void Send(string php, XmlDocument input) => _game.Send(php, input);	// it waits for the game's own follow-ups too
 
 	void MakeFriends() { _me.Friends.Add(_bob.Nid); _bob.Friends.Add(_me.Nid); }
 
