@@ -105,10 +105,10 @@ public class GameClient : IDisposable
 		return done == null || done();
 	}
 
-	// A button click as NGUI delivers it: GameMgr hands it to the page and every registered handler.
+	// A button click as the Player gives it (NGUI's touch, the button's message to GameMgr, which hands it to the page and every registered handler).
 	public static void Click(GameObject go)
 	{
-		Pj1._gameMgr.OnClick(go);
+		Assert.StartsWith("clicked", Player.Host.Press(go));
 		Settle();
 	}
 

@@ -137,14 +137,20 @@ namespace Player
 		}
 
 		// A touch as NGUI delivers it to the collider's object. A button that a blank placeholder page
-		// lacks is made there and wired as the page's own buttons are.
+		// lacks, or one whose message has no target yet, is made or wired there as the page's own buttons are.
 		static string Click(string path)
 		{
-			GameObject go = Resolve(path, out bool placeholder);
-			if (go == null) return "no active object at " + path;
-			if (placeholder && go.GetComponents<UIButton>().Length + go.GetComponents<UIImageButton>().Length + go.GetComponents<UIButtonMessage>().Length == 0)
+			GameObject go = Resolve(path, out _);
+			return go == null ? "no active object at " + path : Press(go);
+		}
+
+		/// <summary>A touch on go, as the click command gives it; a hidden object is refused, as NGUI never touches it.</summary>
+		public static string Press(GameObject go)
+		{
+			if (!go.activeInHierarchy) return "not active: " + PathOf(go);
+			if (IsPlaceholder(go) && go.GetComponents<UIButtonMessage>().All(m => m.target == null || string.IsNullOrEmpty(m.functionName)))
 			{
-				go.AddComponent<UIButton>();
+				if (go.GetComponents<UIButton>().Length + go.GetComponents<UIImageButton>().Length + go.GetComponents<UIButtonMessage>().Length == 0) go.AddComponent<UIButton>();
 				Util.RegisterUIButtonMessage(go);
 			}
 			Collider[] colliders = go.GetComponents<Collider>();
@@ -158,14 +164,14 @@ namespace Player
 		static string Type(string path, string text)
 		{
 			GameObject go = Resolve(path, out _);
-			UIInput input = go?.GetComponent<UIInput>();
+			UIInput input = go != null && go.activeInHierarchy ? go.GetComponent<UIInput>() : null;
 			if (input == null) return "no active UIInput at " + path;
 			input.value = text;
 			input.Submit();
 			return "typed into " + PathOf(go);
 		}
 
-		// The active object at path; under a blank placeholder a missing rest of the path is made.
+		// The object at path; under a blank placeholder a missing rest of the path is made.
 		static GameObject Resolve(string path, out bool placeholder)
 		{
 			GameObject go = GameObject.Find(path);
