@@ -1,9 +1,23 @@
-// Stand-in for UnityEngine.Animator: remembers the state played and its parameters; a state lasts a fixed short time.
+// Stand-in for UnityEngine.Animator: remembers the state played and its parameters. A state its controller's data gives
+// plays for its length, the default (first) one whenever the object becomes active, and its end applies what the clip
+// leaves there (the object's active flag); any other state lasts a fixed short time.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class RuntimeAnimatorController : Object { }
+	public class RuntimeAnimatorController : Object
+	{
+		internal List<AnimatorClip> states = new List<AnimatorClip>();	// as the controller asset gives them; the first is the default state
+	}
+
+	// A state's clip: its length in seconds, whether it loops, and the object's active flag at its end (the clip's m_IsActive curve).
+	internal class AnimatorClip
+	{
+		internal string name;
+		internal float length;
+		internal bool loop;
+		internal bool active = true;
+	}
 
 	public struct AnimatorStateInfo
 	{
@@ -16,9 +30,12 @@ namespace UnityEngine
 	public class Animator : Behaviour
 	{
 		internal const float StateLength = 1f;
+		internal static readonly List<Animator> playing = new List<Animator>();
 		readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
 		int state;
 		bool played;
+		AnimatorClip clip;
+		float time;
 
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; } = new RuntimeAnimatorController();
 
@@ -39,6 +56,28 @@ namespace UnityEngine
 		{
 			state = stateNameHash;
 			played = true;
+			clip = runtimeAnimatorController?.states.Find(s => StringToHash(s.name) == stateNameHash);
+			time = 0f;
+			if (clip != null && !playing.Contains(this)) playing.Add(this);
+		}
+
+		// Unity starts the default state each time the object becomes active.
+		internal void Activated()
+		{
+			if (enabled && runtimeAnimatorController?.states.Count > 0) Play(runtimeAnimatorController.states[0].name);
+		}
+
+		// Each frame: the states playing advance; a state that ends leaves the object as its clip does.
+		internal static void Advance(float delta)
+		{
+			foreach (Animator a in playing.ToArray())
+			{
+				if (a.destroyed || a.clip == null || !a.enabled || !a.gameObject.activeInHierarchy) { playing.Remove(a); continue; }
+				a.time += delta;
+				if (a.clip.loop || a.time < a.clip.length) continue;
+				playing.Remove(a);
+				if (!a.clip.active) a.gameObject.SetActive(false);
+			}
 		}
 
 		public void SetBool(string name, bool value) => bools[name] = value;
@@ -47,7 +86,8 @@ namespace UnityEngine
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo
 		{
 			hash = state,
-			length = played ? StateLength : 0f,
+			length = clip != null ? clip.length : played ? StateLength : 0f,
+			loop = clip != null && clip.loop,
 		};
 	}
 }

@@ -54,6 +54,7 @@ namespace UnityEngine
 					if (Call(mb, "Start") is System.Collections.IEnumerator routine) mb.StartCoroutine(routine);
 				}
 			foreach (MonoBehaviour mb in live) if (mb.started && Alive(mb)) Call(mb, "Update");
+			Animator.Advance(Time.deltaTime);
 			foreach (Coroutine c in coroutines.ToArray())
 			{
 				if (c.owner.destroyed || !c.owner.gameObject.activeInHierarchy) c.done = true;
@@ -82,6 +83,7 @@ namespace UnityEngine
 			coroutines.Clear();
 			pendingDestroy.Clear();
 			pendingLevels.Clear();
+			Animator.playing.Clear();
 			Resources.cache.Clear();
 			Errors.Clear();
 			Time.Reset();
@@ -138,6 +140,7 @@ namespace UnityEngine
 		{
 			foreach (Component c in go.components.ToArray())
 			{
+				if (c is Animator animator && active) animator.Activated();
 				if (!(c is MonoBehaviour mb) || mb.destroyed) continue;
 				if (active) Wake(mb);
 				else

@@ -1,6 +1,7 @@
 // Part of the UnityEngine stand-in: reads a prefab shipped as a plain XML file (<path>.prefab under Resources).
 // <GameObject name active layer closed> nests; <Component type> holds <field name value|ref> or <item> lists;
-// ref is a path from the prefab's root, resolved to the object, its transform or a component by the field's type.
+// ref is a path from the prefab's root, resolved to the object, its transform or a component by the field's type;
+// asset is a Resources path, loaded as the field's type; a field (or item) holding <field>s is a new object of its type with those fields.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,14 +20,18 @@ namespace UnityEngine
 			GameObject root = Node(top, null, fields);
 			root.name = name;
 			foreach (var (c, f) in fields)
-			{
-				FieldInfo info = null;
-				for (Type t = c.GetType(); info == null && t != null; t = t.BaseType)
-					info = t.GetField((string)f.Attribute("name"), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (info == null) throw new FormatException(file + ": no field " + (string)f.Attribute("name") + " on " + c.GetType().Name);
-				info.SetValue(c, Value(f, info.FieldType, root));
-			}
+				Set(file, c, f, root);
 			return root;
+		}
+
+		static void Set(string file, object o, XElement f, GameObject root)
+		{
+			FieldInfo info = null;
+			for (Type t = o.GetType(); info == null && t != null; t = t.BaseType)	// a field, or the one behind a property
+				info = t.GetField((string)f.Attribute("name"), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+					?? t.GetField("<" + (string)f.Attribute("name") + ">k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			if (info == null) throw new FormatException(file + ": no field " + (string)f.Attribute("name") + " on " + o.GetType().Name);
+			info.SetValue(o, Value(file, f, info.FieldType, root));
 		}
 
 		static GameObject Node(XElement e, Transform parent, List<(Component, XElement)> fields)
@@ -54,8 +59,15 @@ namespace UnityEngine
 			throw new TypeLoadException("prefab component type " + name);
 		}
 
-		static object Value(XElement e, Type type, GameObject root)
+		static object Value(string file, XElement e, Type type, GameObject root)
 		{
+			if (e.Attribute("asset") is XAttribute a) return Resources.Load(a.Value, type);
+			if (e.Element("field") != null)
+			{
+				object o = Activator.CreateInstance(type, true);
+				foreach (XElement f in e.Elements("field")) Set(file, o, f, root);
+				return o;
+			}
 			if (e.Attribute("ref") is XAttribute r)
 			{
 				Transform t = string.IsNullOrEmpty(r.Value) ? root.transform : root.transform.Find(r.Value);
@@ -65,7 +77,7 @@ namespace UnityEngine
 			{
 				Type item = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
 				var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(item));
-				foreach (XElement i in e.Elements("item")) list.Add(Value(i, item, root));
+				foreach (XElement i in e.Elements("item")) list.Add(Value(file, i, item, root));
 				if (!type.IsArray) return list;
 				Array arr = Array.CreateInstance(item, list.Count);
 				list.CopyTo(arr, 0);
