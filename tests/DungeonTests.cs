@@ -46,7 +46,7 @@ public class DungeonTests : IDisposable
 		Assert.True(WaitFor(() => { Pj1._gameMgr.OnClick(skip); return InDungeon(); }), string.Join("\n", Engine.Errors.Distinct().TakeLast(3)));
 		Assert.Equal("1010", Pj1._dungeon._mapId);
 		Assert.Equal(BaseStage.Type.Dungeon, Pj1._gameMgr._stageMgr._curStage.GetStageType());
-		Assert.Equal(GameServer.Handlers.MapNodes, Pj1._dungeon._pathInfoList.Cast<PathInfoData>().Single()._length);
+		Assert.Equal(GameServer.Handlers.MapLength(1, 1), Pj1._dungeon._pathInfoList.Cast<PathInfoData>().Single()._length);
 		Assert.Equal(DgNode.Type.Monster, Pj1._dungeon.GetNode(new DgNode.NodeId(0, 2)).GetNodeType());
 		Assert.Equal(30 - GameServer.Handlers.MapFoodCost, GameData._userData._food);
 	}

@@ -1,6 +1,7 @@
 // Stand-in game server: the normal dice-board dungeon (map start, node events, node battles, clear and prizes).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 
@@ -24,10 +25,11 @@ namespace GameServer
 
 	public static partial class Handlers
 	{
-		public const int MapFoodCost = 5, MapNodes = 8, ExpNode = 30, BattleExp = 20, ClearSilver = 500, FirstClearGold = 5, PrizeAddGold = 10, ThiefTurn = 2, ThiefSilver = 100;
-		public const string ThiefNode = "0:3";
-		// Node types along path 0 of every chapter map (MapData/Data/<ep><ch>0: one row of MapNodes nodes); 0 is the start.
-		static readonly string[] Board = { null, "exp", "battle", "chest", "card", "cure", "battle", "boss" };
+		public const int MapFoodCost = 5, ExpNode = 30, BattleExp = 20, ClearSilver = 500, FirstClearGold = 5, PrizeAddGold = 10, ThiefTurn = 2, ThiefSilver = 100;
+		// Node types along a chapter's path from its first node after the start; the last node is the boss.
+		static readonly string[] Board = { "exp", "battle", "chest", "card", "cure", "battle" };
+		// Chapters of the story episodes 1-4 in play order, and how many are shared before the route chosen (the client's MapUtil).
+		static readonly int[] EpChapters = { 7, 10, 12, 10 }, EpShared = { 7, 7, 6, 7 };
 
 		static partial void RegisterDungeons()
 		{
@@ -45,9 +47,49 @@ namespace GameServer
 			Table["node_thief"] = (true, NodeThief);
 		}
 
-		// Episode 1 progress: level (0 and 1 are one tier) * 100 + chapter; a map is open up to the one after the last cleared.
-		static int ProgressKey(string mapId) => mapId == "0" ? 0 : Math.Max(int.Parse(mapId) % 10, 1) * 100 + int.Parse(mapId) / 10 % 100;
-		static int NextKey(int key) => key == 0 ? 101 : key % 100 < 7 ? key + 1 : (key / 100 + 1) * 100 + 1;
+		// Progress: level (0 and 1 are one tier) * 10000 + episode * 100 + the chapter's place in its episode (a route's chapters
+		// follow the shared ones); a map is open up to the one after the last cleared: the next chapter, episode, then tier.
+		static int ProgressKey(string mapId) => mapId == "0" ? 0 : Math.Max(int.Parse(mapId) % 10, 1) * 10000 + int.Parse(mapId) / 1000 * 100
+			+ (int.Parse(mapId) / 10 % 100 < 10 ? int.Parse(mapId) / 10 % 100 - 1 : EpShared[int.Parse(mapId) / 1000 - 1] + int.Parse(mapId) / 10 % 10 - 1);
+		static int NextKey(int key) => key == 0 ? 10100 : key % 100 + 1 < EpChapters[key / 100 % 100 - 1] ? key + 1
+			: key / 100 % 100 < EpChapters.Length ? key / 100 * 100 + 100 : (key / 10000 + 1) * 10000 + 100;
+
+		// src/Resources, found from the program's folder up, as the engine stand-in finds it.
+		static readonly string ResourcesDir = FindResources(AppContext.BaseDirectory);
+		static string FindResources(string dir) => dir == null ? null : Directory.Exists(Path.Combine(dir, "src", "Resources")) ? Path.Combine(dir, "src", "Resources") : FindResources(Path.GetDirectoryName(dir));
+
+		/// <summary>The nodes of path 0 (node_0_NN) in the chapter's map data, MapData/Data/[ep][ch:00]0 as the client loads it (MapXMLLoader.MapBinaryLoad's
+		/// layout); 0 when the chapter has no map.</summary>
+		public static int MapLength(int ep, int ch)
+		{
+			string file = Path.Combine(ResourcesDir ?? "", "MapData", "Data", string.Format("{0}{1:00}0.bytes", ep, ch));
+			if (!File.Exists(file))
+				return 0;
+			using var br = new BinaryReader(File.OpenRead(file));
+			br.ReadBytes(12);
+			br.ReadString();
+			br.ReadBytes(37 * 4);
+			br.ReadString();
+			br.ReadString();
+			for (int i = 0; i < 3; i++) { br.ReadString(); br.ReadBoolean(); }
+			br.ReadBoolean();
+			int nodes = 0;
+			for (int tiles = br.ReadInt32(); tiles > 0; tiles--)
+			{
+				br.ReadBytes(17);
+				br.ReadString();
+				for (int k = 0; k < 2; k++)		// sub tiles, tile objects
+					for (int n = br.ReadInt32(); n > 0; n--) { br.ReadBytes(13); br.ReadString(); }
+				for (int n = br.ReadInt32(); n > 0; n--) { br.ReadBytes(20); br.ReadString(); }
+				for (int n = br.ReadInt32(); n > 0; n--) { br.ReadInt32(); nodes += br.ReadInt32() == 0 ? 1 : 0; br.ReadBytes(8); }
+				for (int n = br.ReadInt32(); n > 0; n--) { br.ReadInt32(); br.ReadString(); br.ReadBytes(5); }
+				for (int n = br.ReadInt32(); n > 0; n--) { br.ReadInt32(); br.ReadString(); br.ReadBytes(12); }
+			}
+			return nodes;
+		}
+
+		// The thief appears on its turn where the marker cannot be yet: after one roll (at most 6) from the start, or on the last node.
+		public static string ThiefNode(int length) => "0:" + Math.Min(length - 1, 6 * (ThiefTurn - 1) + 1);
 
 		static string Rolls(Random rnd, int count) => string.Concat(Enumerable.Range(0, count).Select(_ => rnd.Next(100).ToString("00")));
 
@@ -61,7 +103,8 @@ namespace GameServer
 				|| !int.TryParse((string)map.Attribute("level"), out int level) || !int.TryParse(r.Attr("team", "id"), out int teamId))
 				return "invalid";
 			string mapId = string.Format("{0}{1:00}{2}", ep, ch, level);
-			if (ep != 1 || ch < 1 || ch > 7 || level < 0 || level > 3 || a.Teams.All(t => t.Id != teamId))
+			int length = ep >= 1 && ep <= EpChapters.Length && ch >= 1 ? MapLength(ep, ch) : 0;
+			if (length < 2 || level < 0 || level > 3 || a.Teams.All(t => t.Id != teamId))
 				return "invalid";
 			if (ProgressKey(mapId) > NextKey(ProgressKey(a.LastClearMapId)))
 				return "locked_map";	// not "invalid": the game answers that one by going back to the intro
@@ -81,11 +124,11 @@ namespace GameServer
 				run.Hand[c.Code] = c.Count;
 			// a thief (one more hit point per level) roams the maps above the first level, a prize for each catch
 			run.ThiefHp = run.ThiefMax = level > 0 ? level + 1 : 0;
-			for (int i = 1; i < MapNodes; i++)
-				run.Nodes["0:" + i] = Board[i];
+			for (int i = 1; i < length; i++)
+				run.Nodes["0:" + i] = i == length - 1 ? "boss" : Board[(i - 1) % Board.Length];
 			r.Add(new XElement("type", "normal"),
 				new XElement("map", new XAttribute("id", mapId), new XAttribute("episode", ep), new XAttribute("chapter", ch), new XAttribute("level", level)),
-				new XElement("node_map", new XElement("path", new XAttribute("id", 0), new XAttribute("from", "0:0"), new XAttribute("length", MapNodes))),
+				new XElement("node_map", new XElement("path", new XAttribute("id", 0), new XAttribute("from", "0:0"), new XAttribute("length", length))),
 				new XElement("nodes", run.Nodes.Select(n => new XElement("node", new XAttribute("pos", n.Key), new XAttribute("type", n.Value),
 					n.Value == "exp" ? new XAttribute("exp", ExpNode) : null, n.Value == "card" ? new XAttribute("card_code", Codes.Cards[0]) : null))),
 				new XElement("chest_prizes", Enumerable.Range(1, 10).Select(l => new XElement("prize", new XAttribute("level", l), new XAttribute("silver", 100 * l)))),
@@ -93,7 +136,7 @@ namespace GameServer
 				new XElement("map_clear_config", new XElement("prize_add", new XAttribute("gold", PrizeAddGold))),
 				new XElement("estimation_popup", 0),
 				level > 0 ? new XElement("thief_event", new XElement("thief", new XAttribute("grade", "abc"[level - 1].ToString()), new XAttribute("hp", run.ThiefHp),
-					new XAttribute("hp_max", run.ThiefMax), new XAttribute("turn", ThiefTurn), new XAttribute("node", ThiefNode), new XAttribute("dice", ThiefDice(run))),
+					new XAttribute("hp_max", run.ThiefMax), new XAttribute("turn", ThiefTurn), new XAttribute("node", ThiefNode(length)), new XAttribute("dice", ThiefDice(run))),
 					new XElement("prizes", Enumerable.Range(1, run.ThiefMax).Select(l => new XElement("prize", new XAttribute("level", l), new XAttribute("silver", ThiefSilver * l))))) : null,
 				a.FoodNode(), CardStock(a));
 			return "success";
@@ -292,7 +335,8 @@ namespace GameServer
 		static string NodeThief(Request r)
 		{
 			var run = r.Acc.Run;
-			if (run == null || run.ThiefHp < 1 || !run.Nodes.ContainsKey(r.Attr("node_thief", "pos")) || !int.TryParse(r.Attr("node_thief", "turn"), out int turn) || turn < ThiefTurn)
+			// the client sends its turn counter before raising it for the turn being played
+			if (run == null || run.ThiefHp < 1 || !run.Nodes.ContainsKey(r.Attr("node_thief", "pos")) || !int.TryParse(r.Attr("node_thief", "turn"), out int turn) || turn + 1 < ThiefTurn)
 				return "invalid";
 			r.Add(ThiefHit(r.Acc, run), new XElement("dice", Rolls(run.Dice, 30)));
 			return "success";
