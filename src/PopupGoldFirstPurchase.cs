@@ -31,7 +31,7 @@ public class PopupGoldFirstPurchase
 		// The last gold entry is the supply contract, which has no first-purchase product.
 		for (int i = 0; i < GameData._cashData._goldList.Count - 1; ++i)
 		{
-			GoldProduct product = new GoldProduct();
+			GoldProduct product = new FirstBuyGoldProduct();
 			product.Init(i, _pageGo.transform.Find(string.Format("contents/Bn_Gold_{0}", i)).gameObject, OnClickProduct);
 			_productList.Add(product);
 		}

@@ -1,6 +1,9 @@
-// Stands in for the iOS StoreKit plug-in (IOSInAppPurchaseManager and its results): the store answers unpaid, so every transaction fails.
+// Stands in for the iOS StoreKit plug-in (IOSInAppPurchaseManager and its results): the store lists the products the game
+// registers at the prices of its US storefront, and answers unpaid, so every transaction fails.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Text;
 using System.Text.Json;
 
@@ -76,11 +79,18 @@ public class IOSInAppPurchaseManager : ISN_Singleton<IOSInAppPurchaseManager>
 
 	public bool IsInAppPurchasesEnabled { get; private set; }
 
-	// Product details the store returned: it holds none.
+	static readonly CultureInfo UsStorefront = CultureInfo.GetCultureInfo("en-US");
+
+	readonly List<string> _productIds = new List<string>();
+
+	// Product details the store returned for the registered ids.
 	public readonly List<IOSProductTemplate> products = new List<IOSProductTemplate>();
 
-	// The store holds no product details, so the id is not kept.
-	public void addProductId(string productId) { }
+	// The ids go to the store as a set.
+	public void addProductId(string productId)
+	{
+		if (!_productIds.Contains(productId)) _productIds.Add(productId);
+	}
 
 	public void RequestInAppSettingState()
 	{
@@ -88,9 +98,35 @@ public class IOSInAppPurchaseManager : ISN_Singleton<IOSInAppPurchaseManager>
 		OnPurchasesStateSettingsLoaded(IsInAppPurchasesEnabled);
 	}
 
+	// Each registered id the storefront sells, with its price, the price in the storefront's currency format and the
+	// currency code; an id it does not sell is left out.
 	public void loadStore()
 	{
+		Dictionary<string, string> prices = StorefrontPrices();
+		products.Clear();
+		foreach (string id in _productIds)
+			if (prices.TryGetValue(id, out string price))
+				products.Add(new IOSProductTemplate { id = id, price = price, localizedPrice = decimal.Parse(price, CultureInfo.InvariantCulture).ToString("C", UsStorefront), currencyCode = "USD" });
 		OnStoreKitInitComplete(new ISN_Result(null));
+	}
+
+	// The prices the developer set for the US storefront: the game's price table (Db/db_product), the USD cell of the
+	// row whose pid_apple is the product id, read in its BinaryDBParser layout.
+	static Dictionary<string, string> StorefrontPrices()
+	{
+		var prices = new Dictionary<string, string>();
+		var table = (UnityEngine.TextAsset)UnityEngine.Resources.Load("Db/db_product", typeof(UnityEngine.TextAsset));
+		var r = new BinaryReader(new MemoryStream(table.bytes));
+		var cols = new List<string>();
+		for (int n = r.ReadInt32(); n > 0; n--) cols.Add(r.ReadString());
+		for (int n = r.ReadInt32(); n > 0; n--) r.ReadString();
+		for (int n = r.ReadInt32(); n > 0; n--)
+		{
+			var row = new List<string>();
+			for (int m = r.ReadInt32(); m > 0; m--) row.Add(r.ReadString());
+			prices[row[cols.IndexOf("pid_apple")]] = row[cols.IndexOf("USD")];
+		}
+		return prices;
 	}
 
 	public IOSProductTemplate GetProductById(string productId)
@@ -103,6 +139,7 @@ public class IOSInAppPurchaseManager : ISN_Singleton<IOSInAppPurchaseManager>
 		if (!PaidAnswerForTest)
 		{
 			// SKErrorPaymentCancelled
+			UnityEngine.Debug.Log("[StoreKit] buyProduct " + productId + ": failed, payment not made");
 			OnTransactionComplete(new IOSStoreKitResult(productId, InAppPurchaseState.Failed, "", new ISN_Error(2, "Payment not made.")));
 			return;
 		}
