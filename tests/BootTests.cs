@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
@@ -100,5 +101,53 @@ public class BootTests : IClassFixture<BootFixture>
 		Assert.Null(GameObject.Find("UI_Shop_Cash(Clone)/Anchor/Tab_Silver"));
 		Assert.NotNull(GameObject.Find("UI_Shop_Cash(Clone)/Anchor/Tab_Bn/Bn_Silver_Off"));
 		Assert.Null(GameObject.Find("UI_Shop_Cash(Clone)/Anchor/Tab_Bn/Bn_Food_Off"));
+	}
+
+	// Issue 16: each camp menu button, pressed as the Player presses it, opens its page (the option button its popup).
+	[Fact]
+	public void TheCampMenuButtonsOpenTheirPagesFromThePlayersClicks()
+	{
+		var pages = new Dictionary<string, string> {
+			["Bn_Deploy"] = "UnitEditPage", ["Bn_Friend"] = "FriendsPage", ["Bn_Heropic"] = "BookPage",
+			["Bn_Pvp"] = "PvPLobbyPage", ["Bn_Quest"] = "DispatchPage", ["Bn_Message"] = "MessagePage", ["Bn_Picture"] = "PicturePage",
+			["Bn_Stock"] = "StockPage2", ["Bn_World"] = "EpisodePage" };
+		foreach (var page in pages)
+		{
+			CampPageTests.BackToCamp();	// its requests answered: the waiting popup takes no touches
+			BootFixture.Click("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/" + page.Key);
+			BootFixture.Until(() => BootFixture.Stage._curPage.GetPageName() == page.Value && BootFixture.Stage._curPage.IsActive() && !Pj1._gameMgr._isRequestWWW, page.Value + " (at " + BootFixture.Stage._curPage.GetPageName() + ")");
+			Assert.Empty(Engine.Errors);
+			Assert.Empty(Player.Host.Caught);
+		}
+		CampPageTests.BackToCamp();
+		BootFixture.Click("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_OpenDevMenu");
+		Assert.True(Pj1._optionPopupPage.IsActive());
+		Pj1._optionPopupPage.Deactivate();
+	}
+
+	// Issue 16: the inputs a click cannot give: a slider drag (the volume kept in tenths), a popup list's choice (its first one is
+	// not lost) and the application's pause and resume (local pushes scheduled, then cleared).
+	[Fact]
+	public void TheOptionsTakeASliderDragAPopupChoiceAndThePausedAppSchedulesItsPushes()
+	{
+		CampPageTests.BackToCamp();
+		BootFixture.Click("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_OpenDevMenu");
+		string tab = "UI_Option(Clone)/Anchor/Option/Tab_Option/";
+		Assert.StartsWith("slid", Player.Host.Execute("slide " + tab + "Sound_Effect/Slider 0.25"));
+		Player.Host.Execute("frames 5");
+		Assert.Equal(0.3f, OptionConfig.GetSoundVolume(), 3);
+		Assert.StartsWith("no item", Player.Host.Execute("pick \"" + tab + "Server_Select/Popup Menu\" Atlantis"));
+		Assert.StartsWith("picked", Player.Host.Execute("pick \"" + tab + "Server_Select/Popup Menu\" Asia"));
+		Player.Host.Execute("frames 5");
+		Assert.Equal(630, CommonUi._basicMsgBox._msgIndex);	// the restart question for another server
+		BootFixture.Click("UI_MsgBox_Basic(Clone)/Anchor/MsgBox_Basic/Bn_MsgBox_01");
+		Pj1._optionPopupPage.Deactivate();
+
+		Assert.Equal("paused", Player.Host.Execute("pause"));
+		Assert.NotEmpty(IgaworksUnity.LocalPushes.Pending);
+		Assert.Equal("resumed", Player.Host.Execute("resume"));
+		Assert.Empty(IgaworksUnity.LocalPushes.Pending);
+		Player.Host.Execute("frames 10");
+		Assert.Empty(Engine.Errors);
 	}
 }

@@ -54,7 +54,7 @@ public class CampPageTests : IClassFixture<CampFixture>
 
 	static Account Me => Accounts.Get(int.Parse(GameData._userData._userNid));
 
-	static void BackToCamp()
+	internal static void BackToCamp()
 	{
 		if (Pj1._optionPopupPage.IsActive()) Pj1._optionPopupPage.Deactivate();
 		int tries = 0;

@@ -54,12 +54,17 @@ public class UIPopupList : UIWidgetContainer {
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 	public Font trueTypeFont;
 
+	// As NGUI starts a popup list: its value (the first item when none is set) is set again, which announces it.
+	void Start() {
+		value = string.IsNullOrEmpty(mValue) ? (items.Count > 0 ? items[0] : null) : mValue;
+	}
+
+	// Every value set is announced, the same one too, as NGUI's list does.
 	public string value {
 		get { return mValue; }
 		set {
-			if (value == mValue) return;
 			mValue = value;
-			EventDelegate.Execute(onChange);
+			if (value != null) EventDelegate.Execute(onChange);
 		}
 	}
 }

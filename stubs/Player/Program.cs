@@ -1,9 +1,11 @@
-// Stand-in for the Unity player: settings, the first scene, the frame loop and typed commands (frames, click, type, screen, quit).
+// Stand-in for the Unity player: settings, the first scene, the frame loop and typed commands (frames, click, type, slide, pick, pause, resume, screen, quit).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -19,6 +21,7 @@ namespace Player
 		public float Fps = float.Parse(Environment.GetEnvironmentVariable("PLAYER_FPS") ?? "30", System.Globalization.CultureInfo.InvariantCulture);
 		public string Log = Environment.GetEnvironmentVariable("PLAYER_LOG");
 		public BuildConfig.Platform Platform = Enum.Parse<BuildConfig.Platform>(Environment.GetEnvironmentVariable("PLAYER_PLATFORM") ?? "iPhone");
+		public BuildConfig.Config Config = Enum.Parse<BuildConfig.Config>(Environment.GetEnvironmentVariable("PLAYER_CONFIG") ?? "RELEASE");
 		public string Script;
 
 		public static Settings Parse(string[] args)
@@ -34,6 +37,7 @@ namespace Player
 				case "--fps": s.Fps = float.Parse(args[++i], System.Globalization.CultureInfo.InvariantCulture); break;
 				case "--log": s.Log = args[++i]; break;
 				case "--platform": s.Platform = Enum.Parse<BuildConfig.Platform>(args[++i]); break;
+				case "--config": s.Config = Enum.Parse<BuildConfig.Config>(args[++i]); break;
 				default: s.Script = args[i]; break;
 				}
 			return s;
@@ -61,6 +65,10 @@ namespace Player
 			ServerIP._movicAddress = server + "/Movie";
 			ServerIP._cdsAddress = server + "/mcc/mcc_check_v2.php?";
 			BuildConfig._platform = s.Platform;
+			BuildConfig._config = s.Config;
+			Caught.Clear();
+			AppDomain.CurrentDomain.FirstChanceException -= OnFirstChance;
+			AppDomain.CurrentDomain.FirstChanceException += OnFirstChance;
 			BuildConfig.os = s.Platform == BuildConfig.Platform.iPhone ? "ios" : "android";
 			Application.platform = s.Platform == BuildConfig.Platform.iPhone ? RuntimePlatform.IPhonePlayer : s.Platform == BuildConfig.Platform.Unity ? RuntimePlatform.OSXEditor : RuntimePlatform.Android;
 			Scenes.RunType = s.RunType;
@@ -75,6 +83,7 @@ namespace Player
 
 		public static void Shutdown()
 		{
+			AppDomain.CurrentDomain.FirstChanceException -= OnFirstChance;
 			if (_ownServer) GameServer.Server.Stop();
 			if (_tempData != null && Directory.Exists(_tempData)) Directory.Delete(_tempData, true);
 		}
@@ -89,13 +98,27 @@ namespace Player
 				switch (words[0])
 				{
 				case "frames": return Frames(words.Count > 1 ? int.Parse(words[1]) : 1);
-				case "click": return Click(string.Join(" ", words.Skip(1)));
+				case "click":
+					string clicked = Click(string.Join(" ", words.Skip(1)));
+					if (!clicked.StartsWith("clicked")) return clicked;
+					int before = Engine.Errors.Count + Caught.Count;
+					Frames(1);	// the game takes one click a frame, as one finger gives
+					int errors = Engine.Errors.Count + Caught.Count - before;
+					return errors > 0 ? clicked + ", " + errors + " new script errors" : clicked;
 				case "type":
 					if (words.Count < 3) return "type PATH TEXT (quote a TEXT with blanks)";
 					return Type(string.Join(" ", words.Skip(1).Take(words.Count - 2)), words[words.Count - 1]);
+				case "slide":
+					if (words.Count < 3) return "slide PATH VALUE (0 to 1)";
+					return Slide(string.Join(" ", words.Skip(1).Take(words.Count - 2)), float.Parse(words[words.Count - 1], System.Globalization.CultureInfo.InvariantCulture));
+				case "pick":
+					if (words.Count < 3) return "pick PATH ITEM (quote an ITEM with blanks)";
+					return Pick(string.Join(" ", words.Skip(1).Take(words.Count - 2)), words[words.Count - 1]);
+				case "pause": return Pause(true);
+				case "resume": return Pause(false);
 				case "screen": return Screen();
 				case "quit": Application.Quit(); return null;
-				default: return "unknown command: " + words[0] + " (frames N, click PATH, type PATH TEXT, screen, quit)";
+				default: return "unknown command: " + words[0] + " (frames N, click PATH, type PATH TEXT, slide PATH VALUE, pick PATH ITEM, pause, resume, screen, quit)";
 				}
 			}
 			catch (Exception e) when (e is FormatException || e is ArgumentException)
@@ -122,7 +145,7 @@ namespace Player
 
 		static string Frames(int n)
 		{
-			int errors = Engine.Errors.Count;
+			int errors = Engine.Errors.Count + Caught.Count;
 			var clock = Stopwatch.StartNew();
 			for (int i = 1; i <= n && !Engine.QuitRequested; i++)
 			{
@@ -133,7 +156,39 @@ namespace Player
 					if (wait > 0) Thread.Sleep(wait);
 				}
 			}
-			return string.Format("frame {0}, {1} new script errors{2}", Time.frameCount, Engine.Errors.Count - errors, Engine.QuitRequested ? ", application quit" : "");
+			return string.Format("frame {0}, {1} new script errors{2}", Time.frameCount, Engine.Errors.Count + Caught.Count - errors, Engine.QuitRequested ? ", application quit" : "");
+		}
+
+		/// <summary>Exceptions that GameMgr's own catch blocks end (its update, click and reply handling report or swallow them).</summary>
+		public static readonly List<Exception> Caught = new List<Exception>();
+		[ThreadStatic] static bool _inFirstChance;
+
+		// At the throw, the frame whose catch clause will take the exception; one of GameMgr's (or its coroutines') is a script error.
+		static void OnFirstChance(object sender, FirstChanceExceptionEventArgs e)
+		{
+			if (_inFirstChance) return;
+			_inFirstChance = true;
+			try
+			{
+				var trace = new StackTrace(1, true);
+				foreach (StackFrame f in trace.GetFrames())
+				{
+					MethodBase m = f.GetMethod();
+					int il = f.GetILOffset();
+					IList<ExceptionHandlingClause> clauses = m?.GetMethodBody()?.ExceptionHandlingClauses;
+					if (il < 0 || clauses == null || !clauses.Any(c => il >= c.TryOffset && il < c.TryOffset + c.TryLength
+						&& (c.Flags == ExceptionHandlingClauseOptions.Filter || c.Flags == ExceptionHandlingClauseOptions.Clause && c.CatchType.IsInstanceOfType(e.Exception)))) continue;
+					Type t = m.DeclaringType;
+					while (t?.DeclaringType != null) t = t.DeclaringType;
+					if (t == typeof(GameMgr))
+					{
+						Caught.Add(e.Exception);
+						Console.WriteLine("Exception (caught in " + m.DeclaringType.Name + "." + m.Name + "): " + e.Exception.GetType() + ": " + e.Exception.Message + "\n" + trace);
+					}
+					return;
+				}
+			}
+			finally { _inFirstChance = false; }
 		}
 
 		// A touch as NGUI delivers it to the collider's object. A button that a blank placeholder page
@@ -161,6 +216,45 @@ namespace Player
 			return "clicked " + PathOf(go);
 		}
 
+		// A drag of the slider at path to value (0 to 1), released as NGUI releases it (its drag-finished callback runs).
+		static string Slide(string path, float value)
+		{
+			GameObject go = Resolve(path, out _);
+			UISlider slider = go != null && go.activeInHierarchy ? go.GetComponent<UISlider>() : null;
+			if (slider == null) return "no active UISlider at " + path;
+			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			slider.value = value;
+			go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "slid {0} to {1}", PathOf(go), slider.value);
+		}
+
+		// An item chosen from the popup list at path.
+		static string Pick(string path, string item)
+		{
+			GameObject go = Resolve(path, out _);
+			UIPopupList list = go != null && go.activeInHierarchy ? go.GetComponent<UIPopupList>() : null;
+			if (list == null) return "no active UIPopupList at " + path;
+			if (!list.items.Contains(item)) return "no item " + item + " in " + PathOf(go) + " (" + string.Join(", ", list.items) + ")";
+			list.value = item;
+			return "picked " + item + " in " + PathOf(go);
+		}
+
+		// Unity's OnApplicationPause(paused) to every active object.
+		static string Pause(bool paused)
+		{
+			var all = new List<GameObject>();
+			foreach (GameObject root in Engine.Roots) Collect(root.transform, all);
+			foreach (GameObject go in all) if (go.activeInHierarchy) go.SendMessage("OnApplicationPause", paused, SendMessageOptions.DontRequireReceiver);
+			return paused ? "paused" : "resumed";
+		}
+
+		static void Collect(Transform t, List<GameObject> all)
+		{
+			if (!t.gameObject.activeInHierarchy) return;
+			all.Add(t.gameObject);
+			foreach (Transform c in t) Collect(c, all);
+		}
+
 		static string Type(string path, string text)
 		{
 			GameObject go = Resolve(path, out _);
@@ -171,9 +265,12 @@ namespace Player
 			return "typed into " + PathOf(go);
 		}
 
-		// The object at path; under a blank placeholder a missing rest of the path is made.
+		// The object at path; under a blank placeholder a missing rest of the path is made. NAME#N names
+		// the N-th (from 0) active child of that name under its parent.
 		static GameObject Resolve(string path, out bool placeholder)
 		{
+			placeholder = false;
+			if (path.Contains('#')) return Indexed(path);
 			GameObject go = GameObject.Find(path);
 			string[] parts = path.Split('/');
 			for (int k = parts.Length - 1; go == null && k > 0; k--)
@@ -183,6 +280,23 @@ namespace Player
 			}
 			placeholder = go != null && IsPlaceholder(go);
 			return go;
+		}
+
+		static GameObject Indexed(string path)
+		{
+			string[] parts = path.Trim('/').Split('/');
+			string[] names = parts.Select(p => p.Contains('#') ? p.Substring(0, p.LastIndexOf('#')) : p).ToArray();
+			var all = new List<GameObject>();
+			foreach (GameObject root in Engine.Roots) Collect(root.transform, all);
+			foreach (GameObject go in all)
+			{
+				Transform t = go.transform;
+				int i = parts.Length - 1;
+				for (; i >= 0 && t != null && t.name == names[i]; i--, t = t.parent)
+					if (parts[i] != names[i] && (t.parent == null || t.parent.Cast<Transform>().Where(c => c.name == t.name && c.gameObject.activeSelf).ToList().IndexOf(t).ToString() != parts[i].Substring(names[i].Length + 1))) break;
+				if (i < 0 && (path[0] != '/' || t == null)) return go;
+			}
+			return null;
 		}
 
 		static bool IsPlaceholder(GameObject go)
