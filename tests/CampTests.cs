@@ -5,11 +5,9 @@ using UnityEngine;
 using Xunit;
 
 // The Player's boot to the camp (as BootFixture), the new account given all three supply contracts before its camp data
-// loads, and the gold shop's rows (db_gold and db_product have none) under the game's own product ids.
+// loads.
 public class CampFixture : IDisposable
 {
-	public static readonly string[] Golds = { "gold30", "gold50", "gold110", "gold340", "gold580", "gold1200" };
-
 	public CampFixture()
 	{
 		Game.Stop();
@@ -25,10 +23,6 @@ public class CampFixture : IDisposable
 		long now = Accounts.Now;
 		foreach (string kind in new[] { "gold", "food", "heropic" })
 			Accounts.Get(int.Parse(GameData._userData._userNid)).Supplies[kind] = (now - 86400, now + 9 * 86400 + 3600, default);
-		for (int i = 0; i < Golds.Length; i++)
-			Game.AddRow("db_gold", Golds[i], ("id", Golds[i]), ("index", i.ToString()), ("gold", Golds[i].Substring(4)), ("bonus", "0"));
-		foreach (string id in Golds.Append("specialpackage30"))
-			Game.AddRow("db_product", id, ("id", id), ("pid_google", HtPID.kGooglePIDList[(int)Enum.Parse<HtPID.Name>(id)]), ("USD", "0.99"));
 		BootFixture.Click("UI_Intro_UsernamePage(Clone)/Anchor/button/OkButton");
 		BootFixture.Click("UI_Intro_UsernamePage(Clone)/Anchor/button_002/OkButton");
 		BootFixture.Until(() => BootFixture.Stage?._curPage is CampMainPage && GameObject.Find("UI_Camp_MainPage_Temp(Clone)") != null && !Busy, "CampMainPage");
@@ -87,7 +81,6 @@ public class CampPageTests : IClassFixture<CampFixture>
 	[Fact]
 	public void GoldTabShowsARunningContractsDaysLeftInsteadOfItsBuyButton()
 	{
-		BuildConfig._platform = BuildConfig.Platform.Android;	// prices from the Android price list (the iOS store stand-in lists no products)
 		var shop = (ShopCashPage)BootFixture.Stage._pageTable["ShopCashPage"];
 		shop._tabPage = ShopCashPage.Tab.Gold;
 		BootFixture.Stage._curPage.SetNextPage("ShopCashPage");

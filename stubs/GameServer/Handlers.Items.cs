@@ -35,6 +35,7 @@ namespace GameServer
 		static readonly Dictionary<(string, int), (int Price, string Currency)> MarkerPrices = new Dictionary<(string, int), (int, string)>
 		{
 			[("101", 1)] = (20, "gold"), [("101", 7)] = (100, "gold"), [("101", 30)] = (30000, "silver"),
+			[("104", 1)] = (30, "gold"), [("104", 7)] = (150, "gold"), [("104", 30)] = (45000, "silver"),
 		};
 		static readonly Dictionary<int, int> CardPrices = new Dictionary<int, int> { [1] = 550, [2] = 550, [5] = 850 };	// CardUtil.GetCardPrice
 		static readonly (string Name, int Gold, int Prob)[] Prays = { ("pray1", 10, 10), ("pray2", 20, 15), ("pray3", 30, 20) };

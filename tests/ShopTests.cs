@@ -1,0 +1,140 @@
+using static GameClient;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Issue 19, J25: the cash shop's gold tab and the dungeon's PopupCashShop on the default iPhone build: the packs at the prices the
+// iOS store lists, and real-money purchases that reach the store's unpaid answer and the game's own handling of it.
+public class ShopTests : IDisposable
+{
+	readonly GameClient _game = new GameClient();
+	readonly List<string> _posts = new List<string>();	// the requests the server answered
+	readonly GameServer.Account _acc;
+
+	public ShopTests()
+	{
+		BuildConfig._platform = BuildConfig.Platform.iPhone;	// the Player's build: the camp data's reply starts the iOS store
+		GameServer.Server.Log = _posts.Add;
+		_acc = NewAccount("shopper");
+		_acc.TutorialState = GameServer.Codes.SkipTutorialState;
+		_acc.LastClearMapId = GameServer.Codes.SkipMapId;
+		// signed in, the camp data's reply goes on through the intro's own chain (the store, purchase_check) to the camp
+		GameData._userData._tokenNid = GameData._userData._userNid = _acc.Nid.ToString();
+		GameData._userData._tokenSid = _acc.Session;
+		_game.Send("camp_initialize", Protocol.CampInitialize.MakeInput());
+		Assert.True(Settle(() => Stage is CampStage && Stage._curPage is CampMainPage && Stage._curPage._isInit), string.Join("\n", Engine.Errors));
+		Settle();
+	}
+
+	public void Dispose()
+	{
+		GameServer.Server.Log = null;
+		_game.Dispose();
+		BuildConfig._platform = BuildConfig.Platform.Android;
+	}
+
+	// A click as the Player gives it (on a page with no prefab content the button is made there).
+	static void Click(string path)
+	{
+		Assert.StartsWith("clicked", Player.Host.Execute("click " + path));
+		Settle();
+	}
+
+	static string Label(string path) => GameObject.Find(path).GetComponent<UILabel>().text;
+
+	const string Tab = "UI_Shop_Cash(Clone)/Anchor/Tab_Gold/";
+
+	// The camp's item-shop NPC opens the shop on its gold tab; a new account's first-purchase offer comes up over it.
+	void OpenGoldTab()
+	{
+		Click("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_ShopItem");
+		Assert.True(Settle(() => Stage._curPage is ShopCashPage && Stage._curPage.IsActive() && GameObject.Find(Tab + "Bn_Gold_0") != null), string.Join("\n", Engine.Errors));
+		Settle();
+	}
+
+	// What an unpaid answer leaves: the purchase over, no receipt sent, no gold.
+	void AssertNothingBought(int gold)
+	{
+		Assert.False(HtPurchaseIOS.IsPurchasing);
+		Assert.False(CommonUi._waitingPopup.activeSelf);
+		Assert.DoesNotContain(_posts, p => p.Contains("_for_apple"));
+		Assert.Equal(gold, _acc.Gold);
+		Assert.Equal(gold, GameData._userData._gold);
+	}
+
+	[Fact]
+	public void TheItemShopNpcOpensTheGoldTabWithThePacksAtTheStoresPrices()
+	{
+		OpenGoldTab();
+		Assert.Equal("Gold 30", Label(Tab + "Bn_Gold_0/Label_Num"));
+		Assert.Equal("$2.99", Label(Tab + "Bn_Gold_0/Bn_Buy/Label_buy"));
+		Assert.Equal("Gold 1,200", Label(Tab + "Bn_Gold_5/Label_Num"));
+		Assert.Equal("200", Label(Tab + "Bn_Gold_5/Icon/Label_Bonusnum/Label_BonusNum_002"));
+		Assert.Equal("$99.99", Label(Tab + "Bn_Gold_5/Bn_Buy/Label_buy"));
+		Assert.Equal("$4.99", Label(Tab + "Bn_Gold_6/Bn_Buy/Label_buy"));	// the daily-gold contract
+		// the first-purchase offer: each pack's gold twice
+		Assert.Equal("30 + 30", Label("UI_EventPopup_Aira_002(Clone)/contents/Bn_Gold_0/Label_Num"));
+		Assert.Equal("$2.99", Label("UI_EventPopup_Aira_002(Clone)/contents/Bn_Gold_0/Bn_Buy/Label_buy"));
+		Assert.True(Engine.Errors.Count == 0, string.Join("\n", Engine.Errors));
+	}
+
+	[Fact]
+	public void AGoldPackBoughtFromTheTabGetsTheStoresUnpaidAnswerAndGrantsNothing()
+	{
+		OpenGoldTab();
+		int gold = _acc.Gold;
+		Click("UI_EventPopup_Aira_002(Clone)/Bn_Close_Aira_EventPopup_2");
+		Click(Tab + "Bn_Gold_1/Bn_Buy");
+		Assert.Equal(55, CommonUi._basicMsgBox._msgIndex);	// the purchase's confirmation
+		Click("UI_MsgBox_Basic(Clone)/Anchor/MsgBox_Basic/Bn_MsgBox_02");
+		AssertNothingBought(gold);
+		Assert.True(GameData._userData.FirstGoldBuy);	// no purchase went through
+	}
+
+	[Fact]
+	public void TheDailyGoldContractGetsTheStoresUnpaidAnswerAndStartsNoContract()
+	{
+		OpenGoldTab();
+		int gold = _acc.Gold;
+		Click("UI_EventPopup_Aira_002(Clone)/Bn_Close_Aira_EventPopup_2");
+		Click(Tab + "Bn_Gold_6/Bn_Buy");
+		Assert.Equal("$4.99", Label(Tab + "ContractPopup/Bn_Buy_Gold_Supply/Label_buy"));
+		Click(Tab + "ContractPopup/Bn_Buy_Gold_Supply");
+		AssertNothingBought(gold);
+		Assert.Null(GameObject.Find(Tab + "ContractPopup"));
+		Assert.False(GameData._goldSupplyContractData.IsContract);
+		Assert.False(_acc.Supplies.ContainsKey("gold"));
+		Assert.NotNull(GameObject.Find(Tab + "Bn_Gold_6/Bn_Buy"));
+	}
+
+	// The dungeon's gold shop from the board's revive button of a hero a lost battle left at 0 HP, with too little gold:
+	// the gold prompt, then PopupCashShop with its packs (the board's battles are the dungeon jobs' part).
+	[Fact]
+	public void AFallenHerosReviveWithoutGoldOpensTheDungeonsGoldShopWithItsPacks()
+	{
+		Click("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_World");
+		Click("UI_Episode(Clone)/Anchor/ScrollView/scroll_view_item_parent/EpChMapList/EpChMap_1/NodeMap/Bn_Ch_1/Bn_Ch_1");
+		Click("UI_Episode(Clone)/Anchor/ChInfoPopup/EnterChapterStoryMode/Bn_EnterChapter");
+		Click("UI_adventure_prepare(Clone)/Anchor/Frame/Bn_Start");
+		Assert.True(Settle(() => Pj1._dungeon is DungeonNormal && Pj1._dungeon._curState?.GetStateType() == DgState.Type.DiceCastWaiting && !Pj1._loadingWindow.IsActive()), string.Join("\n", Engine.Errors));
+		Pj1._dungeon._dungeonUi._chapterTitleGo.SetActive(false);	// as the chapter title's animation ends
+		var hero = GameData._heroData.GetHeroData(GameData.GetTeam(GameData._dungeonData._teamId)._dpHeroList[0]._id);
+		hero._hp = 0;
+		_acc.Run.Hp[(int)hero._id] = (0, hero._hpMax);
+		Pj1._dungeon._dungeonUi._dgStatChangeAction.ReflashHeroData();	// as the board's return from the battle does
+		Settle();
+
+		Click("UI_Dungeon(Clone)/Anchor/Bn_dice/UIHero/Hero1/Bn_Rebirth");
+		Assert.Equal(7, CommonUi._basicMsgBox._msgIndex);	// too little gold: to the shop?
+		Click("UI_MsgBox_Basic(Clone)/Anchor/MsgBox_Basic/Bn_MsgBox_02");
+		Assert.True(Pj1._dungeon._popupCashShop.IsActive());
+		string shop = "UI_Shop_CashPopup(Clone)/contents/";
+		Assert.Equal("Gold 50", Label(shop + "Bn_Gold_1/Label_Num"));
+		Assert.Equal("$4.99", Label(shop + "Bn_Gold_1/Bn_Buy/Label_buy"));
+		Assert.Equal("$99.99", Label(shop + "Bn_Gold_5/Bn_Buy/Label_buy"));
+		Assert.Equal("50 + 50", Label("UI_Shop_CashPopup_First(Clone)/contents/Bn_Gold_1/Label_Num"));
+		Assert.True(Engine.Errors.Count == 0, string.Join("\n", Engine.Errors));
+	}
+}
