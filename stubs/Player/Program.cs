@@ -19,6 +19,7 @@ namespace Player
 		public float Fps = float.Parse(Environment.GetEnvironmentVariable("PLAYER_FPS") ?? "30", System.Globalization.CultureInfo.InvariantCulture);
 		public string Log = Environment.GetEnvironmentVariable("PLAYER_LOG");
 		public BuildConfig.Platform Platform = Enum.Parse<BuildConfig.Platform>(Environment.GetEnvironmentVariable("PLAYER_PLATFORM") ?? "iPhone");
+		public string Scene = Environment.GetEnvironmentVariable("PLAYER_SCENE");
 		public string Script;
 
 		public static Settings Parse(string[] args)
@@ -34,13 +35,14 @@ namespace Player
 				case "--fps": s.Fps = float.Parse(args[++i], System.Globalization.CultureInfo.InvariantCulture); break;
 				case "--log": s.Log = args[++i]; break;
 				case "--platform": s.Platform = Enum.Parse<BuildConfig.Platform>(args[++i]); break;
+				case "--scene": s.Scene = args[++i]; break;
 				default: s.Script = args[i]; break;
 				}
 			return s;
 		}
 	}
 
-	public static class Host
+	public static partial class Host
 	{
 		static float _fps;
 		static bool _ownServer;
@@ -60,6 +62,7 @@ namespace Player
 				ServerIP.kGlobalCloudURL = ServerIP.kAsiaCloudURL = ServerIP.kKoreaCloudURL = ServerIP.kChinaCloudURL = ServerIP.kJapanCloudURL = server;
 			ServerIP._movicAddress = server + "/Movie";
 			ServerIP._cdsAddress = server + "/mcc/mcc_check_v2.php?";
+			if (s.Scene != null) s.Platform = BuildConfig.Platform.Unity;	// a tool scene plays as in the editor
 			BuildConfig._platform = s.Platform;
 			BuildConfig.os = s.Platform == BuildConfig.Platform.iPhone ? "ios" : "android";
 			Application.platform = s.Platform == BuildConfig.Platform.iPhone ? RuntimePlatform.IPhonePlayer : s.Platform == BuildConfig.Platform.Unity ? RuntimePlatform.OSXEditor : RuntimePlatform.Android;
@@ -68,7 +71,7 @@ namespace Player
 			// the tool and test run types start in the Game scene alone, as when it is played on its own
 			bool intro = s.RunType == GameMgr.RunType.Online || s.RunType == GameMgr.RunType.Offline;
 			if (s.RunType.ToString().StartsWith("BattleTest") && !Directory.Exists("BattleTest")) Directory.SetCurrentDirectory(Engine.ResourcesRoot);
-			Application.LoadLevel(intro ? "Intro" : "Game");
+			Application.LoadLevel(s.Scene != null ? ToolScene(s.Scene) : intro ? "Intro" : "Game");
 			Engine.Frame();
 			return server;
 		}
@@ -94,6 +97,7 @@ namespace Player
 					if (words.Count < 3) return "type PATH TEXT (quote a TEXT with blanks)";
 					return Type(string.Join(" ", words.Skip(1).Take(words.Count - 2)), words[words.Count - 1]);
 				case "screen": return Screen();
+				case "key": case "set": case "call": return Tool(words);
 				case "quit": Application.Quit(); return null;
 				default: return "unknown command: " + words[0] + " (frames N, click PATH, type PATH TEXT, screen, quit)";
 				}
@@ -215,7 +219,7 @@ namespace Player
 			foreach (UISprite c in go.GetComponents<UISprite>()) if (!string.IsNullOrEmpty(c.spriteName)) line.Append(" sprite=\"" + Escape(c.spriteName) + "\"");
 			foreach (UIInput c in go.GetComponents<UIInput>()) line.Append(" input=\"" + Escape(c.value) + "\"");
 			if (go.GetComponents<UIButton>().Length + go.GetComponents<UIImageButton>().Length + go.GetComponents<UIButtonMessage>().Length > 0) line.Append(" [button]");
-			if (line.Length > 0 || t.parent?.name == "Pages") sb.Append(PathOf(go)).Append(line).Append('\n');
+			if (ToolLine(go, line) || line.Length > 0 || t.parent?.name == "Pages") sb.Append(PathOf(go)).Append(line).Append('\n');
 			foreach (Transform c in t) List(c, sb);
 		}
 

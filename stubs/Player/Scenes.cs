@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace Player
 {
-	public static class Scenes
+	public static partial class Scenes
 	{
 		public static GameMgr.RunType RunType = GameMgr.RunType.Online;
 

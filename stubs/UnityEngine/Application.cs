@@ -10,7 +10,9 @@ namespace UnityEngine
 		public static void LoadLevel(string name) => Engine.pendingLevels.Add((name, false));
 		public static void LoadLevelAdditive(string name) => Engine.pendingLevels.Add((name, true));
 
-		public static string dataPath => Path.GetDirectoryName(Engine.ResourcesRoot.TrimEnd('/'));
+		static string _dataPath;
+		/// <summary>Settable here, not in Unity: the Player's tool scenes put it in their data folder; null gives back the folder above Resources.</summary>
+		public static string dataPath { get => _dataPath ?? Path.GetDirectoryName(Engine.ResourcesRoot.TrimEnd('/')); set => _dataPath = value; }
 		public static string persistentDataPath => Directory.CreateDirectory(Engine.PersistentDataPath).FullName;
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 		public static bool isPlaying => true;

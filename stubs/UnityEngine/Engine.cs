@@ -85,6 +85,8 @@ namespace UnityEngine
 			Resources.cache.Clear();
 			Errors.Clear();
 			Time.Reset();
+			Input.keys.Clear();
+			Application.dataPath = null;
 			QuitRequested = false;
 		}
 

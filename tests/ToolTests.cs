@@ -1,0 +1,282 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using UnityEngine;
+using Xunit;
+
+// Issue 21: the project's tool scenes played from the Player (--scene NAME) as in the editor, driven by clicks, keys and the
+// commands that stand in for the editor (set, call); and the device back key in the game.
+public class ToolTests : IDisposable
+{
+	readonly string _oldDir = Directory.GetCurrentDirectory();
+
+	static void Play(string scene)
+	{
+		Game.Stop();
+		Player.Host.Boot(Player.Settings.Parse(new[] { "--scene", scene, "--fps", "0" }));
+		Run("frames 1");	// Start, before the first input
+		Assert.Empty(Engine.Errors);
+	}
+
+	static string Run(string command) => Player.Host.Execute(command);
+
+	static GameObject Find(string path) => GameObject.Find(path);
+
+	static string Anim(string path) => Find(path).GetComponent<SkeletonAnimation>().state.GetCurrent(0)?.Animation.Name;
+
+	static bool Plays(string path, string clip) => Find(path).GetComponent<SmoothMoves.BoneAnimation>().IsPlaying(clip);
+
+	static string Label(string path) => Find(path).GetComponent<UILabel>().text;
+
+	static string Errors => string.Join("\n", Engine.Errors);
+
+	public void Dispose()
+	{
+		Player.Host.Shutdown();
+		Directory.SetCurrentDirectory(_oldDir);
+		BuildConfig._platform = BuildConfig.Platform.Android;
+		BuildConfig.os = "android";
+		Application.platform = RuntimePlatform.Android;
+		Game.Stop();
+	}
+
+	static XmlDocument ViewerXml()
+	{
+		var doc = new XmlDocument();
+		doc.Load(Path.Combine(Application.dataPath, "StreamingAssets", "HeroActionViewer.xml"));
+		return doc;
+	}
+
+	// J85: a hero picked from the list, its special action given an effect from the list and a frame, saved to HeroActionViewer.xml.
+	[Fact]
+	public void HeroToolSavesTheHerosSpecialActionToHeroActionViewerXml()
+	{
+		Play("HeroTool");
+		const string ui = "HeroTool/UiRoot/HeroControlUi/";
+		Assert.StartsWith("clicked", Run("click HeroTool/UiRoot/HeroList/HeroListPage1/thumb101"));
+		Run("click " + ui + "Bn_HeroCreate");
+		Run("click " + ui + "Bn_HeroList");
+		Run("click HeroTool/UiRoot/HeroList/HeroListPage1/thumb101");	// read again from the file
+		Assert.Equal("Skill", Find(ui + "FxSkill0Ani").GetComponent<UIInput>().value);
+
+		Run("click " + ui + "FxSkill0A");
+		GameObject fx = Find("HeroTool/UiRoot/FxList").transform.Cast<Transform>().First(t => t.GetComponent<UILabel>().text == "FX_skill").gameObject;
+		Assert.StartsWith("clicked", Player.Host.Press(fx));
+		Run("click HeroTool/UiRoot/FxList/Bn_X");	// X leaves the field as it was
+		Assert.Equal("FX_skill", Label(ui + "FxSkill0A"));
+		Run("type " + ui + "FxSkill0AniTime 12");
+		Run("click " + ui + "Bn_Save");
+		Run("frames 20");
+
+		Assert.Equal("Hero saved.", Label(ui + "Label_Save_Message"));
+		XmlNode hero = ViewerXml().SelectSingleNode("/res/hero_action_list/hero[@code='101']/action[@type='special'][@step='0']/action_hero");
+		Assert.Equal("FX_skill", hero["fx"].GetAttribute("name"));
+		Assert.Equal("12", hero["ani"].GetAttribute("frame"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	// J86: Xml_Save adds a special step 1 (the second skill group shows on the next pick) and creates a hero's entry only once.
+	[Fact]
+	public void XmlSaveAddsASpecialStepAndCreatesTheHeroOnce()
+	{
+		Play("HeroTool");
+		const string ui = "HeroTool/UiRoot/HeroControlUi/";
+		Run("click HeroTool/UiRoot/HeroList/HeroListPage1/thumb544");	// a wizard: no normal action
+		Run("click " + ui + "Bn_HeroCreate");
+		Run("click " + ui + "Bn_HeroCreate");
+		Run("click " + ui + "Bn_Skill1Add");
+		Run("click " + ui + "Bn_HeroList");
+		Run("click HeroTool/UiRoot/HeroList/HeroListPage1/thumb544");
+
+		Assert.NotNull(Find(ui + "Skill1Group/FxSkill1Ani"));
+		XmlNodeList heroes = ViewerXml().SelectNodes("/res/hero_action_list/hero[@code='544']");
+		Assert.Single(heroes);
+		Assert.Equal(new[] { "special 0", "special 1" }, heroes[0].SelectNodes("action").Cast<XmlElement>().Select(a => a.GetAttribute("type") + " " + a.GetAttribute("step")));
+		Assert.Empty(Engine.Errors);
+	}
+
+	// J84: the editor's selections and action call: the act hero's attack on the target shows its damage count.
+	[Fact]
+	public void HeroActionViewerPlaysAnActionOnTheTargetAndShowsItsDamage()
+	{
+		Play("HtHeroActionViewer");
+		Assert.StartsWith("called", Run("call HtHeroActionViewer OnActionHeroSelection Hero_101 1,1"));
+		Run("call HtHeroActionViewer OnTargetHeroSelection Hero_103 4,1");
+		Run("set HtHeroActionViewer _countType 1");
+		Assert.StartsWith("no method", Run("call HtHeroActionViewer OnAction 1 0"));
+		Run("call HtHeroActionViewer OnAction 1 0 false false false false");
+		Assert.True(Game.RunUntil(() => Engine.Roots.SelectMany(r => r.GetComponentsInChildren<UILabel>()).Any(l => l.text == "-123"), 60), Errors);
+		Assert.Empty(Engine.Errors);
+	}
+
+	// J87: the inspector's map and event, then P: the camera at the event's node and the heroes at their offsets from it.
+	[Fact]
+	public void StoryScenePreviewPlacesTheEventsHeroesAroundItsNode()
+	{
+		Play("StoryScenePreview");
+		Run("set StoryScenePreview _mapNumber 9010");
+		Run("set StoryScenePreview _eventNumber 1");
+		Run("key P");
+
+		Assert.Equal(new Vector3(3, 139.9443f, 2.7f), Find("Main Camera").transform.position);
+		Assert.Equal(new Vector3(3, 50, 1), Find("Hero1").transform.position);
+		Assert.Equal(new Vector3(3 - 5.8f, 50, 1 + 1.5f), Find("Hero2").transform.position);
+		Assert.Equal(new Vector3(3 + 5.8f, 50, 1 - 4), Find("Hero3").transform.position);
+		Assert.Equal(-1600, Find("Hero4").transform.position.x);	// no position given
+		Run("key O");
+		Assert.Equal(-1600, Find("Hero1").transform.position.x);
+		Assert.Empty(Engine.Errors);
+	}
+
+	// J88: the Win and Attack buttons play on all four heroes; the thumbnail page hides them.
+	[Fact]
+	public void ImageResourceTestPlaysWinAndAttackOnAllFourHeroes()
+	{
+		Play("ImageResourceTest");
+		string[] heroes = { "512Hero", "256Hero", "512HeroS", "256HeroS" };
+		Run("click ImageResourceTest/HeroSpineUi/Bn_Win");
+		Assert.All(heroes, h => Assert.Equal("Win", Anim("ImageResourceTest/HeroSpineGroup/" + h)));
+		Run("click ImageResourceTest/Bn_Page2");
+		Assert.Null(Find("ImageResourceTest/HeroSpineUi/Bn_Attack"));
+		Run("click ImageResourceTest/Bn_Page1");
+		Run("click ImageResourceTest/HeroSpineUi/Bn_Attack");
+		Assert.All(heroes, h => Assert.Equal("Attack_F", Anim("ImageResourceTest/HeroSpineGroup/" + h)));
+	}
+
+	// J89: the scripted battle: both leader skills, the four turns of team A and one of team B, the last hit killing B5.
+	[Fact]
+	public void BattleControlTestPlaysItsScriptedBattle()
+	{
+		Play("battle_control_test");
+		const string test = "battle_control_test/";
+		Assert.True(Game.RunUntil(() => Anim(test + "BattleHeroFrameB5/TeamBHero5") == "Death", 2000), Errors);
+
+		Assert.Equal("죽음의 섬광", Label(test + "SkillInfoA_Tx"));
+		Assert.Equal("트로이의 수호성", Label(test + "SkillInfoB_Tx"));
+		Assert.StartsWith("Play Time : ", Label(test + "PlayTime"));
+		Assert.Equal(Find(test + "field_mark_31").transform.localPosition, Find(test + "BattleHeroFrameA1").transform.localPosition);
+		Assert.Null(Find(test + "BtHeroUi_A1"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	// J90: each key of the Spine bench plays its animation; the arrows walk the hero at its speed and stop in Idle.
+	[Fact]
+	public void SpineBenchPlaysTheAnimationOfEachKey()
+	{
+		Play("spine_action_test");
+		const string hero = "spine_action_test/SpineObj";
+		foreach (var (key, clip) in new[] { ("S", "Talk"), ("D", "Idle"), ("Q", "Skill"), ("W", "Win"), ("E", "Engage"), ("R", "Death"), ("F", "Hit"), ("A", "Attack_F"), ("Z", "Ani_Start") })
+		{
+			Run("key " + key);
+			Assert.Equal(clip, Anim(key == "Z" ? "spine_action_test/EffectObj" : hero));
+		}
+		Run("frames 10");
+		Assert.Equal("Hit", Anim("spine_action_test/SpineObjB"));	// A's hit lands 0.33 s later
+		Run("key RightArrow 30");
+		Assert.Equal(1f, Find(hero).transform.localPosition.x, 3);
+		Assert.Equal("Idle", Anim(hero));
+	}
+
+	// J90: each key of the SmoothMoves bench plays its clip; opposite arrows cancel each other.
+	[Fact]
+	public void SmoothMovesBenchPlaysTheClipOfEachKey()
+	{
+		Play("Hero_action_test");
+		const string hero = "Hero_action_test/Hero";
+		foreach (var (key, clip) in new[] { ("S", "Attack_U"), ("D", "Attack_D"), ("F", "Win"), ("Q", "Hit"), ("W", "Idle"), ("E", "Dodge"), ("R", "Tired"), ("T", "Death"), ("Y", "Skill"), ("A", "Attack_F") })
+		{
+			Run("key " + key);
+			Assert.True(Plays(hero, clip), key);
+		}
+		Assert.True(Plays("Hero_action_test/HeroS", "Hit") && Plays("Hero_action_test/HitFx", "Hit"));
+		Run("key Z");
+		Assert.True(Plays("Hero_action_test/TestFxA", "Idle") && Plays("Hero_action_test/TestFxB", "Idle"));
+		Run("key LeftArrow+RightArrow 5");
+		Assert.Equal(0f, Find(hero).transform.localPosition.x);
+		Run("key LeftArrow 15");
+		Assert.Equal(-0.5f, Find(hero).transform.localPosition.x, 3);
+		Assert.True(Plays(hero, "Idle"));
+	}
+
+	// J90: each key of the character bench cross-fades to its clip.
+	[Fact]
+	public void CharacterBenchPlaysTheClipOfEachKey()
+	{
+		Play("Character_Ani");
+		foreach (var (key, clip) in new[] { ("A", "Attack"), ("Q", "Hit"), ("W", "Protect"), ("E", "Dodge"), ("R", "Tired"), ("T", "Death"), ("Y", "Win"), ("U", "Skill"), ("X", "Camp"), ("Z", "Idle") })
+		{
+			Run("key " + key);
+			Assert.True(Plays("Character_Ani/ChracterObj", clip), key);
+		}
+		Run("key UpArrow 15");
+		Assert.Equal(0.5f, Find("Character_Ani/ChracterObj").transform.localPosition.y, 3);
+	}
+
+	// J92: the pack opens into three hero pieces; each touched piece reveals its book, and OK shows once all three are open.
+	[Fact]
+	public void PackOpenTestRevealsItsThreeBooks()
+	{
+		Play("PackOpen_test");
+		Run("click PackOpen_test/UiOpen/Bn_Open");
+		Run("frames 90");
+		Assert.Null(Find("PackOpen_test/PackOpenObj"));
+		Run("click PackOpen_test/HeroPiece1");
+		Run("click PackOpen_test/HeroPiece2");
+		Run("frames 70");
+		Assert.Null(Find("PackOpen_test/BnOk"));
+		Run("click PackOpen_test/HeroPiece3");
+		Run("frames 70");
+
+		foreach (int i in new[] { 1, 2, 3 })
+		{
+			Assert.NotNull(Find("PackOpen_test/UiBook" + i));
+			Assert.NotNull(Find("PackOpen_test/PieceOutline" + i));
+			Assert.Null(Find("PackOpen_test/HeroPiece" + i));
+		}
+		Assert.NotNull(Find("PackOpen_test/BnOk"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	// The map editor's load, XML save and binary save, as its editor script calls them: the saved binary equals the loaded one,
+	// and the XML loads back; a binary map read as XML fails.
+	[Fact]
+	public void MapEditorLoadsABinaryMapAndSavesItAsXmlAndAsAnEqualBinary()
+	{
+		Play("MapEditor");
+		Run("call MapXMLLoader MapBinaryLoad 100000 TileMap");
+		Run("call MapXMLLoader XmlSave 100000 100000.xml TileMap");
+		Run("call MapXMLLoader MapBinarySave 100000 100000.bytes TileMap");
+		Assert.Equal(File.ReadAllBytes(Path.Combine(Engine.ResourcesRoot, "MapData", "Data", "100000.bytes")), File.ReadAllBytes("100000.bytes"));
+		var xml = new XmlDocument();
+		xml.Load("100000.xml");
+		Assert.Equal(48, xml.SelectNodes("/Map/tiledata").Count);
+
+		Run("call TileMap Clear");
+		Assert.StartsWith("script error", Run("call MapXMLLoader XmlLoad 1010 TileMap"));
+		Assert.Equal("called MapXMLLoader.XmlLoad: 9010", Run("call MapXMLLoader XmlLoad 9010 TileMap"));
+		Assert.Equal(8, Find("TileMap").GetComponent<TileMap>()._tileData.Count);
+	}
+}
+
+// The device back key in the game: Escape reaches BackButtonMgr, which clicks the top back button (here the mailbox's close).
+public class BackKeyTests : IDisposable
+{
+	readonly GameClient _game = new GameClient();
+
+	public void Dispose() => _game.Dispose();
+
+	[Fact]
+	public void BackKeyClosesTheMailboxThroughItsBackButton()
+	{
+		_game.ToCamp(GameClient.NewAccount("backkey"));
+		GameClient.Click(GameObject.Find("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_Message"));
+		Assert.True(GameClient.Settle(() => GameClient.Stage._curPage is MessagePage && GameClient.Stage._curPage._isInit));
+		Player.Host.Execute("key Escape");	// no back button yet: nothing happens
+		Assert.IsType<MessagePage>(GameClient.Stage._curPage);
+		GameObject.Find("UI_Message(Clone)").transform.Find("Anchor/Bn_Close").gameObject.AddComponent<BackButton>();	// as the page's prefab carries it
+
+		Player.Host.Execute("key Escape");
+		Assert.True(GameClient.Settle(() => GameClient.Stage._curPage is CampMainPage));
+	}
+}
