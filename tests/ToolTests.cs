@@ -238,7 +238,7 @@ public class ToolTests : IDisposable
 		Assert.Empty(Engine.Errors);
 	}
 
-	// The map editor's load, XML save and binary save, as its editor script calls them: the saved binary equals the loaded one,
+	// J93: the map editor's load, XML save and binary save, as its editor script calls them: the saved binary equals the loaded one,
 	// and the XML loads back; a binary map read as XML fails.
 	[Fact]
 	public void MapEditorLoadsABinaryMapAndSavesItAsXmlAndAsAnEqualBinary()

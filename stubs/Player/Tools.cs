@@ -15,8 +15,6 @@ namespace Player
 {
 	public static partial class Host
 	{
-		static bool _toolScene;
-
 		// The data folder is the editor's project folder and the working folder: Assets (Application.dataPath) with the project's
 		// resources linked under Assets/Pj1/Embed/Resources, where the art folders the tools list (not shipped) hold a blank prefab
 		// for each name the game's data gives, and Assets/StreamingAssets with copies of the XML files the tools edit.
@@ -43,7 +41,6 @@ namespace Player
 			Directory.SetCurrentDirectory(data);
 			Application.dataPath = assets;
 			Scenes.RegisterTools();
-			_toolScene = true;
 			return scene;
 		}
 
@@ -135,7 +132,7 @@ namespace Player
 		// In a tool scene every active object is listed, with the animation it plays and its position when not at the origin.
 		static bool ToolLine(GameObject go, StringBuilder line)
 		{
-			if (!_toolScene) return false;
+			if (!Scenes.ToolSceneNames.Contains(Application.loadedLevelName)) return false;
 			foreach (SkeletonAnimation c in go.GetComponents<SkeletonAnimation>())
 				if (c.state.GetCurrent(0)?.Animation is Spine.Animation a) line.Append(" anim=\"" + a.Name + "\"");
 			foreach (SmoothMoves.BoneAnimation c in go.GetComponents<SmoothMoves.BoneAnimation>())
