@@ -1,4 +1,4 @@
-// Stand-in for the Unity player: settings, the first scene, the frame loop and typed commands (frames, click, type, slide, pick, pause, resume, screen, quit).
+// Stand-in for the Unity player: settings, the first scene, the frame loop and typed commands (frames, click, type, slide, pick, pause, resume, key, set, call, screen, quit).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -22,6 +22,7 @@ namespace Player
 		public string Log = Environment.GetEnvironmentVariable("PLAYER_LOG");
 		public BuildConfig.Platform Platform = Enum.Parse<BuildConfig.Platform>(Environment.GetEnvironmentVariable("PLAYER_PLATFORM") ?? "iPhone");
 		public BuildConfig.Config Config = Enum.Parse<BuildConfig.Config>(Environment.GetEnvironmentVariable("PLAYER_CONFIG") ?? "RELEASE");
+		public string Scene = Environment.GetEnvironmentVariable("PLAYER_SCENE");
 		public string Script;
 
 		public static Settings Parse(string[] args)
@@ -38,13 +39,14 @@ namespace Player
 				case "--log": s.Log = args[++i]; break;
 				case "--platform": s.Platform = Enum.Parse<BuildConfig.Platform>(args[++i]); break;
 				case "--config": s.Config = Enum.Parse<BuildConfig.Config>(args[++i]); break;
+				case "--scene": s.Scene = args[++i]; break;
 				default: s.Script = args[i]; break;
 				}
 			return s;
 		}
 	}
 
-	public static class Host
+	public static partial class Host
 	{
 		static float _fps;
 		static bool _ownServer;
@@ -64,6 +66,7 @@ namespace Player
 				ServerIP.kGlobalCloudURL = ServerIP.kAsiaCloudURL = ServerIP.kKoreaCloudURL = ServerIP.kChinaCloudURL = ServerIP.kJapanCloudURL = server;
 			ServerIP._movicAddress = server + "/Movie";
 			ServerIP._cdsAddress = server + "/mcc/mcc_check_v2.php?";
+			if (s.Scene != null) s.Platform = BuildConfig.Platform.Unity;	// a tool scene plays as in the editor
 			BuildConfig._platform = s.Platform;
 			BuildConfig._config = s.Config;
 			Caught.Clear();
@@ -76,7 +79,7 @@ namespace Player
 			// the tool and test run types start in the Game scene alone, as when it is played on its own
 			bool intro = s.RunType == GameMgr.RunType.Online || s.RunType == GameMgr.RunType.Offline;
 			if (s.RunType.ToString().StartsWith("BattleTest") && !Directory.Exists("BattleTest")) Directory.SetCurrentDirectory(Engine.ResourcesRoot);
-			Application.LoadLevel(intro ? "Intro" : "Game");
+			Application.LoadLevel(s.Scene != null ? ToolScene(s.Scene) : intro ? "Intro" : "Game");
 			Engine.Frame();
 			return server;
 		}
@@ -117,8 +120,9 @@ namespace Player
 				case "pause": return Pause(true);
 				case "resume": return Pause(false);
 				case "screen": return Screen();
+				case "key": case "set": case "call": return Tool(words);
 				case "quit": Application.Quit(); return null;
-				default: return "unknown command: " + words[0] + " (frames N, click PATH, type PATH TEXT, slide PATH VALUE, pick PATH ITEM, pause, resume, screen, quit)";
+				default: return "unknown command: " + words[0] + " (frames N, click PATH, type PATH TEXT, slide PATH VALUE, pick PATH ITEM, pause, resume, key KEY [N], set PATH FIELD VALUE, call PATH|CLASS METHOD [ARG ...], screen, quit)";
 				}
 			}
 			catch (Exception e) when (e is FormatException || e is ArgumentException)
@@ -329,7 +333,7 @@ namespace Player
 			foreach (UISprite c in go.GetComponents<UISprite>()) if (!string.IsNullOrEmpty(c.spriteName)) line.Append(" sprite=\"" + Escape(c.spriteName) + "\"");
 			foreach (UIInput c in go.GetComponents<UIInput>()) line.Append(" input=\"" + Escape(c.value) + "\"");
 			if (go.GetComponents<UIButton>().Length + go.GetComponents<UIImageButton>().Length + go.GetComponents<UIButtonMessage>().Length > 0) line.Append(" [button]");
-			if (line.Length > 0 || t.parent?.name == "Pages") sb.Append(PathOf(go)).Append(line).Append('\n');
+			if (ToolLine(go, line) || line.Length > 0 || t.parent?.name == "Pages") sb.Append(PathOf(go)).Append(line).Append('\n');
 			foreach (Transform c in t) List(c, sb);
 		}
 
