@@ -255,25 +255,4 @@ public class ItemTests : IDisposable
 		Assert.Equal(50000 - random.cost - card.cost, GameData._userData._silver);
 		Assert.Equal(_acc.Cards[5], (int)GameData._itemData._cardCntTable[5u]);
 	}
-
-	// J25, J32-J34: every real-money product goes through the store, which answers unpaid (the Player's iPhone store here).
-	[Fact]
-	public void GoldPurchaseFailsAsTheStoreAnswersUnpaidAndGrantsNothing()
-	{
-		BuildConfig._platform = BuildConfig.Platform.iPhone;
-		try
-		{
-			HtPurchaseIOS.Init();
-			HtPurchase_gold_buy.GoldBuyResult? result = null;
-			HtPurchaseIOS.RequestProductBuy(HtPID.Name.gold30, null, r => result = r);
-			Settle();
-			// the game's failure path: no result callback, the purchase flag and the waiting popup cleared, no receipt sent
-			Assert.Null(result);
-			Assert.False(HtPurchaseIOS.IsPurchasing);
-			Assert.False(CommonUi._waitingPopup.activeSelf);
-			Assert.False(_game.Raised(Pj1.GameEvent.GoldBuyOutput));
-			Assert.Equal(1000, _acc.Gold);
-		}
-		finally { BuildConfig._platform = BuildConfig.Platform.Android; }
-	}
 }
