@@ -36,21 +36,6 @@ public class DungeonTests : IDisposable
 
 	static bool InDungeon() => Pj1._dungeon is DungeonNormal && Pj1._dungeon._curState != null && !Pj1._loadingWindow.IsActive();
 
-	[Fact]
-	public void NewAccountsTutorialStartsChapterOneOneOnTheDiceBoard()
-	{
-		NewAccount();
-		Assert.True(TutorialMgr.TutorialCampInitProcess());
-		// after the opening movie the first-battle demo plays (its prefab is not shipped); the player skips it
-		var skip = new GameObject("Bn_StorySkip");
-		Assert.True(WaitFor(() => { Pj1._gameMgr.OnClick(skip); return InDungeon(); }), string.Join("\n", Engine.Errors.Distinct().TakeLast(3)));
-		Assert.Equal("1010", Pj1._dungeon._mapId);
-		Assert.Equal(BaseStage.Type.Dungeon, Pj1._gameMgr._stageMgr._curStage.GetStageType());
-		Assert.Equal(GameServer.Handlers.MapLength(1, 1), Pj1._dungeon._pathInfoList.Cast<PathInfoData>().Single()._length);
-		Assert.Equal(DgNode.Type.Monster, Pj1._dungeon.GetNode(new DgNode.NodeId(0, 2)).GetNodeType());
-		Assert.Equal(30 - GameServer.Handlers.MapFoodCost, GameData._userData._food);
-	}
-
 	void SelectMap(uint ep, uint ch, int level)
 	{
 		GameData._dungeonData._epId = ep;
@@ -84,6 +69,25 @@ public class DungeonTests : IDisposable
 		Assert.True(stages._nextStage is CampStage || stages._curStage is CampStage || stages._curStage.GetNextStage() == BaseStage.Type.Camp);
 	}
 
+	// After an episode's last chapter the next episode opens (the client's progress order): its first chapter's board comes from its own
+	// map data; a map of the episode after it is refused.
+	[Fact]
+	public void TheNextEpisodesFirstChapterOpensAfterTheLastChapterWithItsOwnMap()
+	{
+		NewAccount();
+		_acc.LastClearMapId = "1071";
+		GameData._dungeonData._teamId = 1;
+		SelectMap(3, 1, 1);
+		_game.Send("map_initialize", Protocol.MapInitialize.MakeInput(1));
+		Assert.Null(_acc.Run);
+		SelectMap(2, 1, 1);
+		_game.Send("map_initialize", Protocol.MapInitialize.MakeInput(1));
+		Assert.True(_game.Raised(Pj1.GameEvent.MapInitializeOutput));
+		Assert.Equal("2011", _acc.Run.MapId);
+		Assert.Equal(GameServer.Handlers.MapLength(2, 1) - 1, _acc.Run.Nodes.Count);
+		Assert.Equal("boss", _acc.Run.Nodes["0:" + (GameServer.Handlers.MapLength(2, 1) - 1)]);
+	}
+
 	// A past-the-tutorial account whose stock holds the deck cards, its run of 1-1 at the level started (map_initialize).
 	void StartRun(int level, params int[] deck)
 	{
@@ -103,23 +107,63 @@ public class DungeonTests : IDisposable
 		_game.Send("map_initialize", Protocol.MapInitialize.MakeInput(1));
 	}
 
-	// ... and on its dice board, waiting for the roll.
+	// ... and on its dice board, waiting for the roll (chapter 1-1's story at its start skipped with the story's own button).
 	void StartMap(int level, params int[] deck)
 	{
 		StartRun(level, deck);
 		Pj1._gameMgr._stageMgr._curStage.SetNextStage(BaseStage.Type.Dungeon, string.Empty);
-		Assert.True(WaitFor(() => InDungeon() && Pj1._dungeon._curState.GetStateType() == DgState.Type.DiceCastWaiting), Errors);
+		OnTheBoard();
 	}
+
+	static void OnTheBoard() => Assert.True(WaitFor(() =>
+	{
+		if (GameObject.Find("UI_Story(Clone)/Anchor/Bn_StorySkip") != null) Player.Host.Execute("click UI_Story(Clone)/Anchor/Bn_StorySkip");
+		return InDungeon() && Pj1._dungeon._curState.GetStateType() == DgState.Type.DiceCastWaiting && Pj1._dungeon._cinemaPlayer.IsEnd()
+			&& Pj1._dungeon._dungeonUi._dgDiceControlAction.IsDiceActive();	// the chapter's title has played
+	}), Errors);
 
 	static DgNode.NodeId MarkerAt() => Pj1._dungeon._userMarkerData.GetCurNode().GetNodeId(0);
 	static string Errors => string.Join("\n", Engine.Errors.Distinct().TakeLast(3));
 
-	// The card of the hand's slot as the deck's slot button starts it, then the pick in its picker.
+	// A press on the object at the path, as the Player gives it.
+	static void Press(string path) { string r = Player.Host.Execute("click " + path); Assert.True(r.StartsWith("clicked"), r + "\n" + Errors); }
+
+	// The card of the hand's slot, opened from the deck's button, then the pick in its picker.
 	void UseCard(int slot, string pick)
 	{
-		Pj1._dungeon._cardUseAction.Activate(slot, Vector3.zero);
-		Engine.Frame();
-		Pj1._gameMgr.OnClick(new GameObject(pick));
+		Press("UI_Dungeon(Clone)/Anchor/Bn_dice/Card_ani/Bn_card_active");
+		Assert.True(WaitFor(() => Pj1._dungeon._dungeonUi._dgCardDeckAction.isActive() && !Pj1._dungeon._dungeonUi._dgCardDeckAction.IsStopAction()), Errors);
+		Press("UI_Dungeon(Clone)/Anchor/Bn_dice/Card_ani/Bn_card_slot_" + (slot + 1));
+		Assert.True(WaitFor(() => Pj1._dungeon._cardFreeDiceUi.isActive()), Errors);
+		Press("UI_Dungeon_CardFreeDice(Clone)/Anchor/" + pick);
+	}
+
+	// J40: the world map's next chapter, its preparation and start: the board the server built from the chapter's map data, waiting for
+	// the dice once the chapter's title has played; the dice button pressed and released rolls, and the marker moves by the roll.
+	[Fact]
+	public void AChaptersBoardFromTheWorldMapIsItsMapDataAndARollMovesTheMarker()
+	{
+		_acc = GameClient.NewAccount("boarder");
+		_acc.TutorialState = GameServer.Codes.SkipTutorialState;
+		_acc.LastClearMapId = GameServer.Codes.SkipMapId;
+		_game.ToCamp(_acc);
+		Press("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_World");
+		Assert.True(WaitFor(() => GameClient.Stage._curPage?.GetPageName() == "EpisodePage" && GameClient.Stage._curPage._isInit), Errors);
+		Press("UI_Episode(Clone)/Anchor/ScrollView/scroll_view_item_parent/EpChMapList/EpChMap_1/NodeMap/Bn_Ch_6/Bn_Ch_6");
+		Press("UI_Episode(Clone)/Anchor/ChInfoPopup/Bn_EnterChapter");
+		Assert.True(WaitFor(() => GameObject.Find("UI_adventure_prepare(Clone)/Anchor/Frame/Bn_Start") != null), Errors);
+		Press("UI_adventure_prepare(Clone)/Anchor/Frame/Bn_Start");
+		Assert.True(WaitFor(() => InDungeon() && Pj1._dungeon._curState.GetStateType() == DgState.Type.DiceCastWaiting), Errors);
+		Assert.Equal("1060", _acc.Run.MapId);	// a chapter's first run is its story level
+		Assert.Equal(GameServer.Handlers.MapLength(1, 6), Pj1._dungeon._pathInfoList.Cast<PathInfoData>().Single()._length);
+		Assert.Equal(DgNode.Type.Monster, Pj1._dungeon.GetNode(new DgNode.NodeId(0, 2)).GetNodeType());
+		Assert.True(WaitFor(() => Pj1._dungeon._dungeonUi._dgDiceControlAction.IsDiceActive()), Errors);	// the title's animation ended
+		Assert.False(Pj1._dungeon._dungeonUi._chapterTitleGo.activeSelf);
+		Press("UI_Dungeon(Clone)/Anchor/Bn_dice/Btn_diceImg");
+		Press("UI_Dungeon(Clone)/Anchor/Bn_dice/Btn_diceImg");
+		Assert.True(WaitFor(() => Pj1._dungeon._curState.GetStateType() != DgState.Type.DiceCastWaiting), Errors);
+		int roll = Pj1._dungeon._dungeonUi._dgDiceControlAction._nextMoveCount;
+		Assert.True(WaitFor(() => MarkerAt()._nodeNo == roll), Errors);
 	}
 
 	// J40: the free-dice card from the hand: its picker, card_use, the chosen roll moves the marker; the card leaves hand and stock.
@@ -137,22 +181,34 @@ public class DungeonTests : IDisposable
 
 	static bool Waiting() => Pj1._dungeon._curState.GetStateType() == DgState.Type.DiceCastWaiting && !Pj1._dungeon._cardUseAction.IsActive();
 
-	// J40: the thief of a level-1 map appears after the first move; a roll that reaches it stops on its node, and the catch (node_thief) takes a hit point and pays.
+	// J40: the thief of a level-1 map appears on the start's turn ahead of the marker and moves on ahead; a roll that reaches it stops on
+	// its node, and the catch (node_thief) takes a hit point and pays.
 	[Fact]
 	public void CatchingTheThiefTakesAHitPointAndPaysItsPrize()
 	{
-		StartMap(1, 12, 12);
+		StartMap(1, 12);
 		var thief = Pj1._dungeon.GetThiefEvent();
 		Assert.Equal(2, thief._hp);
-		int silver = _acc.Silver;
-		UseCard(0, "dice_1");
-		Assert.True(WaitFor(() => thief._thiefMarkerData.GetCurNode() != null && Waiting()), Errors);
+		Assert.Equal(GameServer.Handlers.ThiefNode, thief._appearNodeId._pathId + ":" + thief._appearNodeId._nodeNo);
 		var at = thief._thiefMarkerData.GetCurNode().GetNodeId(0);
+		Assert.True(at._nodeNo > thief._appearNodeId._nodeNo && MarkerAt()._nodeNo == 0);	// it moved on, ahead of the marker
+		int silver = _acc.Silver;
 		UseCard(0, "dice_6");
 		Assert.True(WaitFor(() => thief._hp == 1), Errors);
-		Assert.Equal(at, MarkerAt());
+		Assert.Equal(at, MarkerAt());	// the roll stopped on the thief
 		Assert.Equal(1, _acc.Run.ThiefHp);
 		Assert.Equal(silver + GameServer.Handlers.ThiefSilver, _acc.Silver);
+	}
+
+	// The client sends its turn counter before raising it: a catch in the thief's first turn comes with the turn before it.
+	[Fact]
+	public void ACatchInTheThiefsFirstTurnIsTakenAtTheTurnTheClientSends()
+	{
+		StartMap(1);
+		Pj1._dungeon._diceControlList.Add(0);	// the roll that led there, with no dice control
+		_game.Send("node_thief", Protocol.NodeThief.MakeInput(GameServer.Handlers.ThiefTurn - 1, new DgNode.NodeId(0, 5)));
+		Assert.True(_game.Raised(Pj1.GameEvent.NodeThiefOutput));
+		Assert.Equal(1, _acc.Run.ThiefHp);
 	}
 
 	[Fact]
@@ -198,12 +254,10 @@ public class DungeonTests : IDisposable
 	{
 		StartMap(0);
 		var (id, hero) = FallenHero();
+		Pj1._dungeon._dungeonUi._dgStatChangeAction.ReflashHeroData();	// as a battle's end shows the team (NeBattle)
 		_acc.Gold = GameData._userData._gold = 15;
-		var rebirth = new GameObject("Bn_Rebirth");
-		rebirth.transform.parent = new GameObject("Hero1").transform;
-		Pj1._gameMgr.OnClick(rebirth);
-		Engine.Frame();	// one click a frame
-		Pj1._gameMgr.OnClick(CommonUi._basicMsgBox.GetBoxGo().transform.Find("Bn_MsgBox_02").gameObject);
+		Press("UI_Dungeon(Clone)/Anchor/Bn_dice/UIHero/Hero1/Bn_Rebirth");
+		Press("UI_MsgBox_Basic(Clone)/Anchor/MsgBox_Basic/Bn_MsgBox_02");
 		Assert.True(WaitFor(() => hero._hp > 0), Errors);
 		int left = 15 - GameData._dungeonData._heroReviveGold;
 		Assert.Equal(120, hero._hp);
@@ -261,10 +315,12 @@ public class DungeonTests : IDisposable
 		int silver = _acc.Silver;
 		Pj1._dungeon.SetEditDungeonState(DgState.Type.MapClear);	// as the board's last node does
 		Pj1._dungeon._curState.Activate();
-		Assert.True(WaitFor(() => { Pj1._gameMgr.OnClick(new GameObject("bn_select_box1")); return _game.Raised(Pj1.GameEvent.MapClearPrizeOutput); }), Errors);
+		const string boxes = "UI_Reward_Finish(Clone)/Anchor/RewardPage/box_select/";
+		// the boxes take their first presses once they have dropped; the OK button once the box is open
+		Assert.True(WaitFor(() => { Player.Host.Execute("click " + boxes + "box_obj1/bn_select_box1"); return _acc.Run.Picks == 1 && !Pj1._gameMgr._isRequestWWW; }), Errors);
 		Assert.Equal(silver + 200, _acc.Silver);
 		Assert.Equal(1, GameData._dungeonData._mapClearPrizeIndex);
-		Assert.True(WaitFor(() => { Pj1._gameMgr.OnClick(new GameObject("bn_ok")); return _game.Raised(Pj1.GameEvent.MapClearOutput); }), Errors);
+		Assert.True(WaitFor(() => { Player.Host.Execute("click " + boxes + "bn_ok"); return _game.Raised(Pj1.GameEvent.MapClearOutput); }), Errors);
 		Assert.True(_acc.Run.Cleared);
 		Assert.Equal(silver + 200 + GameServer.Handlers.ClearSilver, _acc.Silver);
 		Assert.Equal(_acc.Silver, GameData._userData._silver);

@@ -25,7 +25,9 @@ namespace GameServer
 
 	public static partial class Handlers
 	{
-		public const int MapFoodCost = 5, ExpNode = 30, BattleExp = 20, ClearSilver = 500, FirstClearGold = 5, PrizeAddGold = 10, ThiefTurn = 2, ThiefSilver = 100;
+		public const int MapFoodCost = 5, ExpNode = 30, BattleExp = 20, ClearSilver = 500, FirstClearGold = 5, PrizeAddGold = 10, ThiefTurn = 1, ThiefSilver = 100;
+		// The thief appears on the start's turn, before the first roll, so its node is ahead of the marker (it moves on ahead of it, never back).
+		public const string ThiefNode = "0:3";
 		// Node types along a chapter's path from its first node after the start; the last node is the boss.
 		static readonly string[] Board = { "exp", "battle", "chest", "card", "cure", "battle" };
 		// Chapters of the story episodes 1-4 in play order, and how many are shared before the route chosen (the client's MapUtil).
@@ -88,9 +90,6 @@ namespace GameServer
 			return nodes;
 		}
 
-		// The thief appears on its turn where the marker cannot be yet: after one roll (at most 6) from the start, or on the last node.
-		public static string ThiefNode(int length) => "0:" + Math.Min(length - 1, 6 * (ThiefTurn - 1) + 1);
-
 		static string Rolls(Random rnd, int count) => string.Concat(Enumerable.Range(0, count).Select(_ => rnd.Next(100).ToString("00")));
 
 		static XElement CardStock(Account a) => new XElement("card_stock", a.Cards.Select(c => new XElement("card", new XAttribute("code", c.Key), new XAttribute("count", c.Value))));
@@ -136,7 +135,7 @@ namespace GameServer
 				new XElement("map_clear_config", new XElement("prize_add", new XAttribute("gold", PrizeAddGold))),
 				new XElement("estimation_popup", 0),
 				level > 0 ? new XElement("thief_event", new XElement("thief", new XAttribute("grade", "abc"[level - 1].ToString()), new XAttribute("hp", run.ThiefHp),
-					new XAttribute("hp_max", run.ThiefMax), new XAttribute("turn", ThiefTurn), new XAttribute("node", ThiefNode(length)), new XAttribute("dice", ThiefDice(run))),
+					new XAttribute("hp_max", run.ThiefMax), new XAttribute("turn", ThiefTurn), new XAttribute("node", ThiefNode), new XAttribute("dice", ThiefDice(run))),
 					new XElement("prizes", Enumerable.Range(1, run.ThiefMax).Select(l => new XElement("prize", new XAttribute("level", l), new XAttribute("silver", ThiefSilver * l))))) : null,
 				a.FoodNode(), CardStock(a));
 			return "success";
