@@ -28,7 +28,8 @@ public class ExpeditionTests : IDisposable
 		return done();
 	}
 
-	static void Click(string name) { var go = new GameObject(name); go.transform.parent = new GameObject("Anchor").transform; GameClient.Click(go); }
+	// A press on the object at the path, as the Player gives it.
+	static void Press(string path) { string r = Player.Host.Execute("click " + path); Assert.True(r.StartsWith("clicked"), r + "\n" + Errors); Settle(); }
 
 	static GameObject FindUnder(Transform t, Func<GameObject, bool> match)
 	{
@@ -45,8 +46,8 @@ public class ExpeditionTests : IDisposable
 		Stage._curPage.SetNextPage("ExpeditionPage");
 		Assert.True(RunUntil(() => Stage._curPage is ExpeditionPage && Stage._curPage.IsActive(), 300), Errors);
 		Settle();
-		Click("Bn_Auto");
-		Click("Bn_Expedition");
+		Press("UI_Expedition(Clone)/Anchor/Bn_Auto");
+		Press("UI_Expedition(Clone)/Anchor/Bn_Expedition");
 		Assert.True(RunUntil(() => Stage._curPage is ExpeditionWorldMap && Stage._curPage.IsActive(), 300), CommonUi._basicMsgBox._msgIndex + Errors);
 		Settle();
 	}
@@ -77,24 +78,35 @@ public class ExpeditionTests : IDisposable
 		Assert.Equal(GameServer.Handlers.ExpStages, GameData._expeditionData.GetStageCount());
 		Assert.True(GameData._expeditionData.IsPlaying);
 
-		Click("Bn_BattleStart");
+		const string map = "UI_Expedition_WorldMap(Clone)/Anchor/";
+		const string deploy = "UI_Hero_Deploy_Expedition(Clone)/Anchor/";
+		Press(map + "Bn_BattleStart");
 		DeployOnPage(3);
-		Click("Bn_enemyInfo");
-		Click("Bn_Leader_Change");
+		Press(deploy + "Bn_enemyInfo");
+		Press(deploy + "Bn_Leader_Change");
 		int silver = _acc.Silver;
-		Click("Bn_Fight");
-		Assert.True(RunUntil(() => Pj1._battlePlayer != null && Pj1._battlePlayer.IsActiveBattleSeq(), 300), Errors);
+		Press(deploy + "Bn_Fight");
+		Assert.True(RunUntil(() => Pj1._battlePlayer != null && Pj1._battlePlayer.IsActiveBattleSeq() && GameObject.Find("UI_Battle(Clone)/Anchor/Battle/Bn_BtPlay_Auto") != null, 300), Errors);
 		if (GameData._userData._btPlayMode == UserData.BtPlayMode.Manual)
-			Pj1._battlePlayer._newBattleUi.OnClick(GameObject.Find("UI_Battle(Clone)").transform.Find("Anchor/Battle/Bn_BtPlay_Auto").gameObject);
+			Press("UI_Battle(Clone)/Anchor/Battle/Bn_BtPlay_Auto");
 		Assert.True(RunUntil(() => GameData._expeditionData.LastClearStage == 1, 40000), Errors);
 		Assert.Equal(1, run.LastClear);
 		Assert.Equal(silver + 300, _acc.Silver);
 		// the hero results, then the stage's prize; its OK brings the world map back
-		int f = 0;
-		Assert.True(RunUntil(() => { if (++f % 50 == 0) Click("Bn_CommonPrizeResultOk"); return Stage._curPage.IsActive(); }, 3000), Errors);
+		Assert.True(RunUntil(() => GameObject.Find("UI_Result_Hero(Clone)/Anchor/Popup_ResultWin/Result_Win") != null, 3000), Errors);
+		Press("UI_Result_Hero(Clone)/Anchor/Bn_CloseResultWinPopup");
+		Assert.True(RunUntil(() => GameObject.Find("UI_Common_PrizeResult(Clone)") != null, 3000), Errors);
+		Press("UI_Common_PrizeResult(Clone)/Anchor/Bn_CommonPrizeResultOk");
+		Assert.True(RunUntil(() => Stage._curPage is ExpeditionWorldMap && Stage._curPage.IsActive(), 3000), Errors);
 		Assert.Equal(silver + 300, GameData._userData._silver);
 		Assert.All(run.Members, m => Assert.Equal(m.Hp, GameData._expeditionData.GetMemberFromId((uint)m.Id)._hp));
 		Assert.True(run.Members.All(m => m.Hp > 0));
+		// the marker leaves the start and appears on the won stage (its animations' DisAppearEnd and AppearEnd), which shows its prize taken;
+		// the map takes presses again and the next stage starts
+		Assert.True(RunUntil(() => GameObject.Find(map + "Scroll_Map/scroll_view_item_parent/Stage_001/NodeMap/Node_1/Node(Clone)/Item/001") != null, 300), Errors);
+		Assert.True(RunUntil(() => CommonUi._topUiOfCampPage.OnClickEvent, 300), Errors);
+		Press(map + "Bn_BattleStart");
+		Assert.True(GameObject.Find(deploy + "Bn_Fight") != null, Errors);
 		Assert.True(reports == Bugsnag.Reports.Count, string.Join("\n", Bugsnag.Reports.Skip(reports)));
 	}
 

@@ -139,7 +139,7 @@ public class RunModeTests : IDisposable
 		Assert.True(Game.RunUntil(() => Pj1._gameMgr.IsInit(), 300), Errors);
 		Pj1._fullCinemaMgr.Start("001");
 		Assert.True(Pj1._fullCinemaMgr.IsActive());
-		Assert.True(Game.RunUntil(() => !Pj1._fullCinemaMgr.IsActive(), 10), Errors);
+		Assert.True(Game.RunUntil(() => !Pj1._fullCinemaMgr.IsActive(), 30 * 20), Errors);	// the movie plays to its last caption and a little more
 		Assert.Empty(Engine.Errors);
 	}
 }

@@ -116,8 +116,12 @@ public class TempleTests : IDisposable
 		Stage.SetNextStage(BaseStage.Type.Dungeon, string.Empty);
 		Assert.True(Settle(() => Pj1._dungeon is DungeonTemple));
 		Assert.True(Settle(() => Pj1._dungeon._curState is DgDiceCastWaitingState && !Pj1._loadingWindow.IsActive()), string.Join("\n", Engine.Errors.Distinct().TakeLast(3)));
-		Pj1._dungeon._dungeonUi._chapterTitleGo.SetActive(false);	// as its title animation ends
+		Assert.True(Settle(() => !Pj1._dungeon._dungeonUi._chapterTitleGo.activeSelf), "the chapter's title stays");	// its animation turns it off
+		Assert.True(Settle(() => GameObject.Find("UI_Dungeon(Clone)/Anchor/Bn_dice/Card_ani/Bn_card_active") != null), "no dice after the title");
 	}
+
+	// A press on the object at the path, as the Player gives it.
+	static void Press(string path) { string r = Player.Host.Execute("click " + path); Assert.True(r.StartsWith("clicked"), r + "\n" + string.Join("\n", Engine.Errors.Distinct().TakeLast(3))); Settle(); }
 
 	// J43: DungeonTemple builds the week's board (two paths of 24, linked pairs sharing a server position) with the gargoyle; on auto play
 	// it runs itself: cherry, card and exp nodes answered by the server, the gargoyle, the goal, dailydungeon_end and back to the episode page.
@@ -133,7 +137,7 @@ public class TempleTests : IDisposable
 		Assert.Equal(DgNode.Type.Exp, d.GetNode(new DgNode.NodeId(1, 23)).GetNodeType());	// linked to 0:3, pos 4
 		Assert.Equal(Dungeon.EventType.TempleMonster, d._eventType);
 		Assert.Equal(GameServer.Handlers.GargoyleTurn, d.GetTempleMonsterEventData()._appearTurn);
-		Click(new GameObject("Bn_auto"));
+		Press("UI_Dungeon(Clone)/Anchor/Bn_dice/Bn_auto");
 		Assert.True(GameData._userData._autoPlay);
 		Assert.True(Settle(() => _acc.Temple == null), string.Join("\n", Engine.Errors.Distinct().TakeLast(4)));
 		Assert.True(Settle(() => Pj1._dungeon._curState is DgTempleEndState && !Pj1._gameMgr._isRequestWWW));
@@ -142,7 +146,7 @@ public class TempleTests : IDisposable
 		for (int i = 0; i < 6; i++)
 			Assert.Equal((uint)_acc.Cherries[i], GameData._userData._cherryCntDict[(GameData.Cherry)i]);
 		Assert.Equal(_acc.Cards[GameServer.Codes.Cards[0]], (int)GameData._itemData._cardCntTable[(uint)GameServer.Codes.Cards[0]]);
-		Click(new GameObject("Image Button_camp"));
+		Press("UI_Daily_Reward_Finish(Clone)/Anchor/RewardPage/Image Button_camp");
 		Assert.True(Settle(() => Stage is CampStage && Stage._curPage?.GetPageName() == "EpisodePage"), string.Join("\n", Engine.Errors.Distinct().TakeLast(4)));
 	}
 
@@ -153,9 +157,10 @@ public class TempleTests : IDisposable
 		_acc.Cards[12] = 1;
 		GameData._dungeonData._cardDeck.Add(new ItemData.Item { _itemCategory = ItemData.Item.ItemCategory.Card, _code = 12 });
 		StartTemple();
-		Pj1._dungeon._cardUseAction.Activate(0, Vector3.zero);
-		Engine.Frame();
-		Pj1._gameMgr.OnClick(new GameObject("dice_3"));
+		Press("UI_Dungeon(Clone)/Anchor/Bn_dice/Card_ani/Bn_card_active");
+		Assert.True(Settle(() => Pj1._dungeon._dungeonUi._dgCardDeckAction.isActive() && !Pj1._dungeon._dungeonUi._dgCardDeckAction.IsStopAction()));
+		Press("UI_Dungeon(Clone)/Anchor/Bn_dice/Card_ani/Bn_card_slot_1");
+		Press("UI_Dungeon_CardFreeDice(Clone)/Anchor/dice_3");
 		Assert.True(Settle(() => Pj1._dungeon._userMarkerData.GetCurNode().GetNodeId(0)._nodeNo == 3), string.Join("\n", Engine.Errors.Distinct().TakeLast(3)));
 		Assert.Empty(GameData._dungeonData._cardDeck);
 		Assert.Equal(0, _acc.Temple.Hand[12]);

@@ -1,79 +1,145 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Issue 7: TutorialEventPlayer.Play turns a scene's db_tutorial rows into TutorialCmd objects; TutorialMgr.Update (each GameMgr frame) runs them one at a time.
+// J68-J71: a new account's first chapter as the login chain starts it (TutorialMgr.TutorialCampInitProcess): the opening movie (J71),
+// chapter 1-1's story (J70) and tutorial guidance (J68), the dungeon's tip viewer (J69); through the Player's press against the server
+// stand-in.
 public class TutorialTests : IDisposable
 {
-	readonly GameClient _client = new GameClient();
-	readonly TutorialEventPlayer _player;
-
-	public TutorialTests()
-	{
-		TutorialGlobalData.Clear();
-		Util._assertList.Clear();
-		Pj1._tutorialMgr = new TutorialMgr();
-		_player = Pj1._tutorialMgr.GetTutorialEventPlayer();
-	}
+	readonly GameClient _game = new GameClient();
 
 	public void Dispose()
 	{
 		TutorialGlobalData.Clear();
-		_client.Dispose();
+		_game.Dispose();
 	}
 
-	// A scene of the test's own in the db_tutorial table the player loaded: each row is a cmd and its param1, param2, ...
-	void AddScene(int scene, params string[][] rows)
+	static string Errors => string.Join("\n", Engine.Errors.Distinct().TakeLast(3));
+
+	// Frames (with time for the server's replies) until done.
+	static bool WaitFor(Func<bool> done, int ms = 20000)
 	{
-		var table = (TableOverLabKey)typeof(TutorialEventPlayer).GetField("_table", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_player);
-		foreach (string[] r in rows)
-			table._rows.Add(scene.ToString(), table._colNames.Select(c => c == "scene" ? scene.ToString() : c == "cmd" ? r[0]
-				: c.StartsWith("param") && int.Parse(c.Substring(5)) < r.Length ? r[int.Parse(c.Substring(5))] : string.Empty).ToList());
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		while (!done() && clock.ElapsedMilliseconds < ms)
+		{
+			Engine.Frame();
+			System.Threading.Thread.Sleep(1);
+		}
+		return done();
 	}
 
-	// A button on a page, as the tutorial's keys name them (battle_auto is Bn_BtPlay_Auto)
-	static GameObject Button(string name)
+	static void Press(string path) { string r = Player.Host.Execute("click " + path); Assert.True(r.StartsWith("clicked"), r + "\n" + Errors); }
+
+	// A tap on the object at the path while it shows (a tap a frame); true, so a wait can go on tapping.
+	static bool Tap(string path)
 	{
-		var go = new GameObject(name);
-		go.transform.parent = Util.GetUIMainBuffer().transform;
-		return go;
+		if (GameObject.Find(path) != null) Player.Host.Execute("click " + path);
+		return true;
 	}
 
-	TutorialCmd Current => _player.GetCurCmdList().Cast<TutorialCmd>().SingleOrDefault();
+	// The story's line on show, in whichever of its bubbles the speaker's place gives.
+	static string StoryLine() => GameObject.Find("UI_Story(Clone)/Anchor/SpeechBubble")?.GetComponentsInChildren<UILabel>().FirstOrDefault(l => l.name == "Hero_dialogue" && l.gameObject.activeInHierarchy)?.text;
 
+	static string Label(string path) => GameObject.Find(path)?.GetComponent<UILabel>().text;
+
+	const string Cinema = "UI_Cinema(Clone)/Anchor/Cinema/";
+	const string Demo = "Event_FirstBattleDemo(Clone)/Root/UI Root (2D)/Pages/UI_Marker_Gargoyle_speech/Anchor/";
+
+	// A new guest account logged in, its camp data loaded, and the tutorial's start as the login chain ends with it.
+	void NewAccountsFirstChapter()
+	{
+		_game.Send("member_signup", Protocol.MemberSignUp.MakeInput_Guest());
+		_game.Send("member_login", Protocol.MemberLogin.MakeInput());
+		Assert.True(WaitFor(() => Protocol.MemberLogin._success));
+		_game.Send("camp_initialize", Protocol.CampInitialize.MakeInput());
+		Assert.True(TutorialMgr.TutorialCampInitProcess());
+		Assert.True(WaitFor(() => Pj1._fullCinemaMgr.IsActive()), Errors);
+	}
+
+	// ... then the movie and the demo skipped with their own buttons, on chapter 1-1's board.
+	void ToTheBoard()
+	{
+		NewAccountsFirstChapter();
+		Press(Cinema + "Bn_Skip");
+		Assert.True(WaitFor(() => GameObject.Find(Demo + "Bn_StorySkip") != null), Errors);
+		Press(Demo + "Bn_StorySkip");
+		Assert.True(WaitFor(() => Pj1._dungeon is DungeonNormal && Pj1._dungeon._curState != null && !Pj1._loadingWindow.IsActive()), Errors);
+	}
+
+	// J71: the opening movie shows its captions as it plays and holds while paused; at its end the first battle demo follows.
 	[Fact]
-	public void ASceneRunsItsRowsInOrderDropsAnUnknownCmdAndStartsTheSceneItNamesOnItsStage()
+	public void TheOpeningMovieShowsItsCaptionsAndHoldsWhilePausedThenTheFirstBattleDemoFollows()
 	{
-		AddScene(9001, new[] { "tutorial_client_step_save", "8" }, new[] { "tutorial_no_such_cmd" }, new[] { "tutorial_change_event_scene", "9002", "Intro" });
-		AddScene(9002, new[] { "tutorial_button_complusion", "chapter_access" });
-		Pj1._tutorialMgr.TutorialEventPlay(9001);
-
-		Assert.Equal(8, OptionConfig.GetTutorialStep());
-		Assert.Contains(Util._assertList, a => a.StartsWith("cmd Error : tutorial_no_such_cmd"));
-		Assert.True(_player.IsEnd());
-		Assert.Equal(9002, TutorialGlobalData._autoChangeEventScene);
-		// the current stage is Intro, so the next frames start scene 9002
-		Assert.True(Game.RunUntil(() => Current != null, 10), string.Join("\n", Engine.Errors));
-		Assert.Equal("chapter_access", (Current as TutorialCmdButtonComplusion)?.GetParam(1));
-		Assert.Equal(-1, TutorialGlobalData._autoChangeEventScene);
+		NewAccountsFirstChapter();
+		Assert.True(WaitFor(() => Label(Cinema + "Caption") == "Long ago, the gates fell."), Errors);
+		Press(Cinema + "Bn_Pause");
+		Player.Host.Execute("frames 200");
+		Assert.Equal("Long ago, the gates fell.", Label(Cinema + "Caption"));
+		Press(Cinema + "Bn_Play");
+		Assert.True(WaitFor(() => Label(Cinema + "Caption") == "Beasts of fire poured into the land."), Errors);
+		Assert.True(WaitFor(() => !Pj1._fullCinemaMgr.IsActive()), Errors);
+		Assert.Null(GameObject.Find("UI_Cinema(Clone)"));
+		Assert.True(WaitFor(() => GameObject.Find("Event_FirstBattleDemo(Clone)") != null), Errors);
 	}
 
+	// J70 + J68: chapter 1-1 opens with its story scene (db_story_trigger at the start node); the scene arms the first battle's tutorial,
+	// which pauses the battle, speaks, and waits for the auto button alone.
 	[Fact]
-	public void AButtonStepEndsOnlyWhenItsOwnButtonIsClicked()
+	public void ChapterOneOnesStoryAndItsFirstBattlesTutorialGuideTheNewPlayer()
 	{
-		var button = Button("Bn_BtPlay_Auto");
-		AddScene(9003, new[] { "tutorial_button_complusion", "battle_auto" });
-		Pj1._tutorialMgr.TutorialEventPlay(9003);
-		Assert.False(Pj1._tutorialMgr.GetTutorialUi().IsActiveExitPopup());	// (UI_Tutorial_Popup.prefab) while it is open the tutorial ignores every click
+		ToTheBoard();
+		Assert.True(WaitFor(() => StoryLine() == "We make camp here tonight."), Errors);
+		// each tap shows a line whole, then moves to the next, to the scene's end
+		bool second = false;
+		Assert.True(WaitFor(() =>
+		{
+			second |= StoryLine() == "I will keep the first watch.";
+			if (!string.IsNullOrEmpty(StoryLine())) Tap("UI_Story(Clone)/Anchor/Story_Bg");	// a line on show
+			return Pj1._dungeon._cinemaPlayer.IsEnd() && Pj1._dungeon._curState.GetStateType() == DgState.Type.DiceCastWaiting && Pj1._dungeon._dungeonUi._dgDiceControlAction.IsDiceActive();
+		}), Errors);
+		Assert.True(second);
+		Assert.Equal(1, TutorialGlobalData._dungeonBattleStartEventScene);
+		Pj1._dungeon._diceNoList[0] = 1;	// the next roll, 1 % 6 + 1 = 2, lands on the first battle node
+		Press("UI_Dungeon(Clone)/Anchor/Bn_dice/Btn_diceImg");
+		Press("UI_Dungeon(Clone)/Anchor/Bn_dice/Btn_diceImg");
+		Assert.True(WaitFor(() => Label("UI_Tutorial(Clone)/Anchor/Speech/Dialogue/Hero_dialogue") == "Heroes fight on their own when Auto is on. Press Auto."), Errors);
+		Assert.Equal(BattlePlayer.PlayOrder.Pause, Pj1._battlePlayer._playOrder);
+		var tutorial = Pj1._tutorialMgr.GetTutorialEventPlayer();
+		Assert.True(WaitFor(() => Tap("UI_Tutorial(Clone)/Anchor/Tutorial_Bg") && tutorial.GetCurCmdList().Cast<TutorialCmd>().FirstOrDefault() is TutorialCmdButtonComplusion), Errors);
+		Press("UI_Tutorial(Clone)/Anchor/Tutorial_Bg");	// not the button it waits for
+		Assert.False(tutorial.IsEnd());
+		Press("UI_Battle(Clone)/Anchor/Battle/Bn_BtPlay_Auto");
+		Assert.True(WaitFor(() => tutorial.IsEnd()), Errors);
+		Assert.Equal(UserData.BtPlayMode.Auto, GameData._userData._btPlayMode);
+		Assert.NotEqual(BattlePlayer.PlayOrder.Pause, Pj1._battlePlayer._playOrder);
+	}
 
-		Pj1._gameMgr.OnClick(Button("Bn_Other"));
-		Engine.Run(2);
-		Assert.IsType<TutorialCmdButtonComplusion>(Current);
-		Pj1._gameMgr.OnClick(button);
-		Engine.Run(2);
-		Assert.True(_player.IsEnd());
-		Assert.Empty(Engine.Errors);
+	// J69: the dungeon's tip menu opens the card tip: its cards' names and texts, its steps shown one after another for their animation's
+	// length, Bn_Up wrapping to the first; Bn_Close closes it.
+	[Fact]
+	public void TheCardTipShowsItsCardsStepsOnAndClosesBackToTheBoard()
+	{
+		ToTheBoard();
+		Assert.True(WaitFor(() =>
+		{
+			if (GameObject.Find("UI_Story(Clone)/Anchor/Bn_StorySkip") != null) Player.Host.Execute("click UI_Story(Clone)/Anchor/Bn_StorySkip");
+			return Pj1._dungeon._cinemaPlayer.IsEnd() && Pj1._dungeon._curState.GetStateType() == DgState.Type.DiceCastWaiting;
+		}), Errors);
+		Press("UI_Dungeon(Clone)/Anchor/UpsideUI_NodeItem/Tutorial/btn_Tutorial");
+		Press("UI_Dungeon(Clone)/Anchor/UpsideUI_NodeItem/Tutorial/spread/Tip_Card");
+		const string tip = "Tutorial_Chapter_Card/";
+		Assert.True(Pj1._tutorialTipViewUi.IsActive());
+		Assert.Equal("Heal", Label(tip + "Tip_Popup/Step_0/Cards/Card1/Label_Name"));
+		Assert.Equal("Great Heal", Label(tip + "Tip_Popup/Step_0/Cards/Card4/Label_Name"));
+		Assert.True(WaitFor(() => GameObject.Find(tip + "Tip_Popup/Step_1") != null), Errors);
+		Assert.Null(GameObject.Find(tip + "Tip_Popup/Step_0"));
+		Assert.Equal("Guard", Label(tip + "Tip_Popup/Step_1/Card2/Label_Name"));
+		Press(tip + "Bn_Up");
+		Assert.NotNull(GameObject.Find(tip + "Tip_Popup/Step_0"));
+		Press(tip + "Bn_Close");
+		Assert.False(Pj1._tutorialTipViewUi.IsActive());
+		Assert.Null(GameObject.Find("Tutorial_Chapter_Card"));
 	}
 }
