@@ -258,7 +258,7 @@ public class HeroSkinPage
 			
 			HeroData.ClothesData skinData = skinDataList[index];
 			HeroData.Hero hero 
-				= GameData._heroData.GetHeroDataFromPersonCode((uint)skinData.personCode);
+				= GameData._heroData.GetHeroDataFromPersonCode((uint)skinData.personCode, true);
 			bool isUsing = IsUse(skinData.personCode, skinData.skinCode);
 			bool isHavingSkin = IsHave(skinData.personCode, skinData.skinCode);
 				
@@ -270,7 +270,7 @@ public class HeroSkinPage
 			}
 			else
 			{
-				int heroCode = TableData.GetMinGrade("db_hero", skinData.personCode.ToString());
+				int heroCode = TableData.GetMinGrade("db_hero", skinData.personCode.ToString(), true);
 				skinPreview.SetData(isUsing, isHavingSkin, false, heroCode, skinData.skinCode);
 			}
 		}
@@ -346,7 +346,7 @@ public class HeroSkinPage
 	{
 		bool isUsing = false;
 		HeroData.Hero hero 
-			= GameData._heroData.GetHeroDataFromPersonCode((uint)personCode);
+			= GameData._heroData.GetHeroDataFromPersonCode((uint)personCode, true);
 		// A skin counts as worn only when the hero is owned and its _clothesIndex equals the skin
 		// code.
 		if (hero != null && hero._clothesIndex == skinCode)
@@ -392,7 +392,7 @@ public class HeroSkinPage
 
 		HeroData.ClothesData skinData = skinDataList[selectedIndex];
 		HeroData.Hero hero 
-			= GameData._heroData.GetHeroDataFromPersonCode((uint)skinData.personCode);
+			= GameData._heroData.GetHeroDataFromPersonCode((uint)skinData.personCode, true);
 
 		// error 
 		if (hero != null)
@@ -408,7 +408,7 @@ public class HeroSkinPage
 		// when the request went out.
 		HeroData.ClothesData skinData = skinDataList[selectedIndex];
 		HeroData.Hero hero 
-			= GameData._heroData.GetHeroDataFromPersonCode((uint)skinData.personCode);
+			= GameData._heroData.GetHeroDataFromPersonCode((uint)skinData.personCode, true);
 		// The hero is written to before the null check below, so the reply assumes the selected
 		// hero is owned.
 		hero._clothesIndex = skinData.skinCode;
@@ -422,7 +422,7 @@ public class HeroSkinPage
 		}
 		else
 		{
-			int heroCode = TableData.GetMinGrade("db_hero", skinData.personCode.ToString());
+			int heroCode = TableData.GetMinGrade("db_hero", skinData.personCode.ToString(), true);
 			skinPreview.SetData(isUsing, isHavingSkin, false, heroCode, skinData.skinCode);
 		}
 
@@ -442,7 +442,7 @@ public class HeroSkinPage
 
 		HeroData.ClothesData skinData = skinDataList[selectedIndex];
 		HeroData.Hero hero 
-			= GameData._heroData.GetHeroDataFromPersonCode((uint)skinData.personCode);
+			= GameData._heroData.GetHeroDataFromPersonCode((uint)skinData.personCode, true);
 
 		// error 
 		if (hero != null)
@@ -456,7 +456,7 @@ public class HeroSkinPage
 	{
 		HeroData.ClothesData skinData = skinDataList[selectedIndex];
 		HeroData.Hero hero 
-			= GameData._heroData.GetHeroDataFromPersonCode((uint)skinData.personCode);
+			= GameData._heroData.GetHeroDataFromPersonCode((uint)skinData.personCode, true);
 		// 0 marks no skin worn, so IsUse returns false for every skin code other than 0.
 		hero._clothesIndex = 0;
 
@@ -469,7 +469,7 @@ public class HeroSkinPage
 		}
 		else
 		{
-			int heroCode = TableData.GetMinGrade("db_hero", skinData.personCode.ToString());
+			int heroCode = TableData.GetMinGrade("db_hero", skinData.personCode.ToString(), true);
 			skinPreview.SetData(isUsing, isHavingSkin, false, heroCode, skinData.skinCode);
 		}
 
