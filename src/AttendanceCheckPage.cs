@@ -45,6 +45,7 @@ public class AttendanceCheckPage
 			if (prize == null)
 				continue;
 
+			prize.Param1 = prize.GetParam(CommonPrize.ParamType.count);
 			UiUtil.SetPrize(dayTr.gameObject, prize);
 			dayTr.Find("Check").gameObject.SetActive(day <= data.LastDay);
 			dayTr.Find("Today").gameObject.SetActive(day == data.LastDay);

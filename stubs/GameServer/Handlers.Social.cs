@@ -23,7 +23,7 @@ namespace GameServer
 		// Daily quests: holder 0 Thessia, 1-4 the NPCs; codes and types as db_dailyQuest lists them; type = what the server counts.
 		static readonly (int Holder, int Code, int Type, int Count)[] QuestDefs = { (0, 1, 10002, 3), (0, 2, 501, 1), (1, 11, 303, 1), (2, 12, 10301, 1), (3, 13, 106, 1), (4, 14, 106, 3) };
 		static readonly (int Code, int Count)[] QuestPrizes = { (2, 1000), (2, 500), (2, 500), (2, 500), (2, 500) };	// per holder: CommonType, count
-		static readonly (int Code, int Count, int Param1)[] AttendancePrizes = { (2, 500, 0), (3, 10, 0), (2, 1000, 0), (121, 1, 0), (2, 2000, 0), (3, 20, 0), (1, 10, 0) };
+		static readonly (int Code, int Count, int Param1)[] AttendancePrizes = { (2, 500, 0), (3, 10, 0), (2, 1000, 0), (4, 10, 0), (2, 2000, 0), (3, 20, 0), (1, 10, 0) };
 		// The replies the client credits to quests (DailyQuestMgr.SuccessQuest), counted here as the server serves them.
 		static readonly (string Php, int Type)[] QuestEvents = { ("pvp_battle_start", 10201), ("pic_consume", 203), ("dispatch_complete", 10301), ("item_gamble", 106),
 			("heropic2_buy", 303), ("dailydungeon_cherry_acquire", 10101), ("quest_npc_prize", 501), ("node_battle_end", 10002), ("pvp_battle_end", 10202) };
@@ -45,6 +45,7 @@ namespace GameServer
 			Table["event_bonus_info"] = (true, r => { r.Add(new XElement("event_bonuses", EventBonuses)); return "success"; });
 			Table["coupon_use"] = (true, CouponUse);
 			Table["quest_info"] = (true, r => { r.Add(QuestInfoNode(r.Acc, 0, 1, 2, 3, 4)); return "success"; });
+			Table["quest_reset"] = (true, r => { r.Acc.Quests.Clear(); return "success"; });	// the developer menu: today's quests start over
 			foreach (string kind in new[] { "accept", "giveup", "prize" })
 			{
 				string k = kind;
