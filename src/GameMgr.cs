@@ -744,6 +744,8 @@ public class GameMgr : MonoBehaviour
         Pj1._dailyQuestMgr.Init();
         Pj1._tutorialTipViewUi.Init();
         Pj1._optionPopupPage.Init();
+        _devPage = new DevPage();
+        _devPage.Init();
         Pj1._eventIconPage.Init();
         Pj1._notificationPage.Init();
         Pj1._popupPrizeAcquire.Init();

@@ -43,11 +43,22 @@ namespace GameServer
 			Table["map_clear_prize"] = (true, MapClearPrize);
 			Table["card_use"] = (true, CardUse);
 			Table["node_thief"] = (true, NodeThief);
+			Table["episode_setting"] = (true, EpisodeSetting);
 		}
 
 		// Episode 1 progress: level (0 and 1 are one tier) * 100 + chapter; a map is open up to the one after the last cleared.
 		static int ProgressKey(string mapId) => mapId == "0" ? 0 : Math.Max(int.Parse(mapId) % 10, 1) * 100 + int.Parse(mapId) / 10 % 100;
 		static int NextKey(int key) => key == 0 ? 101 : key % 100 < 7 ? key + 1 : (key / 100 + 1) * 100 + 1;
+
+		// The developer menu sets the last cleared map (one the server plays, or "0": none); its route choices are the client's.
+		static string EpisodeSetting(Request r)
+		{
+			string id = r.Attr("episode", "last_clear_map_id");
+			if (!int.TryParse(id, out int m) || m != 0 && (m / 1000 != 1 || m / 10 % 100 < 1 || m / 10 % 100 > 7 || m % 10 > 3))
+				return "invalid";
+			r.Acc.LastClearMapId = m.ToString();
+			return "success";
+		}
 
 		static string Rolls(Random rnd, int count) => string.Concat(Enumerable.Range(0, count).Select(_ => rnd.Next(100).ToString("00")));
 
