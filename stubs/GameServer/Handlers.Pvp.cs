@@ -196,7 +196,7 @@ namespace GameServer
 			a.Pvp.TeamId = team.Id;
 			r.Add(new XElement("user"), new XElement("pvp_battle_start", new XElement("target", At("user_id", t.Nid), At("username", t.Name), At("level", t.Level),
 					At("rank", t.Nid == 0 ? 0 : PvpRank(t)), At("person_code", t.LeaderPersonCode), At("skin_code", Skin(t)))),
-				new XElement("node_battle_start", new XElement("init_stat", BattleTeam(a, team, "left"), BattleTeam(t, AceTeam(t), "right"))));
+				new XElement("node_battle_start", new XElement("init_stat", At("user_side", "left"), BattleTeam(a, team, "left"), BattleTeam(t, AceTeam(t), "right"))));
 			return "success";
 		}
 

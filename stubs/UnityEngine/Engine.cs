@@ -41,6 +41,7 @@ namespace UnityEngine
 
 		public static void Frame()
 		{
+			DestroyDue();	// destroys asked for between frames (a click, a test) are done before this frame's scripts, as in Unity
 			Time.Advance();
 			var live = new List<MonoBehaviour>();
 			foreach (GameObject root in roots.ToArray())
@@ -61,8 +62,7 @@ namespace UnityEngine
 			}
 			coroutines.RemoveAll(c => c.done);
 			foreach (MonoBehaviour mb in live) if (mb.started && Alive(mb)) Call(mb, "LateUpdate");
-			foreach (var d in pendingDestroy.ToArray())
-				if (d.at <= Time.time) { pendingDestroy.Remove(d); DestroyNow(d.obj); }
+			DestroyDue();
 			foreach (var level in pendingLevels.ToArray())
 			{
 				pendingLevels.Remove(level);
@@ -72,6 +72,12 @@ namespace UnityEngine
 				if (Scenes.TryGetValue(level.name, out Action build)) build();
 				else Console.WriteLine("Level '" + level.name + "' has no scene builder in Engine.Scenes");
 			}
+		}
+
+		static void DestroyDue()
+		{
+			foreach (var d in pendingDestroy.ToArray())
+				if (d.at <= Time.time) { pendingDestroy.Remove(d); DestroyNow(d.obj); }
 		}
 
 		public static void Reset()
