@@ -1,6 +1,8 @@
 // Stands in for the Facebook Unity SDK (FB, FBResult, Facebook.HttpMethod): signs in the one local user and answers the Graph queries the game makes.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Text.Json;
 
 namespace Facebook
@@ -44,7 +46,7 @@ public static class FB
 		IsLoggedIn = false;
 	}
 
-	// "me?fields=a,b.modifier(..)": the local user has an id and a name and no friends to invite.
+	// "me?fields=a,b.modifier(..)": the local user has an id and a name; its friends to invite are LocalPlayer.Friends.
 	public static void API(string query, Facebook.HttpMethod method, Action<FBResult> callback)
 	{
 		if (!IsLoggedIn)
@@ -63,7 +65,7 @@ public static class FB
 		{
 			string name = field.Split('.')[0];
 			if (name == "id" || name == "name") reply[name] = LocalPlayer.Name;
-			else if (name == "invitable_friends") reply[name] = new Dictionary<string, object> { { "data", new object[0] } };
+			else if (name == "invitable_friends") reply[name] = new Dictionary<string, object> { { "data", LocalPlayer.Friends.Select(Friend).ToArray() } };
 			else
 			{
 				callback(new FBResult(null, "unknown field: " + name));
@@ -72,6 +74,10 @@ public static class FB
 		}
 		callback(new FBResult(JsonSerializer.Serialize(reply), null));
 	}
+
+	// A friend to invite: its id is its name; its picture is a file in the data folder (blank when there is none).
+	static Dictionary<string, object> Friend(string name) => new Dictionary<string, object> { { "id", name }, { "name", name },
+		{ "picture", new Dictionary<string, object> { { "data", new Dictionary<string, object> { { "url", new Uri(Path.Combine(UnityEngine.Application.persistentDataPath, "facebook", name + ".jpg")).AbsoluteUri } } } } } };
 
 	public static void AppRequest(string message, string[] to, List<object> filters, string[] excludeIds, int? maxRecipients, string data, string title, Action<FBResult> callback)
 	{

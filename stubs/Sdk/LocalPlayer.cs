@@ -1,4 +1,5 @@
-// The one local user that the sign-in stand-ins (Facebook, Google Play Games) sign in: PLAYER_USER, default "player".
+// The one local user that the sign-in stand-ins (Facebook, Google Play Games) sign in: PLAYER_USER, default "player";
+// its Facebook friends: PLAYER_FRIENDS, names separated by commas (default none).
 using System;
 
 internal static class LocalPlayer
@@ -11,4 +12,6 @@ internal static class LocalPlayer
 			return string.IsNullOrEmpty(name) ? "player" : name;
 		}
 	}
+
+	internal static string[] Friends => (Environment.GetEnvironmentVariable("PLAYER_FRIENDS") ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
 }
