@@ -87,6 +87,19 @@ public static class FB
 			return;
 		}
 		_lastRequestId++;
-		callback(new FBResult(JsonSerializer.Serialize(new Dictionary<string, object> { { "request", _lastRequestId.ToString() }, { "to", to ?? new string[0] } }), null));
+		var reply = new FBResult(JsonSerializer.Serialize(new Dictionary<string, object> { { "request", _lastRequestId.ToString() }, { "to", to ?? new string[0] } }), null);
+		new UnityEngine.GameObject("FBRequestDialog").AddComponent<RequestDialog>().Answer = () => callback(reply);
+	}
+
+	// The SDK's request dialog: the request is sent, and its callback heard, on a later frame than the call.
+	sealed class RequestDialog : UnityEngine.MonoBehaviour
+	{
+		internal Action Answer;
+
+		void Update()
+		{
+			Destroy(gameObject);
+			Answer();
+		}
 	}
 }
