@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Xml.Linq;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -101,14 +102,11 @@ public class CampPageTests : IClassFixture<CampFixture>
 	[Fact]
 	public void OptionsGoogleSignInLinksTheGuestAccountToGoogle()
 	{
-		// the camp's option button (its placeholder's button message has no target: the click goes to GameMgr as NGUI would send it)
-		Pj1._gameMgr.OnClick(GameObject.Find("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_OpenDevMenu"));
+		BootFixture.Click("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_OpenDevMenu");	// the camp's option button
 		Assert.True(Pj1._optionPopupPage.IsActive());
-		Player.Host.Execute("frames 1");	// one click a frame
-		Pj1._gameMgr.OnClick(GameObject.Find("UI_Option(Clone)/Anchor/Option/Tab_Menu_Bn/Bn_Account_OFF"));
+		BootFixture.Click("UI_Option(Clone)/Anchor/Option/Tab_Menu_Bn/Bn_Account_OFF");
 		Assert.NotNull(GameObject.Find("UI_Option(Clone)/Anchor/Option/Tab_Account/Hive/Bn_guest_Login"));
-		Player.Host.Execute("frames 1");
-		Pj1._gameMgr.OnClick(new GameObject("GoogleLoginButton"));	// the account tab's sign-in button (not in the page's prefab)
+		BootFixture.Click("UI_Option(Clone)/Anchor/Option/Tab_Account/Hive/GoogleLoginButton");	// the account tab's sign-in button (not in the page's prefab: the Player makes it)
 		var me = Me;
 		BootFixture.Until(() => me.Platform == 3 && !Pj1._gameMgr._isRequestWWW, "member_platform_change answered");
 
@@ -162,6 +160,64 @@ public class CampTests : IDisposable
 		Assert.Equal(new[] { GameData.EventPrize_EventCode.HiveLoginPrize }, GameData._eventPrize_EventCodeList);
 		Assert.Equal(new[] { 1 }, _me.EventPrizes);
 		Assert.Equal(2, _game.Events.Count(e => e.Event == Pj1.GameEvent.EventPrizeAcquireOutput));	// success, then already_acquired
+	}
+
+	const string Dev = "UI_Dev(Clone)/Anchor/Menu/";
+
+	// J62 through the page: past the second episode's first map, the camp checks attendance and its calendar shows each day's prize,
+	// today marked; today's prize is mailed.
+	[Fact]
+	public void TheAttendanceCalendarShowsEachDaysPrizeAndMailsTodays()
+	{
+		_me.TutorialState = Codes.SkipTutorialState;
+		_me.LastClearMapId = "1012";	// hard 1-1 comes after normal 2-1-1
+		_game.ToCamp(_me);
+		const string days = "UI_Popup_AttendanceCheck(Clone)/Anchor/Days/";
+		Assert.Equal("Silver 500", GameObject.Find(days + "Day_1/Label_Name").GetComponent<UILabel>().text);
+		Assert.Equal("Food 10", GameObject.Find(days + "Day_2/Label_Name").GetComponent<UILabel>().text);
+		Assert.Equal("Gold 10", GameObject.Find(days + "Day_7/Label_Name").GetComponent<UILabel>().text);
+		Assert.NotNull(GameObject.Find(days + "Day_1/Today"));
+		Assert.Null(GameObject.Find(days + "Day_2/Check"));
+		Assert.Equal(Handlers.TitleAttendance, ((MessageNormal)GameData._messageData.GetMsg(GameData._messageData.GetCount() - 1)).Title.Code);
+
+		GameClient.ClickPath("UI_Popup_AttendanceCheck(Clone)/Anchor/Bn_AttendanceCheck_Ok");
+		Assert.Null(GameObject.Find("UI_Popup_AttendanceCheck(Clone)"));
+	}
+
+	// J75 through the page: six presses of the options' option tab open the developer menu (five do not); its quest reset starts the
+	// day's quests over and its episode setting sets the last cleared map.
+	[Fact]
+	public void SixOptionPressesOpenTheDevMenuWhoseQuestResetAndEpisodeSettingAnswer()
+	{
+		_game.ToCamp(_me);
+		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_OpenDevMenu");
+		for (int i = 0; i < 5; i++)
+			GameClient.ClickPath("UI_Option(Clone)/Anchor/Option/Tab_Menu_Bn/Bn_Option_On");
+		Assert.Null(GameObject.Find(Dev + "QuestReset"));
+		GameClient.ClickPath("UI_Option(Clone)/Anchor/Option/Tab_Menu_Bn/Bn_Option_On");
+		Assert.False(Pj1._optionPopupPage.IsActive());
+
+		var quest = _me.Quests[0];
+		quest.State = 2;	// accepted
+		GameClient.ClickPath(Dev + "QuestReset");
+		Assert.NotSame(quest, _me.Quests[0]);
+		Assert.Equal(1, _me.Quests[0].State);	// ready to accept again
+		Assert.True(_game.Raised(Pj1.GameEvent.QuestInfoOutput));
+
+		Assert.StartsWith("typed", Player.Host.Execute("type " + Dev + "Bn_NodeLastClear 1031"));
+		GameClient.ClickPath(Dev + "Bn_NodeSet");
+		Assert.Equal("1031", _me.LastClearMapId);
+		Assert.Equal("1031", MapUtil.lastClearMapId);
+	}
+
+	// The server sets only a map it plays: any other is refused (the game then goes back to the title, as for every "invalid").
+	[Fact]
+	public void AnEpisodeSettingOfAMapTheServerDoesNotPlayIsRefused()
+	{
+		string before = _me.LastClearMapId;
+		foreach (string id in new[] { "2011", "1081", "1014", "abc" })
+			Assert.Equal("invalid", XElement.Parse(GameServer.Server.Answer("episode_setting", Protocol.EpisodeSettingProtocol.MakeInput(id, new string[3]).OuterXml).Substring(38)).Element("result").Value);
+		Assert.Equal(before, _me.LastClearMapId);
 	}
 
 	// J55: a friend's unit info (the friend request cell's Bn_UnitInfo) asks team_info and fills the grid with the friend's ace team.

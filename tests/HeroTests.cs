@@ -260,3 +260,64 @@ public class HeroTests : IDisposable
 		Assert.Empty(_acc.HeroPics);
 	}
 }
+
+// The Thessia page (J17, J18) as the camp opens it, through the Player's clicks.
+public class HeroPageTests : IDisposable
+{
+	readonly GameClient _game = new GameClient();
+	readonly GameServer.Account _acc = GameClient.NewAccount("thessia");
+
+	public void Dispose() => _game.Dispose();
+
+	const string Thessia = "UI_ThessiaPage(Clone)/Anchor/";
+
+	// The hero navigator's cell of a hero (HtScrollList<n>Item_<code>).
+	static string NaviCell(int code) => "UI_HeroNavi(Clone)/Anchor/hero_navi/hero_list/scroll_view/scroll_view_item_parent/"
+		+ GameObject.Find("UI_HeroNavi(Clone)/Anchor/hero_navi/hero_list/scroll_view/scroll_view_item_parent").transform.Cast<Transform>().Single(t => t.name.EndsWith("Item_" + code)).name;
+
+	// J17 through the page: the Thessia page's fire tab lists the account's heroes; one in a team cannot be chosen, one out of every team
+	// is released after the confirm box for the exp cherries its level pays.
+	[Fact]
+	public void TheFireTabReleasesAHeroOutsideTheTeamsForExpCherries()
+	{
+		var mage = _acc.Heroes[2];
+		_acc.Teams[0].Slots.RemoveAll(x => x.HeroId == mage.Id);
+		_game.ToCamp(_acc);
+		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/ScrollView/Bn_Thessia");
+		GameClient.ClickPath(Thessia + "Tab_Bn/Bn_Fire");
+		GameClient.ClickPath(NaviCell(_acc.Heroes[0].Code));	// the knight leads team 1
+		Assert.Null(GameObject.Find(Thessia + "Page_HeroFire/Hero_Select"));
+
+		GameClient.ClickPath(NaviCell(mage.Code));
+		int cherries = HtCore.Eval_exp_cherry_for_delete(1);
+		Assert.Equal("Exp Cherry\n×" + cherries, GameObject.Find(Thessia + "Page_HeroFire/Hero_Select/Fire/Get_Cherry/Label_Value").GetComponent<UILabel>().text);
+		GameClient.ClickPath(Thessia + "Page_HeroFire/Hero_Select/Fire/Bn_HeroFire");
+		GameClient.ClickPath("UI_MsgBox_Basic(Clone)/Anchor/MsgBox_Basic/Bn_MsgBox_02");
+		Assert.DoesNotContain(mage, _acc.Heroes);
+		Assert.Equal(cherries, _acc.Cherries[5]);
+		GameClient.ClickPath(Thessia + "Page_HeroFire/Popup_HeroFire/Bn_OK");	// the result popup's OK
+		Assert.Null(GameObject.Find(Thessia + "Page_HeroFire/Hero_Select"));
+		Assert.Null(GameData._heroData.GetHeroData((uint)mage.Id));
+		Assert.Empty(Engine.Errors);
+	}
+
+	// J18 through the page: the Thessia page opens on its skin tab, which lists db_hero_skin's rows for the heroes the account owns;
+	// an owned skin is worn and taken off with the preview's buttons.
+	[Fact]
+	public void TheSkinTabWearsAnOwnedSkinAndTakesItOff()
+	{
+		_acc.Skins.Add((101, 1));
+		_game.ToCamp(_acc);
+		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/ScrollView/Bn_Thessia");
+		Assert.Equal("Festival Knight", GameObject.Find(Thessia + "Page_HeroSkin/SkinPreview/Hero/Label_Name").GetComponent<UILabel>().text);
+		Assert.Null(GameObject.Find(Thessia + "Page_HeroSkin/SkinPreview/Bn_TakeOff"));
+
+		GameClient.ClickPath(Thessia + "Page_HeroSkin/SkinPreview/Bn_Take");
+		Assert.Equal(1, _acc.Heroes[0].SkinCode);
+		Assert.Equal(1, GameData._heroData.GetHeroData((uint)_acc.Heroes[0].Id)._clothesIndex);
+		GameClient.ClickPath(Thessia + "Page_HeroSkin/SkinPreview/Bn_TakeOff");
+		Assert.Equal(0, _acc.Heroes[0].SkinCode);
+		Assert.NotNull(GameObject.Find(Thessia + "Page_HeroSkin/SkinPreview/Bn_Take"));
+		Assert.Empty(Engine.Errors);
+	}
+}

@@ -81,6 +81,24 @@ public class PvpTests : IDisposable
 		Assert.Empty(Errors);
 	}
 
+	// A closed arena result tears the battle down before the next frame's scripts run: no hero of the battle updates a header that is gone.
+	[Fact]
+	public void ClosingTheArenaResultLeavesNoScriptError()
+	{
+		Open("PvpPage");
+		GameClient.ClickPath("UI_PvPArena(Clone)/Anchor/Frame/Bn_Fight");
+		Assert.True(RunUntil(() => Pj1._battlePlayer != null && Pj1._battlePlayer.IsActiveBattleSeq(), 600), string.Join("\n", Engine.Errors));
+		if (GameData._userData._btPlayMode == UserData.BtPlayMode.Manual)
+			GameClient.ClickPath("UI_Battle(Clone)/Anchor/Battle/Bn_BtPlay_Auto");
+		var result = Page<PvpPage>()._pvpBattleResultPage;
+		Assert.True(RunUntil(() => result.IsActive(), 40000), string.Join("\n", Engine.Errors));
+		if (result._heroResult.IsActivate())	// a win shows the heroes first
+			GameClient.ClickPath("UI_Result_Hero(Clone)/Anchor/Popup_ResultWin/Bn_CloseResultWinPopup");
+		GameClient.ClickPath("UI_Common_PrizeResult(Clone)/Anchor/Popup_Result/Bn_CommonPrizeResultOk");
+		Assert.True(Page<PvpPage>().IsActive());
+		Assert.Empty(Errors);
+	}
+
 	// A season's end ranks every account; the claim pays once.
 	[Fact]
 	public void TheLastSeasonPrizeIsPaidOnceForTheRankReached()

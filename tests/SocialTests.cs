@@ -26,6 +26,7 @@ public class SocialTests : IDisposable
 
 	public void Dispose()
 	{
+		Environment.SetEnvironmentVariable("PLAYER_FRIENDS", null);
 		Handlers.Notices.Clear(); Handlers.Coupons.Clear(); Handlers.ChatLog.Clear();
 		_game.Dispose();
 	}
@@ -107,6 +108,51 @@ public class SocialTests : IDisposable
 			Send("external_friend_invite", Protocol.ExternalFriendInvite.MakeInput(GameData.ExternalFriendInvitePlatform.facebook, "fb" + i));
 		Assert.Equal("daily_invite_limit", ((XmlNode)_game.Events.Last(e => e.Event == Pj1.GameEvent.ExternalFriendInviteOutput).Data)["result"].InnerText);
 		Assert.Equal(Handlers.InviteDaily, _me.Invites.Count);
+	}
+
+	const string InviteList = "UI_FriendPage(Clone)/Anchor/Tab_SNS_Invite/InviteList/ScrollView/scroll_view_item_parent/";
+
+	// The friends page's SNS invite tab after its Facebook sign-in, the local user's Facebook friends being Cid and Dee.
+	void OpenInviteTab()
+	{
+		Environment.SetEnvironmentVariable("PLAYER_FRIENDS", "Cid,Dee");
+		_game.ToCamp(_me);
+		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_Friend");
+		GameClient.ClickPath("UI_FriendPage(Clone)/Anchor/Tab_Bn/Bn_SNS_Invite_Off");
+		GameClient.ClickPath(InviteList + "FbLogin/Bn_FACEBOOK_Login");
+	}
+
+	static string Label(string path) => UnityEngine.GameObject.Find(path).GetComponent<UILabel>().text;
+
+	// J54 through the page: the SNS invite tab lists the local user's Facebook friends; inviting one sends external_friend_invite,
+	// which records the invite and mails its reward, and the friend's invite button goes.
+	[Fact]
+	public void TheInviteTabListsTheFacebookFriendsAndInvitesOne()
+	{
+		OpenInviteTab();
+		Assert.Equal("Cid", Label(InviteList + "FbFriend_0/FriendInfo/friends_ani/Label_Name"));
+		Assert.Equal("Dee", Label(InviteList + "FbFriend_1/FriendInfo/friends_ani/Label_Name"));
+
+		GameClient.ClickPath(InviteList + "FbFriend_0/FriendInfo/friends_ani/Bn_invite");
+		Assert.Equal(new[] { "Cid" }, _me.Invites.Keys);
+		Assert.NotNull(GameData.GetExternalFriendInviteData(GameData.ExternalFriendInvitePlatform.facebook, "Cid"));
+		Assert.Equal(Handlers.TitleInvite, ((MessageNormal)GameData._messageData.GetMsg(GameData._messageData.GetCount() - 1)).Title.Code);
+		Assert.Null(UnityEngine.GameObject.Find(InviteList + "FbFriend_0/FriendInfo/friends_ani/Bn_invite"));
+		Assert.NotNull(UnityEngine.GameObject.Find(InviteList + "FbFriend_1/FriendInfo/friends_ani/Bn_invite"));
+		Assert.Empty(UnityEngine.Engine.Errors);
+	}
+
+	// The server's daily limit (ten invites today) refuses the invite: the tab shows the limit box and nothing is recorded.
+	[Fact]
+	public void AnInvitePastTheServersDailyLimitShowsTheLimitBox()
+	{
+		for (int i = 0; i < Handlers.InviteDaily; i++)
+			_me.Invites["fb" + i] = (Accounts.Now, Accounts.Now);
+		OpenInviteTab();
+		GameClient.ClickPath(InviteList + "FbFriend_1/FriendInfo/friends_ani/Bn_invite");
+		Assert.False(_me.Invites.ContainsKey("Dee"));
+		Assert.Null(GameData.GetExternalFriendInviteData(GameData.ExternalFriendInvitePlatform.facebook, "Dee"));
+		Assert.Equal(124, CommonUi._basicMsgBox._msgIndex);
 	}
 
 	// ---- J56 mailbox
