@@ -47,6 +47,7 @@ namespace GameServer
 			Table["map_clear_prize"] = (true, MapClearPrize);
 			Table["card_use"] = (true, CardUse);
 			Table["node_thief"] = (true, NodeThief);
+			Table["episode_setting"] = (true, EpisodeSetting);
 		}
 
 		// Progress: level (0 and 1 are one tier) * 10000 + episode * 100 + the chapter's place in its episode (a route's chapters
@@ -88,6 +89,16 @@ namespace GameServer
 				for (int n = br.ReadInt32(); n > 0; n--) { br.ReadInt32(); br.ReadString(); br.ReadBytes(12); }
 			}
 			return nodes;
+		}
+
+		// The developer menu sets the last cleared map (one the server plays, or "0": none); its route choices are the client's.
+		static string EpisodeSetting(Request r)
+		{
+			string id = r.Attr("episode", "last_clear_map_id");
+			if (!int.TryParse(id, out int m) || m != 0 && (m / 1000 != 1 || m / 10 % 100 < 1 || m / 10 % 100 > 7 || m % 10 > 3))
+				return "invalid";
+			r.Acc.LastClearMapId = m.ToString();
+			return "success";
 		}
 
 		static string Rolls(Random rnd, int count) => string.Concat(Enumerable.Range(0, count).Select(_ => rnd.Next(100).ToString("00")));
