@@ -116,6 +116,29 @@ public class TutorialTests : IDisposable
 		Assert.NotEqual(BattlePlayer.PlayOrder.Pause, Pj1._battlePlayer._playOrder);
 	}
 
+	// J68: at the login after chapter 1-1 (the server's last cleared map 1011) the world map's guidance speaks, then leads through chapter
+	// 1-2's node, its entry and its start, one button at a time.
+	[Fact]
+	public void AfterChapterOneOneTheWorldMapsGuidanceLeadsIntoChapterOneTwo()
+	{
+		_game.Send("member_signup", Protocol.MemberSignUp.MakeInput_Guest());
+		_game.Send("member_login", Protocol.MemberLogin.MakeInput());
+		var account = GameServer.Accounts.Get(int.Parse(GameData._userData._userNid));
+		account.LastClearMapId = "1011";
+		_game.Send("camp_initialize", Protocol.CampInitialize.MakeInput());
+		Assert.True(TutorialMgr.TutorialCampInitProcess());
+		Assert.True(WaitFor(() => Label("UI_Tutorial(Clone)/Anchor/Speech/Dialogue/Hero_dialogue") == "Chapter 1-2 is open. Let us go on."), Errors);
+		var tutorial = Pj1._tutorialMgr.GetTutorialEventPlayer();
+		Assert.True(WaitFor(() => Tap("UI_Tutorial(Clone)/Anchor/Tutorial_Bg") && tutorial.GetCurCmdList().Cast<TutorialCmd>().FirstOrDefault() is TutorialCmdButtonComplusion), Errors);
+		Press("UI_Episode(Clone)/Anchor/ScrollView/scroll_view_item_parent/EpChMapList/EpChMap_1/NodeMap/Bn_Ch_2/Bn_Ch_2");
+		Assert.True(WaitFor(() => GameObject.Find("UI_Episode(Clone)/Anchor/ChInfoPopup/Bn_EnterChapter") != null), Errors);
+		Press("UI_Episode(Clone)/Anchor/ChInfoPopup/Bn_EnterChapter");
+		Assert.True(WaitFor(() => GameObject.Find("UI_adventure_prepare(Clone)/Anchor/Frame/Bn_Start") != null), Errors);
+		Press("UI_adventure_prepare(Clone)/Anchor/Frame/Bn_Start");
+		Assert.True(WaitFor(() => tutorial.IsEnd() && account.Run != null), Errors);
+		Assert.Equal("1020", account.Run.MapId);
+	}
+
 	// J69: the dungeon's tip menu opens the card tip: its cards' names and texts, its steps shown one after another for their animation's
 	// length, Bn_Up wrapping to the first; Bn_Close closes it.
 	[Fact]
