@@ -205,13 +205,15 @@ public class ItemTests : IDisposable
 
 	// J29
 	[Fact]
-	public void PictureShopSellsAPictureForSilverAndRefusesAnEarlyFreeOne()
+	public void PictureShopSellsAPictureForSilverAndGivesOneFreeADay()
 	{
 		Send("heropic2_buy", ShopHeroPic.MakeInput(ShopHeroPicPage.PicType.Normal, GameData._pictureData.cost_silver));
 		Assert.Equal(50000 - GameData._pictureData.cost_silver, _acc.Silver);
 		Assert.Single(_acc.HeroPics);
+		Send("heropic2_buy", ShopHeroPic.MakeInput(ShopHeroPicPage.PicType.Free, 0));	// the account's first free one
+		Assert.Equal(2, _acc.HeroPics.Count);
 		Send("heropic2_buy", ShopHeroPic.MakeInput(ShopHeroPicPage.PicType.Free, 0));
-		Assert.Single(_acc.HeroPics);
+		Assert.Equal(2, _acc.HeroPics.Count);
 	}
 
 	// J30

@@ -36,7 +36,7 @@ namespace GameServer
 		public Dictionary<int, long> PointSent = new Dictionary<int, long>();	// friend nid -> time this account last gave a friend point
 		public HashSet<int> PointGifts = new HashSet<int>();	// friends whose given point waits to be taken
 		public Dictionary<int, Quest> Quests = new Dictionary<int, Quest>();
-		public Dictionary<string, (long First, long Last)> Invites = new Dictionary<string, (long, long)>();
+		public Dictionary<string, (string Platform, long First, long Last)> Invites = new Dictionary<string, (string, long, long)>();
 		public HashSet<string> Coupons = new HashSet<string>();
 		public int ChatSeen;
 		public int AttendDays;
@@ -70,7 +70,18 @@ namespace GameServer
 				Cards[code] = 3;
 		}
 
-		public static int NextExp(int level) => level * 100;
+		public static int NextExp(int level) => 200 * level + 20 * level * level;	// the core's user curve (eval_user_levelup_exp)
+
+		/// <summary>Adds user exp, levelling up while it reaches the next level's exp.</summary>
+		public void AddExp(int exp)
+		{
+			Exp += exp;
+			while (Exp >= NextExp(Level))
+				Exp -= NextExp(Level++);
+		}
+
+		/// <summary>The user's level and exp as Common.UpdateUserInfo reads them.</summary>
+		public object[] LevelNodes() => new object[] { new XElement("level", Level), new XElement("exp", Exp), new XElement("next_exp", NextExp(Level)) };
 
 		/// <summary>Food refills one per FoodInterval up to FoodMax; e_sec is the time spent toward the next one.</summary>
 		public XElement FoodNode()
@@ -116,7 +127,7 @@ namespace GameServer
 
 		public static Account Add(int platform, string key, string password)
 		{
-			var a = new Account(platform, key, password, Server.SkipTutorial) { Nid = 1000 + _byNid.Count + 1 };
+			var a = new Account(platform, key, password, Server.SkipTutorial) { Nid = 1000 + _byNid.Count + 1, Level = Operator.StartLevel };
 			_byNid[a.Nid] = a;
 			_byKey[KeyOf(platform, key)] = a;
 			return a;

@@ -24,7 +24,11 @@ namespace GameServer
 
 	public static partial class Handlers
 	{
-		public const int MapFoodCost = 5, MapNodes = 8, ExpNode = 30, BattleExp = 20, ClearSilver = 500, FirstClearGold = 5, PrizeAddGold = 10, ThiefTurn = 2, ThiefSilver = 100;
+		public const int MapFoodCost = 5, MapNodes = 8, ExpNode = 30, BattleExp = 20, ClearSilver = 500, FirstClearGold = 5, PrizeAddGold = 10, ThiefTurn = 2, ThiefSilver = 100, ClearExp = 100;
+		public static int MapPicRate = 30;	// percent of map clears that find a hero picture
+		// First-clear prizes of the normal tier's chapters (CommonType code, count), keyed by the chapter's level-0 map as the episode page looks them up.
+		static readonly Dictionary<string, (int Code, int Count)> MapClearPrizes = new Dictionary<string, (int, int)>
+			{ ["1030"] = (1, 20), ["1040"] = (121, 2), ["1050"] = (5, 5), ["1060"] = (3, 10), ["1070"] = (2, 3000) };
 		public const string ThiefNode = "0:3";
 		// Node types along path 0 of every chapter map (MapData/Data/<ep><ch>0: one row of MapNodes nodes); 0 is the start.
 		static readonly string[] Board = { null, "exp", "battle", "chest", "card", "cure", "battle", "boss" };
@@ -160,7 +164,7 @@ namespace GameServer
 				new XElement("hero", new XAttribute("hero_id", x.Hero.Id), new XAttribute("hero_code", x.Hero.Code), new XAttribute("level", x.Hero.Level),
 					new XAttribute("x", x.Slot.X), new XAttribute("y", x.Slot.Y), new XAttribute("skin_code", x.Hero.SkinCode),
 					new XElement("items", a.Items.Where(i => i.HeroId == x.Hero.Id).Select(i => new XElement("item", new XAttribute("item_code", i.Code), new XAttribute("level", i.Level)))))));
-			r.Add(new XElement("node_battle_start", new XElement("init_stat", left, MonsterTeam(run, run.Nodes[pos] == "boss")),
+			r.Add(new XElement("node_battle_start", new XElement("init_stat", new XAttribute("user_side", "left"), left, MonsterTeam(run, run.Nodes[pos] == "boss")),
 				new XElement("battle_sequence", new XAttribute("idx", 0), new XAttribute("total_cnt", 1))));
 			return "success";
 		}
@@ -186,16 +190,24 @@ namespace GameServer
 				run.Battles++;
 				foreach (var h in heroes)
 					GiveExp(h, BattleExp);
+				a.AddExp(BattleExp);
 			}
 			else
 				run.Lost = true;
 			run.Battle = win ? null : run.Battle;
 			r.Add(new XElement("dice", Rolls(run.Dice, 30)),
 				new XElement("node_battle_end", new XElement("battle_result", new XElement("result", win ? "win" : "lose"),
-					new XElement("herolist", heroes.Select(h => new XElement("hero", new XAttribute("id", h.Id), new XAttribute("level", h.Level), new XAttribute("exp", h.Exp),
-						new XAttribute("next_exp", HeroNextExp(h.Level)), new XAttribute("get_exp", win ? BattleExp : 0),
-						hp.TryGetValue(h.Id.ToString(), out string v) ? new XAttribute("hp", v) : null))))));
+					new XElement("herolist", heroes.Select(h => ResultHero(h, end, win ? BattleExp : 0))))));
 			return "success";
+		}
+
+		/// <summary>A hero of a battle's result as the result page reads it: HP and SP the client's core left it (fin_stat), its level and exp after the battle.</summary>
+		static XElement ResultHero(Hero h, XElement end, int getExp)
+		{
+			var f = end.Descendants("fin_stat").Elements("team").Where(t => (string)t.Attribute("side") == "left").Elements("hero").FirstOrDefault(x => (string)x.Attribute("hero_id") == h.Id.ToString());
+			string sp = (string)f?.Attribute("sp") ?? (string)f?.Attribute("mp") ?? "0";
+			return new XElement("hero", new XAttribute("id", h.Id), new XAttribute("hp", (string)f?.Attribute("hp") ?? "0"), new XAttribute("hp_max", (string)f?.Attribute("hp_max") ?? "1"),
+				new XAttribute("mp", sp), new XAttribute("sp", sp), new XAttribute("level", h.Level), new XAttribute("exp", h.Exp), new XAttribute("next_exp", HeroNextExp(h.Level)), new XAttribute("get_exp", getExp));
 		}
 
 		static string NodeBattleRetry(Request r)
@@ -230,7 +242,8 @@ namespace GameServer
 			return "success";
 		}
 
-		static bool BoardWon(MapRun run) => run != null && !run.Lost && !run.Cleared && run.Nodes.All(n => n.Value != "battle" && n.Value != "boss" || run.Done.Contains(n.Key));
+		// The marker passes battle nodes without a fight and stops on the boss (MarkerMove.ComposeMoveNodeList): the board is won with its boss.
+		static bool BoardWon(MapRun run) => run != null && !run.Lost && !run.Cleared && run.Nodes.All(n => n.Value != "boss" || run.Done.Contains(n.Key));
 
 		static string MapClear(Request r)
 		{
@@ -249,11 +262,22 @@ namespace GameServer
 			a.Silver += ClearSilver;
 			if (first)
 				a.Gold += FirstClearGold;
+			a.AddExp(ClearExp);
+			// the chapter's first-clear prize (the normal tier's, by its level-0 map), and a hero picture found at the server's rate
+			var special = first && run.Level <= 1 && MapClearPrizes.TryGetValue(run.MapId.Substring(0, 3) + "0", out var p) ? GivePrize(a, p.Code, p.Count, 0, 0) : null;
+			if (special != null)
+				special.Name = "prize_special";
+			var pic = Random.Shared.Next(100) < MapPicRate ? GivePrize(a, 201, 1, Codes.Heroes[Random.Shared.Next(Codes.Heroes.Length)], ChatHeroPicChapter) : null;
 			r.Add(new XElement("item_stock", taken.Select(ItemNode)), CardStock(a),
-				first ? new XElement("prize_regular", new XElement("gold", FirstClearGold)) : null,
-				User(a, new XElement("silver", a.Silver), new XElement("gold", a.Gold)));
+				first ? new XElement("prize_regular", new XElement("gold", FirstClearGold)) : null, special,
+				pic == null ? null : new XElement("heropic_list", pic.Elements("heropic")),
+				User(a, new XElement("silver", a.Silver), new XElement("gold", a.Gold), a.FoodNode(), new XElement("scoch_stone", a.ScochStone), a.CherryNode(), a.LevelNodes()));
 			return "success";
 		}
+
+		// The first-clear prizes of the maps the account has still to clear (map_info).
+		static IEnumerable<XElement> MapClearPrizeNodes(Account a) => MapClearPrizes.Where(p => ProgressKey(p.Key) > ProgressKey(a.LastClearMapId)).Select(p =>
+			new XElement("map_clear_prize", new XAttribute("map_id", p.Key), new XElement("prize", new XAttribute("code", p.Value.Code), new XAttribute("count", p.Value.Count))));
 
 		static string MapClearPrize(Request r)
 		{

@@ -186,8 +186,11 @@ namespace GameServer
 				if (--a.GradePics[g] == 0)
 					a.GradePics.Remove(g);
 			hero.GradeExp += grades.Sum(PicExp);
+			int before = hero.Code;
 			while (hero.Code % 100 < MaxGrade && hero.GradeExp >= GradeUpExp(hero.Code % 100))
 				hero.GradeExp -= GradeUpExp(hero.Code++ % 100);
+			if (hero.Code != before)	// the picture's hero before and after: code, level, six skill levels and the passive's
+				Chat(a, ChatHeroGradeUp, string.Format("param1:{0},{2},0,0,0,0,0,0,0|param2:{1},{2},0,0,0,0,0,0,0", before, hero.Code, hero.Level));
 			hero.GradeExp = Math.Min(hero.GradeExp, GradeUpExp(hero.Code % 100));
 			TutorialStep(r, 5);
 			r.Add(User(a, new XElement("silver", a.Silver)), HeroInfo(hero));

@@ -12,7 +12,7 @@ namespace GameServer
 		// The shop state of an account that the camp/item replies also show.
 		class ShopState
 		{
-			public long UpgradeCooltimeEnd, StoreRefresh, GambleRefresh, TimePicNext = Accounts.Now + 86400, FoodBuyLast;
+			public long UpgradeCooltimeEnd, StoreRefresh, GambleRefresh, TimePicNext, FoodBuyLast;	// TimePicNext: a day after the last free summon (0: none yet, free now)
 			public List<int> Store = new List<int>(), Gamble = new List<int>();	// item codes (0 = sold)
 			public Dictionary<string, (bool Active, long Expire)> Markers = new Dictionary<string, (bool, long)> { [Codes.Marker] = (true, 0) };
 		}
@@ -20,8 +20,8 @@ namespace GameServer
 		static ShopState Shop(Account a) => _shop.GetOrCreateValue(a);
 		static readonly Random _rng = new Random();
 
-		// db_itemBase rows (grade, reqLv) of the codes the server hands out; the prices below follow the client's HtCore formulas on them.
-		static readonly Dictionary<int, (int Grade, int ReqLv)> ItemBase = Codes.Items.ToDictionary(c => c, c => (1, 1));
+		// db_itemBase rows (grade, reqLv) of every item code; the prices below follow the client's HtCore formulas on them.
+		static readonly Dictionary<int, (int Grade, int ReqLv)> ItemBase = Tables.Rows("db_itemBase").ToDictionary(r => int.Parse(r["code"]), r => (int.Parse(r["grade"]), int.Parse(r["reqLv"])));
 		static long ItemPrice(int reqLv, int grade) => 50L * (reqLv + 1) * (grade + 1);
 		static long UpgradeProb(int level) => Math.Clamp(105 - 5L * level, 5, 100);
 		static long UpgradePrice(int level, int reqLv, int grade) => 100L * level * (grade + 1) + 10L * reqLv * level;
@@ -59,7 +59,6 @@ namespace GameServer
 						new XElement("item_stock", new XAttribute("number", n), new XAttribute("gold", StockSlotGold(n))))));
 				var user = r.Out.Element("user");
 				user?.Element("markers")?.ReplaceNodes(s.Markers.Select(m => MarkerNode(m.Key, m.Value)));
-				user?.Element("timepic")?.SetAttributeValue("next_time", s.TimePicNext);
 				user?.Add(new XElement("food_buy", new XAttribute("last_time", s.FoodBuyLast), new XAttribute("interval", FoodBuyInterval)));
 			});
 			Wrap("item_list", (r, s) =>
@@ -391,7 +390,7 @@ namespace GameServer
 			{
 				refresh = now + interval;
 				list.Clear();
-				list.AddRange(Enumerable.Range(0, size).Select(_ => Codes.Items[_rng.Next(Codes.Items.Length)]));
+				list.AddRange(Enumerable.Range(0, size).Select(_ => ItemBase.Keys.ElementAt(_rng.Next(ItemBase.Count))));
 			}
 			r.Add(Wallet(a, "gold"));
 			r.Out.Element("user").Add(new XElement("cooltime", new XAttribute("name", cooltimeName), new XAttribute("sec", refresh - now)));
@@ -469,7 +468,9 @@ namespace GameServer
 				return slot == 4 ? "not_enough_friend_point" : "not_enough_silver";
 			if (slot == 4) a.FriendPoint -= GambleFPoint; else a.Silver -= GambleSilver;
 			s.Gamble[slot] = 0;
-			r.Add(Wallet(a, "silver", "friend_point"), new XElement("item_stock", ItemNode(NewItem(a, code))), new XElement("item_gamble_store", GambleNodes(s)));
+			var item = NewItem(a, code);
+			ChatItem(a, ChatItemGamble, item);
+			r.Add(Wallet(a, "silver", "friend_point"), new XElement("item_stock", ItemNode(item)), new XElement("item_gamble_store", GambleNodes(s)));
 			return "success";
 		}
 
@@ -500,6 +501,7 @@ namespace GameServer
 			user.Add(new XElement("silver", a.Silver), new XElement("gold", a.Gold));
 			var pic = new XElement("heropic", new XAttribute("id", a.NextId++), new XAttribute("hero_code", Codes.Heroes[_rng.Next(Codes.Heroes.Length)]));
 			a.HeroPics.Add(pic);
+			Chat(a, ChatHeroPicBuy, "param1:" + (string)pic.Attribute("hero_code"));
 			r.Add(user, new XElement("heropic_buy", new XElement(pic)));
 			return "success";
 		}

@@ -9,7 +9,7 @@ using System.Xml.Linq;
 namespace GameServer
 {
 	public class DispatchSlotState { public int Id, State, MonsterId, Food; public long Start, Complete, Initial; public List<int> HeroIds = new List<int>(); }
-	public class ArenaRecord { public int Id, Result, OldScore, OldMax, OpponentNid, OppOldScore, OppOldMax; public long Time; public bool Revenged, Direct; public XElement Battle; }
+	public class ArenaRecord { public int Id, Result, OldScore, OldMax, OppOldScore, OppOldMax; public Account Opponent; public long Time; public bool Revenged, Direct; public XElement Battle; }
 
 	// An account's arena and dispatch state.
 	public class PvpState
@@ -196,7 +196,7 @@ namespace GameServer
 			a.Pvp.TeamId = team.Id;
 			r.Add(new XElement("user"), new XElement("pvp_battle_start", new XElement("target", At("user_id", t.Nid), At("username", t.Name), At("level", t.Level),
 					At("rank", t.Nid == 0 ? 0 : PvpRank(t)), At("person_code", t.LeaderPersonCode), At("skin_code", Skin(t)))),
-				new XElement("node_battle_start", new XElement("init_stat", BattleTeam(a, team, "left"), BattleTeam(t, AceTeam(t), "right"))));
+				new XElement("node_battle_start", new XElement("init_stat", At("user_side", "left"), BattleTeam(a, team, "left"), BattleTeam(t, AceTeam(t), "right"))));
 			return "success";
 		}
 
@@ -221,6 +221,7 @@ namespace GameServer
 			p.Score = Math.Max(0, p.Score + score);
 			if (win) p.Win++; else p.Lose++;
 			a.Silver += silver;
+			a.AddExp(exp);
 			var heroes = a.Teams.First(t => t.Id == p.TeamId).Slots.Select(s => HeroOf(a, s.HeroId)).ToList();
 			var left = fin?.Elements("team").FirstOrDefault(t => (string)t.Attribute("side") == "left");
 			r.Add(new XElement("node_battle_end", new XElement("battle_result", new XElement("result", win ? "win" : "lose"), new XElement("herolist", heroes.Select(h =>
@@ -251,7 +252,7 @@ namespace GameServer
 				new XElement("adv_pvp_teams", TeamNodes(a, p.AdvTeams, "adv_pvp_team")),
 				new XElement("records", p.AdvRecords.Select(rec =>
 				{
-					var o = Accounts.Get(rec.OpponentNid);
+					var o = rec.Opponent;
 					return new XElement("record", At("id", rec.Id), At("battle_id", rec.Id), At("datetime", rec.Time), At("type", rec.Result), At("old_pvp_score", rec.OldScore),
 						At("old_max_pvp_score", rec.OldMax), At("is_direct", rec.Direct ? 1 : 0), At("battle_version", GetVersion(null)), At("possible_to_revenge", rec.Result == 2 && !rec.Direct && !rec.Revenged ? 1 : 0),
 						At("league", AdvLeague(rec.OldScore)), At("level", a.Level),
@@ -285,7 +286,8 @@ namespace GameServer
 
 		static string AdvTeamInfo(Request r)
 		{
-			var t = int.TryParse(r.Attr("adv_pvp_team_info", "target_user_id"), out int nid) ? Accounts.Get(nid) : null;
+			// id 0: the opponent made for this account's last battle with no account to meet
+			var t = !int.TryParse(r.Attr("adv_pvp_team_info", "target_user_id"), out int nid) ? null : nid == 0 ? r.Acc.Pvp.AdvRecords.LastOrDefault(x => x.Opponent.Nid == 0)?.Opponent : Accounts.Get(nid);
 			if (t == null)
 				return "invalid";
 			var p = t.Pvp;
@@ -355,6 +357,18 @@ namespace GameServer
 			return list;
 		}
 
+		/// <summary>With no other account at the level with three teams, an opponent as the normal arena makes one: the starting heroes at the
+		/// average level of the account's teams, each a team of its own (three teams, the starting three), at the account's score.</summary>
+		static Account AdvOpponent(Account a)
+		{
+			var gen = new Account(0, string.Empty, null, true) { Nid = 0, Name = "Challenger", Level = a.Level };
+			int level = (int)Math.Round(a.Pvp.AdvTeams.SelectMany(t => t.Slots).Average(s => HeroOf(a, s.HeroId).Level));
+			gen.Heroes.ForEach(h => h.Level = Math.Max(1, level));
+			gen.Pvp.AdvTeams = gen.Heroes.Select((h, i) => new Team { Id = i + 1, LeaderHeroId = h.Id, Slots = { new TeamSlot { HeroId = h.Id, X = 1, Y = 1 } } }).ToList();
+			gen.Pvp.AdvScore = gen.Pvp.AdvMax = a.Pvp.AdvScore;
+			return gen;
+		}
+
 		static XElement AdvStart(Account a, Account o) => new XElement("node_battle_start", new XElement("init_stat", new[] { (a, "left"), (o, "right") }.SelectMany(x =>
 			x.Item1.Pvp.AdvTeams.Select((t, i) => new XElement("team", At("side", x.Item2), At("order", i), t.Slots.Select(s => AdvHero(x.Item1, t, s, x.Item2)))))));
 
@@ -365,10 +379,10 @@ namespace GameServer
 			var p = a.Pvp;
 			string recordId = r.Attr("adv_pvp_battle", "record_id");
 			var revenge = r.Attr("adv_pvp_battle", "revenge") == "1" ? p.AdvRecords.FirstOrDefault(x => x.Id.ToString() == recordId && x.Result == 2 && !x.Direct && !x.Revenged) : null;
-			var o = revenge != null ? Accounts.Get(revenge.OpponentNid) : Accounts.All.Where(x => x != a && x.Level >= AdvLevel && x.Pvp.AdvTeams.Count == 3)
-				.OrderBy(x => Math.Abs(x.Pvp.AdvScore - p.AdvScore)).ThenBy(x => x.Nid).FirstOrDefault();
-			if (a.Level < AdvLevel || p.AdvTeams.Count != 3 || Accounts.Now < p.AdvLastBattle || (r.Attr("adv_pvp_battle", "revenge") == "1" && revenge == null) || o == null || o.Pvp.AdvTeams.Count != 3)
+			if (a.Level < AdvLevel || p.AdvTeams.Count != 3 || Accounts.Now < p.AdvLastBattle || (r.Attr("adv_pvp_battle", "revenge") == "1" && revenge == null))
 				return "invalid";
+			var o = revenge != null ? revenge.Opponent : Accounts.All.Where(x => x != a && x.Level >= AdvLevel && x.Pvp.AdvTeams.Count == 3)
+				.OrderBy(x => Math.Abs(x.Pvp.AdvScore - p.AdvScore)).ThenBy(x => x.Nid).FirstOrDefault() ?? AdvOpponent(a);
 			var q = o.Pvp;
 			var body = new XElement("adv_pvp_battle", AdvStart(a, o), AdvSimulate(a, o, out bool win));
 			int old = p.AdvScore, oldMax = p.AdvMax, oppOld = q.AdvScore, oppMax = q.AdvMax, id = ++_battleIds;
@@ -379,8 +393,8 @@ namespace GameServer
 			if (win) { p.AdvWin++; q.AdvLose++; } else { p.AdvLose++; q.AdvWin++; }
 			if (revenge != null) { revenge.Revenged = true; if (win) p.AdvRevenge++; }
 			p.AdvLastBattle = Accounts.Now + AdvCoolTime;
-			p.AdvRecords.Add(new ArenaRecord { Id = id, Result = (revenge != null ? 3 : 1) + (win ? 0 : 1), OldScore = old, OldMax = oldMax, OpponentNid = o.Nid, OppOldScore = oppOld, OppOldMax = oppMax, Time = Accounts.Now, Direct = true, Battle = body });
-			q.AdvRecords.Add(new ArenaRecord { Id = id, Result = win ? 2 : 1, OldScore = oppOld, OldMax = oppMax, OpponentNid = a.Nid, OppOldScore = old, OppOldMax = oldMax, Time = Accounts.Now, Battle = body });
+			p.AdvRecords.Add(new ArenaRecord { Id = id, Result = (revenge != null ? 3 : 1) + (win ? 0 : 1), OldScore = old, OldMax = oldMax, Opponent = o, OppOldScore = oppOld, OppOldMax = oppMax, Time = Accounts.Now, Direct = true, Battle = body });
+			q.AdvRecords.Add(new ArenaRecord { Id = id, Result = win ? 2 : 1, OldScore = oppOld, OldMax = oppMax, Opponent = a, OppOldScore = old, OppOldMax = oldMax, Time = Accounts.Now, Battle = body });
 			r.Add(new XElement(body.Name, At("rank", AdvRank(a)), At("old_pvp_score", old), At("pvp_score", p.AdvScore), At("cur_season_end", SeasonEnd), At("next_season_start", SeasonEnd + 3600),
 				new XElement("opponent", At("user_id", o.Nid), At("username", o.Name), At("level", o.Level), At("old_pvp_score", oppOld), At("old_max_pvp_score", oppMax), At("league", AdvLeague(oppOld))),
 				body.Elements()));
@@ -522,6 +536,7 @@ namespace GameServer
 			heroes.ForEach(h => GainExp(h, m.Exp));
 			var item = new Item { Id = a.NextId++, Code = m.Item };
 			a.Items.Add(item);
+			ChatItem(a, ChatItemDispatch, item);
 			a.Silver += m.Silver;
 			Roll(a, s);
 			r.Add(new XElement("user", new XElement("silver", a.Silver)), new XElement("dispatch_complete", new XElement("hero_list", heroes.Select(h =>

@@ -98,7 +98,7 @@ namespace GameServer
 			a.Food -= RaidFoodCost;
 			helpers.ForEach(h => a.Helped[h.Nid] = Accounts.Now + HelperCool);
 			a.Fight = new RaidFight { Raid = raid, Helpers = helpers.Select(h => h.Nid).ToList() };
-			r.Add(User(a, a.FoodNode()), new XElement("node_battle_start", new XElement("init_stat",
+			r.Add(User(a, a.FoodNode()), new XElement("node_battle_start", new XElement("init_stat", new XAttribute("user_side", "left"),
 				helpers.Select(h => BattleTeam(h, AceTeam(h), "left")), BattleTeam(a, AceTeam(a), "left"),
 				BossTeams(raid).Select(t => new XElement("team", At("side", "right"), t.Select(h => new XElement("hero", At("hero_id", h.Id), At("hero_code", h.Code),
 					At("level", h.Level), At("x", 5 - h.X), At("y", h.Y), At("skin_code", 0), new XElement("items"))))))));
@@ -129,9 +129,11 @@ namespace GameServer
 			a.Silver += silver;
 			var item = new Item { Id = a.NextId++, Code = Codes.Items[raid.Type - 1] };
 			a.Items.Add(item);
+			ChatItem(a, ChatItemRaid, item);
+			a.AddExp(BattleExp);
 			var helpers = fight.Helpers.Select(Accounts.Get).Where(h => h != null).ToList();
 			helpers.ForEach(h => h.FriendPoint = Math.Min(Account.FriendPointMax, h.FriendPoint + HelperPoint));
-			r.Add(User(a, new XElement("silver", a.Silver)), new XElement("raid_battle_end", new XElement("prize", new XElement("silver", silver), ItemNode(item)),
+			r.Add(User(a, new XElement("silver", a.Silver), a.LevelNodes()), new XElement("raid_battle_end", new XElement("prize", new XElement("silver", silver), ItemNode(item)),
 				new XElement("friend_prizes", helpers.Select(h => new XElement("friend_prize", At("user_id", h.Nid), new XElement("prizes", new XElement("prize", At("code", 4), At("count", HelperPoint))))))));
 			return "success";
 		}

@@ -19,6 +19,9 @@ namespace GameServer
 		public static readonly List<XElement> Notices = new List<XElement>(), EventBonuses = new List<XElement>();
 		public static readonly Dictionary<string, (int Event, long Expires, int Prize, int Count)> Coupons = new Dictionary<string, (int, long, int, int)>();
 		public static readonly List<(long Time, string Text)> ChatLog = new List<(long, string)>();
+		// The chat event codes (Constant.ChatEvent.EventCode) of the actions the server announces.
+		public const int ChatHeroPicEvent = 101, ChatHeroPicChapter = 102, ChatHeroPicBuy = 104, ChatHeroPicQuest = 106,
+			ChatItemChapter = 202, ChatItemGamble = 204, ChatItemRaid = 205, ChatItemDispatch = 206, ChatHeroGradeUp = 301;
 
 		// Daily quests: holder 0 Thessia, 1-4 the NPCs; codes and types as db_dailyQuest lists them; type = what the server counts.
 		static readonly (int Holder, int Code, int Type, int Count)[] QuestDefs = { (0, 1, 10002, 3), (0, 2, 501, 1), (1, 11, 303, 1), (2, 12, 10301, 1), (3, 13, 106, 1), (4, 14, 106, 3) };
@@ -179,12 +182,16 @@ namespace GameServer
 				return "daily_invite_limit";
 			if (known && now - inv.Last < 31 * 86400)
 				return "invalid";
-			a.Invites[id] = (known ? inv.First : now, now);
-			r.Add(new XElement("external_friend_invite", new XAttribute("platform", platform), new XAttribute("id", id),
-				new XAttribute("first_invite_datetime", a.Invites[id].First), new XAttribute("last_invite_datetime", now)),
-				new XElement("messages", known ? null : Mail(a, TitleInvite, 2, 500, 0)));
+			a.Invites[id] = (platform, known ? inv.First : now, now);
+			r.Add(InviteNode(id, a.Invites[id]), new XElement("messages", known ? null : Mail(a, TitleInvite, 2, 500, 0)));
 			return "success";
 		}
+
+		static XElement InviteNode(string id, (string Platform, long First, long Last) inv) => new XElement("external_friend_invite", new XAttribute("platform", inv.Platform),
+			new XAttribute("id", id), new XAttribute("first_invite_datetime", inv.First), new XAttribute("last_invite_datetime", inv.Last));
+
+		// The invites the account sent, as camp_initialize lists them.
+		static XElement InviteList(Account a) => new XElement("external_friend_invite_list", a.Invites.Select(i => InviteNode(i.Key, i.Value)));
 
 		/// <summary>A new message in the account's mailbox, as message_list lists it.</summary>
 		public static XElement Mail(Account a, int title, int prize, int count, int param1, string titleParam = "")
@@ -216,7 +223,7 @@ namespace GameServer
 					var pic = new XElement("heropic", new XAttribute("id", a.NextId++), new XAttribute("hero_code", param1));
 					a.HeroPics.Add(pic);
 					p.Add(pic);
-					ChatLog.Add((Accounts.Now, string.Format("event_code:{0}|user_level:{1}|username:{2}|param1:{3}", chatEvent, a.Level, a.Name, param1)));
+					Chat(a, chatEvent, "param1:" + param1);
 					break;
 				case 301:
 					var item = new Item { Id = a.NextId++, Code = param1 };
@@ -227,6 +234,13 @@ namespace GameServer
 			}
 			return p;
 		}
+
+		/// <summary>An action of the account that every player's chat shows (ChatUtil composes its text from the event's code and params).</summary>
+		static void Chat(Account a, int code, string parameters) =>
+			ChatLog.Add((Accounts.Now, string.Format("user_id:{0}|username:{1}|user_level:{2}|event_code:{3}|{4}", a.Nid, a.Name, a.Level, code, parameters)));
+
+		// An item the action gave: its code, count, grade and level.
+		static void ChatItem(Account a, int code, Item i) => Chat(a, code, string.Format("param1:{0}|param2:1|param3:{1}|param4:{2}", i.Code, ItemBase.GetValueOrDefault(i.Code).Grade, i.Level));
 
 		static int PrizeAttr(XElement prize, string name) => int.TryParse((string)prize.Attribute(name), out int v) ? v : 0;
 
@@ -245,7 +259,7 @@ namespace GameServer
 				a.Messages.Add(m);
 				return "item_stock_is_full";
 			}
-			var prize = GivePrize(a, PrizeAttr(pz, "code"), PrizeAttr(pz, "count"), PrizeAttr(pz, "param1"), 101);
+			var prize = GivePrize(a, PrizeAttr(pz, "code"), PrizeAttr(pz, "count"), PrizeAttr(pz, "param1"), ChatHeroPicEvent);
 			if (prize == null)
 				return "invalid";
 			r.Add(new XElement("message_acquire", prize));
@@ -357,7 +371,7 @@ namespace GameServer
 					if (q.State != QComplete)
 						return "invalid";
 					q.State = QAcquired;
-					var prize = GivePrize(a, QuestPrizes[holder].Code, QuestPrizes[holder].Count, 0, 106);
+					var prize = GivePrize(a, QuestPrizes[holder].Code, QuestPrizes[holder].Count, 0, ChatHeroPicQuest);
 					r.Add(new XElement(holder == 0 ? "quest_thessia_prize" : "quest_npc_prize", prize), QuestInfoNode(a, holder));
 					return "success";
 			}

@@ -161,7 +161,7 @@ namespace GameServer
 				new XElement("hero", new XAttribute("hero_id", x.Hero.Id), new XAttribute("hero_code", x.Hero.Code), new XAttribute("level", x.Hero.Level),
 					new XAttribute("x", x.Slot.X), new XAttribute("y", x.Slot.Y), new XAttribute("skin_code", x.Hero.SkinCode), new XElement("items"))));
 			r.Add(new XElement("dailydungeon_battle_start", new XElement("dice", Rolls(t.Dice, 30))),
-				new XElement("node_battle_start", new XElement("init_stat", left, MonsterTeam(new MapRun { Chapter = 1 }, false)),
+				new XElement("node_battle_start", new XElement("init_stat", new XAttribute("user_side", "left"), left, MonsterTeam(new MapRun { Chapter = 1 }, false)),
 					new XElement("battle_sequence", new XAttribute("idx", 0), new XAttribute("total_cnt", 1))));
 			return "success";
 		}
@@ -181,9 +181,10 @@ namespace GameServer
 			var heroes = TeamHeroes(a, t.TeamId).ToList();
 			foreach (var h in win ? heroes : new List<Hero>())
 				GiveExp(h, BattleExp);
+			if (win)
+				a.AddExp(BattleExp);
 			r.Add(new XElement("node_battle_end", new XElement("battle_result", new XElement("result", win ? "win" : "lose"),
-				new XElement("herolist", heroes.Select(h => new XElement("hero", new XAttribute("id", h.Id), new XAttribute("level", h.Level), new XAttribute("exp", h.Exp),
-					new XAttribute("next_exp", HeroNextExp(h.Level)), new XAttribute("get_exp", win ? BattleExp : 0)))))));
+				new XElement("herolist", heroes.Select(h => ResultHero(h, end, win ? BattleExp : 0))))));
 			return "success";
 		}
 

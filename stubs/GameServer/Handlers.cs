@@ -23,12 +23,12 @@ namespace GameServer
 			["friend_request_list"] = (true, FriendRequestList),
 			["pic_list"] = (true, PicList),
 			["expedition_info"] = (true, ExpeditionInfo),
-			["map_info"] = (true, r => { r.Add(new XElement("map_clear_prizes")); return "success"; }),
+			["map_info"] = (true, r => { r.Add(new XElement("map_clear_prizes", MapClearPrizeNodes(r.Acc))); return "success"; }),
 			["herobook_info"] = (true, HeroBookInfo),
 			["tutorial_info"] = (true, r => { r.Add(new XElement("tutorial", new XAttribute("state", r.Acc.TutorialState))); return "success"; }),
 			["server_time_info"] = (true, r => { r.Add(new XElement("server_time", Accounts.Now)); return "success"; }),
 			["client_step_report"] = (true, r => "success"),
-			["gechard_info"] = (true, r => { r.Add(new XElement("gechard_info", new XAttribute("enable", 0), new XAttribute("end_datetime", Accounts.Now + 86400))); return "success"; }),
+			["gechard_info"] = (true, r => { r.Add(GechardInfo(r.Acc)); return "success"; }),
 			["event_attendance_check"] = (true, AttendanceCheck),
 		};
 
@@ -108,6 +108,8 @@ namespace GameServer
 			var a = Credentials(n, out int platform, out string key) ? Accounts.Find(platform, key) : null;
 			if (a == null || (a.Password != null && a.Password != (string)n.Attribute("password")))
 				return "invalid";
+			if (Operator.IsBlocked(a))
+				return "blocked";
 			a.Session = Guid.NewGuid().ToString("N");
 			a.LastLogin = Accounts.Now;
 			r.Add(new XElement("server_locale", 1),
@@ -165,13 +167,14 @@ namespace GameServer
 					new XElement("episode", new XAttribute("last_clear_map_id", a.LastClearMapId), new XElement("choice_maps")),
 					new XElement("level", a.Level), new XElement("exp", a.Exp), new XElement("next_exp", Account.NextExp(a.Level)),
 					a.FoodNode(), new XElement("silver", a.Silver), new XElement("gold", a.Gold), new XElement("scoch_stone", a.ScochStone), a.CherryNode(),
-					new XElement("timepic", new XAttribute("next_time", now + 86400), new XAttribute("interval", 86400)),
+					new XElement("timepic", new XAttribute("next_time", Shop(a).TimePicNext), new XAttribute("interval", 86400)),
 					new XElement("goldpic", new XAttribute("last_buy_time", 0), new XAttribute("interval", 86400)),
 					new XElement("markers", new XElement("marker", new XAttribute("code", Codes.Marker), new XAttribute("active", 1), new XAttribute("expired_date", 0)))),
 				new XElement("acquired_person_codes", string.Join(",", a.PersonCodes)),
 				SupplyNodes(a),
 				new XElement("gold_purchase_count", 0),
 				new XElement("acquired_event_prizes", a.EventPrizes.Select(c => new XElement("event", new XAttribute("code", c)))),
+				new XElement("notices", Notices), LimitedSale(a), InviteList(a),
 				new XElement("refresh_interval", new XAttribute("message_list_in_camp", 300), new XAttribute("message_list_explicit", 0),
 					new XAttribute("friend_list_in_camp", 300), new XAttribute("friend_list_explicit", 0)),
 				new XElement("herolist", a.Heroes.Select(HeroNode)),

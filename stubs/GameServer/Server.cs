@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -44,6 +45,7 @@ namespace GameServer
 			Stop();
 			SkipTutorial = skipTutorial ?? Environment.GetEnvironmentVariable("GAME_SERVER_SKIP_TUTORIAL") == "1";
 			ClientVersion = clientVersion ?? Environment.GetEnvironmentVariable("GAME_SERVER_CLIENT_VERSION") ?? DefaultClientVersion;
+			Operator.Load();
 			if (port == 0)
 			{
 				var probe = new TcpListener(IPAddress.Loopback, 0);
@@ -109,9 +111,16 @@ namespace GameServer
 					body = "none\n";	// no bundle lines (no "name:crc"): everything loads from Resources
 					type = "text/plain; charset=utf-8";
 				}
+				else if (path.EndsWith("/roitinecheck.xml") && Operator.RoutineCheck() != null)
+					body = Operator.RoutineCheck();
+				else if (path.StartsWith("/Movie/") && Tables.Movies().Contains(path.Substring(7)))
+				{
+					body = string.Empty;	// a blank placeholder for each movie of the list (the movie player stand-in plays none)
+					type = "video/mp4";
+				}
 				else
 				{
-					status = 404;	// roitinecheck.xml (no maintenance), bundles, movies
+					status = 404;	// roitinecheck.xml (no maintenance), bundles, other files
 					body = string.Empty;
 				}
 			}
@@ -149,13 +158,16 @@ namespace GameServer
 
 			if (root == null || root.Name != "res")
 				result = "invalid";
+			else if (Operator.HoldBack(root) is string held)
+				result = held;
 			else if (!Handlers.Table.TryGetValue(php, out var handler))
 				result = "not_available";
 			else
 			{
 				var req = new Request { Php = php, In = root, Out = res };
 				lock (_lock)
-					result = !handler.NeedsToken || (req.Acc = Accounts.ByToken(root.Element("token"))) != null ? handler.Run(req) : "token_failed";
+					result = !handler.NeedsToken ? handler.Run(req) : (req.Acc = Accounts.ByToken(root.Element("token"))) == null ? "token_failed"
+						: Operator.IsBlocked(req.Acc) ? "blocked" : handler.Run(req);
 			}
 			res.AddFirst(new XElement("result", result));
 			return "<?xml version=\"1.0\" encoding=\"UTF-8\"?>" + res.ToString(SaveOptions.DisableFormatting);
