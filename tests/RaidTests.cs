@@ -23,9 +23,6 @@ public class RaidTests : IDisposable
 
 	public void Dispose() => _game.Dispose();
 
-
-
-
 	static GameObject Find(string path) => Wanted._wanted.GetWantedGo().transform.Find(path).gameObject;
 
 	static void OpenEpisodePage()
@@ -40,7 +37,7 @@ public class RaidTests : IDisposable
 	{
 		OpenEpisodePage();
 		Assert.NotNull(Wanted._wanted._puclibWanted.GetRaidInfo());
-		Click(new GameObject("Wanted"));
+		Click(Find("Anchor/Wanted"));	// the poster
 		Assert.True(Wanted._wanted._pageWanted.IsActive());
 	}
 
@@ -72,7 +69,8 @@ public class RaidTests : IDisposable
 		Assert.Equal(5000 + GameServer.Handlers.RaidSilver(1, 2), GameData._userData._silver);
 		Assert.Equal(GameServer.Codes.Items[1], (int)GameData.GetEqItemData((uint)_acc.Items.Last().Id)._code);
 		Assert.Equal(GameServer.Handlers.HelperPoint, _friend.FriendPoint);
-		Click(new GameObject("Bn_CommonPrizeResultOk"));
+		Assert.StartsWith("clicked", Player.Host.Execute("click UI_Common_PrizeResult(Clone)/Anchor/Bn_CommonPrizeResultOk"));
+		Settle();
 		Assert.True(Find("Anchor/Popup_Friend_Reward").activeSelf);	// then the helper's share
 	}
 
