@@ -246,6 +246,60 @@ public class DungeonTests : IDisposable
 		Assert.Equal((120, 120), _acc.Run.Hp[id]);
 	}
 
+	// The free-dice card's roll to the first battle node ahead of the marker, on path 0.
+	void RollToBattle()
+	{
+		int at = _acc.Run.Nodes.Where(n => n.Value == "battle" && n.Key.StartsWith("0:")).Select(n => int.Parse(n.Key.Substring(2))).Min();
+		UseCard(0, "dice_" + (at - MarkerAt()._nodeNo));
+	}
+
+	// The battle the node started, played through the core (the player confirming each offered action) until the server's result is in.
+	static void PlayBattle()
+	{
+		Assert.True(WaitFor(() => Pj1._battlePlayer != null && Pj1._battlePlayer.IsActiveBattleSeq()), Errors);
+		var battle = Pj1._battlePlayer;
+		Assert.True(WaitFor(() =>
+		{
+			if (battle._btActionSelectPage.IsActive()) Player.Host.Execute("click UI_Battle(Clone)/Anchor/ActionSelect/Bn_DoAction");
+			return battle._battleEndOutput_battleResultNode != null;
+		}, 60000), battle._curState?.GetStateType() + " " + Errors);
+	}
+
+	// J40: a battle node on the board: node_battle_start (the player's side named), the battle through the core, node_battle_end;
+	// the result page takes each hero's HP, SP and exp from the reply, and the win raises the user's exp.
+	[Fact]
+	public void ABattleNodeWonOnTheBoardShowsTheResultPageAndRaisesTheUsersExp()
+	{
+		StartMap(0, 12);
+		foreach (var h in _acc.Heroes) h.Level = 20;	// strong enough for the chapter's monsters
+		int reports = Bugsnag.Reports.Count;
+		RollToBattle();
+		PlayBattle();
+		Assert.True(WaitFor(() => Pj1._dungeon._btResultWinPage.IsActive()), Errors);
+		var hero = GameData._heroData.GetHeroData((uint)_acc.Heroes[0].Id);
+		Assert.True(hero._hpMax > 0);
+		Assert.Equal(GameServer.Handlers.BattleExp, hero._get_exp);
+		Assert.Equal(GameServer.Handlers.BattleExp, _acc.Exp);
+		Assert.Empty(Engine.Errors);
+		Assert.True(reports == Bugsnag.Reports.Count, string.Join("\n", Bugsnag.Reports.Skip(reports)));	// GameMgr's reported script errors
+	}
+
+	// J41: a lost node battle shows the lose page; the run is lost until a retry, and no exp is gained.
+	[Fact]
+	public void ABattleNodeLostOnTheBoardShowsTheLosePage()
+	{
+		StartMap(0, 12);
+		_acc.Run.Chapter = 30;	// monsters far above the team
+		int reports = Bugsnag.Reports.Count;
+		RollToBattle();
+		PlayBattle();
+		Assert.True(WaitFor(() => ((BtResultLosePage)Pj1._dungeon._btResultLosePage).IsActive()), Errors);
+		Assert.True(_acc.Run.Lost);
+		Assert.Equal(0, _acc.Exp);
+		Assert.Empty(Engine.Errors);
+		Assert.True(reports == Bugsnag.Reports.Count, string.Join("\n", Bugsnag.Reports.Skip(reports)));
+	}
+
 	void WinBoard()
 	{
 		foreach (var n in _acc.Run.Nodes.Where(n => n.Value == "battle" || n.Value == "boss"))

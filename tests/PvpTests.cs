@@ -32,13 +32,11 @@ public class PvpTests : IDisposable
 	// The set-up leaves the intro's sign-in waiting; its answer (about 6 s on) finds the login page gone: not this area's fault.
 	static Exception[] Errors => Engine.Errors.Where(e => !e.StackTrace.Contains("GoogleLogin")).ToArray();
 
-	static void Click(BasePage page, string name) => page.OnClick(new GameObject(name));
-
-	// A tap as the game takes it: the stage and every registered handler see it; one a frame.
-	static void Tap(GameObject go)
+	// A click on the object at a page path, as the Player's click command gives it.
+	static void Click(string path)
 	{
-		Pj1._gameMgr.OnClick(go);
-		Engine.Frame();
+		Assert.StartsWith("clicked", Player.Host.Execute("click " + path));
+		Settle();
 	}
 
 	[Fact]
@@ -56,8 +54,7 @@ public class PvpTests : IDisposable
 	{
 		Open("PvpPage");
 		_acc.Pvp.Ticket = 1;
-		Click(Page<PvpPage>(), "Bn_Fight");
-		Settle();
+		Click("UI_PvPArena(Clone)/Anchor/Frame/Bn_Fight");
 		Assert.Null(Pj1._battlePlayer);
 		Assert.Equal(52, CommonUi._basicMsgBox._msgIndex);
 		Assert.Equal(1, _acc.Pvp.Ticket);
@@ -68,17 +65,20 @@ public class PvpTests : IDisposable
 	public void ANormalArenaFightIsPlayedThroughTheCoreAndScoredByTheServer()
 	{
 		Open("PvpPage");
-		Click(Page<PvpPage>(), "Bn_Fight");
+		int reports = Bugsnag.Reports.Count;
+		Click("UI_PvPArena(Clone)/Anchor/Frame/Bn_Fight");
 		Assert.True(RunUntil(() => Pj1._battlePlayer != null && Pj1._battlePlayer.IsActiveBattleSeq(), 600), string.Join("\n", Engine.Errors));
 		if (GameData._userData._btPlayMode == UserData.BtPlayMode.Manual)
-			Tap(GameObject.Find("UI_Battle(Clone)").transform.Find("Anchor/Battle/Bn_BtPlay_Auto").gameObject);
+			Click("UI_Battle(Clone)/Anchor/Battle/Bn_BtPlay_Auto");
 		Assert.True(RunUntil(() => Pj1._battlePlayer._battleEndOutput_battleResultNode != null, 40000), string.Join("\n", Engine.Errors));
 		bool win = Pj1._battlePlayer._battleEndOutput_battleResultNode["result"].InnerText == "win";
 		Assert.Equal(Pj1._battlePlayer.GetWinTeam() == BattlePlayer.Team.left, win);
 		Assert.Equal(GameServer.Handlers.PvpBaseScore + (win ? 20 : -10), _acc.Pvp.Score);
 		Assert.Equal(GameServer.Handlers.TicketMax - GameServer.Handlers.PvpCost, _acc.Pvp.Ticket);
 		Assert.Null(_acc.Pvp.Target);
+		Assert.True(RunUntil(() => Page<PvpPage>()._pvpBattleResultPage.IsActive(), 3000), string.Join("\n", Engine.Errors));	// the result page after the win or lose banner
 		Assert.Empty(Errors);
+		Assert.True(reports == Bugsnag.Reports.Count, string.Join("\n", Bugsnag.Reports.Skip(reports)));	// GameMgr's reported script errors
 	}
 
 	// A season's end ranks every account; the claim pays once.
@@ -92,8 +92,8 @@ public class PvpTests : IDisposable
 		Assert.Equal(2, PvpData._lastRank);
 		Assert.Equal(0, PvpData._prizeAcquired);
 		int silver = GameData._userData._silver;
-		Click(Page<PvpPage>(), "Bn_Reward");
-		Settle();
+		Click("UI_PvPArena(Clone)/Anchor/Tab_Bn/Bn_Reward_Off");
+		Click("UI_PvPArena(Clone)/Anchor/Tab_Ranking_Reward/Bn_Reward");
 		Assert.Equal(silver + 9000, GameData._userData._silver);
 		Assert.Equal("no_prize", Answer("pvp_last_season_prize", Protocol.PvpLastSeasonPrize.MakeInput()));
 		Assert.Equal(GameServer.Handlers.PvpBaseScore, other.Pvp.Score);
@@ -108,13 +108,13 @@ public class PvpTests : IDisposable
 		Assert.Equal(3, page._slotDict.Values.Count(s => s._state == DispatchSlot.State.Standby));
 		var slot = page._slotDict[1];
 		int food = _acc.Food;
-		Tap(slot._monsterGo);
+		GameClient.Click(slot._monsterGo);
 		Assert.True(page._dispatchPreparePopup.IsActive());
 		var list = page._heroNaviPage._heroNaviScrollList._htHorScrollList;
-		list.OnClick(list._uiHeroList[0]._go);
-		Tap(page._dispatchInfoFrame._dispatchInfoPopupTr.Find("HeroList/PrepareHeroSlot_0").gameObject);
+		GameClient.Click(list._uiHeroList[0]._go);
+		GameClient.Click(page._dispatchInfoFrame._dispatchInfoPopupTr.Find("HeroList/PrepareHeroSlot_0").gameObject);
 		Assert.True(page._dispatchPreparePopup._dispatchInfoReqTime > 0);
-		Tap(new GameObject("Bn_Dispatch"));
+		GameClient.Click(page._dispatchInfoFrame._dispatchInfoPopupTr.Find("Bn_Dispatch").gameObject);
 		Assert.True(RunUntil(() => !page._dispatchPreparePopup.IsActive(), 600));	// the food cost animation, then the list again
 		Settle();
 		Assert.Equal(3, _acc.Pvp.Slots[0].State);
@@ -174,7 +174,7 @@ public class PvpTests : IDisposable
 	{
 		Open("DispatchPage");
 		var page = Page<DispatchPage>();
-		Tap(page._slotDict[1]._monsterGo);
+		GameClient.Click(page._slotDict[1]._monsterGo);
 		Assert.True(page._dispatchBattlePopup.IsActive());
 		return page;
 	}
@@ -198,10 +198,10 @@ public class PvpTests : IDisposable
 	{
 		var other = AdvOpponent(10);
 		Open("PvPLobbyPage");
-		Click(Page<PvPLobbyPage>(), "Bn_PvP_Advanced_Open");
+		Click("UI_PvP_Lobby(Clone)/Anchor/AdvancedPvPIcon/Bn_PvP_Advanced_Open");
 		Assert.True(RunUntil(() => Stage._curPage is AdvancedArenaPage && Stage._curPage.IsActive(), 300), string.Join("\n", Engine.Errors));
 		Settle();
-		Click(Page<AdvancedArenaPage>(), "Bn_Fight");
+		Click("UI_AdvancedArena_Main(Clone)/Anchor/Frame/Bn_Fight");
 		Assert.True(RunUntil(() => Stage._curPage is AdvancedArenaBattleResult, 40000), string.Join("\n", Engine.Errors));
 		Assert.Equal(BattlePlayer.Team.right, GameData._advancedArenaData.BattleWinTeam);
 		Assert.True(GameData._advancedArenaData.GetTotalActionCount() > 0);	// the statistics of every battle's turns

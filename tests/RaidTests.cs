@@ -52,6 +52,7 @@ public class RaidTests : IDisposable
 		Click(cell.Find("Bn_Join").gameObject);
 		int food = GameData._userData._food;
 		foreach (var h in _acc.Heroes.Concat(_friend.Heroes)) h.Level = 30;
+		int reports = Bugsnag.Reports.Count;
 		Click(Find("Anchor/Page_Wanted/Bn_Fight"));
 		Click(CommonUi._basicMsgBox.GetBoxGo().transform.Find("Bn_MsgBox_02").gameObject);	// a team of two: confirm the warning
 		Assert.NotNull(Pj1._battlePlayer);
@@ -65,6 +66,8 @@ public class RaidTests : IDisposable
 			return Wanted._wanted._wantedBattleResult.IsActive();
 		}, 20000), battle._curState?.GetStateType() + " " + string.Join("\n", Engine.Errors));
 		Assert.True(Wanted._wanted._wantedBattleResult._battleWin.IsActive());	// the core's last battle went to the left side
+		Assert.True(reports == Bugsnag.Reports.Count, string.Join("\n", Bugsnag.Reports.Skip(reports)));	// GameMgr's reported script errors
+		Assert.Equal(GameServer.Handlers.BattleExp, GameData._userData._exp);	// the user's exp from the reply
 		Assert.Empty(_acc.Raids);
 		Assert.Equal(5000 + GameServer.Handlers.RaidSilver(1, 2), GameData._userData._silver);
 		Assert.Equal(GameServer.Codes.Items[1], (int)GameData.GetEqItemData((uint)_acc.Items.Last().Id)._code);
