@@ -148,6 +148,34 @@ public class CampTests : IDisposable
 		Assert.Equal(0, GameData._messageData.GetCount());
 	}
 
+	// J32: the sale schedule opens the limited sale and the gechard sale to an account past map 2-7-1, where the game shows them:
+	// camp_initialize brings the sale's packages, gechard_info the gechard's three. Before the schedule's start the gechard sale is
+	// closed until that time (when the camp asks again); short of 2-7-1 it stays closed.
+	[Fact]
+	public void TheSaleScheduleOpensBothSalesToAnAccountPastTwoSevenOne()
+	{
+		long now = Accounts.Now;
+		(Operator.SaleStart, Operator.SaleEnd) = (now + 600, now + 3600);
+		_me.LastClearMapId = "2071";
+		_game.Send("gechard_info", Protocol.GechardInfo.MakeInput());
+		Assert.Equal(now + 600, GameData._limitedSaleDataGechard.EndDate);
+		Assert.Equal(0, GameData._limitedSaleDataGechard.PackageCount);
+
+		Operator.SaleStart = now - 60;
+		_me.LastClearMapId = "2061";
+		_game.Send("gechard_info", Protocol.GechardInfo.MakeInput());
+		Assert.Equal(0, GameData._limitedSaleDataGechard.PackageCount);
+
+		_me.LastClearMapId = "2071";
+		_game.Send("camp_initialize", Protocol.CampInitialize.MakeInput());
+		_game.Send("gechard_info", Protocol.GechardInfo.MakeInput());
+		Assert.True(GameData._limitedSaleData.IsAvailable());
+		Assert.Equal(3, GameData._limitedSaleData.PackageCount);
+		Assert.Equal(now + 3600, GameData._limitedSaleData.EndDate);
+		Assert.True(GameData._limitedSaleDataGechard.IsAvailable());
+		Assert.Equal(3, GameData._limitedSaleDataGechard.PackageCount);
+	}
+
 	// J64: the live sender (the Hive login prize) names event_code; the retired CBT survey's event_id request claims nothing.
 	[Fact]
 	public void AnEventPrizeIsRecordedOnceAndTheSurveysEventIdClaimsNothing()

@@ -324,8 +324,9 @@ public class DungeonTests : IDisposable
 		Assert.Equal(_acc.Silver, GameData._userData._silver);
 	}
 
+	// The marker passes battle nodes without a fight and stops on the boss: the board is won with its boss, fought or not the others.
 	[Fact]
-	public void NoRewardBoxOpensBeforeTheBoardsBattlesAreWon()
+	public void NoRewardBoxOpensBeforeTheBossIsWonAndOneOpensOnceItIs()
 	{
 		StartRun(0);
 		int silver = _acc.Silver;
@@ -334,6 +335,36 @@ public class DungeonTests : IDisposable
 		Assert.False(_game.Raised(Pj1.GameEvent.MapClearPrizeOutput));
 		Assert.Equal(silver, _acc.Silver);
 		Assert.Equal(0, _acc.Run.Picks);
+
+		_acc.Run.Done.Add(_acc.Run.Nodes.Single(n => n.Value == "boss").Key);
+		_game.Send("map_clear_prize", Protocol.MapClearPrize.MakeInput("0"));
+		Assert.True(_game.Raised(Pj1.GameEvent.MapClearPrizeOutput));
+		Assert.Equal(1, _acc.Run.Picks);
+	}
+
+	// J42: a map clear raises the user's exp on the core's curve (here to level 2), finds a hero picture at the server's rate (the picture
+	// list and every player's chat get it), and a chapter's first clear pays the prize map_info listed for it until then.
+	[Fact]
+	public void AMapClearRaisesTheUsersLevelFindsAPictureAndPaysTheChaptersFirstPrize()
+	{
+		StartRun(0);
+		_game.Send("map_info", Protocol.MapInfo.MakeInput());
+		Assert.True(GameData._mapClearPrizeData.ContainsPrize("1060"));
+		Assert.False(GameData._mapClearPrizeData.ContainsPrize("1050"));	// cleared already
+		_acc.Exp = GameServer.Account.NextExp(1) - 10;
+		int food = _acc.Food, pics = GameData._pictureData._heroPicList.Count;
+		GameServer.Handlers.MapPicRate = 100;
+		try
+		{
+			_acc.Run = new GameServer.MapRun { MapId = "1060", Episode = 1, Chapter = 6, Level = 0 };
+			_game.Send("map_clear", Protocol.MapClear.MakeInput(string.Empty, true));
+		}
+		finally { GameServer.Handlers.MapPicRate = 30; }
+		Assert.Equal((2, GameServer.Handlers.ClearExp - 10), (GameData._userData._level, GameData._userData._exp));
+		Assert.Equal(pics + 1, GameData._pictureData._heroPicList.Count);
+		Assert.Contains(GameServer.Handlers.ChatLog, e => e.Text.Contains("event_code:" + GameServer.Handlers.ChatHeroPicChapter));
+		Assert.Equal(CommonPrize.CommonType.Food, GameData._userData._mapClearPrize.Single().Type);
+		Assert.Equal(food + 10, GameData._userData._food);
 	}
 
 	[Fact]

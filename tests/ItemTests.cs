@@ -134,6 +134,23 @@ public class ItemTests : IDisposable
 		Assert.Equal(20 - stone, GameData._userData.ScochStone);
 	}
 
+	// J22, J23: an item's grade and required level come from its db_itemBase row: a grade-4 item (the extract and polish tabs list grade 3 and up)
+	// polishes at its grade's HtCore price and melts into exp cherries (grade times level) and scoch stones (its grade).
+	[Fact]
+	public void AGradeFourItemIsPolishedAndMeltedByItsTableRow()
+	{
+		_acc.Items.Add(new GameServer.Item { Id = _acc.NextId++, Code = 300604 });
+		Send("item_list", ItemList.MakeInput(true, true));
+		var item = Stock.Single(i => i._code == 300604);
+		Assert.Equal(4, item._grade);
+		int silver = (int)HtCore.evalPriceSilverForPolish(4), stone = (int)HtCore.evalPriceScochStoneForPolish(4);
+		Send("item_polish", ItemPolish.MakeInput(item, stone, silver));
+		Assert.Equal((50000 - silver, 20 - stone), (_acc.Silver, _acc.ScochStone));
+		Send("item_melt", ItemMelt.MakeInput(new List<ItemData.Item> { item }));
+		Assert.Equal(20 - stone + 4, GameData._userData.ScochStone);
+		Assert.Equal(40u, GameData._userData._cherryCntDict[GameData.Cherry.Exp1]);	// grade 4, level 10
+	}
+
 	[Fact]
 	public void PolishShortOfScochStonesIsRefused()
 	{

@@ -211,6 +211,29 @@ public class PvpTests : IDisposable
 		Assert.Empty(Errors);
 	}
 
+	// J51 with no other account at the level: an opponent made as the normal arena makes one (the starting heroes, a team each) and the
+	// fight reaches the result page; its record lists it. New accounts start at the operator's level.
+	[Fact]
+	public void WithNoOtherAccountAtTheLevelTheAdvancedArenaMeetsAMadeOpponent()
+	{
+		GameServer.Operator.StartLevel = GameServer.Handlers.AdvLevel;
+		Assert.Equal(GameServer.Handlers.AdvLevel, NewAccount("newcomer").Level);	// at the level, but with no teams: no opponent
+		_acc.Level = GameServer.Handlers.AdvLevel;
+		_acc.Pvp.AdvTeams = _acc.Heroes.Select((h, i) => new GameServer.Team { Id = i + 1, LeaderHeroId = h.Id, Slots = { new GameServer.TeamSlot { HeroId = h.Id, X = 1, Y = 1 } } }).ToList();
+		Open("PvPLobbyPage");
+		Click("UI_PvP_Lobby(Clone)/Anchor/AdvancedPvPIcon/Bn_PvP_Advanced_Open");
+		Assert.True(RunUntil(() => Stage._curPage is AdvancedArenaPage && Stage._curPage.IsActive(), 300), string.Join("\n", Engine.Errors));
+		Settle();
+		Click("UI_AdvancedArena_Main(Clone)/Anchor/Frame/Bn_Fight");
+		Assert.True(RunUntil(() => Stage._curPage is AdvancedArenaBattleResult, 40000), string.Join("\n", Engine.Errors));
+		var rec = _acc.Pvp.AdvRecords.Single();
+		Assert.Equal((0, "Challenger", 3), (rec.Opponent.Nid, rec.Opponent.Name, rec.Opponent.Pvp.AdvTeams.Count));
+		Assert.Equal(_acc.Pvp.AdvScore, GameData._advancedArenaData.Point);
+		_game.Send("adv_pvp_info", Protocol.AdvancedArenaInfo.MakeInput());
+		Assert.Equal("Challenger", GameData._advancedArenaData.GetRecord(0).UserName);
+		Assert.Empty(Errors);
+	}
+
 	// A defence lost to a stronger attacker: its record replays the stored battle and allows one revenge.
 	[Fact]
 	public void ALostDefenceIsReplayedAndRevengedOnce()

@@ -170,6 +170,51 @@ public class ServerTests : IDisposable
 		Assert.Equal(901, CommonUi._basicMsgBox._msgIndex);
 	}
 
+	// J03: the operator's maintenance holds every request back with server_check (the game's inspection box); a client older than the
+	// lowest version served gets invalid_version (the update box); the client's own version passes.
+	[Fact]
+	public void MaintenanceAndAnOldClientAreHeldBackWithTheirBoxes()
+	{
+		GameServer.Operator.Maintenance = "Closed|Back soon";
+		_game.Send("member_signup", Protocol.MemberSignUp.MakeInput_Guest());
+		Assert.Equal((int)InGameString.Xml.message_index.server_inspection, CommonUi._basicMsgBox._msgIndex);
+
+		(GameServer.Operator.Maintenance, GameServer.Operator.MinVersion) = (null, "1.0.29");
+		_game.Send("member_signup", Protocol.MemberSignUp.MakeInput_Guest());
+		Assert.Equal((int)InGameString.Xml.message_index.need_up_version, CommonUi._basicMsgBox._msgIndex);
+		Assert.Empty(GameServer.Accounts.All);
+
+		GameServer.Operator.MinVersion = Version.GetProtocolVersion();
+		_game.Send("member_signup", Protocol.MemberSignUp.MakeInput_Guest());
+		Assert.Single(GameServer.Accounts.All);
+	}
+
+	// A blocked account (by name or number) is refused at login and at each request with the game's block box; the operator's
+	// notices come with the camp data every login gets, so the notice banner starts polling for them.
+	[Fact]
+	public void ABlockedAccountIsRefusedAndTheCampDataBringsTheNotices()
+	{
+		_game.Send("member_signup", Protocol.MemberSignUp.MakeInput_Guest());
+		_game.Send("member_login", Protocol.MemberLogin.MakeInput());
+		var account = GameServer.Accounts.Get(int.Parse(GameData._userData._userNid));
+		GameServer.Handlers.Notices.Add(new System.Xml.Linq.XElement("notice", new System.Xml.Linq.XAttribute("id", 1),
+			new System.Xml.Linq.XElement("message", new System.Xml.Linq.XAttribute("language", GameServer.Operator.English), new System.Xml.Linq.XAttribute("message", "News"))));
+		_game.Send("camp_initialize", Protocol.CampInitialize.MakeInput());
+		Assert.Equal("News", GameData._notificationData.GetNoticeFromId(1).Note);
+		Assert.NotEqual(0, GameData._notificationData.lastUpdateTime);
+
+		GameServer.Operator.Blocked.Add(account.Nid.ToString());
+		_game.Send("friend_list", Protocol.FriendList.MakeInput());
+		Assert.Equal(170, CommonUi._basicMsgBox._msgIndex);
+		Assert.False(_game.Raised(Pj1.GameEvent.FriendListOutput));
+		CommonUi._basicMsgBox._msgIndex = 0;
+		GameServer.Operator.Blocked.Clear();
+		account.Name = "Ann";
+		GameServer.Operator.Blocked.Add("ann");
+		_game.Send("member_login", Protocol.MemberLogin.MakeInput());
+		Assert.Equal(170, CommonUi._basicMsgBox._msgIndex);
+	}
+
 	[Fact]
 	public void AnOldTokenAfterANewerLoginIsRefusedWithTheExitPopup()
 	{

@@ -107,6 +107,11 @@ public class SocialTests : IDisposable
 			Send("external_friend_invite", Protocol.ExternalFriendInvite.MakeInput(GameData.ExternalFriendInvitePlatform.facebook, "fb" + i));
 		Assert.Equal("daily_invite_limit", ((XmlNode)_game.Events.Last(e => e.Event == Pj1.GameEvent.ExternalFriendInviteOutput).Data)["result"].InnerText);
 		Assert.Equal(Handlers.InviteDaily, _me.Invites.Count);
+
+		GameData._externalFriendInviteDataList.Clear();	// as a new login finds it
+		Send("camp_initialize", Protocol.CampInitialize.MakeInput());
+		Assert.Equal(Handlers.InviteDaily, GameData._externalFriendInviteDataList.Count);	// the camp data brings the invites back
+		Assert.False((bool)GameData.GetExternalFriendInviteData(GameData.ExternalFriendInvitePlatform.facebook, "fb1")["historia_invite_available"]);
 	}
 
 	// ---- J56 mailbox
@@ -147,6 +152,22 @@ public class SocialTests : IDisposable
 
 		Assert.Equal("Server news", GameData._notificationData.GetNoticeFromId(5).Note);
 		Assert.Equal(ChatUtil.ComposeChatEventLabelStr(new ChatMgr.ChatEvent("0", Handlers.ChatLog[0].Text)), ticker.text);
+	}
+
+	// J57: the actions ChatMgr announces reach every player's chat with what its texts name: a bought picture's hero, a gambled item.
+	[Fact]
+	public void APictureBuyAndAnItemGambleReachEveryPlayersChat()
+	{
+		_me.Silver = 50000;
+		Send("camp_initialize", Protocol.CampInitialize.MakeInput());	// the shop's prices
+		Send("heropic2_buy", Protocol.ShopHeroPic.MakeInput(ShopHeroPicPage.PicType.Normal, GameData._pictureData.cost_silver));
+		Send("item_gamble_list", Protocol.ItemGambleList.MakeInput(false));
+		Send("item_gamble", Protocol.ItemGamble.MakeInput(GameData._gambleData._gambleItemList[0]));
+		var events = Handlers.ChatLog.Select(e => new ChatMgr.ChatEvent("0", e.Text)).ToList();
+		Assert.Equal(new[] { Handlers.ChatHeroPicBuy, Handlers.ChatItemGamble }, events.Select(e => e.GetInt("event_code")));
+		Assert.All(events, e => Assert.Equal("Ann", e.GetStr("username")));
+		Assert.Equal(new[] { (string)_me.HeroPics[0].Attribute("hero_code"), _me.Items.Last().Code.ToString() }, events.Select(e => e.GetStr("param1")));	// the hero and the item the texts name
+		Assert.All(events, e => Assert.NotEmpty(ChatUtil.ComposeChatEventLabelStr(e)));
 	}
 
 	// ---- J61 daily quests

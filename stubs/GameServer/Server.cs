@@ -77,7 +77,7 @@ namespace GameServer
 				return;
 			_listener.Close();
 			_listener = null;
-			lock (_lock) Accounts.Clear();
+			lock (_lock) { Accounts.Clear(); Handlers.ChatLog.Clear(); }
 		}
 
 		public static int Main(string[] args)
