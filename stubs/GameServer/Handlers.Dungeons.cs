@@ -259,6 +259,7 @@ namespace GameServer
 			foreach (var code in r.In.Element("take_items")?.Elements("item").Select(i => (int)i.Attribute("code")) ?? Enumerable.Empty<int>())
 				taken.Add(new Item { Id = a.NextId++, Code = code });
 			a.Items.AddRange(taken);
+			taken.ForEach(i => ChatItem(a, ChatItemChapter, i));
 			a.Silver += ClearSilver;
 			if (first)
 				a.Gold += FirstClearGold;
