@@ -143,6 +143,7 @@ public class BootTests : IClassFixture<BootFixture>
 		BootFixture.Click("UI_MsgBox_Basic(Clone)/Anchor/MsgBox_Basic/Bn_MsgBox_01");
 		Pj1._optionPopupPage.Deactivate();
 
+		GameData._pictureData.next_time = Util.GetUnixTimestampUtcNow(true) + 86400;	// the day's free picture taken: its push is due a day on
 		Assert.Equal("paused", Player.Host.Execute("pause"));
 		Assert.NotEmpty(IgaworksUnity.LocalPushes.Pending);
 		Assert.Equal("resumed", Player.Host.Execute("resume"));

@@ -152,7 +152,7 @@ public class SocialTests : IDisposable
 	public void AnInvitePastTheServersDailyLimitShowsTheLimitBox()
 	{
 		for (int i = 0; i < Handlers.InviteDaily; i++)
-			_me.Invites["fb" + i] = (Accounts.Now, Accounts.Now);
+			_me.Invites["fb" + i] = ("3", Accounts.Now, Accounts.Now);
 		OpenInviteTab();
 		GameClient.ClickPath(InviteList + "FbFriend_1/FriendInfo/friends_ani/Bn_invite");
 		Assert.False(_me.Invites.ContainsKey("Dee"));
