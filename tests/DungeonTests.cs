@@ -300,6 +300,60 @@ public class DungeonTests : IDisposable
 		Assert.Equal((120, 120), _acc.Run.Hp[id]);
 	}
 
+	// The free-dice card's roll to the first battle node ahead of the marker, on path 0.
+	void RollToBattle()
+	{
+		int at = _acc.Run.Nodes.Where(n => n.Value == "battle" && n.Key.StartsWith("0:")).Select(n => int.Parse(n.Key.Substring(2))).Min();
+		UseCard(0, "dice_" + (at - MarkerAt()._nodeNo));
+	}
+
+	// The battle the node started, played through the core (the player confirming each offered action) until the server's result is in.
+	static void PlayBattle()
+	{
+		Assert.True(WaitFor(() => Pj1._battlePlayer != null && Pj1._battlePlayer.IsActiveBattleSeq()), Errors);
+		var battle = Pj1._battlePlayer;
+		Assert.True(WaitFor(() =>
+		{
+			if (battle._btActionSelectPage.IsActive()) Player.Host.Execute("click UI_Battle(Clone)/Anchor/ActionSelect/Bn_DoAction");
+			return battle._battleEndOutput_battleResultNode != null;
+		}, 60000), battle._curState?.GetStateType() + " " + Errors);
+	}
+
+	// J40: a battle node on the board: node_battle_start (the player's side named), the battle through the core, node_battle_end;
+	// the result page takes each hero's HP, SP and exp from the reply, and the win raises the user's exp.
+	[Fact]
+	public void ABattleNodeWonOnTheBoardShowsTheResultPageAndRaisesTheUsersExp()
+	{
+		StartMap(0, 12);
+		foreach (var h in _acc.Heroes) h.Level = 20;	// strong enough for the chapter's monsters
+		int reports = Bugsnag.Reports.Count;
+		RollToBattle();
+		PlayBattle();
+		Assert.True(WaitFor(() => Pj1._dungeon._btResultWinPage.IsActive()), Errors);
+		var hero = GameData._heroData.GetHeroData((uint)_acc.Heroes[0].Id);
+		Assert.True(hero._hpMax > 0);
+		Assert.Equal(GameServer.Handlers.BattleExp, hero._get_exp);
+		Assert.Equal(GameServer.Handlers.BattleExp, _acc.Exp);
+		Assert.Empty(Engine.Errors);
+		Assert.True(reports == Bugsnag.Reports.Count, string.Join("\n", Bugsnag.Reports.Skip(reports)));	// GameMgr's reported script errors
+	}
+
+	// J41: a lost node battle shows the lose page; the run is lost until a retry, and no exp is gained.
+	[Fact]
+	public void ABattleNodeLostOnTheBoardShowsTheLosePage()
+	{
+		StartMap(0, 12);
+		_acc.Run.Chapter = 30;	// monsters far above the team
+		int reports = Bugsnag.Reports.Count;
+		RollToBattle();
+		PlayBattle();
+		Assert.True(WaitFor(() => ((BtResultLosePage)Pj1._dungeon._btResultLosePage).IsActive()), Errors);
+		Assert.True(_acc.Run.Lost);
+		Assert.Equal(0, _acc.Exp);
+		Assert.Empty(Engine.Errors);
+		Assert.True(reports == Bugsnag.Reports.Count, string.Join("\n", Bugsnag.Reports.Skip(reports)));
+	}
+
 	void WinBoard()
 	{
 		foreach (var n in _acc.Run.Nodes.Where(n => n.Value == "battle" || n.Value == "boss"))
@@ -326,8 +380,9 @@ public class DungeonTests : IDisposable
 		Assert.Equal(_acc.Silver, GameData._userData._silver);
 	}
 
+	// The marker passes battle nodes without a fight and stops on the boss: the board is won with its boss, fought or not the others.
 	[Fact]
-	public void NoRewardBoxOpensBeforeTheBoardsBattlesAreWon()
+	public void NoRewardBoxOpensBeforeTheBossIsWonAndOneOpensOnceItIs()
 	{
 		StartRun(0);
 		int silver = _acc.Silver;
@@ -336,6 +391,36 @@ public class DungeonTests : IDisposable
 		Assert.False(_game.Raised(Pj1.GameEvent.MapClearPrizeOutput));
 		Assert.Equal(silver, _acc.Silver);
 		Assert.Equal(0, _acc.Run.Picks);
+
+		_acc.Run.Done.Add(_acc.Run.Nodes.Single(n => n.Value == "boss").Key);
+		_game.Send("map_clear_prize", Protocol.MapClearPrize.MakeInput("0"));
+		Assert.True(_game.Raised(Pj1.GameEvent.MapClearPrizeOutput));
+		Assert.Equal(1, _acc.Run.Picks);
+	}
+
+	// J42: a map clear raises the user's exp on the core's curve (here to level 2), finds a hero picture at the server's rate (the picture
+	// list and every player's chat get it), and a chapter's first clear pays the prize map_info listed for it until then.
+	[Fact]
+	public void AMapClearRaisesTheUsersLevelFindsAPictureAndPaysTheChaptersFirstPrize()
+	{
+		StartRun(0);
+		_game.Send("map_info", Protocol.MapInfo.MakeInput());
+		Assert.True(GameData._mapClearPrizeData.ContainsPrize("1060"));
+		Assert.False(GameData._mapClearPrizeData.ContainsPrize("1050"));	// cleared already
+		_acc.Exp = GameServer.Account.NextExp(1) - 10;
+		int food = _acc.Food, pics = GameData._pictureData._heroPicList.Count;
+		GameServer.Handlers.MapPicRate = 100;
+		try
+		{
+			_acc.Run = new GameServer.MapRun { MapId = "1060", Episode = 1, Chapter = 6, Level = 0 };
+			_game.Send("map_clear", Protocol.MapClear.MakeInput(string.Empty, true));
+		}
+		finally { GameServer.Handlers.MapPicRate = 30; }
+		Assert.Equal((2, GameServer.Handlers.ClearExp - 10), (GameData._userData._level, GameData._userData._exp));
+		Assert.Equal(pics + 1, GameData._pictureData._heroPicList.Count);
+		Assert.Contains(GameServer.Handlers.ChatLog, e => e.Text.Contains("event_code:" + GameServer.Handlers.ChatHeroPicChapter));
+		Assert.Equal(CommonPrize.CommonType.Food, GameData._userData._mapClearPrize.Single().Type);
+		Assert.Equal(food + 10, GameData._userData._food);
 	}
 
 	[Fact]

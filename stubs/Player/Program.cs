@@ -35,6 +35,8 @@ namespace Player
 				case "--run-type": s.RunType = Enum.Parse<GameMgr.RunType>(args[++i]); break;
 				case "--data": s.Data = args[++i]; break;
 				case "--skip-tutorial": s.SkipTutorial = true; break;
+				case "--start-level": case "--sale": case "--notices": case "--event-bonuses": case "--coupons": case "--maintenance": case "--min-version": case "--blocked":
+					Environment.SetEnvironmentVariable("GAME_SERVER_" + args[i].Substring(2).Replace('-', '_').ToUpperInvariant(), args[++i]); break;	// the in-process server's operator settings (Operator.cs)
 				case "--fps": s.Fps = float.Parse(args[++i], System.Globalization.CultureInfo.InvariantCulture); break;
 				case "--log": s.Log = args[++i]; break;
 				case "--platform": s.Platform = Enum.Parse<BuildConfig.Platform>(args[++i]); break;
@@ -60,7 +62,8 @@ namespace Player
 			string server = _ownServer ? GameServer.Server.Start(0, s.SkipTutorial) : s.Server.TrimEnd('/');
 			if (_ownServer) GameServer.Server.Log = line => Console.WriteLine("[server] " + line);
 			_tempData = s.Data == null ? Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N")) : null;
-			Engine.PersistentDataPath = s.Data ?? _tempData;
+			// as on the device, an iPhone build's persistent data is the Documents folder of the app's folder
+			Engine.PersistentDataPath = s.Platform == BuildConfig.Platform.iPhone && s.Scene == null ? Path.Combine(s.Data ?? _tempData, "Documents") : s.Data ?? _tempData;
 			ServerIP._cdnAddress = ServerIP._serverAddress = ServerIP._qaServerAddress = ServerIP._reviewiOSServerAddress = ServerIP._reviewAndroidServerAddress =
 				ServerIP._testServerAddress = ServerIP._devServerAddress = ServerIP._rimbaudServerAddress = ServerIP._jkkwonServerAddress = ServerIP._devJkkwonServerAddress =
 				ServerIP.kGlobalCloudURL = ServerIP.kAsiaCloudURL = ServerIP.kKoreaCloudURL = ServerIP.kChinaCloudURL = ServerIP.kJapanCloudURL = server;
