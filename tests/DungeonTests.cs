@@ -338,18 +338,43 @@ public class DungeonTests : IDisposable
 		Assert.True(reports == Bugsnag.Reports.Count, string.Join("\n", Bugsnag.Reports.Skip(reports)));	// GameMgr's reported script errors
 	}
 
-	// J41: a lost node battle shows the lose page; the run is lost until a retry, and no exp is gained.
+	// J41: a lost node battle shows the lose page; the run is lost until a retry, and no exp is gained. The page waits for the player
+	// while its counter runs (its animation's length): revive without the gold is refused with its message; with it, node_battle_retry
+	// fights the battle again; lost again, giving up (map_fail) ends the run and leaves for the world map.
 	[Fact]
-	public void ABattleNodeLostOnTheBoardShowsTheLosePage()
+	public void ABattleNodeLostOnTheBoardShowsTheLosePageWhoseReviveRetriesAndGiveUpEndsTheRun()
 	{
 		StartMap(0, 12);
 		_acc.Run.Chapter = 30;	// monsters far above the team
+		_acc.Gold = 0;
 		int reports = Bugsnag.Reports.Count;
 		RollToBattle();
 		PlayBattle();
-		Assert.True(WaitFor(() => ((BtResultLosePage)Pj1._dungeon._btResultLosePage).IsActive()), Errors);
+		var lose = (BtResultLosePage)Pj1._dungeon._btResultLosePage;
+		Assert.True(WaitFor(() => lose.IsActive()), Errors);
 		Assert.True(_acc.Run.Lost);
 		Assert.Equal(0, _acc.Exp);
+		Player.Host.Execute("frames 150");	// 5 s of the counter
+		Assert.True(lose.IsActive());
+		const string page = "UI_Battle_Result_lose(Clone)/Anchor/";
+		Press(page + "Bn_Rebirth");
+		Press(page + "Pop_Rebirth_ask/Bn_rebirth");
+		Assert.Equal(7, CommonUi._basicMsgBox._msgIndex);
+		Press("UI_MsgBox_Basic(Clone)/Anchor/MsgBox_Basic/Bn_MsgBox_01");
+		Assert.True(_acc.Run.Lost);
+		_acc.Gold = GameData._userData._gold = GameData._dungeonData._battleReviveGold;
+		Press(page + "Pop_Rebirth_ask/Bn_rebirth");
+		Assert.True(WaitFor(() => !_acc.Run.Lost), Errors);
+		Assert.Equal(0, _acc.Gold);
+		Assert.True(WaitFor(() => !lose.IsActive()), Errors);
+		Assert.True(WaitFor(() =>	// the same node's battle again, lost again
+		{
+			if (Pj1._battlePlayer?._btActionSelectPage.IsActive() == true) Player.Host.Execute("click UI_Battle(Clone)/Anchor/ActionSelect/Bn_DoAction");
+			return lose.IsActive() && _acc.Run.Lost;
+		}, 60000), Errors);
+		Press(page + "Bn_go_camp");
+		Press(page + "Pop_up_to_camp/Bn_camp");
+		Assert.True(WaitFor(() => _acc.Run == null && GameClient.Stage is CampStage && GameClient.Stage._curPage?.GetPageName() == "EpisodePage"), Errors);
 		Assert.Empty(Engine.Errors);
 		Assert.True(reports == Bugsnag.Reports.Count, string.Join("\n", Bugsnag.Reports.Skip(reports)));
 	}
