@@ -231,14 +231,18 @@ public class CampTests : IDisposable
 		Assert.Equal("1031", MapUtil.lastClearMapId);
 	}
 
-	// The server sets only a map it plays: any other is refused (the game then goes back to the title, as for every "invalid").
+	// The server sets only a map it plays (episodes 1-4, a route's chapters too): any other is refused (the game then goes back to the
+	// title, as for every "invalid").
 	[Fact]
 	public void AnEpisodeSettingOfAMapTheServerDoesNotPlayIsRefused()
 	{
 		string before = _me.LastClearMapId;
-		foreach (string id in new[] { "2011", "1081", "1014", "abc" })
-			Assert.Equal("invalid", XElement.Parse(GameServer.Server.Answer("episode_setting", Protocol.EpisodeSettingProtocol.MakeInput(id, new string[3]).OuterXml).Substring(38)).Element("result").Value);
+		static string Set(string id) => XElement.Parse(GameServer.Server.Answer("episode_setting", Protocol.EpisodeSettingProtocol.MakeInput(id, new string[3]).OuterXml).Substring(38)).Element("result").Value;
+		foreach (string id in new[] { "5011", "1081", "4141", "1014", "abc" })
+			Assert.Equal("invalid", Set(id));
 		Assert.Equal(before, _me.LastClearMapId);
+		Assert.Equal("success", Set("4231"));
+		Assert.Equal("4231", _me.LastClearMapId);
 	}
 
 	// J55: a friend's unit info (the friend request cell's Bn_UnitInfo) asks team_info and fills the grid with the friend's ace team.

@@ -116,15 +116,16 @@ public class TutorialTests : IDisposable
 		Assert.NotEqual(BattlePlayer.PlayOrder.Pause, Pj1._battlePlayer._playOrder);
 	}
 
-	// J68: at the login after chapter 1-1 (the server's last cleared map 1011) the world map's guidance speaks, then leads through chapter
-	// 1-2's node, its entry and its start, one button at a time.
+	// J68: at the login after chapter 1-1's story run (map 1010) is cleared, which the server records as 1011, the world map's guidance
+	// speaks, then leads through chapter 1-2's node, its entry and its start, one button at a time.
 	[Fact]
 	public void AfterChapterOneOneTheWorldMapsGuidanceLeadsIntoChapterOneTwo()
 	{
 		_game.Send("member_signup", Protocol.MemberSignUp.MakeInput_Guest());
 		_game.Send("member_login", Protocol.MemberLogin.MakeInput());
 		var account = GameServer.Accounts.Get(int.Parse(GameData._userData._userNid));
-		account.LastClearMapId = "1011";
+		account.Run = new GameServer.MapRun { MapId = "1010", Episode = 1, Chapter = 1, Level = 0 };	// the story run, won
+		_game.Send("map_clear", Protocol.MapClear.MakeInput(string.Empty, false));
 		_game.Send("camp_initialize", Protocol.CampInitialize.MakeInput());
 		Assert.True(TutorialMgr.TutorialCampInitProcess());
 		Assert.True(WaitFor(() => Label("UI_Tutorial(Clone)/Anchor/Speech/Dialogue/Hero_dialogue") == "Chapter 1-2 is open. Let us go on."), Errors);
@@ -135,7 +136,7 @@ public class TutorialTests : IDisposable
 		Press("UI_Episode(Clone)/Anchor/ChInfoPopup/Bn_EnterChapter");
 		Assert.True(WaitFor(() => GameObject.Find("UI_adventure_prepare(Clone)/Anchor/Frame/Bn_Start") != null), Errors);
 		Press("UI_adventure_prepare(Clone)/Anchor/Frame/Bn_Start");
-		Assert.True(WaitFor(() => tutorial.IsEnd() && account.Run != null), Errors);
+		Assert.True(WaitFor(() => tutorial.IsEnd() && account.Run?.Cleared == false), Errors);
 		Assert.Equal("1020", account.Run.MapId);
 	}
 

@@ -15,17 +15,9 @@ namespace GameServer
 		// The sale schedule's packages (package id; prizes: CommonType code, count) and the gechard sale's three (prize codes).
 		static readonly (int Id, (int Code, int Count)[] Prizes)[] SalePackages = { (1, new[] { (1, 100), (2, 50000) }), (2, new[] { (1, 300), (225, 1) }), (3, new[] { (1, 1000), (324, 1) }) };
 		static readonly int[] GechardPackages = { 1, 2, 3 };
-		static readonly int[] SharedChapters = { 7, 7, 6, 7 };	// chapters before each story episode's branch
-
-		// A map's place in the order progress runs (every episode at normal, then hard, then elite), as the client's MapUtil counts it.
-		static int MapOrder(string mapId)
-		{
-			int id = int.Parse(mapId), ep = id / 1000, ch = id / 10 % 100;
-			return id == 0 ? 0 : Math.Max(id % 10, 1) * 10000 + ep * 100 + (ch < 10 ? ch - 1 : SharedChapters[ep - 1] + ch % 10 - 1);
-		}
 
 		// The sales are open to an account past map 2-7-1 (the client shows them from there) while the schedule runs; nothing bought counts, as no purchase completes.
-		static bool SaleOpen(Account a) => Operator.SaleOn && MapOrder(a.LastClearMapId) >= MapOrder("2071");
+		static bool SaleOpen(Account a) => Operator.SaleOn && ProgressKey(a.LastClearMapId) >= ProgressKey("2071");
 
 		static XElement LimitedSale(Account a) => !SaleOpen(a) ? null : new XElement("limited_sale", new XAttribute("start_date", Operator.SaleStart),
 			new XAttribute("end_date", Operator.SaleEnd), new XAttribute("cur_purchase_count", 0), new XElement("packages", SalePackages.Select(p => new XElement("package",

@@ -99,7 +99,7 @@ namespace GameServer
 		static string EpisodeSetting(Request r)
 		{
 			string id = r.Attr("episode", "last_clear_map_id");
-			if (!int.TryParse(id, out int m) || m != 0 && (m / 1000 != 1 || m / 10 % 100 < 1 || m / 10 % 100 > 7 || m % 10 > 3))
+			if (!int.TryParse(id, out int m) || m != 0 && (m / 1000 < 1 || m / 1000 > EpChapters.Length || m % 10 > 3 || MapLength(m / 1000, m / 10 % 100) < 2))
 				return "invalid";
 			r.Acc.LastClearMapId = m.ToString();
 			return "success";
@@ -307,7 +307,7 @@ namespace GameServer
 			run.Cleared = true;
 			bool first = ProgressKey(run.MapId) > ProgressKey(a.LastClearMapId);
 			if (first)
-				a.LastClearMapId = run.MapId;
+				a.LastClearMapId = run.MapId.Substring(0, 3) + Math.Max(run.Level, 1);	// a story level's clear is its normal level's (the client's tutorial chain reads 1011)
 			var taken = new List<Item>();
 			foreach (var code in r.In.Element("take_items")?.Elements("item").Select(i => (int)i.Attribute("code")) ?? Enumerable.Empty<int>())
 				taken.Add(new Item { Id = a.NextId++, Code = code });
