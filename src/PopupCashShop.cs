@@ -168,7 +168,11 @@ public class PopupCashShop
 			_buy_gold_count *= 2;
 		
 		
-		HtPurchase_gold_buy.Request_gold_buy(buyProductName, _buy_gold_count.ToString(), firstBuy?"1":"0", OnGoldBuyResult);
+		// The iPhone build buys from its own store, as the shop's gold tab does (the Google billing is not set up there).
+		if (BuildConfig._platform == BuildConfig.Platform.iPhone)
+			HtPurchaseIOS.RequestProductBuy(buyProductName, new HtPurchaseIOS.GoldStruct(_buy_gold_count.ToString(), firstBuy?"1":"0"), OnGoldBuyResult);
+		else
+			HtPurchase_gold_buy.Request_gold_buy(buyProductName, _buy_gold_count.ToString(), firstBuy?"1":"0", OnGoldBuyResult);
 	}
 	
 	private void OnGoldBuyResult(HtPurchase_gold_buy.GoldBuyResult result)

@@ -115,7 +115,7 @@ public class DungeonTests : IDisposable
 		OnTheBoard();
 	}
 
-	static void OnTheBoard() => Assert.True(WaitFor(() =>
+	internal static void OnTheBoard() => Assert.True(WaitFor(() =>
 	{
 		if (GameObject.Find("UI_Story(Clone)/Anchor/Bn_StorySkip") != null) Player.Host.Execute("click UI_Story(Clone)/Anchor/Bn_StorySkip");
 		return InDungeon() && Pj1._dungeon._curState.GetStateType() == DgState.Type.DiceCastWaiting && Pj1._dungeon._cinemaPlayer.IsEnd()
@@ -308,7 +308,7 @@ public class DungeonTests : IDisposable
 	}
 
 	// The battle the node started, played through the core (the player confirming each offered action) until the server's result is in.
-	static void PlayBattle()
+	internal static void PlayBattle()
 	{
 		Assert.True(WaitFor(() => Pj1._battlePlayer != null && Pj1._battlePlayer.IsActiveBattleSeq()), Errors);
 		var battle = Pj1._battlePlayer;

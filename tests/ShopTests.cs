@@ -109,24 +109,25 @@ public class ShopTests : IDisposable
 		Assert.NotNull(GameObject.Find(Tab + "Bn_Gold_6/Bn_Buy"));
 	}
 
-	// The dungeon's gold shop from the board's revive button of a hero a lost battle left at 0 HP, with too little gold:
-	// the gold prompt, then PopupCashShop with its packs (the board's battles are the dungeon jobs' part).
+	// The dungeon's gold shop on a defeat: the board's first battle lost (its monsters far above the team), the lose page's revive with
+	// too little gold asks to buy gold, then PopupCashShop opens over it with its packs, whose purchase gets the store's unpaid answer.
 	[Fact]
-	public void AFallenHerosReviveWithoutGoldOpensTheDungeonsGoldShopWithItsPacks()
+	public void ALostBattlesReviveWithoutGoldOpensTheDungeonsGoldShopWithItsPacks()
 	{
 		Click("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_World");
 		Click("UI_Episode(Clone)/Anchor/ScrollView/scroll_view_item_parent/EpChMapList/EpChMap_1/NodeMap/Bn_Ch_1/Bn_Ch_1");
 		Click("UI_Episode(Clone)/Anchor/ChInfoPopup/EnterChapterStoryMode/Bn_EnterChapter");
 		Click("UI_adventure_prepare(Clone)/Anchor/Frame/Bn_Start");
-		Assert.True(Settle(() => Pj1._dungeon is DungeonNormal && Pj1._dungeon._curState?.GetStateType() == DgState.Type.DiceCastWaiting && !Pj1._loadingWindow.IsActive()), string.Join("\n", Engine.Errors));
-		Pj1._dungeon._dungeonUi._chapterTitleGo.SetActive(false);	// as the chapter title's animation ends
-		var hero = GameData._heroData.GetHeroData(GameData.GetTeam(GameData._dungeonData._teamId)._dpHeroList[0]._id);
-		hero._hp = 0;
-		_acc.Run.Hp[(int)hero._id] = (0, hero._hpMax);
-		Pj1._dungeon._dungeonUi._dgStatChangeAction.ReflashHeroData();	// as the board's return from the battle does
-		Settle();
+		DungeonTests.OnTheBoard();
+		_acc.Run.Chapter = 30;	// monsters far above the team
+		Pj1._dungeon._diceNoList[0] = 1;	// the roll, 1 % 6 + 1 = 2, lands on the first battle node
+		Click("UI_Dungeon(Clone)/Anchor/Bn_dice/Btn_diceImg");
+		Click("UI_Dungeon(Clone)/Anchor/Bn_dice/Btn_diceImg");
+		DungeonTests.PlayBattle();
+		Assert.True(Settle(() => ((BtResultLosePage)Pj1._dungeon._btResultLosePage).IsActive()), string.Join("\n", Engine.Errors));
 
-		Click("UI_Dungeon(Clone)/Anchor/Bn_dice/UIHero/Hero1/Bn_Rebirth");
+		Click("UI_Battle_Result_lose(Clone)/Anchor/Bn_Rebirth");
+		Click("UI_Battle_Result_lose(Clone)/Anchor/Pop_Rebirth_ask/Bn_rebirth");
 		Assert.Equal(7, CommonUi._basicMsgBox._msgIndex);	// too little gold: to the shop?
 		Click("UI_MsgBox_Basic(Clone)/Anchor/MsgBox_Basic/Bn_MsgBox_02");
 		Assert.True(Pj1._dungeon._popupCashShop.IsActive());
@@ -135,6 +136,9 @@ public class ShopTests : IDisposable
 		Assert.Equal("$4.99", Label(shop + "Bn_Gold_1/Bn_Buy/Label_buy"));
 		Assert.Equal("$99.99", Label(shop + "Bn_Gold_5/Bn_Buy/Label_buy"));
 		Assert.Equal("50 + 50", Label("UI_Shop_CashPopup_First(Clone)/contents/Bn_Gold_1/Label_Num"));
+		int gold = _acc.Gold;
+		Click("UI_Shop_CashPopup_First(Clone)/contents/Bn_Gold_1/Bn_Buy");	// the iPhone build's store answers unpaid
+		AssertNothingBought(gold);
 		Assert.True(Engine.Errors.Count == 0, string.Join("\n", Engine.Errors));
 	}
 }
