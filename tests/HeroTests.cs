@@ -260,3 +260,120 @@ public class HeroTests : IDisposable
 		Assert.Empty(_acc.HeroPics);
 	}
 }
+
+// The hero page as the camp opens it (Bn_Hero), its tabs driven by the Player's press on the page's own objects.
+public class HeroPageTests : IDisposable
+{
+	readonly GameClient _game = new GameClient();
+	readonly GameServer.Account _acc = GameClient.NewAccount("heropage");
+
+	public void Dispose() => _game.Dispose();
+
+	// The camp with the lists the login chain loads, then its hero button.
+	void OpenHeroPage()
+	{
+		_game.ToCamp(_acc);
+		_game.Send("item_list", Protocol.ItemList.MakeInput(true, true));
+		_game.Send("pic_list", Protocol.PicList.MakeInput());
+		Tap("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_Hero");
+		Assert.IsType<HeroPage>(GameClient.Stage._curPage);
+	}
+
+	static void Tap(string path)
+	{
+		Assert.StartsWith("clicked", Player.Host.Execute("click " + path));
+		GameClient.Settle();
+	}
+
+	static string Text(string path) => GameObject.Find(path).GetComponent<UILabel>().text;
+
+	// J12: the equip tab lists the stock; an item's tooltip equips it into its slot.
+	[Fact]
+	public void TheEquipTabPutsAStockItemIntoTheHerosSlot()
+	{
+		OpenHeroPage();
+		Tap("UI_HeroPage(Clone)/Anchor/Tab_Bn/Bn_Equip");
+		Tap("UI_HeroPage(Clone)/Anchor/Hero_Inven/ItemView/scroll_view_item_parent/ItemSlot_0/Item_0");
+		Assert.Equal("Equip", Text("UI_HeroPage(Clone)/Anchor/Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B3/Label"));
+		Tap("UI_HeroPage(Clone)/Anchor/Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B3");
+
+		var item = _acc.Items.Single(i => i.HeroId != 0);
+		Assert.Equal(((HeroPage)GameClient.Stage._curPage).GetHero()._id, (uint)item.HeroId);
+		Assert.NotNull(GameObject.Find("UI_HeroPage(Clone)/Anchor/Hero_EquipItem/ItemSlot_" + item.Part + "/Item_" + item.Part));
+		Assert.Empty(Engine.Errors);
+	}
+
+	// J13: the level-up tab's plus button picks a cherry on the slider; Bn_UseExp spends it.
+	[Fact]
+	public void TheLevelUpTabSpendsTheCherriesPickedOnItsSlider()
+	{
+		_acc.Cherries[5] = 2;
+		_acc.Level = 10;
+		OpenHeroPage();
+		Tap("UI_HeroPage(Clone)/Anchor/Tab_Bn/Bn_LevelUp");
+		Assert.Equal("2", Text("UI_HeroPage(Clone)/Anchor/Page_LevelUp/Slider/Label_Max"));
+		Tap("UI_HeroPage(Clone)/Anchor/Page_LevelUp/Bn_Plus");
+		Assert.Equal(0.5f, GameObject.Find("UI_HeroPage(Clone)/Anchor/Page_LevelUp/Slider").GetComponent<UISlider>().value);
+		Assert.Equal("[ffff33]4", Text("UI_HeroPage(Clone)/Anchor/Page_LevelUp/Exp_Value/Label_Next"));	// one cherry's exp, as the core's curve gives it
+		Tap("UI_HeroPage(Clone)/Anchor/Page_LevelUp/Bn_UseExp");
+
+		var hero = ((HeroPage)GameClient.Stage._curPage).GetHero();
+		Assert.Equal(1, _acc.Cherries[5]);
+		Assert.Equal(4, _acc.Heroes.Single(h => h.Id == hero._id).Level);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void WithoutExpCherriesTheSliderIsOffAndSaysSo()
+	{
+		OpenHeroPage();
+		Tap("UI_HeroPage(Clone)/Anchor/Tab_Bn/Bn_LevelUp");
+		Assert.Equal("You have no exp cherries.", Text("UI_HeroPage(Clone)/Anchor/Page_LevelUp/Label_Title"));
+		Assert.False(GameObject.Find("UI_HeroPage(Clone)/Anchor/Page_LevelUp/Slider").GetComponent<BoxCollider>().enabled);
+		Assert.StartsWith("disabled", Player.Host.Execute("click UI_HeroPage(Clone)/Anchor/Page_LevelUp/Slider/Thumb"));
+	}
+
+	// J15: a grade-up picture picked from the popup is consumed for silver, and the grade-up effect plays.
+	[Fact]
+	public void TheGradeUpTabConsumesThePickedPictureAndPlaysItsEffect()
+	{
+		_acc.GradePics[6] = 2;
+		_acc.Silver = 50000;
+		OpenHeroPage();
+		Tap("UI_HeroPage(Clone)/Anchor/Tab_Bn/Bn_GradeUp");
+		Tap("UI_HeroPage(Clone)/Anchor/Page_GradeUp/Picture_0/Bn_Add");
+		var cell = GameObject.Find("UI_Common(Clone)/Anchor/PopupHorizontalScroll/Scroll/ScrollView/scroll_view_item_parent").transform.GetChild(0);
+		GameClient.Click(cell.gameObject);
+		Assert.Equal("Exp 3,600", Text("UI_HeroPage(Clone)/Anchor/Page_GradeUp/Picture_0/Picture/Label_Exp"));
+		Tap("UI_HeroPage(Clone)/Anchor/Page_GradeUp/Bn_Grade_Up");
+
+		Assert.Equal(1, _acc.GradePics[6]);
+		Assert.Equal(50000 - 3200, _acc.Silver);
+		var fx = GameObject.Find("UI_HeroPage(Clone)/Anchor/Page_GradeUp/Fx_HeroGradeup").GetComponent<Fx_HeroGradeup>();
+		Assert.True(GameClient.RunUntil(() => fx._heroPic0BgSprite.spriteName == "picture_bg_5", 30));
+		Assert.Empty(Engine.Errors);
+	}
+}
+
+// J66: the book as the camp opens it (Bn_Heropic): its collection tab lists db_book's heroes, the account's ones collected.
+public class BookPageTests : IDisposable
+{
+	readonly GameClient _game = new GameClient();
+
+	public void Dispose() => _game.Dispose();
+
+	[Fact]
+	public void TheCollectionTabListsTheBooksHeroesAndCountsTheCollectedOnes()
+	{
+		_game.ToCamp(GameClient.NewAccount("reader"));
+		Assert.StartsWith("clicked", Player.Host.Execute("click UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_Heropic"));
+		GameClient.Settle();
+
+		var contents = GameObject.Find("UI_HeroBook(Clone)/Anchor/Page_Book/ContentsList/ScrollView/scroll_view_item_parent").transform;
+		Assert.Equal(new[] { "All 03/04", "First Company 03/03", "Old Guard 00/01" }, contents.Cast<Transform>()
+			.Select(c => c.GetComponentsInChildren<UILabel>().Where(l => l.gameObject.activeInHierarchy && l.text != "").Select(l => l.text)).Select(t => string.Join(" ", t)));
+		var thumbs = GameObject.Find("UI_HeroBook(Clone)/Anchor/Page_Book/CollectionList/ScrollView/scroll_view_item_parent").transform;
+		Assert.Equal(new[] { "PersonCode_101", "PersonCode_102", "PersonCode_103", "PersonCode_544" }, thumbs.Cast<Transform>().Select(t => t.name).Where(n => n.StartsWith("PersonCode_")));
+		Assert.Empty(Engine.Errors);
+	}
+}
