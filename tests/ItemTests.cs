@@ -277,3 +277,110 @@ public class ItemTests : IDisposable
 		finally { BuildConfig._platform = BuildConfig.Platform.Android; }
 	}
 }
+
+// The blacksmith, gamble house and picture shop as the camp opens them (the shop view's NPC buttons), driven by the
+// Player's press on the pages' own objects.
+public class ShopPageTests : IDisposable
+{
+	readonly GameClient _game = new GameClient();
+	readonly GameServer.Account _acc = GameClient.NewAccount("shopper");
+
+	public void Dispose() => _game.Dispose();
+
+	void OpenCamp()
+	{
+		_game.ToCamp(_acc);
+		_game.Send("item_list", ItemList.MakeInput(true, true));
+		_game.Send("pic_list", PicList.MakeInput());
+	}
+
+	static void Tap(string path)
+	{
+		Assert.StartsWith("clicked", Player.Host.Execute("click " + path));
+		GameClient.Settle();
+	}
+
+	static string Text(string path) => UnityEngine.GameObject.Find(path).GetComponent<UILabel>().text;
+
+	const string Camp = "UI_Camp_MainPage_Temp(Clone)/Anchor/ScrollView/", MsgBox = "UI_MsgBox_Basic(Clone)/Anchor/";
+
+	// J21: an item picked from the list goes on the anvil; the result popup's start button enchants it.
+	[Fact]
+	public void TheBlacksmithEnchantsTheItemPutOnTheAnvil()
+	{
+		OpenCamp();
+		Tap(Camp + "Bn_ShopBlacksmith");
+		Tap("UI_shop_blacksmith(Clone)/Anchor/ItemListView/ScrollView/scroll_view_item_parent/ItemSlot_0/Item_0");
+		Tap("UI_shop_blacksmith(Clone)/Anchor/Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B1");
+		Tap("UI_shop_blacksmith(Clone)/Anchor/Tab_Enchant/Bn_Enchant");
+		const string popup = "UI_shop_blacksmith(Clone)/Anchor/Tab_Enchant/Popup_Enchant(Clone)/";
+		Assert.EndsWith("(+1)\nEnchant this item?", Text(popup + "Enchant_Start/Label_Confirm"));
+		Tap(popup + "Enchant_Start/Bn_EnchantStart");
+		Assert.True(GameClient.RunUntil(() => UnityEngine.GameObject.Find(popup + "Bn_OK") != null, 600), string.Join("\n", UnityEngine.Engine.Errors));
+
+		var item = _acc.Items.Single(i => i.Level != 1);
+		Assert.Equal(2, item.Level);
+		Assert.EndsWith("(+2)\n\nThe enchant succeeded!", Text(popup + "Label_Caption"));
+		Tap(popup + "Bn_OK");
+		Assert.Null(UnityEngine.GameObject.Find(popup + "Label_Caption"));
+		Assert.Empty(UnityEngine.Engine.Errors);
+	}
+
+	[Fact]
+	public void AnEnchantShortOfSilverShowsTheSilverBoxAndSendsNothing()
+	{
+		_acc.Silver = 10;
+		OpenCamp();
+		Tap(Camp + "Bn_ShopBlacksmith");
+		Tap("UI_shop_blacksmith(Clone)/Anchor/ItemListView/ScrollView/scroll_view_item_parent/ItemSlot_0/Item_0");
+		Tap("UI_shop_blacksmith(Clone)/Anchor/Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B1");
+		Tap("UI_shop_blacksmith(Clone)/Anchor/Tab_Enchant/Bn_Enchant");
+		Tap("UI_shop_blacksmith(Clone)/Anchor/Tab_Enchant/Popup_Enchant(Clone)/Enchant_Start/Bn_EnchantStart");
+		Assert.Equal(13, CommonUi._basicMsgBox._msgIndex);
+		Assert.All(_acc.Items, i => Assert.Equal(1, i.Level));
+	}
+
+	// J30: the gamble house lists its slots when it opens again; a slot's buy box names its item type and draws one.
+	[Fact]
+	public void TheGambleHouseSellsTheSlotsItemForSilver()
+	{
+		OpenCamp();
+		Tap(Camp + "Bn_ShopGamble");
+		var slots = UnityEngine.GameObject.Find("UI_Shop_Gamble(Clone)/Anchor/Tab_ItemGamble").GetComponentsInChildren<GambleItemFx>();
+		float shown = UnityEngine.Time.time;
+		Assert.True(GameClient.Settle(() => UnityEngine.Time.time > shown + 3 && slots.All(s => !s.IsPlaying)));	// the page takes no touch while its slots play
+		Tap("UI_Shop_Gamble(Clone)/Anchor/Bn_Close");	// the first visit shows the slots through their clips' animation, which the Animator stand-in does not play
+		Assert.True(GameClient.Settle(() => UnityEngine.GameObject.Find(Camp + "Bn_ShopGamble") != null));
+		Tap(Camp + "Bn_ShopGamble");
+		const string slot = "UI_Shop_Gamble(Clone)/Anchor/Tab_ItemGamble/ItemSample(Clone)/Item/";
+		string type = Text(slot + "Label_Name");
+		Tap(slot + "Bn_Buy");
+		Assert.Equal("Message 60: " + type, Text(MsgBox + "MsgBox_Basic/Label_Msg"));
+		Tap(MsgBox + "MsgBox_Basic/Bn_MsgBox_02");
+
+		Assert.True(GameClient.RunUntil(() => UnityEngine.GameObject.Find(MsgBox + "MsgBox_Result_Confirm/UI/Label_Msg") != null, 600));
+		Assert.Equal(5000 - GameData._gambleData._gambleItemList[0]._silver, _acc.Silver);
+		var drawn = _acc.Items.Last();
+		Assert.Equal(type, ItemUtil.GetItemTypeName(drawn.Code / 100000));
+		Assert.Equal("Message 65: " + ItemUtil.GetItemNameColor((uint)drawn.Code, null), Text(MsgBox + "MsgBox_Result_Confirm/UI/Label_Msg"));
+		Assert.Empty(UnityEngine.Engine.Errors);
+	}
+
+	// J29: a normal picture bought for silver after the shop's confirm box.
+	[Fact]
+	public void ThePictureShopSellsANormalPictureAfterItsConfirmBox()
+	{
+		_acc.Silver = 12000;
+		OpenCamp();
+		Tap(Camp + "Bn_ShopHeropic");
+		Assert.Contains(Text("UI_Shop_Picture(Clone)/Anchor/NPC/NPC_Talk"), new[] { "Welcome to the picture shop.", "Looking for a new hero?", "Every picture holds a hero." });
+		Tap("UI_Shop_Picture(Clone)/Anchor/NormalPicture/Bn_Get_NormalPic");
+		Assert.Equal(38, CommonUi._basicMsgBox._msgIndex);
+		Tap(MsgBox + "MsgBox_Basic/Bn_MsgBox_02");
+
+		Assert.True(GameClient.RunUntil(() => CommonUi._basicMsgBox._msgIndex == 202, 600), string.Join("\n", UnityEngine.Engine.Errors));
+		Assert.Equal(12000 - GameData._pictureData.cost_silver, _acc.Silver);
+		Assert.Single(_acc.HeroPics);
+		Assert.Empty(UnityEngine.Engine.Errors);
+	}
+}
