@@ -224,3 +224,36 @@ public class SocialTests : IDisposable
 		Assert.Single(_me.Messages);
 	}
 }
+
+// The mailbox as the camp opens it (Bn_Message): a row's accept button, pressed through the Player, claims its prize.
+public class MailboxPageTests : IDisposable
+{
+	readonly GameClient _game = new GameClient();
+	readonly Account _acc = GameClient.NewAccount("mailed");
+
+	public void Dispose() => _game.Dispose();
+
+	// J56: the row of the prefab's sample takes the touch (its Animator starts disabled) and the mail's silver is paid.
+	[Fact]
+	public void AMailRowsAcceptButtonPaysItsSilverAndTheRowLeaves()
+	{
+		var mail = Handlers.Mail(_acc, Handlers.TitleCoupon, 2, 700, 0);
+		int silver = _acc.Silver;
+		_game.ToCamp(_acc);
+		Assert.StartsWith("clicked", Player.Host.Execute("click UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_Message"));
+		GameClient.Settle();
+
+		var row = UnityEngine.GameObject.Find("UI_Message(Clone)/Anchor/Message/Message_List/ScrollView/scroll_view_item_parent/message_Normal_" + (string)mail.Attribute("id")).transform;
+		Assert.Equal("Silver 700", row.Find("message_ani/Prize/Label_Name").GetComponent<UILabel>().text);
+		Assert.False(row.Find("message_ani").GetComponent<UnityEngine.Animator>().enabled);
+		GameClient.Click(row.Find("message_ani/Bn_Accept").gameObject);
+
+		Assert.Equal(silver + 700, _acc.Silver);
+		Assert.Equal(silver + 700, GameData._userData._silver);
+		Assert.DoesNotContain(mail, _acc.Messages);
+		Assert.Equal("Silver ×700", UnityEngine.GameObject.Find("UI_Popup_PrizeAcquire(Clone)/Anchor/Popup_Goods").GetComponentsInChildren<UILabel>().Single(l => l.text != "").text);
+		Assert.StartsWith("clicked", Player.Host.Execute("click UI_Popup_PrizeAcquire(Clone)/Anchor/Popup_Goods/Bn_Ok"));
+		Assert.True(GameClient.Settle(() => row == null));	// the prize box's OK deletes the row
+		Assert.Empty(UnityEngine.Engine.Errors);
+	}
+}
