@@ -304,7 +304,7 @@ public class ShopPageTests : IDisposable
 
 	const string Camp = "UI_Camp_MainPage_Temp(Clone)/Anchor/ScrollView/", MsgBox = "UI_MsgBox_Basic(Clone)/Anchor/";
 
-	// J21: an item picked from the list goes on the anvil; the result popup's start button enchants it.
+	// J21: an item picked from the list goes on the anvil; the result popup's start button enchants it and shows the outcome.
 	[Fact]
 	public void TheBlacksmithEnchantsTheItemPutOnTheAnvil()
 	{
@@ -318,9 +318,13 @@ public class ShopPageTests : IDisposable
 		Tap(popup + "Enchant_Start/Bn_EnchantStart");
 		Assert.True(GameClient.RunUntil(() => UnityEngine.GameObject.Find(popup + "Bn_OK") != null, 600), string.Join("\n", UnityEngine.Engine.Errors));
 
-		var item = _acc.Items.Single(i => i.Level != 1);
-		Assert.Equal(2, item.Level);
-		Assert.EndsWith("(+2)\n\nThe enchant succeeded!", Text(popup + "Label_Caption"));
+		// a 95% chance at +1: the caption tells the server's outcome, a raised level or a broken item
+		if (_acc.Items.Count == 3)
+		{
+			Assert.Equal(2, _acc.Items.Single(i => i.Level != 1).Level);
+			Assert.EndsWith("(+2)\n\nThe enchant succeeded!", Text(popup + "Label_Caption"));
+		}
+		else Assert.EndsWith("(+1)\n\nThe enchant failed and the item broke.", Text(popup + "Label_Caption"));
 		Tap(popup + "Bn_OK");
 		Assert.Null(UnityEngine.GameObject.Find(popup + "Label_Caption"));
 		Assert.Empty(UnityEngine.Engine.Errors);
@@ -338,6 +342,58 @@ public class ShopPageTests : IDisposable
 		Tap("UI_shop_blacksmith(Clone)/Anchor/Tab_Enchant/Popup_Enchant(Clone)/Enchant_Start/Bn_EnchantStart");
 		Assert.Equal(13, CommonUi._basicMsgBox._msgIndex);
 		Assert.All(_acc.Items, i => Assert.Equal(1, i.Level));
+	}
+
+	// The stock's sword as a grade-3 item in the client's table (extract and polish list grade 3 and up; the server's items are grade 1).
+	void OpenBlacksmithWithAGradeThreeSword()
+	{
+		_game.ToCamp(_acc);
+		Game.AddRow("db_itemBase", "100301", ("code", "100301"), ("type", "1"), ("name", ""), ("grade", "3"), ("reqLv", "1"), ("mType", "1"), ("sType", "11"),
+			("sb1Type", "0"), ("sb2Type", "0"), ("sp1Type", "0"), ("sp2Type", "0"), ("image_code", "100301"), ("step", "1"));
+		_game.Send("item_list", ItemList.MakeInput(true, true));
+		Tap(Camp + "Bn_ShopBlacksmith");
+	}
+
+	// J22: the picked item melts into cherries and stones, shown row by row on the extract popup.
+	[Fact]
+	public void TheBlacksmithExtractsThePickedItemAndListsWhatItGave()
+	{
+		OpenBlacksmithWithAGradeThreeSword();
+		Tap("UI_shop_blacksmith(Clone)/Anchor/Tab_Bn/Bn_Extract_Off");
+		Tap("UI_shop_blacksmith(Clone)/Anchor/ItemListView/ScrollView/scroll_view_item_parent/ItemSlot_0/Item_0");
+		Tap("UI_shop_blacksmith(Clone)/Anchor/Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B1");
+		Tap("UI_shop_blacksmith(Clone)/Anchor/Tab_Extract/Bn_Extract");
+		Tap(MsgBox + "MsgBox_Basic/Bn_MsgBox_02");
+		const string popup = "UI_shop_blacksmith(Clone)/Anchor/Tab_Extract/Popup_Extract(Clone)/";
+		Assert.True(GameClient.Settle(() => UnityEngine.GameObject.Find(popup + "Bn_OK") != null));
+
+		Assert.DoesNotContain(_acc.Items, i => i.Code == 100301);
+		Assert.Equal((1, 1), (_acc.Cherries[5], _acc.ScochStone));
+		var rows = UnityEngine.GameObject.Find(popup + "Result_Icons").GetComponentsInChildren<UILabel>().Select(l => l.text).ToList();
+		Assert.Equal(new[] { "Exp Cherry", "×1", "Scoch stone", "×1" }, rows.Where(t => t != ""));
+		Tap(popup + "Bn_OK");
+		Assert.Null(UnityEngine.GameObject.Find(popup + "Bn_OK"));
+		Assert.Empty(UnityEngine.Engine.Errors);
+	}
+
+	// J23: polishing the picked item gives it one or two options, shown on the result popup.
+	[Fact]
+	public void TheBlacksmithPolishesThePickedItemAndShowsItsNewOptions()
+	{
+		(_acc.Silver, _acc.ScochStone) = (50000, 20);
+		OpenBlacksmithWithAGradeThreeSword();
+		Tap("UI_shop_blacksmith(Clone)/Anchor/Tab_Bn/Bn_Polish_Off");
+		Tap("UI_shop_blacksmith(Clone)/Anchor/ItemListView/ScrollView/scroll_view_item_parent/ItemSlot_0/Item_0");
+		Tap("UI_shop_blacksmith(Clone)/Anchor/Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B1");
+		Assert.Equal("Options: 1 ~ 2", Text("UI_shop_blacksmith(Clone)/Anchor/Tab_Polish/ItemInfo/After/Label_Random"));
+		Tap("UI_shop_blacksmith(Clone)/Anchor/Tab_Polish/Bn_Polishing");
+		const string popup = "UI_shop_blacksmith(Clone)/Anchor/Tab_Polish/Popup_Polish(Clone)/";
+		Assert.True(GameClient.Settle(() => UnityEngine.GameObject.Find(popup + "Result_Icon/Polishing/Option_0/Label_Option") != null));
+
+		var polish = _acc.Items.Single(i => i.Code == 100301).Polish;
+		Assert.InRange(polish.Count, 1, 2);
+		Assert.Contains("]" + ItemUtil.GetAtrbTypeName((ItemUtil.Atrb)polish[0].Type) + " +" + polish[0].Value + "[", Text(popup + "Result_Icon/Polishing/Option_0/Label_Option"));
+		Assert.Empty(UnityEngine.Engine.Errors);
 	}
 
 	// J30: the gamble house lists its slots when it opens again; a slot's buy box names its item type and draws one.
