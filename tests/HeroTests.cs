@@ -261,8 +261,69 @@ public class HeroTests : IDisposable
 	}
 }
 
-// The hero page as the camp opens it (Bn_Hero), its tabs driven by the Player's press on the page's own objects.
+// The Thessia page (J17, J18) as the camp opens it, through the Player's clicks.
 public class HeroPageTests : IDisposable
+{
+	readonly GameClient _game = new GameClient();
+	readonly GameServer.Account _acc = GameClient.NewAccount("thessia");
+
+	public void Dispose() => _game.Dispose();
+
+	const string Thessia = "UI_ThessiaPage(Clone)/Anchor/";
+
+	// The hero navigator's cell of a hero (HtScrollList<n>Item_<code>).
+	static string NaviCell(int code) => "UI_HeroNavi(Clone)/Anchor/hero_navi/hero_list/scroll_view/scroll_view_item_parent/"
+		+ GameObject.Find("UI_HeroNavi(Clone)/Anchor/hero_navi/hero_list/scroll_view/scroll_view_item_parent").transform.Cast<Transform>().Single(t => t.name.EndsWith("Item_" + code)).name;
+
+	// J17 through the page: the Thessia page's fire tab lists the account's heroes; one in a team cannot be chosen, one out of every team
+	// is released after the confirm box for the exp cherries its level pays.
+	[Fact]
+	public void TheFireTabReleasesAHeroOutsideTheTeamsForExpCherries()
+	{
+		var mage = _acc.Heroes[2];
+		_acc.Teams[0].Slots.RemoveAll(x => x.HeroId == mage.Id);
+		_game.ToCamp(_acc);
+		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/ScrollView/Bn_Thessia");
+		GameClient.ClickPath(Thessia + "Tab_Bn/Bn_Fire");
+		GameClient.ClickPath(NaviCell(_acc.Heroes[0].Code));	// the knight leads team 1
+		Assert.Null(GameObject.Find(Thessia + "Page_HeroFire/Hero_Select"));
+
+		GameClient.ClickPath(NaviCell(mage.Code));
+		int cherries = HtCore.Eval_exp_cherry_for_delete(1);
+		Assert.Equal("Exp Cherry\n×" + cherries, GameObject.Find(Thessia + "Page_HeroFire/Hero_Select/Fire/Get_Cherry/Label_Value").GetComponent<UILabel>().text);
+		GameClient.ClickPath(Thessia + "Page_HeroFire/Hero_Select/Fire/Bn_HeroFire");
+		GameClient.ClickPath("UI_MsgBox_Basic(Clone)/Anchor/MsgBox_Basic/Bn_MsgBox_02");
+		Assert.DoesNotContain(mage, _acc.Heroes);
+		Assert.Equal(cherries, _acc.Cherries[5]);
+		GameClient.ClickPath(Thessia + "Page_HeroFire/Popup_HeroFire/Bn_OK");	// the result popup's OK
+		Assert.Null(GameObject.Find(Thessia + "Page_HeroFire/Hero_Select"));
+		Assert.Null(GameData._heroData.GetHeroData((uint)mage.Id));
+		Assert.Empty(Engine.Errors);
+	}
+
+	// J18 through the page: the Thessia page opens on its skin tab, which lists db_hero_skin's rows for the heroes the account owns;
+	// an owned skin is worn and taken off with the preview's buttons.
+	[Fact]
+	public void TheSkinTabWearsAnOwnedSkinAndTakesItOff()
+	{
+		_acc.Skins.Add((101, 1));
+		_game.ToCamp(_acc);
+		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/ScrollView/Bn_Thessia");
+		Assert.Equal("Festival Knight", GameObject.Find(Thessia + "Page_HeroSkin/SkinPreview/Hero/Label_Name").GetComponent<UILabel>().text);
+		Assert.Null(GameObject.Find(Thessia + "Page_HeroSkin/SkinPreview/Bn_TakeOff"));
+
+		GameClient.ClickPath(Thessia + "Page_HeroSkin/SkinPreview/Bn_Take");
+		Assert.Equal(1, _acc.Heroes[0].SkinCode);
+		Assert.Equal(1, GameData._heroData.GetHeroData((uint)_acc.Heroes[0].Id)._clothesIndex);
+		GameClient.ClickPath(Thessia + "Page_HeroSkin/SkinPreview/Bn_TakeOff");
+		Assert.Equal(0, _acc.Heroes[0].SkinCode);
+		Assert.NotNull(GameObject.Find(Thessia + "Page_HeroSkin/SkinPreview/Bn_Take"));
+		Assert.Empty(Engine.Errors);
+	}
+}
+
+// The hero page as the camp opens it (Bn_Hero), its tabs driven by the Player's press on the page's own objects.
+public class HeroTabTests : IDisposable
 {
 	readonly GameClient _game = new GameClient();
 	readonly GameServer.Account _acc = GameClient.NewAccount("heropage");
@@ -275,14 +336,8 @@ public class HeroPageTests : IDisposable
 		_game.ToCamp(_acc);
 		_game.Send("item_list", Protocol.ItemList.MakeInput(true, true));
 		_game.Send("pic_list", Protocol.PicList.MakeInput());
-		Tap("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_Hero");
+		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_Hero");
 		Assert.IsType<HeroPage>(GameClient.Stage._curPage);
-	}
-
-	static void Tap(string path)
-	{
-		Assert.StartsWith("clicked", Player.Host.Execute("click " + path));
-		GameClient.Settle();
 	}
 
 	static string Text(string path) => GameObject.Find(path).GetComponent<UILabel>().text;
@@ -292,10 +347,10 @@ public class HeroPageTests : IDisposable
 	public void TheEquipTabPutsAStockItemIntoTheHerosSlot()
 	{
 		OpenHeroPage();
-		Tap("UI_HeroPage(Clone)/Anchor/Tab_Bn/Bn_Equip");
-		Tap("UI_HeroPage(Clone)/Anchor/Hero_Inven/ItemView/scroll_view_item_parent/ItemSlot_0/Item_0");
+		GameClient.ClickPath("UI_HeroPage(Clone)/Anchor/Tab_Bn/Bn_Equip");
+		GameClient.ClickPath("UI_HeroPage(Clone)/Anchor/Hero_Inven/ItemView/scroll_view_item_parent/ItemSlot_0/Item_0");
 		Assert.Equal("Equip", Text("UI_HeroPage(Clone)/Anchor/Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B3/Label"));
-		Tap("UI_HeroPage(Clone)/Anchor/Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B3");
+		GameClient.ClickPath("UI_HeroPage(Clone)/Anchor/Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B3");
 
 		var item = _acc.Items.Single(i => i.HeroId != 0);
 		Assert.Equal(((HeroPage)GameClient.Stage._curPage).GetHero()._id, (uint)item.HeroId);
@@ -310,12 +365,12 @@ public class HeroPageTests : IDisposable
 		_acc.Cherries[5] = 2;
 		_acc.Level = 10;
 		OpenHeroPage();
-		Tap("UI_HeroPage(Clone)/Anchor/Tab_Bn/Bn_LevelUp");
+		GameClient.ClickPath("UI_HeroPage(Clone)/Anchor/Tab_Bn/Bn_LevelUp");
 		Assert.Equal("2", Text("UI_HeroPage(Clone)/Anchor/Page_LevelUp/Slider/Label_Max"));
-		Tap("UI_HeroPage(Clone)/Anchor/Page_LevelUp/Bn_Plus");
+		GameClient.ClickPath("UI_HeroPage(Clone)/Anchor/Page_LevelUp/Bn_Plus");
 		Assert.Equal(0.5f, GameObject.Find("UI_HeroPage(Clone)/Anchor/Page_LevelUp/Slider").GetComponent<UISlider>().value);
 		Assert.Equal("[ffff33]4", Text("UI_HeroPage(Clone)/Anchor/Page_LevelUp/Exp_Value/Label_Next"));	// one cherry's exp, as the core's curve gives it
-		Tap("UI_HeroPage(Clone)/Anchor/Page_LevelUp/Bn_UseExp");
+		GameClient.ClickPath("UI_HeroPage(Clone)/Anchor/Page_LevelUp/Bn_UseExp");
 
 		var hero = ((HeroPage)GameClient.Stage._curPage).GetHero();
 		Assert.Equal(1, _acc.Cherries[5]);
@@ -327,7 +382,7 @@ public class HeroPageTests : IDisposable
 	public void WithoutExpCherriesTheSliderIsOffAndSaysSo()
 	{
 		OpenHeroPage();
-		Tap("UI_HeroPage(Clone)/Anchor/Tab_Bn/Bn_LevelUp");
+		GameClient.ClickPath("UI_HeroPage(Clone)/Anchor/Tab_Bn/Bn_LevelUp");
 		Assert.Equal("You have no exp cherries.", Text("UI_HeroPage(Clone)/Anchor/Page_LevelUp/Label_Title"));
 		Assert.False(GameObject.Find("UI_HeroPage(Clone)/Anchor/Page_LevelUp/Slider").GetComponent<BoxCollider>().enabled);
 		Assert.StartsWith("disabled", Player.Host.Execute("click UI_HeroPage(Clone)/Anchor/Page_LevelUp/Slider/Thumb"));
@@ -340,12 +395,12 @@ public class HeroPageTests : IDisposable
 		_acc.GradePics[6] = 2;
 		_acc.Silver = 50000;
 		OpenHeroPage();
-		Tap("UI_HeroPage(Clone)/Anchor/Tab_Bn/Bn_GradeUp");
-		Tap("UI_HeroPage(Clone)/Anchor/Page_GradeUp/Picture_0/Bn_Add");
+		GameClient.ClickPath("UI_HeroPage(Clone)/Anchor/Tab_Bn/Bn_GradeUp");
+		GameClient.ClickPath("UI_HeroPage(Clone)/Anchor/Page_GradeUp/Picture_0/Bn_Add");
 		var cell = GameObject.Find("UI_Common(Clone)/Anchor/PopupHorizontalScroll/Scroll/ScrollView/scroll_view_item_parent").transform.GetChild(0);
 		GameClient.Click(cell.gameObject);
 		Assert.Equal("Exp 3,600", Text("UI_HeroPage(Clone)/Anchor/Page_GradeUp/Picture_0/Picture/Label_Exp"));
-		Tap("UI_HeroPage(Clone)/Anchor/Page_GradeUp/Bn_Grade_Up");
+		GameClient.ClickPath("UI_HeroPage(Clone)/Anchor/Page_GradeUp/Bn_Grade_Up");
 
 		Assert.Equal(1, _acc.GradePics[6]);
 		Assert.Equal(50000 - 3200, _acc.Silver);
@@ -366,8 +421,7 @@ public class BookPageTests : IDisposable
 	public void TheCollectionTabListsTheBooksHeroesAndCountsTheCollectedOnes()
 	{
 		_game.ToCamp(GameClient.NewAccount("reader"));
-		Assert.StartsWith("clicked", Player.Host.Execute("click UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_Heropic"));
-		GameClient.Settle();
+		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_Heropic");
 
 		var contents = GameObject.Find("UI_HeroBook(Clone)/Anchor/Page_Book/ContentsList/ScrollView/scroll_view_item_parent").transform;
 		Assert.Equal(new[] { "All 03/04", "First Company 03/03", "Old Guard 00/01" }, contents.Cast<Transform>()

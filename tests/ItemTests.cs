@@ -273,12 +273,6 @@ public class ShopPageTests : IDisposable
 		_game.Send("pic_list", PicList.MakeInput());
 	}
 
-	static void Tap(string path)
-	{
-		Assert.StartsWith("clicked", Player.Host.Execute("click " + path));
-		GameClient.Settle();
-	}
-
 	static string Text(string path) => UnityEngine.GameObject.Find(path).GetComponent<UILabel>().text;
 
 	const string Camp = "UI_Camp_MainPage_Temp(Clone)/Anchor/ScrollView/", MsgBox = "UI_MsgBox_Basic(Clone)/Anchor/";
@@ -288,13 +282,13 @@ public class ShopPageTests : IDisposable
 	public void TheBlacksmithEnchantsTheItemPutOnTheAnvil()
 	{
 		OpenCamp();
-		Tap(Camp + "Bn_ShopBlacksmith");
-		Tap("UI_shop_blacksmith(Clone)/Anchor/ItemListView/ScrollView/scroll_view_item_parent/ItemSlot_0/Item_0");
-		Tap("UI_shop_blacksmith(Clone)/Anchor/Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B1");
-		Tap("UI_shop_blacksmith(Clone)/Anchor/Tab_Enchant/Bn_Enchant");
+		GameClient.ClickPath(Camp + "Bn_ShopBlacksmith");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/ItemListView/ScrollView/scroll_view_item_parent/ItemSlot_0/Item_0");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B1");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tab_Enchant/Bn_Enchant");
 		const string popup = "UI_shop_blacksmith(Clone)/Anchor/Tab_Enchant/Popup_Enchant(Clone)/";
 		Assert.EndsWith("(+1)\nEnchant this item?", Text(popup + "Enchant_Start/Label_Confirm"));
-		Tap(popup + "Enchant_Start/Bn_EnchantStart");
+		GameClient.ClickPath(popup + "Enchant_Start/Bn_EnchantStart");
 		Assert.True(GameClient.RunUntil(() => UnityEngine.GameObject.Find(popup + "Bn_OK") != null, 600), string.Join("\n", UnityEngine.Engine.Errors));
 
 		// a 95% chance at +1: the caption tells the server's outcome, a raised level or a broken item
@@ -304,7 +298,7 @@ public class ShopPageTests : IDisposable
 			Assert.EndsWith("(+2)\n\nThe enchant succeeded!", Text(popup + "Label_Caption"));
 		}
 		else Assert.EndsWith("(+1)\n\nThe enchant failed and the item broke.", Text(popup + "Label_Caption"));
-		Tap(popup + "Bn_OK");
+		GameClient.ClickPath(popup + "Bn_OK");
 		Assert.Null(UnityEngine.GameObject.Find(popup + "Label_Caption"));
 		Assert.Empty(UnityEngine.Engine.Errors);
 	}
@@ -314,11 +308,11 @@ public class ShopPageTests : IDisposable
 	{
 		_acc.Silver = 10;
 		OpenCamp();
-		Tap(Camp + "Bn_ShopBlacksmith");
-		Tap("UI_shop_blacksmith(Clone)/Anchor/ItemListView/ScrollView/scroll_view_item_parent/ItemSlot_0/Item_0");
-		Tap("UI_shop_blacksmith(Clone)/Anchor/Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B1");
-		Tap("UI_shop_blacksmith(Clone)/Anchor/Tab_Enchant/Bn_Enchant");
-		Tap("UI_shop_blacksmith(Clone)/Anchor/Tab_Enchant/Popup_Enchant(Clone)/Enchant_Start/Bn_EnchantStart");
+		GameClient.ClickPath(Camp + "Bn_ShopBlacksmith");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/ItemListView/ScrollView/scroll_view_item_parent/ItemSlot_0/Item_0");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B1");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tab_Enchant/Bn_Enchant");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tab_Enchant/Popup_Enchant(Clone)/Enchant_Start/Bn_EnchantStart");
 		Assert.Equal(13, CommonUi._basicMsgBox._msgIndex);
 		Assert.All(_acc.Items, i => Assert.Equal(1, i.Level));
 	}
@@ -330,7 +324,7 @@ public class ShopPageTests : IDisposable
 		Game.AddRow("db_itemBase", "100301", ("code", "100301"), ("type", "1"), ("name", ""), ("grade", "3"), ("reqLv", "1"), ("mType", "1"), ("sType", "11"),
 			("sb1Type", "0"), ("sb2Type", "0"), ("sp1Type", "0"), ("sp2Type", "0"), ("image_code", "100301"), ("step", "1"));
 		_game.Send("item_list", ItemList.MakeInput(true, true));
-		Tap(Camp + "Bn_ShopBlacksmith");
+		GameClient.ClickPath(Camp + "Bn_ShopBlacksmith");
 	}
 
 	// J22: the picked item melts into cherries and stones, shown row by row on the extract popup.
@@ -338,11 +332,11 @@ public class ShopPageTests : IDisposable
 	public void TheBlacksmithExtractsThePickedItemAndListsWhatItGave()
 	{
 		OpenBlacksmithWithAGradeThreeSword();
-		Tap("UI_shop_blacksmith(Clone)/Anchor/Tab_Bn/Bn_Extract_Off");
-		Tap("UI_shop_blacksmith(Clone)/Anchor/ItemListView/ScrollView/scroll_view_item_parent/ItemSlot_0/Item_0");
-		Tap("UI_shop_blacksmith(Clone)/Anchor/Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B1");
-		Tap("UI_shop_blacksmith(Clone)/Anchor/Tab_Extract/Bn_Extract");
-		Tap(MsgBox + "MsgBox_Basic/Bn_MsgBox_02");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tab_Bn/Bn_Extract_Off");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/ItemListView/ScrollView/scroll_view_item_parent/ItemSlot_0/Item_0");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B1");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tab_Extract/Bn_Extract");
+		GameClient.ClickPath(MsgBox + "MsgBox_Basic/Bn_MsgBox_02");
 		const string popup = "UI_shop_blacksmith(Clone)/Anchor/Tab_Extract/Popup_Extract(Clone)/";
 		Assert.True(GameClient.Settle(() => UnityEngine.GameObject.Find(popup + "Bn_OK") != null));
 
@@ -350,7 +344,7 @@ public class ShopPageTests : IDisposable
 		Assert.Equal((1, 1), (_acc.Cherries[5], _acc.ScochStone));
 		var rows = UnityEngine.GameObject.Find(popup + "Result_Icons").GetComponentsInChildren<UILabel>().Select(l => l.text).ToList();
 		Assert.Equal(new[] { "Exp Cherry", "×1", "Scoch stone", "×1" }, rows.Where(t => t != ""));
-		Tap(popup + "Bn_OK");
+		GameClient.ClickPath(popup + "Bn_OK");
 		Assert.Null(UnityEngine.GameObject.Find(popup + "Bn_OK"));
 		Assert.Empty(UnityEngine.Engine.Errors);
 	}
@@ -361,11 +355,11 @@ public class ShopPageTests : IDisposable
 	{
 		(_acc.Silver, _acc.ScochStone) = (50000, 20);
 		OpenBlacksmithWithAGradeThreeSword();
-		Tap("UI_shop_blacksmith(Clone)/Anchor/Tab_Bn/Bn_Polish_Off");
-		Tap("UI_shop_blacksmith(Clone)/Anchor/ItemListView/ScrollView/scroll_view_item_parent/ItemSlot_0/Item_0");
-		Tap("UI_shop_blacksmith(Clone)/Anchor/Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B1");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tab_Bn/Bn_Polish_Off");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/ItemListView/ScrollView/scroll_view_item_parent/ItemSlot_0/Item_0");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B1");
 		Assert.Equal("Options: 1 ~ 2", Text("UI_shop_blacksmith(Clone)/Anchor/Tab_Polish/ItemInfo/After/Label_Random"));
-		Tap("UI_shop_blacksmith(Clone)/Anchor/Tab_Polish/Bn_Polishing");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tab_Polish/Bn_Polishing");
 		const string popup = "UI_shop_blacksmith(Clone)/Anchor/Tab_Polish/Popup_Polish(Clone)/";
 		Assert.True(GameClient.Settle(() => UnityEngine.GameObject.Find(popup + "Result_Icon/Polishing/Option_0/Label_Option") != null));
 
@@ -380,18 +374,18 @@ public class ShopPageTests : IDisposable
 	public void TheGambleHouseSellsTheSlotsItemForSilver()
 	{
 		OpenCamp();
-		Tap(Camp + "Bn_ShopGamble");
+		GameClient.ClickPath(Camp + "Bn_ShopGamble");
 		var slots = UnityEngine.GameObject.Find("UI_Shop_Gamble(Clone)/Anchor/Tab_ItemGamble").GetComponentsInChildren<GambleItemFx>();
 		float shown = UnityEngine.Time.time;
 		Assert.True(GameClient.Settle(() => UnityEngine.Time.time > shown + 3 && slots.All(s => !s.IsPlaying)));	// the page takes no touch while its slots play
-		Tap("UI_Shop_Gamble(Clone)/Anchor/Bn_Close");	// the first visit shows the slots through their clips' animation, which the Animator stand-in does not play
+		GameClient.ClickPath("UI_Shop_Gamble(Clone)/Anchor/Bn_Close");	// the first visit shows the slots through their clips' animation, which the Animator stand-in does not play
 		Assert.True(GameClient.Settle(() => UnityEngine.GameObject.Find(Camp + "Bn_ShopGamble") != null));
-		Tap(Camp + "Bn_ShopGamble");
+		GameClient.ClickPath(Camp + "Bn_ShopGamble");
 		const string slot = "UI_Shop_Gamble(Clone)/Anchor/Tab_ItemGamble/ItemSample(Clone)/Item/";
 		string type = Text(slot + "Label_Name");
-		Tap(slot + "Bn_Buy");
+		GameClient.ClickPath(slot + "Bn_Buy");
 		Assert.Equal("Message 60: " + type, Text(MsgBox + "MsgBox_Basic/Label_Msg"));
-		Tap(MsgBox + "MsgBox_Basic/Bn_MsgBox_02");
+		GameClient.ClickPath(MsgBox + "MsgBox_Basic/Bn_MsgBox_02");
 
 		Assert.True(GameClient.RunUntil(() => UnityEngine.GameObject.Find(MsgBox + "MsgBox_Result_Confirm/UI/Label_Msg") != null, 600));
 		Assert.Equal(5000 - GameData._gambleData._gambleItemList[0]._silver, _acc.Silver);
@@ -407,11 +401,11 @@ public class ShopPageTests : IDisposable
 	{
 		_acc.Silver = 12000;
 		OpenCamp();
-		Tap(Camp + "Bn_ShopHeropic");
+		GameClient.ClickPath(Camp + "Bn_ShopHeropic");
 		Assert.Contains(Text("UI_Shop_Picture(Clone)/Anchor/NPC/NPC_Talk"), new[] { "Welcome to the picture shop.", "Looking for a new hero?", "Every picture holds a hero." });
-		Tap("UI_Shop_Picture(Clone)/Anchor/NormalPicture/Bn_Get_NormalPic");
+		GameClient.ClickPath("UI_Shop_Picture(Clone)/Anchor/NormalPicture/Bn_Get_NormalPic");
 		Assert.Equal(38, CommonUi._basicMsgBox._msgIndex);
-		Tap(MsgBox + "MsgBox_Basic/Bn_MsgBox_02");
+		GameClient.ClickPath(MsgBox + "MsgBox_Basic/Bn_MsgBox_02");
 
 		Assert.True(GameClient.RunUntil(() => CommonUi._basicMsgBox._msgIndex == 202, 600), string.Join("\n", UnityEngine.Engine.Errors));
 		Assert.Equal(12000 - GameData._pictureData.cost_silver, _acc.Silver);
