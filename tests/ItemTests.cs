@@ -336,12 +336,11 @@ public class ShopPageTests : IDisposable
 		Assert.All(_acc.Items, i => Assert.Equal(1, i.Level));
 	}
 
-	// The stock's sword as a grade-3 item in the client's table (extract and polish list grade 3 and up; the server's items are grade 1).
+	// A grade-3 sword (db_itemBase 100503) in stock: extract and polish list grade 3 and up.
 	void OpenBlacksmithWithAGradeThreeSword()
 	{
+		_acc.Items.Add(new GameServer.Item { Id = _acc.NextId++, Code = 100503 });
 		_game.ToCamp(_acc);
-		Game.AddRow("db_itemBase", "100301", ("code", "100301"), ("type", "1"), ("name", ""), ("grade", "3"), ("reqLv", "1"), ("mType", "1"), ("sType", "11"),
-			("sb1Type", "0"), ("sb2Type", "0"), ("sp1Type", "0"), ("sp2Type", "0"), ("image_code", "100301"), ("step", "1"));
 		_game.Send("item_list", ItemList.MakeInput(true, true));
 		GameClient.ClickPath(Camp + "Bn_ShopBlacksmith");
 	}
@@ -359,10 +358,10 @@ public class ShopPageTests : IDisposable
 		const string popup = "UI_shop_blacksmith(Clone)/Anchor/Tab_Extract/Popup_Extract(Clone)/";
 		Assert.True(GameClient.Settle(() => UnityEngine.GameObject.Find(popup + "Bn_OK") != null));
 
-		Assert.DoesNotContain(_acc.Items, i => i.Code == 100301);
-		Assert.Equal((1, 1), (_acc.Cherries[5], _acc.ScochStone));
+		Assert.DoesNotContain(_acc.Items, i => i.Code == 100503);
+		Assert.Equal((15, 3), (_acc.Cherries[5], _acc.ScochStone));	// grade 3 x required level 5 exp, a stone a grade
 		var rows = UnityEngine.GameObject.Find(popup + "Result_Icons").GetComponentsInChildren<UILabel>().Select(l => l.text).ToList();
-		Assert.Equal(new[] { "Exp Cherry", "×1", "Scoch stone", "×1" }, rows.Where(t => t != ""));
+		Assert.Equal(new[] { "Exp Cherry", "×15", "Scoch stone", "×3" }, rows.Where(t => t != ""));
 		GameClient.ClickPath(popup + "Bn_OK");
 		Assert.Null(UnityEngine.GameObject.Find(popup + "Bn_OK"));
 		Assert.Empty(UnityEngine.Engine.Errors);
@@ -378,14 +377,30 @@ public class ShopPageTests : IDisposable
 		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/ItemListView/ScrollView/scroll_view_item_parent/ItemSlot_0/Item_0");
 		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B1");
 		Assert.Equal("Options: 1 ~ 2", Text("UI_shop_blacksmith(Clone)/Anchor/Tab_Polish/ItemInfo/After/Label_Random"));
+		int silver = int.Parse(Text("UI_shop_blacksmith(Clone)/Anchor/Tab_Polish/PolishCost/Label_Silver").Replace(",", "")), stones = int.Parse(Text("UI_shop_blacksmith(Clone)/Anchor/Tab_Polish/PolishCost/Label_Polish"));
 		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tab_Polish/Bn_Polishing");
 		const string popup = "UI_shop_blacksmith(Clone)/Anchor/Tab_Polish/Popup_Polish(Clone)/";
 		Assert.True(GameClient.Settle(() => UnityEngine.GameObject.Find(popup + "Result_Icon/Polishing/Option_0/Label_Option") != null));
 
-		var polish = _acc.Items.Single(i => i.Code == 100301).Polish;
+		var polish = _acc.Items.Single(i => i.Code == 100503).Polish;
 		Assert.InRange(polish.Count, 1, 2);
+		Assert.Equal((50000 - silver, 20 - stones), (_acc.Silver, _acc.ScochStone));	// the price the page showed
 		Assert.Contains("]" + ItemUtil.GetAtrbTypeName((ItemUtil.Atrb)polish[0].Type) + " +" + polish[0].Value + "[", Text(popup + "Result_Icon/Polishing/Option_0/Label_Option"));
 		Assert.Empty(UnityEngine.Engine.Errors);
+	}
+
+	[Fact]
+	public void PolishingShortOfScochStonesShowsTheStoneBoxAndSendsNothing()
+	{
+		(_acc.Silver, _acc.ScochStone) = (50000, 1);
+		OpenBlacksmithWithAGradeThreeSword();
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tab_Bn/Bn_Polish_Off");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/ItemListView/ScrollView/scroll_view_item_parent/ItemSlot_0/Item_0");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B1");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tab_Polish/Bn_Polishing");
+		Assert.Equal(56, CommonUi._basicMsgBox._msgIndex);
+		Assert.Empty(_acc.Items.Single(i => i.Code == 100503).Polish);
+		Assert.Equal((50000, 1), (_acc.Silver, _acc.ScochStone));
 	}
 
 	// J30: the gamble house lists its slots when it opens again; a slot's buy box names its item type and draws one.
