@@ -275,3 +275,175 @@ public class ItemTests : IDisposable
 		Assert.Equal(_acc.Cards[5], (int)GameData._itemData._cardCntTable[5u]);
 	}
 }
+
+// The blacksmith, gamble house and picture shop as the camp opens them (the shop view's NPC buttons), driven by the
+// Player's press on the pages' own objects.
+public class ShopPageTests : IDisposable
+{
+	readonly GameClient _game = new GameClient();
+	readonly GameServer.Account _acc = GameClient.NewAccount("shopper");
+
+	public void Dispose() => _game.Dispose();
+
+	void OpenCamp()
+	{
+		_game.ToCamp(_acc);
+		_game.Send("item_list", ItemList.MakeInput(true, true));
+		_game.Send("pic_list", PicList.MakeInput());
+	}
+
+	static string Text(string path) => UnityEngine.GameObject.Find(path).GetComponent<UILabel>().text;
+
+	const string Camp = "UI_Camp_MainPage_Temp(Clone)/Anchor/ScrollView/", MsgBox = "UI_MsgBox_Basic(Clone)/Anchor/";
+
+	// J21: an item picked from the list goes on the anvil; the result popup's start button enchants it and shows the outcome.
+	[Fact]
+	public void TheBlacksmithEnchantsTheItemPutOnTheAnvil()
+	{
+		OpenCamp();
+		GameClient.ClickPath(Camp + "Bn_ShopBlacksmith");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/ItemListView/ScrollView/scroll_view_item_parent/ItemSlot_0/Item_0");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B1");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tab_Enchant/Bn_Enchant");
+		const string popup = "UI_shop_blacksmith(Clone)/Anchor/Tab_Enchant/Popup_Enchant(Clone)/";
+		Assert.EndsWith("(+1)\nEnchant this item?", Text(popup + "Enchant_Start/Label_Confirm"));
+		GameClient.ClickPath(popup + "Enchant_Start/Bn_EnchantStart");
+		Assert.True(GameClient.RunUntil(() => UnityEngine.GameObject.Find(popup + "Bn_OK") != null, 600), string.Join("\n", UnityEngine.Engine.Errors));
+
+		// a 95% chance at +1: the caption tells the server's outcome, a raised level or a broken item
+		if (_acc.Items.Count == 3)
+		{
+			Assert.Equal(2, _acc.Items.Single(i => i.Level != 1).Level);
+			Assert.EndsWith("(+2)\n\nThe enchant succeeded!", Text(popup + "Label_Caption"));
+		}
+		else Assert.EndsWith("(+1)\n\nThe enchant failed and the item broke.", Text(popup + "Label_Caption"));
+		GameClient.ClickPath(popup + "Bn_OK");
+		Assert.Null(UnityEngine.GameObject.Find(popup + "Label_Caption"));
+		Assert.Empty(UnityEngine.Engine.Errors);
+	}
+
+	[Fact]
+	public void AnEnchantShortOfSilverShowsTheSilverBoxAndSendsNothing()
+	{
+		_acc.Silver = 10;
+		OpenCamp();
+		GameClient.ClickPath(Camp + "Bn_ShopBlacksmith");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/ItemListView/ScrollView/scroll_view_item_parent/ItemSlot_0/Item_0");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B1");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tab_Enchant/Bn_Enchant");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tab_Enchant/Popup_Enchant(Clone)/Enchant_Start/Bn_EnchantStart");
+		Assert.Equal(13, CommonUi._basicMsgBox._msgIndex);
+		Assert.All(_acc.Items, i => Assert.Equal(1, i.Level));
+	}
+
+	// A grade-3 sword (db_itemBase 100503) in stock: extract and polish list grade 3 and up.
+	void OpenBlacksmithWithAGradeThreeSword()
+	{
+		_acc.Items.Add(new GameServer.Item { Id = _acc.NextId++, Code = 100503 });
+		_game.ToCamp(_acc);
+		_game.Send("item_list", ItemList.MakeInput(true, true));
+		GameClient.ClickPath(Camp + "Bn_ShopBlacksmith");
+	}
+
+	// J22: the picked item melts into cherries and stones, shown row by row on the extract popup.
+	[Fact]
+	public void TheBlacksmithExtractsThePickedItemAndListsWhatItGave()
+	{
+		OpenBlacksmithWithAGradeThreeSword();
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tab_Bn/Bn_Extract_Off");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/ItemListView/ScrollView/scroll_view_item_parent/ItemSlot_0/Item_0");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B1");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tab_Extract/Bn_Extract");
+		GameClient.ClickPath(MsgBox + "MsgBox_Basic/Bn_MsgBox_02");
+		const string popup = "UI_shop_blacksmith(Clone)/Anchor/Tab_Extract/Popup_Extract(Clone)/";
+		Assert.True(GameClient.Settle(() => UnityEngine.GameObject.Find(popup + "Bn_OK") != null));
+
+		Assert.DoesNotContain(_acc.Items, i => i.Code == 100503);
+		Assert.Equal((15, 3), (_acc.Cherries[5], _acc.ScochStone));	// grade 3 x required level 5 exp, a stone a grade
+		var rows = UnityEngine.GameObject.Find(popup + "Result_Icons").GetComponentsInChildren<UILabel>().Select(l => l.text).ToList();
+		Assert.Equal(new[] { "Exp Cherry", "×15", "Scoch stone", "×3" }, rows.Where(t => t != ""));
+		GameClient.ClickPath(popup + "Bn_OK");
+		Assert.Null(UnityEngine.GameObject.Find(popup + "Bn_OK"));
+		Assert.Empty(UnityEngine.Engine.Errors);
+	}
+
+	// J23: polishing the picked item gives it one or two options, shown on the result popup.
+	[Fact]
+	public void TheBlacksmithPolishesThePickedItemAndShowsItsNewOptions()
+	{
+		(_acc.Silver, _acc.ScochStone) = (50000, 20);
+		OpenBlacksmithWithAGradeThreeSword();
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tab_Bn/Bn_Polish_Off");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/ItemListView/ScrollView/scroll_view_item_parent/ItemSlot_0/Item_0");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B1");
+		Assert.Equal("Options: 1 ~ 2", Text("UI_shop_blacksmith(Clone)/Anchor/Tab_Polish/ItemInfo/After/Label_Random"));
+		int silver = int.Parse(Text("UI_shop_blacksmith(Clone)/Anchor/Tab_Polish/PolishCost/Label_Silver").Replace(",", "")), stones = int.Parse(Text("UI_shop_blacksmith(Clone)/Anchor/Tab_Polish/PolishCost/Label_Polish"));
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tab_Polish/Bn_Polishing");
+		const string popup = "UI_shop_blacksmith(Clone)/Anchor/Tab_Polish/Popup_Polish(Clone)/";
+		Assert.True(GameClient.Settle(() => UnityEngine.GameObject.Find(popup + "Result_Icon/Polishing/Option_0/Label_Option") != null));
+
+		var polish = _acc.Items.Single(i => i.Code == 100503).Polish;
+		Assert.InRange(polish.Count, 1, 2);
+		Assert.Equal((50000 - silver, 20 - stones), (_acc.Silver, _acc.ScochStone));	// the price the page showed
+		Assert.Contains("]" + ItemUtil.GetAtrbTypeName((ItemUtil.Atrb)polish[0].Type) + " +" + polish[0].Value + "[", Text(popup + "Result_Icon/Polishing/Option_0/Label_Option"));
+		Assert.Empty(UnityEngine.Engine.Errors);
+	}
+
+	[Fact]
+	public void PolishingShortOfScochStonesShowsTheStoneBoxAndSendsNothing()
+	{
+		(_acc.Silver, _acc.ScochStone) = (50000, 1);
+		OpenBlacksmithWithAGradeThreeSword();
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tab_Bn/Bn_Polish_Off");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/ItemListView/ScrollView/scroll_view_item_parent/ItemSlot_0/Item_0");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B1");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tab_Polish/Bn_Polishing");
+		Assert.Equal(56, CommonUi._basicMsgBox._msgIndex);
+		Assert.Empty(_acc.Items.Single(i => i.Code == 100503).Polish);
+		Assert.Equal((50000, 1), (_acc.Silver, _acc.ScochStone));
+	}
+
+	// J30: the gamble house lists its slots when it opens again; a slot's buy box names its item type and draws one.
+	[Fact]
+	public void TheGambleHouseSellsTheSlotsItemForSilver()
+	{
+		OpenCamp();
+		GameClient.ClickPath(Camp + "Bn_ShopGamble");
+		var slots = UnityEngine.GameObject.Find("UI_Shop_Gamble(Clone)/Anchor/Tab_ItemGamble").GetComponentsInChildren<GambleItemFx>();
+		float shown = UnityEngine.Time.time;
+		Assert.True(GameClient.Settle(() => UnityEngine.Time.time > shown + 3 && slots.All(s => !s.IsPlaying)));	// the page takes no touch while its slots play
+		GameClient.ClickPath("UI_Shop_Gamble(Clone)/Anchor/Bn_Close");	// the first visit shows the slots through their clips' animation, which the Animator stand-in does not play
+		Assert.True(GameClient.Settle(() => UnityEngine.GameObject.Find(Camp + "Bn_ShopGamble") != null));
+		GameClient.ClickPath(Camp + "Bn_ShopGamble");
+		const string slot = "UI_Shop_Gamble(Clone)/Anchor/Tab_ItemGamble/ItemSample(Clone)/Item/";
+		string type = Text(slot + "Label_Name");
+		GameClient.ClickPath(slot + "Bn_Buy");
+		Assert.Equal("Message 60: " + type, Text(MsgBox + "MsgBox_Basic/Label_Msg"));
+		GameClient.ClickPath(MsgBox + "MsgBox_Basic/Bn_MsgBox_02");
+
+		Assert.True(GameClient.RunUntil(() => UnityEngine.GameObject.Find(MsgBox + "MsgBox_Result_Confirm/UI/Label_Msg") != null, 600));
+		Assert.Equal(5000 - GameData._gambleData._gambleItemList[0]._silver, _acc.Silver);
+		var drawn = _acc.Items.Last();
+		Assert.Equal(type, ItemUtil.GetItemTypeName(drawn.Code / 100000));
+		Assert.Equal("Message 65: " + ItemUtil.GetItemNameColor((uint)drawn.Code, null), Text(MsgBox + "MsgBox_Result_Confirm/UI/Label_Msg"));
+		Assert.Empty(UnityEngine.Engine.Errors);
+	}
+
+	// J29: a normal picture bought for silver after the shop's confirm box.
+	[Fact]
+	public void ThePictureShopSellsANormalPictureAfterItsConfirmBox()
+	{
+		_acc.Silver = 12000;
+		OpenCamp();
+		GameClient.ClickPath(Camp + "Bn_ShopHeropic");
+		Assert.Contains(Text("UI_Shop_Picture(Clone)/Anchor/NPC/NPC_Talk"), new[] { "Welcome to the picture shop.", "Looking for a new hero?", "Every picture holds a hero." });
+		GameClient.ClickPath("UI_Shop_Picture(Clone)/Anchor/NormalPicture/Bn_Get_NormalPic");
+		Assert.Equal(38, CommonUi._basicMsgBox._msgIndex);
+		GameClient.ClickPath(MsgBox + "MsgBox_Basic/Bn_MsgBox_02");
+
+		Assert.True(GameClient.RunUntil(() => CommonUi._basicMsgBox._msgIndex == 202, 600), string.Join("\n", UnityEngine.Engine.Errors));
+		Assert.Equal(12000 - GameData._pictureData.cost_silver, _acc.Silver);
+		Assert.Single(_acc.HeroPics);
+		Assert.Empty(UnityEngine.Engine.Errors);
+	}
+}
