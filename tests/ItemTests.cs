@@ -403,7 +403,7 @@ public class ShopPageTests : IDisposable
 		Assert.Equal((50000, 1), (_acc.Silver, _acc.ScochStone));
 	}
 
-	// J30: the gamble house lists its slots when it opens again; a slot's buy box names its item type and draws one.
+	// J30: the gamble house shows its slots as their clips end; a slot's buy box names its item type and draws one.
 	[Fact]
 	public void TheGambleHouseSellsTheSlotsItemForSilver()
 	{
@@ -412,9 +412,6 @@ public class ShopPageTests : IDisposable
 		var slots = UnityEngine.GameObject.Find("UI_Shop_Gamble(Clone)/Anchor/Tab_ItemGamble").GetComponentsInChildren<GambleItemFx>();
 		float shown = UnityEngine.Time.time;
 		Assert.True(GameClient.Settle(() => UnityEngine.Time.time > shown + 3 && slots.All(s => !s.IsPlaying)));	// the page takes no touch while its slots play
-		GameClient.ClickPath("UI_Shop_Gamble(Clone)/Anchor/Bn_Close");	// the first visit shows the slots through their clips' animation, which the Animator stand-in does not play
-		Assert.True(GameClient.Settle(() => UnityEngine.GameObject.Find(Camp + "Bn_ShopGamble") != null));
-		GameClient.ClickPath(Camp + "Bn_ShopGamble");
 		const string slot = "UI_Shop_Gamble(Clone)/Anchor/Tab_ItemGamble/ItemSample(Clone)/Item/";
 		string type = Text(slot + "Label_Name");
 		GameClient.ClickPath(slot + "Bn_Buy");

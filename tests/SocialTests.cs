@@ -323,3 +323,31 @@ public class MailboxPageTests : IDisposable
 		Assert.Empty(UnityEngine.Engine.Errors);
 	}
 }
+
+// The friend list as the camp opens it (Bn_Friend): a friend row's delete button, pressed through the Player, breaks the friendship.
+public class FriendPageTests : IDisposable
+{
+	readonly GameClient _game = new GameClient();
+	readonly Account _me = GameClient.NewAccount("ann"), _bob = GameClient.NewAccount("bob");
+
+	public void Dispose() => _game.Dispose();
+
+	// J53: the row plays its delete state (its Animator starts disabled, as the prefab gives it) and then leaves the list.
+	[Fact]
+	public void AFriendRowsDeleteButtonBreaksTheFriendshipAndTheRowLeaves()
+	{
+		_me.Friends.Add(_bob.Nid);
+		_bob.Friends.Add(_me.Nid);
+		_game.ToCamp(_me);
+		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_Friend");
+
+		var row = UnityEngine.GameObject.Find("UI_FriendPage(Clone)/Anchor/Tab_FriendsList/FriendsList/Scroll_View/scroll_view_item_parent/0").transform;
+		Assert.Equal("Lv" + _bob.Level + ". bob", row.Find("friends_ani/Label_Name").GetComponent<UILabel>().text);
+		GameClient.ClickPath("UI_FriendPage(Clone)/Anchor/Tab_FriendsList/FriendsList/Scroll_View/scroll_view_item_parent/0/friends_ani/Bn_Delete");
+
+		Assert.Empty(_me.Friends);
+		Assert.Empty(_bob.Friends);
+		Assert.True(GameClient.Settle(() => row == null), "the row stays");
+		Assert.Empty(UnityEngine.Engine.Errors);
+	}
+}

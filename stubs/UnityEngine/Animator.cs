@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Animator: remembers the state played and its parameters. A state its controller's data gives
-// plays for its length, the default (first) one whenever the object becomes active, and its end applies what the clip
-// leaves there (the object's active flag); any other state lasts a fixed short time.
+// plays for its length, the default (first) one whenever the object becomes active or the Animator is enabled, and its end
+// applies what the clip leaves there (the active flags of the object and its children); any other state lasts a fixed short time.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -10,13 +10,21 @@ namespace UnityEngine
 		internal List<AnimatorClip> states = new List<AnimatorClip>();	// as the controller asset gives them; the first is the default state
 	}
 
-	// A state's clip: its length in seconds, whether it loops, and the object's active flag at its end (the clip's m_IsActive curve).
+	// A state's clip: its length in seconds, whether it loops, and the active flags at its end of the object and of the
+	// children it animates (the clip's m_IsActive curves).
 	internal class AnimatorClip
 	{
 		internal string name;
 		internal float length;
 		internal bool loop;
 		internal bool active = true;
+		internal List<AnimatorChildFlag> children = new List<AnimatorChildFlag>();
+	}
+
+	internal class AnimatorChildFlag
+	{
+		internal string path;
+		internal bool active;
 	}
 
 	public struct AnimatorStateInfo
@@ -61,7 +69,7 @@ namespace UnityEngine
 			if (clip != null && !playing.Contains(this)) playing.Add(this);
 		}
 
-		// Unity starts the default state each time the object becomes active.
+		// Unity starts the default state each time the object becomes active or the Animator is enabled.
 		internal void Activated()
 		{
 			if (enabled && runtimeAnimatorController?.states.Count > 0) Play(runtimeAnimatorController.states[0].name);
@@ -76,6 +84,7 @@ namespace UnityEngine
 				a.time += delta;
 				if (a.clip.loop || a.time < a.clip.length) continue;
 				playing.Remove(a);
+				foreach (AnimatorChildFlag c in a.clip.children) a.transform.Find(c.path)?.gameObject.SetActive(c.active);
 				if (!a.clip.active) a.gameObject.SetActive(false);
 			}
 		}

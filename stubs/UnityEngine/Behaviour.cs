@@ -12,6 +12,7 @@ namespace UnityEngine
 				if (_enabled == value) return;
 				_enabled = value;
 				if (this is MonoBehaviour mb && go != null && go.activeInHierarchy && mb.awoken) Engine.Call(mb, value ? "OnEnable" : "OnDisable");
+				if (value && this is Animator animator && go != null && go.activeInHierarchy) animator.Activated();
 			}
 		}
 	}
