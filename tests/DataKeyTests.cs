@@ -155,6 +155,18 @@ public class DataKeyTests
 		.Concat(Find(@"return\s+""(item_subtype_\d+)""").Select(x => ("db_text_ui", x.Match.Groups[1].Value, x.File)))
 		.Concat(Find(@"statNameStr\s*=\s*""(class_\w+)""").Select(x => ("db_text_ui", x.Match.Groups[1].Value, x.File)));
 
+	// The popup rows the code names: by its popup calls, PopupMsg_*, a literal key, or a variable set to one of them.
+	static IEnumerable<(string Table, string Key, string Where)> PopupKeys() =>
+		PopupCalls().Select(p => ("db_popupString", p.Index.ToString(), p.File))
+			.Concat(Find(@"PopupMsg_\w+\(\s*(\d+)\s*\)").Select(x => ("db_popupString", x.Match.Groups[1].Value, x.File)))
+			.Concat(LiteralKeys().Where(k => k.Table == "db_popupString"))
+			.Concat(new[] { "37", "38", "39" }.Select(k => ("db_popupString", k, "ShopHeroPicPage.cs")))	// msgID by picture kind
+			.Concat(new[] { "114", "135" }.Select(k => ("db_popupString", k, "HeroPageLevelUp.cs")))	// the level cap's title
+			.Concat(new[] { "901", "903", "904" }.Select(k => ("db_popupString", k, "Util.cs")));	// Util.MsgBox's msgCode
+
+	// Classes the game never creates: their popup calls are never made.
+	static readonly string[] NeverCreated = { "ShopItemNormalPage.cs", "ShopItemLostPage.cs" };
+
 	[Fact]
 	public void EveryKeyTheCodeNamesIsAShippedRowInEachCopyTheGameReads()
 	{
@@ -164,12 +176,7 @@ public class DataKeyTests
 			Assert.True(Code.Any(kv => Path.GetFileName(kv.Key) == c.File && kv.Value.Contains(c.Named)), c.File + " no longer names " + c.Named);
 			keys.AddRange(c.Keys.Select(k => (c.Table, k, c.File)));
 		}
-		var popups = PopupCalls().Select(p => ("db_popupString", p.Index.ToString(), p.File))
-			.Concat(Find(@"PopupMsg_\w+\(\s*(\d+)\s*\)").Select(x => ("db_popupString", x.Match.Groups[1].Value, x.File)))
-			.Concat(new[] { "37", "38", "39" }.Select(k => ("db_popupString", k, "ShopHeroPicPage.cs")))	// msgID by picture kind
-			.Concat(new[] { "114", "135" }.Select(k => ("db_popupString", k, "HeroPageLevelUp.cs")))	// the level cap's title
-			.Concat(new[] { "901", "903", "904" }.Select(k => ("db_popupString", k, "Util.cs")));	// Util.MsgBox's msgCode
-		keys.AddRange(popups);
+		keys.AddRange(PopupKeys());
 		Assert.True(keys.Count > 400, keys.Count + " keys");
 
 		var missing = keys.SelectMany(k => Copies(k.Table).Where(copy => !Load(k.Table, copy == "en-us")._rows.ContainsKey(k.Key)).Select(copy => copy + "/" + k.Table + " " + k.Key + " (" + k.Where + ")"))
@@ -186,6 +193,14 @@ public class DataKeyTests
 		var blank = keys.Where(k => Text(k.Item1, k.Item2, true) is string t && (t == k.Item2 || t == "0" || t.Trim() == ""))
 			.Select(k => k.Item1 + " " + k.Item2).Distinct().ToList();
 		Assert.Empty(blank);
+
+		// a popup row the code names says what it is for, not "Message N"; the pages that label their own two buttons from a row get both
+		var placeholders = PopupKeys().SelectMany(k => Copies(k.Table).Select(copy => (k, copy, text: Text(k.Table, k.Key, copy == "en-us"))))
+			.Where(x => x.text == null || x.text.Trim() == "" || Regex.IsMatch(x.text, @"^Message \d+"))
+			.Select(x => x.copy + " " + x.k.Key + " (" + x.k.Where + "): " + x.text).Distinct().ToList();
+		Assert.Empty(placeholders);
+		foreach (string key in new[] { "120", "121", "122", "130" })	// Hero.cs, DgResultHeroUi.cs, DgDailyCherryAcuqireUi.cs
+			Assert.True(Text("db_popupString", key, true, "button1") != "" && Text("db_popupString", key, true, "button2") != "", key);
 	}
 
 	[Fact]
@@ -205,13 +220,19 @@ public class DataKeyTests
 		wants.AddRange(Find(@"msgId\s*=\s*""(event_msg_\w+)""").Select(x => ("db_text_ui", x.Match.Groups[1].Value, 3, x.File)));	// level, name, hero or item
 		wants.Add(("db_text_ui", "event_msg_HERO_GRADE_UP", 3, "ChatUtil.cs"));
 		wants.Add(("db_text_ui", "event_msg_ITEM_RAID_FRIEND", 5, "ChatUtil.cs"));
-		// popup texts with the values their callers hand them
-		foreach (var p in PopupCalls())
+		wants.AddRange(new[] { ("91", "ShopGoldPage.cs"), ("92", "ShopSilverPage.cs"), ("93", "ShopFoodPage.cs"), ("98", "ShopScochStonePage.cs"), ("130", "DgDailyCherryAcuqireUi.cs") }
+			.Select(k => ("db_popupString", k.Item1, 1, k.Item2)));	// the amount bought, the cherries gathered
+		// popup texts with the values their callers hand them, and no placeholder a caller leaves unfilled (it would show as "{0}")
+		var unfilled = new List<string>();
+		foreach (var p in PopupCalls().Where(p => !NeverCreated.Contains(p.File)))
 		{
 			int n = ValueCount(p.Values, p.Body, p.At);
 			Assert.True(n >= 0, p.File + ": values of popup " + p.Index + " not found: " + p.Values);
 			if (n > 0) wants.Add(("db_popupString", p.Index.ToString(), n, p.File));
+			if (Text("db_popupString", p.Index.ToString(), true) is string text && Regex.Matches(text, @"\{(\d+)").Any(m => int.Parse(m.Groups[1].Value) >= n))
+				unfilled.Add(p.Index + " (" + p.File + " passes " + n + "): " + text);
 		}
+		Assert.Empty(unfilled);
 		Assert.Contains(wants, w => w.Table == "db_popupString" && w.Key == "27" && w.Count == 2);
 
 		var lacking = wants.SelectMany(w => Copies(w.Table).Select(copy => (w, text: Text(w.Table, w.Key, copy == "en-us"))))

@@ -415,14 +415,14 @@ public class ShopPageTests : IDisposable
 		const string slot = "UI_Shop_Gamble(Clone)/Anchor/Tab_ItemGamble/ItemSample(Clone)/Item/";
 		string type = Text(slot + "Label_Name");
 		GameClient.ClickPath(slot + "Bn_Buy");
-		Assert.Equal("Message 60: " + type, Text(MsgBox + "MsgBox_Basic/Label_Msg"));
+		Assert.Equal("Buy a random item of type " + type + "?", Text(MsgBox + "MsgBox_Basic/Label_Msg"));
 		GameClient.ClickPath(MsgBox + "MsgBox_Basic/Bn_MsgBox_02");
 
 		Assert.True(GameClient.RunUntil(() => UnityEngine.GameObject.Find(MsgBox + "MsgBox_Result_Confirm/UI/Label_Msg") != null, 600));
 		Assert.Equal(5000 - GameData._gambleData._gambleItemList[0]._silver, _acc.Silver);
 		var drawn = _acc.Items.Last();
 		Assert.Equal(type, ItemUtil.GetItemTypeName(drawn.Code / 100000));
-		Assert.Equal("Message 65: " + ItemUtil.GetItemNameColor((uint)drawn.Code, null), Text(MsgBox + "MsgBox_Result_Confirm/UI/Label_Msg"));
+		Assert.Equal("You got " + ItemUtil.GetItemNameColor((uint)drawn.Code, null) + ".", Text(MsgBox + "MsgBox_Result_Confirm/UI/Label_Msg"));
 		Assert.Empty(UnityEngine.Engine.Errors);
 	}
 
