@@ -108,7 +108,7 @@ public class BootTests : IClassFixture<BootFixture>
 	public void TheCampMenuButtonsOpenTheirPagesFromThePlayersClicks()
 	{
 		var pages = new Dictionary<string, string> {
-			["Bn_Deploy"] = "UnitEditPage", ["Bn_Friend"] = "FriendsPage", ["Bn_Heropic"] = "BookPage",
+			["Bn_Deploy"] = "UnitEditPage", ["Bn_Friend"] = "FriendsPage", ["Bn_Hero"] = "HeroPage", ["Bn_Heropic"] = "BookPage",
 			["Bn_Pvp"] = "PvPLobbyPage", ["Bn_Quest"] = "DispatchPage", ["Bn_Message"] = "MessagePage", ["Bn_Picture"] = "PicturePage",
 			["Bn_Stock"] = "StockPage2", ["Bn_World"] = "EpisodePage" };
 		foreach (var page in pages)
