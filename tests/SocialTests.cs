@@ -291,3 +291,63 @@ public class SocialTests : IDisposable
 		Assert.Single(_me.Messages);
 	}
 }
+
+// The mailbox as the camp opens it (Bn_Message): a row's accept button, pressed through the Player, claims its prize.
+public class MailboxPageTests : IDisposable
+{
+	readonly GameClient _game = new GameClient();
+	readonly Account _acc = GameClient.NewAccount("mailed");
+
+	public void Dispose() => _game.Dispose();
+
+	// J56: the row of the prefab's sample takes the touch (its Animator starts disabled) and the mail's silver is paid.
+	[Fact]
+	public void AMailRowsAcceptButtonPaysItsSilverAndTheRowLeaves()
+	{
+		var mail = Handlers.Mail(_acc, Handlers.TitleCoupon, 2, 700, 0);
+		int silver = _acc.Silver;
+		_game.ToCamp(_acc);
+		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_Message");
+
+		var row = UnityEngine.GameObject.Find("UI_Message(Clone)/Anchor/Message/Message_List/ScrollView/scroll_view_item_parent/message_Normal_" + (string)mail.Attribute("id")).transform;
+		Assert.Equal("Silver 700", row.Find("message_ani/Prize/Label_Name").GetComponent<UILabel>().text);
+		Assert.False(row.Find("message_ani").GetComponent<UnityEngine.Animator>().enabled);
+		GameClient.Click(row.Find("message_ani/Bn_Accept").gameObject);
+
+		Assert.Equal(silver + 700, _acc.Silver);
+		Assert.Equal(silver + 700, GameData._userData._silver);
+		Assert.DoesNotContain(mail, _acc.Messages);
+		Assert.Equal("Silver ×700", UnityEngine.GameObject.Find("UI_Popup_PrizeAcquire(Clone)/Anchor/Popup_Goods").GetComponentsInChildren<UILabel>().Single(l => l.text != "").text);
+		Assert.StartsWith("clicked", Player.Host.Execute("click UI_Popup_PrizeAcquire(Clone)/Anchor/Popup_Goods/Bn_Ok"));
+		Assert.True(GameClient.Settle(() => row == null));	// the prize box's OK deletes the row
+		Assert.Empty(UnityEngine.Engine.Errors);
+	}
+}
+
+// The friend list as the camp opens it (Bn_Friend): a friend row's delete button, pressed through the Player, breaks the friendship.
+public class FriendPageTests : IDisposable
+{
+	readonly GameClient _game = new GameClient();
+	readonly Account _me = GameClient.NewAccount("ann"), _bob = GameClient.NewAccount("bob");
+
+	public void Dispose() => _game.Dispose();
+
+	// J53: the row plays its delete state (its Animator starts disabled, as the prefab gives it) and then leaves the list.
+	[Fact]
+	public void AFriendRowsDeleteButtonBreaksTheFriendshipAndTheRowLeaves()
+	{
+		_me.Friends.Add(_bob.Nid);
+		_bob.Friends.Add(_me.Nid);
+		_game.ToCamp(_me);
+		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_Friend");
+
+		var row = UnityEngine.GameObject.Find("UI_FriendPage(Clone)/Anchor/Tab_FriendsList/FriendsList/Scroll_View/scroll_view_item_parent/0").transform;
+		Assert.Equal("Lv" + _bob.Level + ". bob", row.Find("friends_ani/Label_Name").GetComponent<UILabel>().text);
+		GameClient.ClickPath("UI_FriendPage(Clone)/Anchor/Tab_FriendsList/FriendsList/Scroll_View/scroll_view_item_parent/0/friends_ani/Bn_Delete");
+
+		Assert.Empty(_me.Friends);
+		Assert.Empty(_bob.Friends);
+		Assert.True(GameClient.Settle(() => row == null), "the row stays");
+		Assert.Empty(UnityEngine.Engine.Errors);
+	}
+}
