@@ -262,8 +262,9 @@ public class SocialTests : IDisposable
 	[Fact]
 	public void EventBonusesOfTheServerFillTheEventData()
 	{
-		long now = Accounts.Now;
-		Handlers.EventBonuses.Add(new XElement("event_bonus", new XAttribute("start_datetime", now - 60), new XAttribute("end_datetime", now + 3600), new XAttribute("silver_r", 200)));
+		Environment.SetEnvironmentVariable("GAME_SERVER_EVENT_BONUSES", "silver_r=200");	// the setting as the README writes it: a week from the start
+		Operator.Load();
+		Environment.SetEnvironmentVariable("GAME_SERVER_EVENT_BONUSES", null);
 		try
 		{
 			Send("event_bonus_info", Protocol.EventInfo.MakeInput());
@@ -277,9 +278,9 @@ public class SocialTests : IDisposable
 	[Fact]
 	public void ACouponMailsItsPrizeOnceAndOncePerEvent()
 	{
-		Handlers.Coupons["AAAABBBBCCCCDDDD"] = (7, Accounts.Now + 3600, 2, 300);
-		Handlers.Coupons["AAAABBBBCCCCEEEE"] = (7, Accounts.Now + 3600, 2, 300);
-		Handlers.Coupons["OLDOLDOLDOLDOLD1"] = (8, Accounts.Now - 1, 2, 300);
+		Environment.SetEnvironmentVariable("GAME_SERVER_COUPONS", "AAAABBBBCCCCDDDD=2:300:7;aaaabbbbcccceeee=2:300:7;OLDOLDOLDOLDOLD1=2:300@2020-01-01");	// as the README writes it
+		Operator.Load();
+		Environment.SetEnvironmentVariable("GAME_SERVER_COUPONS", null);
 		string Use(string code) { Send("coupon_use", Protocol.CouponUse.MakeInput(code)); return LastDoc()["result"].InnerText; }
 
 		Assert.Equal("success", Use("AAAABBBBCCCCDDDD"));
