@@ -52,7 +52,7 @@ public class RunModeTests : IDisposable
 		StartBattleTest(GameMgr.RunType.BattleTest_ManualPlay);
 		// the player's own choice of auto play, else each left hero's turn waits for a target
 		if (GameData._userData._btPlayMode == UserData.BtPlayMode.Manual)
-			Pj1._battlePlayer._newBattleUi.OnClick(GameObject.Find("UI_Battle(Clone)").transform.Find("Anchor/Battle/Bn_BtPlay_Auto").gameObject);
+			Assert.StartsWith("clicked", Player.Host.Execute("click UI_Battle(Clone)/Anchor/Battle/Bn_BtPlay_Auto"));
 		Assert.Equal(new[] { "10203", "10303" }, RightTeamsUntilEnd(40000));
 		Assert.Empty(Engine.Errors);
 	}
@@ -90,7 +90,7 @@ public class RunModeTests : IDisposable
 			if (cinema._bubbleMgr._bubbleEffectAttached && bubble.gameObject.activeSelf && bubble.Find("Hero_dialogue").GetComponent<HtTypewriterEffect>().mShowAll)
 			{
 				said.Add(bubble.Find("Hero_name").GetComponent<UILabel>().text + ": " + bubble.Find("Hero_dialogue").GetComponent<UILabel>().text);
-				cinema.OnClick(storyBg);
+				Assert.StartsWith("clicked", Player.Host.Press(storyBg));
 			}
 			return false;
 		}, 3000), Errors);
