@@ -270,13 +270,12 @@ public class BackKeyTests : IDisposable
 	public void BackKeyClosesTheMailboxThroughItsBackButton()
 	{
 		_game.ToCamp(GameClient.NewAccount("backkey"));
+		Player.Host.Execute("key Escape");	// the camp has no back button: nothing happens
+		Assert.IsType<CampMainPage>(GameClient.Stage._curPage);
 		GameClient.Click(GameObject.Find("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_Message"));
 		Assert.True(GameClient.Settle(() => GameClient.Stage._curPage is MessagePage && GameClient.Stage._curPage._isInit));
-		Player.Host.Execute("key Escape");	// no back button yet: nothing happens
-		Assert.IsType<MessagePage>(GameClient.Stage._curPage);
-		GameObject.Find("UI_Message(Clone)").transform.Find("Anchor/Bn_Close").gameObject.AddComponent<BackButton>();	// as the page's prefab carries it
 
-		Player.Host.Execute("key Escape");
+		Player.Host.Execute("key Escape");	// the mailbox's close button carries the back button (its prefab)
 		Assert.True(GameClient.Settle(() => GameClient.Stage._curPage is CampMainPage));
 	}
 }
