@@ -395,7 +395,9 @@ public class HeroTabTests : IDisposable
 		_acc.GradePics[6] = 2;
 		_acc.Silver = 50000;
 		OpenHeroPage();
+		Assert.Null(GameObject.Find("UI_HeroPage(Clone)/Anchor/Page_GradeUp"));	// the tabs start hidden under the grow view
 		GameClient.ClickPath("UI_HeroPage(Clone)/Anchor/Tab_Bn/Bn_GradeUp");
+		Assert.Null(GameObject.Find("UI_HeroPage(Clone)/Anchor/Page_LevelUp"));
 		GameClient.ClickPath("UI_HeroPage(Clone)/Anchor/Page_GradeUp/Picture_0/Bn_Add");
 		var cell = GameObject.Find("UI_Common(Clone)/Anchor/PopupHorizontalScroll/Scroll/ScrollView/scroll_view_item_parent").transform.GetChild(0);
 		GameClient.Click(cell.gameObject);
@@ -428,6 +430,8 @@ public class BookPageTests : IDisposable
 			.Select(c => c.GetComponentsInChildren<UILabel>().Where(l => l.gameObject.activeInHierarchy && l.text != "").Select(l => l.text)).Select(t => string.Join(" ", t)));
 		var thumbs = GameObject.Find("UI_HeroBook(Clone)/Anchor/Page_Book/CollectionList/ScrollView/scroll_view_item_parent").transform;
 		Assert.Equal(new[] { "PersonCode_101", "PersonCode_102", "PersonCode_103", "PersonCode_544" }, thumbs.Cast<Transform>().Select(t => t.name).Where(n => n.StartsWith("PersonCode_")));
+		GameClient.ClickPath("UI_HeroBook(Clone)/Anchor/Page_Book/CollectionList/ScrollView/scroll_view_item_parent/PersonCode_544");
+		Assert.Equal("The Sentinel", GameObject.Find("UI_HeroBook(Clone)/Anchor/Tooltips/PictureInfo/iFrame/PictureInfo(Clone)/HeroInfo/Label_Story_Title").GetComponent<UILabel>().text);	// db_loading's row of the person
 		Assert.Empty(Engine.Errors);
 	}
 }
