@@ -210,17 +210,23 @@ public class PvpTests : IDisposable
 		return other;
 	}
 
-	// J51: Bn_Fight -> adv_pvp_battle (the server plays the three teams through the core) -> the battle page replays each battle -> result page.
-	[Fact]
-	public void AnAdvancedArenaFightReplaysTheServersBattlesToTheResultPage()
+	// The advanced arena opened from the lobby and its fight played to the result page.
+	void FightInTheAdvancedArena()
 	{
-		var other = AdvOpponent(10);
 		Open("PvPLobbyPage");
 		Click("UI_PvP_Lobby(Clone)/Anchor/AdvancedPvPIcon/Bn_PvP_Advanced_Open");
 		Assert.True(RunUntil(() => Stage._curPage is AdvancedArenaPage && Stage._curPage.IsActive(), 300), string.Join("\n", Engine.Errors));
 		Settle();
 		Click("UI_AdvancedArena_Main(Clone)/Anchor/Frame/Bn_Fight");
 		Assert.True(RunUntil(() => Stage._curPage is AdvancedArenaBattleResult, 40000), string.Join("\n", Engine.Errors));
+	}
+
+	// J51: Bn_Fight -> adv_pvp_battle (the server plays the three teams through the core) -> the battle page replays each battle -> result page.
+	[Fact]
+	public void AnAdvancedArenaFightReplaysTheServersBattlesToTheResultPage()
+	{
+		var other = AdvOpponent(10);
+		FightInTheAdvancedArena();
 		Assert.Equal(BattlePlayer.Team.right, GameData._advancedArenaData.BattleWinTeam);
 		Assert.True(GameData._advancedArenaData.GetTotalActionCount() > 0);	// the statistics of every battle's turns
 		Assert.Equal(GameServer.Handlers.AdvBaseScore - 10, _acc.Pvp.AdvScore);
@@ -238,12 +244,7 @@ public class PvpTests : IDisposable
 		Assert.Equal(GameServer.Handlers.AdvLevel, NewAccount("newcomer").Level);	// at the level, but with no teams: no opponent
 		_acc.Level = GameServer.Handlers.AdvLevel;
 		_acc.Pvp.AdvTeams = _acc.Heroes.Select((h, i) => new GameServer.Team { Id = i + 1, LeaderHeroId = h.Id, Slots = { new GameServer.TeamSlot { HeroId = h.Id, X = 1, Y = 1 } } }).ToList();
-		Open("PvPLobbyPage");
-		Click("UI_PvP_Lobby(Clone)/Anchor/AdvancedPvPIcon/Bn_PvP_Advanced_Open");
-		Assert.True(RunUntil(() => Stage._curPage is AdvancedArenaPage && Stage._curPage.IsActive(), 300), string.Join("\n", Engine.Errors));
-		Settle();
-		Click("UI_AdvancedArena_Main(Clone)/Anchor/Frame/Bn_Fight");
-		Assert.True(RunUntil(() => Stage._curPage is AdvancedArenaBattleResult, 40000), string.Join("\n", Engine.Errors));
+		FightInTheAdvancedArena();
 		var rec = _acc.Pvp.AdvRecords.Single();
 		Assert.Equal((0, "Challenger", 3), (rec.Opponent.Nid, rec.Opponent.Name, rec.Opponent.Pvp.AdvTeams.Count));
 		Assert.Equal(_acc.Pvp.AdvScore, GameData._advancedArenaData.Point);

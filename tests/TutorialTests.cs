@@ -19,16 +19,7 @@ public class TutorialTests : IDisposable
 	static string Errors => string.Join("\n", Engine.Errors.Distinct().TakeLast(3));
 
 	// Frames (with time for the server's replies) until done.
-	static bool WaitFor(Func<bool> done, int ms = 20000)
-	{
-		var clock = System.Diagnostics.Stopwatch.StartNew();
-		while (!done() && clock.ElapsedMilliseconds < ms)
-		{
-			Engine.Frame();
-			System.Threading.Thread.Sleep(1);
-		}
-		return done();
-	}
+	static bool WaitFor(Func<bool> done) => GameClient.Settle(done);
 
 	static void Press(string path) { string r = Player.Host.Execute("click " + path); Assert.True(r.StartsWith("clicked"), r + "\n" + Errors); }
 
