@@ -96,6 +96,42 @@ public class ToolTests : IDisposable
 		Assert.Empty(Engine.Errors);
 	}
 
+	// AnimationViewer: with the camera shake, zoom and half speed on, the hero's attack and skill play the effects picked from the list;
+	// the effect names and the skill's delay saved to BattleFxList.xml come back when the hero is picked again after another.
+	[Fact]
+	public void AnimationViewerPlaysTheHerosEffectsAndReadsBackWhatItSavedToBattleFxListXml()
+	{
+		Play("AnimationViewer");
+		const string ui = "AnimationViewer/UiRoot/HeroControlUi/";
+		Run("click AnimationViewer/UiRoot/HeroList/HeroListPage1/thumb101");
+		foreach (var (field, fx) in new[] { ("FxAttack", "FX_critical"), ("FxSkill", "FX_skill") })
+		{
+			Run("click " + ui + field);
+			Player.Host.Press(Find("AnimationViewer/UiRoot/FxList").transform.Cast<Transform>().First(t => t.GetComponent<UILabel>().text == fx).gameObject);
+		}
+		Run("type " + ui + "FxSkillTargetDelay 0.5");
+		foreach (string button in new[] { "Bn_CameraShake", "Bn_CameraZoom", "Bn_GameSpeed_0.5x", "Bn_AttackF" }) Run("click " + ui + button);
+		Assert.Equal("Temp_bn_toggle_on", Find(ui + "Bn_CameraShake").GetComponent<UISprite>().spriteName);
+		Assert.Equal(0.5f, Time.timeScale);
+		Assert.True(Game.RunUntil(() => Find("FX_critical(Clone)") != null, 200), Errors);	// 2.2 s of game time
+		Assert.True(Find("Main Camera").GetComponent<Camera>().orthographicSize < 0.7f);
+		Run("click " + ui + "Bn_Skill");
+		Assert.True(Game.RunUntil(() => Find("FX_skill(Clone)") != null, 200), Errors);
+		Run("click " + ui + "Bn_Save");
+		Run("click " + ui + "Bn_HeroList");
+		Run("click AnimationViewer/UiRoot/HeroList/HeroListPage1/thumb102");
+		Assert.Equal("", Label(ui + "FxAttack"));
+		Run("click " + ui + "Bn_HeroList");
+		Run("click AnimationViewer/UiRoot/HeroList/HeroListPage1/thumb101");
+
+		Assert.Equal("FX_critical", Label(ui + "FxAttack"));
+		Assert.Equal("0.5", Find(ui + "FxSkillTargetDelay").GetComponent<UIInput>().value);
+		var xml = new XmlDocument();
+		xml.Load(Path.Combine(Application.dataPath, "StreamingAssets", "BattleFxList.xml"));
+		Assert.Equal("FX_skill", xml.SelectSingleNode("/rows/Hero[@ID='101']/@SK").Value);
+		Assert.Empty(Engine.Errors);
+	}
+
 	// J84: the editor's selections and action call: the act hero's attack on the target shows its damage count.
 	[Fact]
 	public void HeroActionViewerPlaysAnActionOnTheTargetAndShowsItsDamage()
@@ -236,6 +272,21 @@ public class ToolTests : IDisposable
 		}
 		Assert.NotNull(Find("PackOpen_test/BnOk"));
 		Assert.Empty(Engine.Errors);
+	}
+
+	// enchant_test: each of its three buttons plays its sequence to its result panel, then the OK button.
+	[Fact]
+	public void EnchantTestPlaysEachSequenceToItsResultAndOkButton()
+	{
+		foreach (var (sequence, result) in new[] { ("EnchantSuccess", "SuccessUi"), ("EnchantFail", "FailUi"), ("EnchantFailItemProtected", "FailItemProtectedUi") })
+		{
+			Play("enchant_test");
+			Run("click enchant_test/EnchantUi/Bn_" + sequence);
+			Assert.True(Game.RunUntil(() => Find("enchant_test/EnchantEffectUi/BnOkObj") != null, 300), sequence);
+			Assert.NotNull(Find("enchant_test/EnchantEffectUi/" + result));
+			Assert.Empty(Engine.Errors);
+			Player.Host.Shutdown();
+		}
 	}
 
 	// J93: the map editor's load, XML save and binary save, as its editor script calls them: the saved binary equals the loaded one,

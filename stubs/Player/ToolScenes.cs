@@ -1,5 +1,6 @@
-// Stand-in for the project's tool and test scenes (HeroTool with Xml_Save, HtHeroActionViewer, StoryScenePreview, ImageResourceTest,
-// battle_control_test, spine_action_test, Hero_action_test, Character_Ani, PackOpen_test, the map editor's TileMap), built in code: a main
+// Stand-in for the project's tool and test scenes (HeroTool with Xml_Save, AnimationViewer, HtHeroActionViewer, StoryScenePreview,
+// ImageResourceTest, battle_control_test, spine_action_test, Hero_action_test, Character_Ani, PackOpen_test, enchant_test, the map
+// editor's TileMap), built in code: a main
 // camera, an object named after the tool with its component, and the objects its code finds by name or reads from inspector fields
 // (blank placeholders named after the field; UI buttons send the tool's messages as NGUI's UIButtonMessage does).
 using System;
@@ -12,12 +13,13 @@ namespace Player
 {
 	public static partial class Scenes
 	{
-		public static readonly string[] ToolSceneNames = { "HeroTool", "HtHeroActionViewer", "StoryScenePreview", "ImageResourceTest", "battle_control_test",
-			"spine_action_test", "Hero_action_test", "Character_Ani", "PackOpen_test", "MapEditor" };
+		public static readonly string[] ToolSceneNames = { "HeroTool", "AnimationViewer", "HtHeroActionViewer", "StoryScenePreview", "ImageResourceTest",
+			"battle_control_test", "spine_action_test", "Hero_action_test", "Character_Ani", "PackOpen_test", "enchant_test", "MapEditor" };
 
 		public static void RegisterTools()
 		{
 			Engine.Scenes["HeroTool"] = HeroToolScene;
+			Engine.Scenes["AnimationViewer"] = AnimationViewerScene;
 			Engine.Scenes["HtHeroActionViewer"] = HtHeroActionViewerScene;
 			Engine.Scenes["StoryScenePreview"] = StoryScenePreviewScene;
 			Engine.Scenes["ImageResourceTest"] = ImageResourceTestScene;
@@ -26,6 +28,7 @@ namespace Player
 			Engine.Scenes["Hero_action_test"] = () => Bench<Hero_action_test>(t => t.speed = 1, "_hero", "_heroS", "_hitFx", "_skillFx", "_testFxA", "_testFxB");
 			Engine.Scenes["Character_Ani"] = () => Bench<Character_Ani>(null, "chracterObj");
 			Engine.Scenes["PackOpen_test"] = PackOpenTestScene;
+			Engine.Scenes["enchant_test"] = EnchantTestScene;
 			Engine.Scenes["MapEditor"] = () => { Tool<TileMap>(out GameObject map); Open(MainCamera(), map); };
 		}
 
@@ -48,12 +51,7 @@ namespace Player
 			save._aniViewer = root;
 			hero._xmlSave = saveGo;
 			GameObject ui = Field(hero, "_uiRoot", root);
-			GameObject list = Field(hero, "_heroList", ui);
-			var pages = new[] { Field(hero, "_heroListPage1", list), Field(hero, "_heroListPage2", list, false), Field(hero, "_heroListPage3", list, false) };
-			List<string> codes = HeroCodes();
-			for (int i = 0; i < codes.Count; i++)
-				Button(pages[Math.Min(i / 50, 2)], "thumb" + codes[i], root, "HeroSelect").AddComponent<UITexture>().mainTexture = (Texture)Resources.Load("HeroThumb/thumb" + codes[i], typeof(Texture));
-			for (int i = 1; i <= 3; i++) Button(list, "Bn_Page" + i, root, "HeroListPage" + i);
+			HeroList(hero, ui);
 
 			GameObject control = Field(hero, "_heroControlUi", ui, false);
 			Field(hero, "_heroPic", control).AddComponent<UITexture>();
@@ -87,15 +85,32 @@ namespace Player
 			Button(skill1B, "Bn_Skill1BDelete", saveGo, "Skill1BDelete");
 			Child(control, "Label_Save_Message").AddComponent<UILabel>();
 
-			// the effect list stands off screen until a field's button calls it; X closes it, None clears the field
-			GameObject fxList = Field(hero, "_fxList", ui);
+			FxList(hero, ui);
+			Open(MainCamera(), root, saveGo);
+		}
+
+		// The hero list of HeroTool and AnimationViewer: the thumbnails (three pages of 50) that pick a hero, and the page buttons.
+		static void HeroList(MonoBehaviour tool, GameObject ui)
+		{
+			GameObject root = tool.gameObject, list = Field(tool, "_heroList", ui);
+			var pages = new[] { Field(tool, "_heroListPage1", list), Field(tool, "_heroListPage2", list, false), Field(tool, "_heroListPage3", list, false) };
+			List<string> codes = HeroCodes();
+			for (int i = 0; i < codes.Count; i++)
+				Button(pages[Math.Min(i / 50, 2)], "thumb" + codes[i], root, "HeroSelect").AddComponent<UITexture>().mainTexture = (Texture)Resources.Load("HeroThumb/thumb" + codes[i], typeof(Texture));
+			for (int i = 1; i <= 3; i++) Button(list, "Bn_Page" + i, root, "HeroListPage" + i);
+		}
+
+		// The effect list of HeroTool and AnimationViewer, which Start fills: it stands off screen until a field's button calls it;
+		// X closes it, None clears the field.
+		static void FxList(MonoBehaviour tool, GameObject ui)
+		{
+			GameObject root = tool.gameObject, fxList = Field(tool, "_fxList", ui);
 			fxList.transform.position = new Vector3(0, 900, 0);
 			Button(fxList, "Bn_X", root, "FxSetting").AddComponent<UILabel>().text = "X";
 			Button(fxList, "Bn_None", root, "FxSetting").AddComponent<UILabel>().text = "None";
-			GameObject item = Prefab(hero, "_fxListItem");
+			GameObject item = Prefab(tool, "_fxListItem");
 			item.AddComponent<UILabel>();
 			item.AddComponent<UIButtonMessage>().Set(root, "FxSetting");
-			Open(MainCamera(), root, saveGo);
 		}
 
 		// A label of an effect name that opens the effect list for itself.
@@ -104,6 +119,43 @@ namespace Player
 			GameObject go = Field(tool, field, parent);
 			go.AddComponent<UIButtonMessage>().Set(tool.gameObject, "FxListOpen");
 			return go;
+		}
+
+		// AnimationViewer: the hero list, the control UI with the effect names of the attack, the skill and the skill's target states
+		// (buttons that open the effect list), the skill's hit and effect delays (inputs), the action, class, toggle, speed, buff and save
+		// buttons and the damage counts; the level-up text, the two NPCs, the battle background, and the main camera it zooms and shakes.
+		static void AnimationViewerScene()
+		{
+			var viewer = Tool<AnimationViewer>(out GameObject root);
+			GameObject camera = MainCamera();
+			camera.AddComponent<Animator>();
+			viewer._mainCamera = camera;
+			GameObject ui = Field(viewer, "_uiRoot", root);
+			ui.AddComponent<UIPanel>();
+			HeroList(viewer, ui);
+			GameObject control = Field(viewer, "_heroControlUi", ui, false);
+			Field(viewer, "_heroPic", control).AddComponent<UITexture>();
+			foreach (string fx in new[] { "_fxAttack", "_fxAttackPro", "_fxAttackTarget", "_fxSkill", "_fxSkillPro", "_fxSkillTarget", "_fxSkillTargetStateGet", "_fxSkillTargetState", "_fxSkillTargetStateHit", "_fxSkillTargetRelease" })
+				FxField(viewer, fx, control).AddComponent<UILabel>();
+			Field(viewer, "_fxSkillTargetDelay", control).AddComponent<UIInput>();
+			Field(viewer, "_fxSkillTargetFxDelay", control).AddComponent<UIInput>();
+			foreach (string action in new[] { "AttackF", "Skill", "Hit", "HitSkill", "Dodge", "DodgeBack", "Win" }) Button(control, "Bn_" + action, root, "HeroAction_" + action);
+			foreach (string cls in new[] { "Knight", "Archer", "Wizard", "Healer" }) Button(control, "Bn_" + cls, root, "HeroClass_" + cls);
+			foreach (var (name, message) in new[] { ("Bn_CameraShake", "BnToggleCameraShake"), ("Bn_CameraZoom", "BnToggleCameraZoom"), ("Bn_Critical", "BnToggleCritical"), ("Bn_DamageCount", "BnToggleDamageCount"),
+				("Bn_NpcAction", "BnToggleNpcAction"), ("Bn_Fx_Skill_Heal", "BnToggleSkillHeal"), ("Bn_Fx_Skill_Time", "BnToggleSkillTime"), ("Bn_GameSpeed_0.5x", "GameSpeed"), ("Bn_GameSpeed_1x", "GameSpeed") })
+				Button(control, name, root, message).AddComponent<UISprite>().spriteName = name == "Bn_GameSpeed_1x" ? "Temp_bn_toggle_on" : "Temp_bn_toggle_off";
+			foreach (var (name, message) in new[] { ("Bn_HeroList", "HeroListOpen"), ("Bn_Save", "FxListSave"), ("Bn_Levelup", "Levelup"), ("Bn_LeaderSkill", "LeaderSkill"),
+				("Bn_Bound", "BnFxCallBound"), ("Bn_Silent", "BnFxCallSilent"), ("Bn_Stunned", "BnFxCallStunned"), ("Bn_SkillTargetState", "SkillTargetState") })
+				Button(control, name, root, message);
+			Child(control, "Label_Save_Message").AddComponent<UILabel>();
+			Field(viewer, "_damageCount", control).AddComponent<Animator>();
+			Field(viewer, "_damageCountCri", control).AddComponent<Animator>();
+			FxList(viewer, ui);
+			Child(Child(root, "Levelup_folder"), "Levelup_Label").AddComponent<Animator>();
+			Field(viewer, "_npcA", root).AddComponent<SkeletonAnimation>();
+			Field(viewer, "_npcB", root).AddComponent<SkeletonAnimation>();
+			Field(viewer, "_battleBg", root).AddComponent<tk2dSprite>();
+			Open(camera, root);
 		}
 
 		// HtHeroActionViewer with what the battle code it calls looks up: Root with the main camera, the parent of world objects and the
@@ -207,6 +259,24 @@ namespace Player
 				Field(test, "_pieceOutline" + i, root, false);
 			}
 			Field(test, "_bnOk", root, false).AddComponent<UIButton>();
+			Open(MainCamera(), root);
+		}
+
+		// enchant_test: the enchant panel with a button for each of the three sequences (sent by name, which starts it), the effect panel
+		// with the item frame (its Animator shakes it) and its crack, the protection box, the three result panels and the OK button, which
+		// the sequences show, and the hammer, success and fail effects they spawn.
+		static void EnchantTestScene()
+		{
+			var test = Tool<enchant_test>(out GameObject root);
+			GameObject ui = Field(test, "_enchantUi", root);
+			foreach (string sequence in new[] { "EnchantSuccess", "EnchantFail", "EnchantFailItemProtected" }) Button(ui, "Bn_" + sequence, root, sequence);
+			GameObject fx = Field(test, "_enchantEffectUi", root, false);
+			GameObject frame = Field(test, "_itemFrameObj", fx);
+			frame.AddComponent<Animator>();
+			Field(test, "_failItemCrack", frame, false);
+			foreach (string hidden in new[] { "_itemProtectBoxObj", "_successUi", "_failUi", "_failItemProtectedUi" }) Field(test, hidden, fx, false);
+			Field(test, "_bnOkObj", fx, false).AddComponent<UIButton>();
+			foreach (string effect in new[] { "_hammerFxObj", "_successFxObj", "_successDustFxObj", "_failFxObj", "_failDustFxObj", "_failItemCrackFxObj", "_failItemProtectedFxObj" }) Prefab(test, effect);
 			Open(MainCamera(), root);
 		}
 

@@ -36,7 +36,7 @@ namespace Player
 			BlankPrefabs(Path.Combine(resources, "Hero"), Scenes.HeroCodes().Select(code => "Hero_" + code));
 			BlankPrefabs(Path.Combine(resources, "BattleFx_temp"), viewer.SelectNodes("//@fx_name|//fx/@name").Cast<XmlNode>().Select(a => a.Value));
 			Directory.CreateDirectory(streaming);
-			foreach (string file in new[] { "HeroActionViewer.xml", "MapStoryViewer.xml" })
+			foreach (string file in new[] { "HeroActionViewer.xml", "MapStoryViewer.xml", "BattleFxList.xml" })
 				if (!File.Exists(Path.Combine(streaming, file))) File.Copy(Path.Combine(Engine.ResourcesRoot, file), Path.Combine(streaming, file));
 			Directory.SetCurrentDirectory(data);
 			Application.dataPath = assets;
@@ -129,7 +129,8 @@ namespace Player
 			return ctor.Invoke(ctor.GetParameters().Select((p, i) => Arg(parts[i], p.ParameterType)).ToArray());
 		}
 
-		// In a tool scene every active object is listed, with the animation it plays and its position when not at the origin.
+		// In a tool scene every active object is listed, with the animation it plays, a camera's size when not 1 and its position when not at
+		// the origin.
 		static bool ToolLine(GameObject go, StringBuilder line)
 		{
 			if (!Scenes.ToolSceneNames.Contains(Application.loadedLevelName)) return false;
@@ -137,6 +138,8 @@ namespace Player
 				if (c.state.GetCurrent(0)?.Animation is Spine.Animation a) line.Append(" anim=\"" + a.Name + "\"");
 			foreach (SmoothMoves.BoneAnimation c in go.GetComponents<SmoothMoves.BoneAnimation>())
 				if (typeof(SmoothMoves.BoneAnimation).GetField("_clip", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(c) is string clip) line.Append(" anim=\"" + clip + "\"");
+			foreach (Camera c in go.GetComponents<Camera>())
+				if (c.orthographicSize != 1f) line.Append(" size=" + c.orthographicSize.ToString("0.00", CultureInfo.InvariantCulture));
 			if (go.transform.position != Vector3.zero) line.Append(" pos=" + go.transform.position);
 			return true;
 		}
