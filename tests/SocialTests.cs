@@ -223,7 +223,7 @@ public class SocialTests : IDisposable
 		new CampMainPage().Init();	// the camp page builds the quest UI the quest replies refresh
 		Send("quest_info", Protocol.QuestInfo.MakeInput());
 		Assert.Equal(DailyQuestMgr.DAILYQUESTSTATE.READY, Pj1._dailyQuestMgr.GetThessiaQuest()._state);
-		Assert.Equal(2, Pj1._dailyQuestMgr.GetThessiaQuest()._questData.Count);
+		Assert.Equal(3, Pj1._dailyQuestMgr.GetThessiaQuest()._questData.Count);
 
 		Pj1._dailyQuestMgr.SendThessiaQuestAccept();
 		Send("quest_npc_accept", Protocol.QuestNpcAccept.MakeInput(1, new[] { 11 }));
@@ -241,7 +241,7 @@ public class SocialTests : IDisposable
 
 		Assert.Equal(silver + 500, _me.Silver);
 		Assert.Equal((int)DailyQuestMgr.DAILYQUESTSTATE.PRIZEACQUIRED, _me.Quests[1].State);
-		Assert.Equal(new[] { 0, 1 }, _me.Quests[0].Counts);	// the NPC request done counts for Thessia
+		Assert.Equal(new[] { 0, 1, 0 }, _me.Quests[0].Counts);	// the NPC request done counts for Thessia
 	}
 
 	// ---- J62 attendance
@@ -349,6 +349,51 @@ public class FriendPageTests : IDisposable
 		Assert.Empty(_me.Friends);
 		Assert.Empty(_bob.Friends);
 		Assert.True(GameClient.Settle(() => row == null), "the row stays");
+		Assert.Empty(UnityEngine.Engine.Errors);
+	}
+}
+
+// Thessia's daily quest as her page opens it (Bn_Thessia), its window from her quest tab, pressed through the Player.
+public class ThessiaQuestPageTests : IDisposable
+{
+	readonly GameClient _game = new GameClient();
+	readonly Account _acc = GameClient.NewAccount("quester");
+	const string Tab = "UI_DailyQuest(Clone)/Anchor/Tab_Quest/";
+
+	public void Dispose() => _game.Dispose();
+
+	const string Camp = "UI_Camp_MainPage_Temp(Clone)/Anchor/ScrollView/Bn_Thessia";
+
+	// Her page, then her quest tab's window.
+	static void Open()
+	{
+		GameClient.ClickPath(Camp);
+		GameClient.ClickPath("UI_DailyQuest(Clone)/Anchor/Tab_Bn_Thessia/Bn_Quest_Off");
+	}
+
+	// J61: accepted, reopened in progress (a row for each of her three quests) and given up, each answer closing her page back to the
+	// camp, which asks for the quests again; a set done (the server's counts) pays its prize.
+	[Fact]
+	public void HerQuestIsAcceptedReopenedInProgressGivenUpAndPaysWhenDone()
+	{
+		_game.ToCamp(_acc);
+		Open();
+		GameClient.ClickPath(Tab + "Bn_DailyAceept");
+		Assert.Equal(2, _acc.Quests[0].State);
+		Open();
+		Assert.Equal("Gamble 1 time", UnityEngine.GameObject.Find(Tab + "Quest_2/Label_Ask").GetComponent<UILabel>().text);
+		GameClient.ClickPath(Tab + "Bn_DailyGiveUp");
+		GameClient.ClickPath("UI_MsgBox_Basic(Clone)/Anchor/MsgBox_Basic/Bn_MsgBox_02");
+		Assert.Equal(3, _acc.Quests[0].State);
+
+		_acc.Quests[0].Counts = new[] { 3, 1, 1 }; _acc.Quests[0].State = 4;	// a set done: the battles won, an NPC request done, a gamble made
+		GameClient.ClickPath(Camp);
+		GameClient.ClickPath("UI_Top_CampPage(Clone)/Anchor/Bn_Close");	// the camp asks again
+		int silver = _acc.Silver;
+		Open();
+		GameClient.ClickPath(Tab + "Bn_DailyReward");
+		Assert.Equal(silver + 1000, _acc.Silver);
+		Assert.Equal(5, _acc.Quests[0].State);
 		Assert.Empty(UnityEngine.Engine.Errors);
 	}
 }

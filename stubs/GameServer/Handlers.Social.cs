@@ -24,7 +24,7 @@ namespace GameServer
 			ChatItemChapter = 202, ChatItemGamble = 204, ChatItemRaid = 205, ChatItemDispatch = 206, ChatHeroGradeUp = 301;
 
 		// Daily quests: holder 0 Thessia, 1-4 the NPCs; codes and types as db_dailyQuest lists them; type = what the server counts.
-		static readonly (int Holder, int Code, int Type, int Count)[] QuestDefs = { (0, 1, 10002, 3), (0, 2, 501, 1), (1, 11, 303, 1), (2, 12, 10301, 1), (3, 13, 106, 1), (4, 14, 106, 3) };
+		static readonly (int Holder, int Code, int Type, int Count)[] QuestDefs = { (0, 1, 10002, 3), (0, 2, 501, 1), (0, 3, 106, 1), (1, 11, 303, 1), (2, 12, 10301, 1), (3, 13, 106, 1), (4, 14, 106, 3) };
 		static readonly (int Code, int Count)[] QuestPrizes = { (2, 1000), (2, 500), (2, 500), (2, 500), (2, 500) };	// per holder: CommonType, count
 		static readonly (int Code, int Count, int Param1)[] AttendancePrizes = { (2, 500, 0), (3, 10, 0), (2, 1000, 0), (4, 10, 0), (2, 2000, 0), (3, 20, 0), (1, 10, 0) };
 		// The replies the client credits to quests (DailyQuestMgr.SuccessQuest), counted here as the server serves them.
