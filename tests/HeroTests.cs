@@ -241,9 +241,9 @@ public class HeroTests : IDisposable
 		Assert.Equal(50, _acc.Gold);
 	}
 
-	// J67: a picture of a new person summons that hero; a picture sells for silver by grade.
+	// J67: a picture of a new person summons that hero (its sale: PicturePageTests).
 	[Fact]
-	public void APictureSummonsANewHeroOrSellsForSilver()
+	public void APictureOfANewPersonSummonsThatHero()
 	{
 		Pic(54407);
 		var knight = Pic(10103);
@@ -255,9 +255,34 @@ public class HeroTests : IDisposable
 
 		_game.Send("heropic2_use", Protocol.HeroPicUse.MakeInput((string)knight.Attribute("id")));
 		Assert.Equal(4, _acc.Heroes.Count);
-		_game.Send("heropic2_sell", Protocol.HeropicSell.MakeInput((string)knight.Attribute("id")));
-		Assert.Equal((5800, 5800), (GameData._userData._silver, _acc.Silver));
+	}
+}
+
+// The picture page as the camp opens it (Bn_Picture), through the Player's clicks.
+public class PicturePageTests : IDisposable
+{
+	readonly GameClient _game = new GameClient();
+	readonly GameServer.Account _acc = GameClient.NewAccount("pictures");
+
+	public void Dispose() => _game.Dispose();
+
+	// J67 through the page: a picture sells, after the confirm box, for the gold the box names by its grade.
+	[Fact]
+	public void APictureSellsForTheGoldItsConfirmBoxNames()
+	{
+		var pic = new XElement("heropic", new XAttribute("id", _acc.NextId++), new XAttribute("hero_code", 10103));	// grade 3
+		_acc.HeroPics.Add(pic);
+		_game.ToCamp(_acc);
+		_game.Send("pic_list", Protocol.PicList.MakeInput());	// as the login chain asks
+		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_Picture");
+		GameClient.ClickPath("UI_Picture(Clone)/Anchor/Scroll_View/scroll_view_item_parent/UIGrid/HtScrollList2Item_" + (string)pic.Attribute("id"));
+		GameClient.ClickPath("UI_Picture(Clone)/Anchor/PictureMenu/Bn_Sell");
+		Assert.Equal("Sell the picture of Knight for 800 gold?", GameObject.Find("UI_MsgBox_Basic(Clone)/Anchor/MsgBox_BuyConfirm/Label_Msg").GetComponent<UILabel>().text);
+		GameClient.ClickPath("UI_MsgBox_Basic(Clone)/Anchor/MsgBox_BuyConfirm/Bn_MsgBox_02");
+		Assert.Equal((800, 5000), (_acc.Gold, _acc.Silver));
+		Assert.Equal(800, GameData._userData._gold);
 		Assert.Empty(_acc.HeroPics);
+		Assert.Empty(Engine.Errors);
 	}
 }
 

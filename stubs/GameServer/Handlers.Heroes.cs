@@ -15,7 +15,7 @@ namespace GameServer
 		public static int PicExp(int grade) => 100 * grade * grade;
 		public static int StatProb(int bonus) => Math.Max(10, 100 - 10 * bonus);
 		public static int MaxLevel(int grade) => Math.Min(60, 25 + 5 * grade);
-		public static int SellSilver(int grade) => 100 << grade;
+		public static int SellGold(int grade) => 100 << grade;
 		public static int TeamAddGold(int teams) => teams < 4 ? 100 * teams : 500;
 		// Collection pages (db_book_hero_collection): page id, the person codes to collect, the gold prize.
 		public static readonly (int Id, int[] Persons, int Gold)[] BookCollections = { (1, new[] { 101, 102, 103 }, 50), (2, new[] { 101, 544 }, 100) };
@@ -313,8 +313,8 @@ namespace GameServer
 			if (pic == null || grade < 1 || grade > 6)
 				return "invalid";
 			a.HeroPics.Remove(pic);
-			a.Silver += SellSilver(grade);
-			r.Add(User(a, new XElement("silver", a.Silver)));
+			a.Gold += SellGold(grade);
+			r.Add(User(a, new XElement("gold", a.Gold)));
 			return "success";
 		}
 	}
