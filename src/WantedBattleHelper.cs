@@ -203,8 +203,6 @@ public class WantedBattleHelper {
 		}
 	}
 
-	private string _askName;	// the name row of the helper asked, which message 44 names
-
 	private void RequestFriendAsk(GameObject uiOjb){
 		int friendID = 0;
 		for (int i = 0; i < _helper.Length; ++i) {
@@ -212,7 +210,6 @@ public class WantedBattleHelper {
 			// button name.
 			if (uiOjb == _helper[i].go.transform.Find("Bn_Add_Friend").gameObject) {
 				friendID = _helper[i].id;
-				_askName = _helper[i].go.transform.Find("Label_Name").GetComponent<UILabel>().text;
 				break;
 			}
 		}
@@ -234,7 +231,7 @@ public class WantedBattleHelper {
 			CommonUi._basicMsgBox.Activate(null, 22);
 		}
 		else if (result == "success") {
-			CommonUi._basicMsgBox.Activate(null, 44, new string[] { _askName });
+			CommonUi._basicMsgBox.Activate(null, 44);
 		}
 	}
 

@@ -50,6 +50,10 @@ public class WantedBattleResult {
                     return true;
                 }
         }
+        // The helper popup takes its friend request's result when it is active.
+        if(_battleHelper != null) {
+            return _battleHelper.OnGameEvent(gameEvent, eventData);
+        }
         return false;
     }
 

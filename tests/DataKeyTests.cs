@@ -223,12 +223,13 @@ public class DataKeyTests
 		wants.AddRange(new[] { ("91", "ShopGoldPage.cs"), ("92", "ShopSilverPage.cs"), ("93", "ShopFoodPage.cs"), ("98", "ShopScochStonePage.cs"), ("130", "DgDailyCherryAcuqireUi.cs") }
 			.Select(k => ("db_popupString", k.Item1, 1, k.Item2)));	// the amount bought, the cherries gathered
 		// popup texts with the values their callers hand them, and no placeholder a caller leaves unfilled (it would show as "{0}")
+		// (a row two callers share carries only the values both pass: message 44's PvP result names the player, the wanted helper no one)
 		var unfilled = new List<string>();
-		foreach (var p in PopupCalls().Where(p => !NeverCreated.Contains(p.File)))
+		var calls = PopupCalls().Where(p => !NeverCreated.Contains(p.File)).Select(p => (p, n: ValueCount(p.Values, p.Body, p.At))).ToList();
+		foreach (var (p, n) in calls)
 		{
-			int n = ValueCount(p.Values, p.Body, p.At);
 			Assert.True(n >= 0, p.File + ": values of popup " + p.Index + " not found: " + p.Values);
-			if (n > 0) wants.Add(("db_popupString", p.Index.ToString(), n, p.File));
+			if (n > 0 && calls.All(c => c.p.Index != p.Index || c.n >= n)) wants.Add(("db_popupString", p.Index.ToString(), n, p.File));
 			if (Text("db_popupString", p.Index.ToString(), true) is string text && Regex.Matches(text, @"\{(\d+)").Any(m => int.Parse(m.Groups[1].Value) >= n))
 				unfilled.Add(p.Index + " (" + p.File + " passes " + n + "): " + text);
 		}

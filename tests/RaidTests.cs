@@ -41,23 +41,18 @@ public class RaidTests : IDisposable
 		Assert.True(Wanted._wanted._pageWanted.IsActive());
 	}
 
-	[Fact]
-	public void AFriendHelpsBeatTheWantedBossForFoodAndThePrizeIsPaid()
+	// The helper's row chosen on the poster's page (its friend tab, or its mercenary tab), the fight confirmed (a team of two: the
+	// warning) and played through to the result page (the player confirming each offered action).
+	void FightWith(GameServer.Account helper, bool mercenary = false)
 	{
-		Assert.Equal(2, GameData._wantedData.GetRaid(1, 1).Type);
 		OpenWantedPage();
-		Assert.True(Find("Anchor/Page_Wanted").activeSelf);
 		Click(Find("Anchor/Page_Wanted/User_Team/Unit_0/Frame/Bn_Select"));
+		if (mercenary) Click(Find("Anchor/Popup_Select_Friend/Tab_Bn/Bn_Mercenery_Off"));
 		var cell = Find("Anchor/Popup_Select_Friend/Tab_FriendsList/FriendsList/Scroll_View/scroll_view_item_parent").transform.Cast<Transform>().Last();
 		Click(cell.Find("Bn_Join").gameObject);
-		int food = GameData._userData._food;
-		foreach (var h in _acc.Heroes.Concat(_friend.Heroes)) h.Level = 30;
-		int reports = Bugsnag.Reports.Count;
+		foreach (var h in _acc.Heroes.Concat(helper.Heroes)) h.Level = 30;
 		Click(Find("Anchor/Page_Wanted/Bn_Fight"));
-		Click(CommonUi._basicMsgBox.GetBoxGo().transform.Find("Bn_MsgBox_02").gameObject);	// a team of two: confirm the warning
-		Assert.NotNull(Pj1._battlePlayer);
-		Assert.Equal(food - GameServer.Handlers.RaidFoodCost, GameData._userData._food);
-		Assert.True(_acc.Helped[_friend.Nid] > GameServer.Accounts.Now);
+		Click(CommonUi._basicMsgBox.GetBoxGo().transform.Find("Bn_MsgBox_02").gameObject);
 		var battle = Pj1._battlePlayer;
 		Assert.True(RunUntil(() =>
 		{
@@ -65,6 +60,16 @@ public class RaidTests : IDisposable
 			if (Pj1._gameMgr._isRequestWWW) System.Threading.Thread.Sleep(1);
 			return Wanted._wanted._wantedBattleResult.IsActive();
 		}, 20000), battle._curState?.GetStateType() + " " + string.Join("\n", Engine.Errors));
+	}
+
+	[Fact]
+	public void AFriendHelpsBeatTheWantedBossForFoodAndThePrizeIsPaid()
+	{
+		Assert.Equal(2, GameData._wantedData.GetRaid(1, 1).Type);
+		int food = GameData._userData._food, reports = Bugsnag.Reports.Count;
+		FightWith(_friend);
+		Assert.Equal(food - GameServer.Handlers.RaidFoodCost, GameData._userData._food);
+		Assert.True(_acc.Helped[_friend.Nid] > GameServer.Accounts.Now);
 		Assert.True(Wanted._wanted._wantedBattleResult._battleWin.IsActive());	// the core's last battle went to the left side
 		Assert.True(reports == Bugsnag.Reports.Count, string.Join("\n", Bugsnag.Reports.Skip(reports)));	// GameMgr's reported script errors
 		Assert.Equal(GameServer.Handlers.BattleExp, GameData._userData._exp);	// the user's exp from the reply
@@ -75,6 +80,20 @@ public class RaidTests : IDisposable
 		Assert.StartsWith("clicked", Player.Host.Execute("click UI_Common_PrizeResult(Clone)/Anchor/Bn_CommonPrizeResultOk"));
 		Settle();
 		Assert.True(Find("Anchor/Popup_Friend_Reward").activeSelf);	// then the helper's share
+	}
+
+	// The helper's share after a mercenary's help: the row's friend button asks the helper, and the box says the request went.
+	[Fact]
+	public void TheHelpersShareAsksAMercenaryToBeAFriend()
+	{
+		var loner = NewAccount("loner");
+		FightWith(loner, true);
+		Assert.StartsWith("clicked", Player.Host.Execute("click UI_Common_PrizeResult(Clone)/Anchor/Bn_CommonPrizeResultOk"));
+		Settle();
+		Click(Find("Anchor/Popup_Friend_Reward/Helper_0/Bn_Add_Friend"));
+		Assert.Contains(_acc.Nid, loner.FriendRequests);
+		Assert.Equal(44, CommonUi._basicMsgBox._msgIndex);
+		Assert.Equal("Friend request sent.", CommonUi._basicMsgBox.GetBoxGo().transform.Find("Label_Msg").GetComponent<UILabel>().text);
 	}
 
 	// The raid ran out while the page was open: the server answers not_exist and the game shows its expiry box; no food is taken.
