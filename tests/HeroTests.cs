@@ -275,7 +275,8 @@ public class PicturePageTests : IDisposable
 		_game.ToCamp(_acc);
 		_game.Send("pic_list", Protocol.PicList.MakeInput());	// as the login chain asks
 		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_Picture");
-		GameClient.ClickPath("UI_Picture(Clone)/Anchor/Scroll_View/scroll_view_item_parent/UIGrid/HtScrollList2Item_" + (string)pic.Attribute("id"));
+		const string grid = "UI_Picture(Clone)/Anchor/Scroll_View/scroll_view_item_parent/UIGrid/";	// its cells HtScrollList<n>Item_<picture id>
+		GameClient.ClickPath(grid + GameObject.Find(grid).transform.Cast<Transform>().Single(t => t.name.EndsWith("Item_" + (string)pic.Attribute("id"))).name);
 		GameClient.ClickPath("UI_Picture(Clone)/Anchor/PictureMenu/Bn_Sell");
 		Assert.Equal("Sell the picture of Knight for 800 gold?", GameObject.Find("UI_MsgBox_Basic(Clone)/Anchor/MsgBox_BuyConfirm/Label_Msg").GetComponent<UILabel>().text);
 		GameClient.ClickPath("UI_MsgBox_Basic(Clone)/Anchor/MsgBox_BuyConfirm/Bn_MsgBox_02");
