@@ -154,7 +154,7 @@ public class DungeonTests : IDisposable
 		Assert.True(WaitFor(() => GameObject.Find("UI_adventure_prepare(Clone)/Anchor/Frame/Bn_Start") != null), Errors);
 		Press("UI_adventure_prepare(Clone)/Anchor/Frame/Bn_Start");
 		Assert.True(WaitFor(() => InDungeon() && Pj1._dungeon._curState.GetStateType() == DgState.Type.DiceCastWaiting), Errors);
-		Assert.Equal("1060", _acc.Run.MapId);	// a chapter's first run is its story level
+		Assert.Equal("1061", _acc.Run.MapId);	// a chapter's first run is its story level, on its normal level's map
 		Assert.Equal(GameServer.Handlers.MapLength(1, 6), Pj1._dungeon._pathInfoList.Cast<PathInfoData>().Single()._length);
 		Assert.Equal(DgNode.Type.Monster, Pj1._dungeon.GetNode(new DgNode.NodeId(0, 2)).GetNodeType());
 		Assert.True(WaitFor(() => Pj1._dungeon._dungeonUi._dgDiceControlAction.IsDiceActive()), Errors);	// the title's animation ended
@@ -437,7 +437,7 @@ public class DungeonTests : IDisposable
 		GameServer.Handlers.MapPicRate = 100;
 		try
 		{
-			_acc.Run = new GameServer.MapRun { MapId = "1060", Episode = 1, Chapter = 6, Level = 0 };
+			_acc.Run = new GameServer.MapRun { MapId = "1061", Episode = 1, Chapter = 6, Level = 0 };
 			_game.Send("map_clear", Protocol.MapClear.MakeInput(string.Empty, true));
 		}
 		finally { GameServer.Handlers.MapPicRate = 30; }

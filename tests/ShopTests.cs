@@ -141,4 +141,42 @@ public class ShopTests : IDisposable
 		AssertNothingBought(gold);
 		Assert.True(Engine.Errors.Count == 0, string.Join("\n", Engine.Errors));
 	}
+
+	// Issue 2, J33: chapter 1-7's first clear (its story-level run, map 1071) pays gold, and the world map offers the starter pack
+	// (Gechild_001) after the chapter's prize: its products and the store's price; its purchase gets the store's unpaid answer.
+	[Fact]
+	public void ChapterOneSevensFirstClearOffersTheStarterPackWhosePurchaseGetsTheUnpaidAnswer()
+	{
+		_acc.LastClearMapId = "1061";
+		_game.Send("camp_initialize", Protocol.CampInitialize.MakeInput());
+		Settle();
+		Click("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_World");
+		Click("UI_Episode(Clone)/Anchor/ScrollView/scroll_view_item_parent/EpChMapList/EpChMap_1/NodeMap/Bn_Ch_7/Bn_Ch_7");
+		Click("UI_Episode(Clone)/Anchor/ChInfoPopup/Bn_EnterChapter");
+		Click("UI_adventure_prepare(Clone)/Anchor/Frame/Bn_Start");
+		DungeonTests.OnTheBoard();
+		_acc.Run.Done.Add(_acc.Run.Nodes.Single(n => n.Value == "boss").Key);	// the boss won
+		Pj1._dungeon.SetEditDungeonState(DgState.Type.MapClear);	// as the board's last node does
+		Pj1._dungeon._curState.Activate();
+		const string boxes = "UI_Reward_Finish(Clone)/Anchor/RewardPage/box_select/";
+		Assert.True(Settle(() => { Player.Host.Execute("click " + boxes + "box_obj1/bn_select_box1"); return _acc.Run.Picks == 1 && !Pj1._gameMgr._isRequestWWW; }), string.Join("\n", Engine.Errors));
+		Assert.True(Settle(() => { Player.Host.Execute("click " + boxes + "bn_ok"); return _acc.Run.Cleared; }), string.Join("\n", Engine.Errors));
+		Assert.True(Settle(() => { Player.Host.Execute("click \"UI_Reward_Finish(Clone)/Anchor/RewardPage/box_reward/Image Button_camp\""); return Stage is CampStage; }), string.Join("\n", Engine.Errors));
+		Assert.True(Settle(() => GameObject.Find("UI_Popup_PrizeAcquire(Clone)/Anchor/Popup_Goods") != null), string.Join("\n", Engine.Errors));
+		Click("UI_Popup_PrizeAcquire(Clone)/Anchor/Popup_Goods/Bn_Ok");
+		const string pack = "UI_EventPopup_Gechild_001(Clone)/Panel/contents/";
+		Assert.True(Settle(() => GameObject.Find(pack + "Bn_buy/Label_price") != null), string.Join("\n", Engine.Errors));
+		Assert.Equal("Premium picture x5", Label(pack + "slot_Package002/Label_text_001"));
+		Assert.Equal("Exp Cherry x300", Label(pack + "slot_Package003/Label_text_001"));
+		Assert.Equal("$0.99", Label(pack + "Bn_buy/Label_price"));
+		int gold = _acc.Gold;
+		Click(pack + "Bn_Buy_Popup_Confirm");
+		Click(pack + "Bn_buy");
+		Click("UI_MsgBox_Basic(Clone)/Anchor/MsgBox_Basic/Bn_MsgBox_02");
+		AssertNothingBought(gold);
+		Assert.Equal(0, GameData._userData._starter_pack_purchase_count);
+		Assert.NotNull(GameObject.Find(pack + "Bn_buy"));
+		Assert.Equal(("1071", "1071"), (_acc.LastClearMapId, MapUtil.lastClearMapId));
+		Assert.True(Engine.Errors.Count == 0, string.Join("\n", Engine.Errors));
+	}
 }

@@ -107,7 +107,7 @@ public class TutorialTests : IDisposable
 		Assert.NotEqual(BattlePlayer.PlayOrder.Pause, Pj1._battlePlayer._playOrder);
 	}
 
-	// J68: at the login after chapter 1-1's story run (map 1010) is cleared, which the server records as 1011, the world map's guidance
+	// J68: at the login after chapter 1-1's story run (map 1011) is cleared, the world map's guidance
 	// speaks, then leads through chapter 1-2's node, its entry and its start, one button at a time.
 	[Fact]
 	public void AfterChapterOneOneTheWorldMapsGuidanceLeadsIntoChapterOneTwo()
@@ -115,7 +115,7 @@ public class TutorialTests : IDisposable
 		_game.Send("member_signup", Protocol.MemberSignUp.MakeInput_Guest());
 		_game.Send("member_login", Protocol.MemberLogin.MakeInput());
 		var account = GameServer.Accounts.Get(int.Parse(GameData._userData._userNid));
-		account.Run = new GameServer.MapRun { MapId = "1010", Episode = 1, Chapter = 1, Level = 0 };	// the story run, won
+		account.Run = new GameServer.MapRun { MapId = "1011", Episode = 1, Chapter = 1, Level = 0 };	// the story run, won
 		_game.Send("map_clear", Protocol.MapClear.MakeInput(string.Empty, false));
 		_game.Send("camp_initialize", Protocol.CampInitialize.MakeInput());
 		Assert.True(TutorialMgr.TutorialCampInitProcess());
@@ -128,7 +128,7 @@ public class TutorialTests : IDisposable
 		Assert.True(WaitFor(() => GameObject.Find("UI_adventure_prepare(Clone)/Anchor/Frame/Bn_Start") != null), Errors);
 		Press("UI_adventure_prepare(Clone)/Anchor/Frame/Bn_Start");
 		Assert.True(WaitFor(() => tutorial.IsEnd() && account.Run?.Cleared == false), Errors);
-		Assert.Equal("1020", account.Run.MapId);
+		Assert.Equal("1021", account.Run.MapId);
 	}
 
 	// J69: the dungeon's tip menu opens the card tip: its cards' names and texts, its steps shown one after another for their animation's

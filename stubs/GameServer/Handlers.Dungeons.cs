@@ -116,7 +116,7 @@ namespace GameServer
 			if (map == null || !int.TryParse((string)map.Attribute("episode"), out int ep) || !int.TryParse((string)map.Attribute("chapter"), out int ch)
 				|| !int.TryParse((string)map.Attribute("level"), out int level) || !int.TryParse(r.Attr("team", "id"), out int teamId))
 				return "invalid";
-			string mapId = string.Format("{0}{1:00}{2}", ep, ch, level);
+			string mapId = string.Format("{0}{1:00}{2}", ep, ch, Math.Max(level, 1));	// a story level's run is its normal level's map (the client records its clear by this id)
 			int length = ep >= 1 && ep <= EpChapters.Length && ch >= 1 ? MapLength(ep, ch) : 0;
 			if (length < 2 || level < 0 || level > 3 || a.Teams.All(t => t.Id != teamId))
 				return "invalid";
@@ -307,7 +307,7 @@ namespace GameServer
 			run.Cleared = true;
 			bool first = ProgressKey(run.MapId) > ProgressKey(a.LastClearMapId);
 			if (first)
-				a.LastClearMapId = run.MapId.Substring(0, 3) + Math.Max(run.Level, 1);	// a story level's clear is its normal level's (the client's tutorial chain reads 1011)
+				a.LastClearMapId = run.MapId;
 			var taken = new List<Item>();
 			foreach (var code in r.In.Element("take_items")?.Elements("item").Select(i => (int)i.Attribute("code")) ?? Enumerable.Empty<int>())
 				taken.Add(new Item { Id = a.NextId++, Code = code });
