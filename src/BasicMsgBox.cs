@@ -20,8 +20,9 @@ public class BasicMsgBox
 		Button01,
 		Button02,
 		Close,
-		// Other names callers use: the left button is Button01, the right (accept) one Button02.
-		Button00 = Button01, Left = Button01, No = Button01, Cancel = Button01, Yes = Button02, YES = Button02, ButtonClosed = Close,
+		// Other names callers use: the left button is Button01, the right (accept) one Button02; ButtonClosed is the left one,
+		// which closes the box (a result box's only button, as PopupHeroCall's "Ok").
+		Button00 = Button01, Left = Button01, No = Button01, Cancel = Button01, Yes = Button02, YES = Button02, ButtonClosed = Button01,
 	}
 	public enum Type
 	{

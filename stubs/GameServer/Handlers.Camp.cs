@@ -59,7 +59,7 @@ namespace GameServer
 				return "already_acquired";
 			a.Supplies[kind] = (s.Start, s.End, DateTime.UtcNow.Date);
 			var mail = kind == "gold" ? Mail(a, TitleGoldSupply, 1, SupplyGold, 0) : kind == "food" ? Mail(a, TitleFoodSupply, 3, SupplyFood, 0)
-				: Mail(a, TitleHeroPicSupply, 201, 1, Codes.Heroes[Random.Shared.Next(Codes.Heroes.Length)]);
+				: Mail(a, TitleHeroPicSupply, 201, 1, PicCode(a));
 			r.Add(new XElement("daily_" + kind + "_acquire", SupplyNode(a, kind), new XElement("messages", mail)));
 			return "success";
 		}

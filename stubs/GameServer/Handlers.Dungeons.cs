@@ -321,7 +321,7 @@ namespace GameServer
 			var special = first && run.Level <= 1 && MapClearPrizes.TryGetValue(run.MapId.Substring(0, 3) + "0", out var p) ? GivePrize(a, p.Code, p.Count, 0, 0) : null;
 			if (special != null)
 				special.Name = "prize_special";
-			var pic = Random.Shared.Next(100) < MapPicRate ? GivePrize(a, 201, 1, Codes.Heroes[Random.Shared.Next(Codes.Heroes.Length)], ChatHeroPicChapter) : null;
+			var pic = Random.Shared.Next(100) < MapPicRate ? GivePrize(a, 201, 1, PicCode(a), ChatHeroPicChapter) : null;
 			r.Add(new XElement("item_stock", taken.Select(ItemNode)), CardStock(a),
 				first ? new XElement("prize_regular", new XElement("gold", FirstClearGold)) : null, special,
 				pic == null ? null : new XElement("heropic_list", pic.Elements("heropic")),

@@ -500,7 +500,7 @@ namespace GameServer
 			if (type == "2") a.Silver -= PicSilver;
 			if (type == "3") a.Gold -= PicGold;
 			user.Add(new XElement("silver", a.Silver), new XElement("gold", a.Gold));
-			var pic = new XElement("heropic", new XAttribute("id", a.NextId++), new XAttribute("hero_code", Codes.Heroes[_rng.Next(Codes.Heroes.Length)]));
+			var pic = new XElement("heropic", new XAttribute("id", a.NextId++), new XAttribute("hero_code", PicCode(a)));
 			a.HeroPics.Add(pic);
 			Chat(a, ChatHeroPicBuy, "param1:" + (string)pic.Attribute("hero_code"));
 			r.Add(user, new XElement("heropic_buy", new XElement(pic)));
