@@ -464,7 +464,8 @@ public class PicturePageTests : IDisposable
 		GameClient.ClickPath("UI_Top_CampPage(Clone)/Anchor/Bn_Close");
 
 		GameClient.ClickPath(Menu + "Bn_Picture");
-		GameClient.ClickPath("UI_Picture(Clone)/Anchor/Scroll_View/scroll_view_item_parent/UIGrid/HtScrollList2Item_" + (string)_acc.HeroPics.Single().Attribute("id"));
+		var grid = GameObject.Find("UI_Picture(Clone)/Anchor/Scroll_View/scroll_view_item_parent/UIGrid").transform;	// the cell HtScrollList<n>Item_<picture id>
+		GameClient.ClickPath("UI_Picture(Clone)/Anchor/Scroll_View/scroll_view_item_parent/UIGrid/" + grid.Cast<Transform>().Single(t => t.name.EndsWith("Item_" + (string)_acc.HeroPics.Single().Attribute("id"))).name);
 		GameClient.ClickPath("UI_Picture(Clone)/Anchor/PictureMenu/Bn_Call");
 		GameClient.ClickPath(MsgBox + "MsgBox_Basic_Confirm/Bn_MsgBox_02");
 		Await(MsgBox + "MsgBox_Result_Confirm/UI/Bn_MsgBox_01");
