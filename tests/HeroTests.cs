@@ -263,8 +263,12 @@ public class PicturePageTests : IDisposable
 {
 	readonly GameClient _game = new GameClient();
 	readonly GameServer.Account _acc = GameClient.NewAccount("pictures");
+	const string MsgBox = "UI_MsgBox_Basic(Clone)/Anchor/", Menu = "UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/";
 
-	public void Dispose() => _game.Dispose();
+	public void Dispose() { GameServer.Handlers.NewHeroPicRate = 25; _game.Dispose(); }
+
+	static string Text(string path) => GameObject.Find(path).GetComponent<UILabel>().text;
+	static void Await(string path) => Assert.True(GameClient.RunUntil(() => GameObject.Find(path) != null, 600), path + "\n" + string.Join("\n", Engine.Errors));
 
 	// J67 through the page: a picture sells, after the confirm box, for the gold the box names by its grade.
 	[Fact]
@@ -283,6 +287,39 @@ public class PicturePageTests : IDisposable
 		Assert.Equal((800, 5000), (_acc.Gold, _acc.Silver));
 		Assert.Equal(800, GameData._userData._gold);
 		Assert.Empty(_acc.HeroPics);
+		Assert.Empty(Engine.Errors);
+	}
+
+	// J67 through the pages: the picture shop draws a hero the account does not own (the server's rate set to always), the picture
+	// page summons it after the confirm box, and after the result's OK the camp's close button leads on to the hero page, which lists it.
+	[Fact]
+	public void APictureOfAHeroNotOwnedIsSummonedAndTheHeroShowsOnTheHeroPage()
+	{
+		GameServer.Handlers.NewHeroPicRate = 100;
+		_acc.Gold = 100;
+		_game.ToCamp(_acc);
+		GameClient.ClickPath(Menu + "Bn_ShopHeropic");
+		GameClient.ClickPath("UI_Shop_Picture(Clone)/Anchor/HighPicture/Bn_Get_HighPic");
+		GameClient.ClickPath(MsgBox + "MsgBox_Basic/Bn_MsgBox_02");
+		Await(MsgBox + "MsgBox_Result_Confirm/UI/Bn_MsgBox_01");
+		Assert.Equal("Sentinel", Text(MsgBox + "MsgBox_Result_Confirm/ItemObject/Fx_HeroPicOpenUi(Clone)/Picture/Label_Name"));
+		GameClient.ClickPath(MsgBox + "MsgBox_Result_Confirm/UI/Bn_MsgBox_01");
+		GameClient.ClickPath("UI_Top_CampPage(Clone)/Anchor/Bn_Close");
+
+		GameClient.ClickPath(Menu + "Bn_Picture");
+		var grid = GameObject.Find("UI_Picture(Clone)/Anchor/Scroll_View/scroll_view_item_parent/UIGrid").transform;	// the cell HtScrollList<n>Item_<picture id>
+		GameClient.ClickPath("UI_Picture(Clone)/Anchor/Scroll_View/scroll_view_item_parent/UIGrid/" + grid.Cast<Transform>().Single(t => t.name.EndsWith("Item_" + (string)_acc.HeroPics.Single().Attribute("id"))).name);
+		GameClient.ClickPath("UI_Picture(Clone)/Anchor/PictureMenu/Bn_Call");
+		GameClient.ClickPath(MsgBox + "MsgBox_Basic_Confirm/Bn_MsgBox_02");
+		Await(MsgBox + "MsgBox_Result_Confirm/UI/Bn_MsgBox_01");
+		Assert.Equal("Sentinel has been summoned.", Text(MsgBox + "MsgBox_Result_Confirm/UI/Label_Msg"));
+		GameClient.ClickPath(MsgBox + "MsgBox_Result_Confirm/UI/Bn_MsgBox_01");
+		Assert.Empty(_acc.HeroPics);
+		Assert.Null(GameObject.Find("UI_Picture(Clone)/Anchor/PictureMenu"));
+
+		GameClient.ClickPath("UI_Top_CampPage(Clone)/Anchor/Bn_Close");
+		GameClient.ClickPath(Menu + "Bn_Hero");
+		Assert.Equal("Lv 1 Sentinel", Text("UI_HeroPage(Clone)/Anchor/Hero/Label_LevelName"));
 		Assert.Empty(Engine.Errors);
 	}
 }
@@ -458,51 +495,6 @@ public class BookPageTests : IDisposable
 		Assert.Equal(new[] { "PersonCode_101", "PersonCode_102", "PersonCode_103", "PersonCode_544" }, thumbs.Cast<Transform>().Select(t => t.name).Where(n => n.StartsWith("PersonCode_")));
 		GameClient.ClickPath("UI_HeroBook(Clone)/Anchor/Page_Book/CollectionList/ScrollView/scroll_view_item_parent/PersonCode_544");
 		Assert.Equal("The Sentinel", GameObject.Find("UI_HeroBook(Clone)/Anchor/Tooltips/PictureInfo/iFrame/PictureInfo(Clone)/HeroInfo/Label_Story_Title").GetComponent<UILabel>().text);	// db_loading's row of the person
-		Assert.Empty(Engine.Errors);
-	}
-}
-
-// J67 through the pages: the picture shop draws a hero the account does not own (the server's rate set to always), the picture
-// page summons it after the confirm box, and after the result's OK the camp's close button leads on to the hero page, which lists it.
-public class PicturePageTests : IDisposable
-{
-	readonly GameClient _game = new GameClient();
-	readonly GameServer.Account _acc = GameClient.NewAccount("summoner");
-	const string MsgBox = "UI_MsgBox_Basic(Clone)/Anchor/", Menu = "UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/";
-
-	public void Dispose() { GameServer.Handlers.NewHeroPicRate = 25; _game.Dispose(); }
-
-	static string Text(string path) => GameObject.Find(path).GetComponent<UILabel>().text;
-	static void Await(string path) => Assert.True(GameClient.RunUntil(() => GameObject.Find(path) != null, 600), path + "\n" + string.Join("\n", Engine.Errors));
-
-	[Fact]
-	public void APictureOfAHeroNotOwnedIsSummonedAndTheHeroShowsOnTheHeroPage()
-	{
-		GameServer.Handlers.NewHeroPicRate = 100;
-		_acc.Gold = 100;
-		_game.ToCamp(_acc);
-		GameClient.ClickPath(Menu + "Bn_ShopHeropic");
-		GameClient.ClickPath("UI_Shop_Picture(Clone)/Anchor/HighPicture/Bn_Get_HighPic");
-		GameClient.ClickPath(MsgBox + "MsgBox_Basic/Bn_MsgBox_02");
-		Await(MsgBox + "MsgBox_Result_Confirm/UI/Bn_MsgBox_01");
-		Assert.Equal("Sentinel", Text(MsgBox + "MsgBox_Result_Confirm/ItemObject/Fx_HeroPicOpenUi(Clone)/Picture/Label_Name"));
-		GameClient.ClickPath(MsgBox + "MsgBox_Result_Confirm/UI/Bn_MsgBox_01");
-		GameClient.ClickPath("UI_Top_CampPage(Clone)/Anchor/Bn_Close");
-
-		GameClient.ClickPath(Menu + "Bn_Picture");
-		var grid = GameObject.Find("UI_Picture(Clone)/Anchor/Scroll_View/scroll_view_item_parent/UIGrid").transform;	// the cell HtScrollList<n>Item_<picture id>
-		GameClient.ClickPath("UI_Picture(Clone)/Anchor/Scroll_View/scroll_view_item_parent/UIGrid/" + grid.Cast<Transform>().Single(t => t.name.EndsWith("Item_" + (string)_acc.HeroPics.Single().Attribute("id"))).name);
-		GameClient.ClickPath("UI_Picture(Clone)/Anchor/PictureMenu/Bn_Call");
-		GameClient.ClickPath(MsgBox + "MsgBox_Basic_Confirm/Bn_MsgBox_02");
-		Await(MsgBox + "MsgBox_Result_Confirm/UI/Bn_MsgBox_01");
-		Assert.Equal("Sentinel has been summoned.", Text(MsgBox + "MsgBox_Result_Confirm/UI/Label_Msg"));
-		GameClient.ClickPath(MsgBox + "MsgBox_Result_Confirm/UI/Bn_MsgBox_01");
-		Assert.Empty(_acc.HeroPics);
-		Assert.Null(GameObject.Find("UI_Picture(Clone)/Anchor/PictureMenu"));
-
-		GameClient.ClickPath("UI_Top_CampPage(Clone)/Anchor/Bn_Close");
-		GameClient.ClickPath(Menu + "Bn_Hero");
-		Assert.Equal("Lv 1 Sentinel", Text("UI_HeroPage(Clone)/Anchor/Hero/Label_LevelName"));
 		Assert.Empty(Engine.Errors);
 	}
 }
