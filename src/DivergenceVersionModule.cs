@@ -81,7 +81,7 @@ public class DivergenceVersionModule : MonoBehaviour
 							if(resultVersion == -1 && !isReviewForciblyVersionForPurchaseTest)
 							{
 								_isEnd = false;
-								Pj1._titleMain._titlePopup.Active(1, Pj1._languageCode, new TitlePopup.FeedBackFunc(OnClick));
+								Pj1._titleMain._titlePopup.Active(1, Pj1._languageCode, new TitlePopup.FeedBackFunc(OnUpdateClick));
 							}
 							else if(resultVersion == 1)
 							{
@@ -103,7 +103,7 @@ public class DivergenceVersionModule : MonoBehaviour
 								else
 								{
 									_isEnd = false;
-									Pj1._titleMain._titlePopup.Active(1, Pj1._languageCode, new TitlePopup.FeedBackFunc(OnClick));
+									Pj1._titleMain._titlePopup.Active(1, Pj1._languageCode, new TitlePopup.FeedBackFunc(OnUpdateClick));
 								}
 							}
 							break;
@@ -120,7 +120,7 @@ public class DivergenceVersionModule : MonoBehaviour
 								else
 								{
 									_isEnd = false;
-									Pj1._titleMain._titlePopup.Active(1, Pj1._languageCode, new TitlePopup.FeedBackFunc(OnClick));
+									Pj1._titleMain._titlePopup.Active(1, Pj1._languageCode, new TitlePopup.FeedBackFunc(OnUpdateClick));
 								}
 							}
 							break;
@@ -134,7 +134,7 @@ public class DivergenceVersionModule : MonoBehaviour
 		}
 	}
 
-	public void OnClick(GameObject uiobj)
+	public void OnUpdateClick(GameObject uiobj)
 	{
 		Application.OpenURL(ServerIP._androidMarketAddress);
 		Util.ApplicationQuit();

@@ -152,3 +152,32 @@ public class BootTests : IClassFixture<BootFixture>
 		Assert.Empty(Engine.Errors);
 	}
 }
+
+// J01: with no server at the version check the title's network box shows; its OK retries (it does not send the player to the
+// market and quit), so the boot goes on to the terms page once the server answers.
+public class BootRetryTests : IDisposable
+{
+	[Fact]
+	public void TheNetworkBoxsOkRetriesTheVersionCheck()
+	{
+		Game.Stop();
+		string url = GameServer.Server.Start();
+		GameServer.Server.Stop();	// a free port with no server on it
+		Player.Host.Boot(Player.Settings.Parse(new[] { "--server", url, "--fps", "0" }));
+		BootFixture.Until(() => GameObject.Find("Ui_TitleMsgBox_Basic(Clone)/Label_Msg")?.GetComponent<UILabel>().text.StartsWith("네트워크가 불안정하여") == true, "the network box");
+		GameServer.Server.Start(new Uri(url).Port);
+		BootFixture.Click("Ui_TitleMsgBox_Basic(Clone)/Bn_MsgBox_01");
+		BootFixture.Until(() => GameObject.Find("Ui_Provision(Clone)/Anchor/button/OkButton_001") != null, "the terms page");
+		Assert.False(Engine.QuitRequested);
+	}
+
+	public void Dispose()
+	{
+		GameServer.Server.Stop();
+		Player.Host.Shutdown();
+		Engine.Reset();
+		BuildConfig._platform = BuildConfig.Platform.Android;
+		BuildConfig.os = "android";
+		Application.platform = RuntimePlatform.Android;
+	}
+}
