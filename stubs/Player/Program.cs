@@ -105,9 +105,9 @@ namespace Player
 				{
 				case "frames": return Frames(words.Count > 1 ? int.Parse(words[1]) : 1);
 				case "click":
+					int before = Engine.Errors.Count + Caught.Count;	// those of the press itself count, as those of the frame after it
 					string clicked = Click(string.Join(" ", words.Skip(1)));
 					if (!clicked.StartsWith("clicked")) return clicked;
-					int before = Engine.Errors.Count + Caught.Count;
 					Frames(1);	// the game takes one click a frame, as one finger gives
 					int errors = Engine.Errors.Count + Caught.Count - before;
 					return errors > 0 ? clicked + ", " + errors + " new script errors" : clicked;
@@ -198,23 +198,18 @@ namespace Player
 			finally { _inFirstChance = false; }
 		}
 
-		// A touch as NGUI delivers it to the collider's object. A button that a blank placeholder page
-		// lacks, or one whose message has no target yet, is made or wired there as the page's own buttons are.
+		// A touch as NGUI delivers it to the collider's object.
 		static string Click(string path)
 		{
-			GameObject go = Resolve(path, out _);
+			GameObject go = Resolve(path);
 			return go == null ? "no active object at " + path : Press(go);
 		}
 
-		/// <summary>A touch on go, as the click command gives it; a hidden object is refused, as NGUI never touches it.</summary>
+		/// <summary>A touch on go, as the click command gives it; a hidden object, or one that shows nothing to touch (`screen` does not list it), is refused.</summary>
 		public static string Press(GameObject go)
 		{
 			if (!go.activeInHierarchy) return "not active: " + PathOf(go);
-			if (IsPlaceholder(go) && go.GetComponents<UIButtonMessage>().All(m => m.target == null || string.IsNullOrEmpty(m.functionName)))
-			{
-				if (go.GetComponents<UIButton>().Length + go.GetComponents<UIImageButton>().Length + go.GetComponents<UIButtonMessage>().Length == 0) go.AddComponent<UIButton>();
-				Util.RegisterUIButtonMessage(go);
-			}
+			if (!ToolLine(go, Line(go)) && Line(go).Length == 0) return "nothing to touch at " + PathOf(go);
 			Collider[] colliders = go.GetComponents<Collider>();
 			if (colliders.Length > 0 && colliders.All(c => !c.enabled)) return "disabled: " + PathOf(go);
 			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
@@ -226,7 +221,7 @@ namespace Player
 		// A drag of the slider at path to value (0 to 1), released as NGUI releases it (its drag-finished callback runs).
 		static string Slide(string path, float value)
 		{
-			GameObject go = Resolve(path, out _);
+			GameObject go = Resolve(path);
 			UISlider slider = go != null && go.activeInHierarchy ? go.GetComponent<UISlider>() : null;
 			if (slider == null) return "no active UISlider at " + path;
 			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
@@ -238,7 +233,7 @@ namespace Player
 		// An item chosen from the popup list at path.
 		static string Pick(string path, string item)
 		{
-			GameObject go = Resolve(path, out _);
+			GameObject go = Resolve(path);
 			UIPopupList list = go != null && go.activeInHierarchy ? go.GetComponent<UIPopupList>() : null;
 			if (list == null) return "no active UIPopupList at " + path;
 			if (!list.items.Contains(item)) return "no item " + item + " in " + PathOf(go) + " (" + string.Join(", ", list.items) + ")";
@@ -264,7 +259,7 @@ namespace Player
 
 		static string Type(string path, string text)
 		{
-			GameObject go = Resolve(path, out _);
+			GameObject go = Resolve(path);
 			UIInput input = go != null && go.activeInHierarchy ? go.GetComponent<UIInput>() : null;
 			if (input == null) return "no active UIInput at " + path;
 			input.value = text;
@@ -272,22 +267,9 @@ namespace Player
 			return "typed into " + PathOf(go);
 		}
 
-		// The object at path; under a blank placeholder a missing rest of the path is made. NAME#N names
+		// The object at path, as a prefab or the game's code made it (nothing is made here). NAME#N names
 		// the N-th (from 0) active child of that name under its parent.
-		static GameObject Resolve(string path, out bool placeholder)
-		{
-			placeholder = false;
-			if (path.Contains('#')) return Indexed(path);
-			GameObject go = GameObject.Find(path);
-			string[] parts = path.Split('/');
-			for (int k = parts.Length - 1; go == null && k > 0; k--)
-			{
-				GameObject at = GameObject.Find(string.Join("/", parts, 0, k));
-				if (at != null && IsPlaceholder(at)) go = at.transform.Find(string.Join("/", parts, k, parts.Length - k))?.gameObject;
-			}
-			placeholder = go != null && IsPlaceholder(go);
-			return go;
-		}
+		static GameObject Resolve(string path) => path.Contains('#') ? Indexed(path) : GameObject.Find(path);
 
 		static GameObject Indexed(string path)
 		{
@@ -304,12 +286,6 @@ namespace Player
 				if (i < 0 && (path[0] != '/' || t == null)) return go;
 			}
 			return null;
-		}
-
-		static bool IsPlaceholder(GameObject go)
-		{
-			for (Transform t = go.transform; t != null; t = t.parent) if (t.gameObject.IsPlaceholder) return true;
-			return false;
 		}
 
 		static string PathOf(GameObject go)
@@ -331,13 +307,20 @@ namespace Player
 		{
 			GameObject go = t.gameObject;
 			if (!go.activeInHierarchy) return;
+			StringBuilder line = Line(go);
+			if (ToolLine(go, line) || line.Length > 0 || t.parent?.name == "Pages") sb.Append(PathOf(go)).Append(line).Append('\n');
+			foreach (Transform c in t) List(c, sb);
+		}
+
+		// What `screen` shows of an object: its label text, sprite, input value and whether it is a button.
+		static StringBuilder Line(GameObject go)
+		{
 			var line = new StringBuilder();
 			foreach (UILabel c in go.GetComponents<UILabel>()) if (!string.IsNullOrEmpty(c.text)) line.Append(" label=\"" + Escape(c.text) + "\"");
 			foreach (UISprite c in go.GetComponents<UISprite>()) if (!string.IsNullOrEmpty(c.spriteName)) line.Append(" sprite=\"" + Escape(c.spriteName) + "\"");
 			foreach (UIInput c in go.GetComponents<UIInput>()) line.Append(" input=\"" + Escape(c.value) + "\"");
-			if (go.GetComponents<UIButton>().Length + go.GetComponents<UIImageButton>().Length + go.GetComponents<UIButtonMessage>().Length > 0) line.Append(" [button]");
-			if (ToolLine(go, line) || line.Length > 0 || t.parent?.name == "Pages") sb.Append(PathOf(go)).Append(line).Append('\n');
-			foreach (Transform c in t) List(c, sb);
+			if (go.GetComponents<UIButton>().Length + go.GetComponents<UIImageButton>().Length + go.GetComponents<UIButtonMessage>().Length + go.GetComponents<UIEventListener>().Length > 0) line.Append(" [button]");
+			return line;
 		}
 
 		static string Escape(string s) => (s ?? string.Empty).Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\"", "\\\"");

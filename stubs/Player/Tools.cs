@@ -81,7 +81,7 @@ namespace Player
 		// An inspector field (or property) of a component of the object at path, as the editor sets it before Play.
 		static string SetField(string path, string field, string value)
 		{
-			GameObject go = Resolve(path, out _) ?? throw new ArgumentException("no active object at " + path);
+			GameObject go = Resolve(path) ?? throw new ArgumentException("no active object at " + path);
 			foreach (Component c in go.GetComponents<Component>())
 			{
 				MemberInfo m = (MemberInfo)c.GetType().GetField(field) ?? c.GetType().GetProperty(field);
@@ -97,7 +97,7 @@ namespace Player
 		// arguments typed by the method's parameters; the arguments left out take their defaults.
 		static string CallMethod(string pathOrClass, string method, string[] args)
 		{
-			GameObject go = Resolve(pathOrClass, out _);
+			GameObject go = Resolve(pathOrClass);
 			IEnumerable<object> targets = go != null ? go.GetComponents<Component>()
 				: typeof(GameMgr).Assembly.GetType(pathOrClass) is Type t && !typeof(Component).IsAssignableFrom(t) ? new[] { Activator.CreateInstance(t) }
 				: throw new ArgumentException("no active object or class " + pathOrClass);
@@ -121,7 +121,7 @@ namespace Player
 			if (type.IsPrimitive) return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
-				GameObject go = Resolve(text, out _) ?? throw new ArgumentException("no active object at " + text);
+				GameObject go = Resolve(text) ?? throw new ArgumentException("no active object at " + text);
 				return type == typeof(GameObject) ? go : go.GetComponent(type) ?? throw new ArgumentException("no " + type.Name + " on " + text);
 			}
 			string[] parts = text.Split(',');
