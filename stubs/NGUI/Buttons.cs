@@ -23,6 +23,7 @@ public class UIWidgetContainer : MonoBehaviour {
 public class UIButtonColor : UIWidgetContainer {
 }
 
+[UnityEngine.NotMadeOnQuery]
 public class UIButton : UIButtonColor {
 	// A disabled button turns its colliders off, so touches no longer reach it.
 	public bool isEnabled { get { return Enabled(this); } set { Enable(this, value); } }
@@ -40,6 +41,7 @@ public class UIButton : UIButtonColor {
 	}
 }
 
+[UnityEngine.NotMadeOnQuery]
 public class UIImageButton : MonoBehaviour {
 	public string normalSprite;
 	public string hoverSprite;
@@ -61,6 +63,7 @@ public class UIImageButton : MonoBehaviour {
 	}
 }
 
+[UnityEngine.NotMadeOnQuery]
 public class UIButtonMessage : MonoBehaviour {
 	public enum Trigger { OnClick, OnPress, OnRelease }
 

@@ -13,4 +13,11 @@ namespace UnityEngine
 	public sealed class HideInInspector : Attribute
 	{
 	}
+
+	// Not an engine type: marks a component that a query does not add to a blank placeholder
+	// (NGUI's buttons): an object is touchable only where a prefab or the game's code put one.
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class NotMadeOnQueryAttribute : Attribute
+	{
+	}
 }

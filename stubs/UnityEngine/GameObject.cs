@@ -69,8 +69,8 @@ namespace UnityEngine
 			foreach (Component c in components) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
 			return null;
 		}
-		// Under a placeholder a missing component is added, so code runs without the prefab's content.
-		bool MayAdd(Type type) => !type.IsAbstract && typeof(Component).IsAssignableFrom(type) && UnderPlaceholder;
+		// Under a placeholder a missing component is added, so code runs without the prefab's content (but for a button).
+		bool MayAdd(Type type) => !type.IsAbstract && typeof(Component).IsAssignableFrom(type) && !type.IsDefined(typeof(NotMadeOnQueryAttribute), false) && UnderPlaceholder;
 		public Component GetComponent(Type type) => Find(type) ?? (MayAdd(type) ? AddComponent(type) : null);
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 		public T[] GetComponents<T>()
