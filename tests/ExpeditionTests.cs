@@ -94,7 +94,7 @@ public class ExpeditionTests : IDisposable
 		Assert.Equal(silver + 300, _acc.Silver);
 		// the hero results, then the stage's prize; its OK brings the world map back
 		Assert.True(RunUntil(() => GameObject.Find("UI_Result_Hero(Clone)/Anchor/Popup_ResultWin/Result_Win") != null, 3000), Errors);
-		Press("UI_Result_Hero(Clone)/Anchor/Bn_CloseResultWinPopup");
+		Press("UI_Result_Hero(Clone)/Anchor/Popup_ResultWin/Bn_CloseResultWinPopup");
 		Assert.True(RunUntil(() => GameObject.Find("UI_Common_PrizeResult(Clone)") != null, 3000), Errors);
 		Press("UI_Common_PrizeResult(Clone)/Anchor/Bn_CommonPrizeResultOk");
 		Assert.True(RunUntil(() => Stage._curPage is ExpeditionWorldMap && Stage._curPage.IsActive(), 3000), Errors);
