@@ -17,7 +17,6 @@ public class BootFixture : IDisposable
 		Click("Ui_Provision(Clone)/Anchor/button/OkButton_001");
 		Click("Ui_Provision(Clone)/Anchor/button/OkButton_002");
 		Click("Ui_TitleMsgBox_Basic(Clone)/Bn_MsgBox_01");
-		Click("UI_Intro_HiveLoginPage(Clone)/Anchor/PagePanel/LoginPage/LoginAccount/OtherAccountLoginButton");
 		Click("UI_Intro_HiveLoginPage(Clone)/Anchor/PagePanel/LoginPage/Beginer_Login/GuestLoginButton");
 		Click("UI_Intro_Message(Clone)/Anchor/PagePanel/TouchMessageSprite");
 		Click("UI_Intro_GuestLoginPage(Clone)/Anchor/Bn_LoginGuestActually");
@@ -47,7 +46,7 @@ public class BootFixture : IDisposable
 		Assert.True(ok, "no " + what + " after " + Time.frameCount + " frames: " + string.Join("\n", Engine.Errors) + "\n" + Player.Host.Execute("screen"));
 	}
 
-	// A click as soon as the object is there (on a blank page the Player makes it).
+	// A click as soon as the object is there.
 	public static void Click(string path)
 	{
 		Until(() => Player.Host.Execute("click " + path).StartsWith("clicked"), path);

@@ -16,7 +16,6 @@ public class CampFixture : IDisposable
 		BootFixture.Click("Ui_Provision(Clone)/Anchor/button/OkButton_001");
 		BootFixture.Click("Ui_Provision(Clone)/Anchor/button/OkButton_002");
 		BootFixture.Click("Ui_TitleMsgBox_Basic(Clone)/Bn_MsgBox_01");
-		BootFixture.Click("UI_Intro_HiveLoginPage(Clone)/Anchor/PagePanel/LoginPage/LoginAccount/OtherAccountLoginButton");
 		BootFixture.Click("UI_Intro_HiveLoginPage(Clone)/Anchor/PagePanel/LoginPage/Beginer_Login/GuestLoginButton");
 		BootFixture.Click("UI_Intro_Message(Clone)/Anchor/PagePanel/TouchMessageSprite");
 		BootFixture.Click("UI_Intro_GuestLoginPage(Clone)/Anchor/Bn_LoginGuestActually");
@@ -99,7 +98,7 @@ public class CampPageTests : IClassFixture<CampFixture>
 		Assert.True(Pj1._optionPopupPage.IsActive());
 		BootFixture.Click("UI_Option(Clone)/Anchor/Option/Tab_Menu_Bn/Bn_Account_OFF");
 		Assert.NotNull(GameObject.Find("UI_Option(Clone)/Anchor/Option/Tab_Account/Hive/Bn_guest_Login"));
-		BootFixture.Click("UI_Option(Clone)/Anchor/Option/Tab_Account/Hive/GoogleLoginButton");	// the account tab's sign-in button (not in the page's prefab: the Player makes it)
+		BootFixture.Click("UI_Option(Clone)/Anchor/Option/Tab_Account/Hive/GoogleLoginButton");	// the account tab's sign-in button
 		var me = Me;
 		BootFixture.Until(() => me.Platform == 3 && !Pj1._gameMgr._isRequestWWW, "member_platform_change answered");
 

@@ -319,7 +319,7 @@ public class MailboxPageTests : IDisposable
 		Assert.Equal(silver + 700, GameData._userData._silver);
 		Assert.DoesNotContain(mail, _acc.Messages);
 		Assert.Equal("Silver ×700", UnityEngine.GameObject.Find("UI_Popup_PrizeAcquire(Clone)/Anchor/Popup_Goods").GetComponentsInChildren<UILabel>().Single(l => l.text != "").text);
-		Assert.StartsWith("clicked", Player.Host.Execute("click UI_Popup_PrizeAcquire(Clone)/Anchor/Popup_Goods/Bn_Ok"));
+		Assert.StartsWith("clicked", Player.Host.Execute("click UI_Popup_PrizeAcquire(Clone)/Anchor/Popup_Goods/button/Bn_Ok"));
 		Assert.True(GameClient.Settle(() => row == null));	// the prize box's OK deletes the row
 		Assert.Empty(UnityEngine.Engine.Errors);
 	}
