@@ -94,7 +94,7 @@ public class PvpTests : IDisposable
 		Assert.True(RunUntil(() => result.IsActive(), 40000), string.Join("\n", Engine.Errors));
 		if (result._heroResult.IsActivate())	// a win shows the heroes first
 			GameClient.ClickPath("UI_Result_Hero(Clone)/Anchor/Popup_ResultWin/Bn_CloseResultWinPopup");
-		GameClient.ClickPath("UI_Common_PrizeResult(Clone)/Anchor/Popup_Result/Bn_CommonPrizeResultOk");
+		GameClient.ClickPath("UI_Common_PrizeResult(Clone)/Anchor/Bn_CommonPrizeResultOk");
 		Assert.True(Page<PvpPage>().IsActive());
 		Assert.Empty(Errors);
 	}

@@ -49,7 +49,7 @@ public class ShopTests : IDisposable
 	// The camp's item-shop NPC opens the shop on its gold tab; a new account's first-purchase offer comes up over it.
 	void OpenGoldTab()
 	{
-		Click("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_ShopItem");
+		Click("UI_Camp_MainPage_Temp(Clone)/Anchor/ScrollView/Bn_ShopItem");
 		Assert.True(Settle(() => Stage._curPage is ShopCashPage && Stage._curPage.IsActive() && GameObject.Find(Tab + "Bn_Gold_0") != null), string.Join("\n", Engine.Errors));
 		Settle();
 	}
