@@ -17,6 +17,7 @@ public class BootFixture : IDisposable
 		Click("Ui_Provision(Clone)/Anchor/button/OkButton_001");
 		Click("Ui_Provision(Clone)/Anchor/button/OkButton_002");
 		Click("Ui_TitleMsgBox_Basic(Clone)/Bn_MsgBox_01");
+		ToPlatformChoice();
 		Click("UI_Intro_HiveLoginPage(Clone)/Anchor/PagePanel/LoginPage/Beginer_Login/GuestLoginButton");
 		Click("UI_Intro_Message(Clone)/Anchor/PagePanel/TouchMessageSprite");
 		Click("UI_Intro_GuestLoginPage(Clone)/Anchor/Bn_LoginGuestActually");
@@ -44,6 +45,14 @@ public class BootFixture : IDisposable
 			Thread.Sleep(1);
 		}
 		Assert.True(ok, "no " + what + " after " + Time.frameCount + " frames: " + string.Join("\n", Engine.Errors) + "\n" + Player.Host.Execute("screen"));
+	}
+
+	// The login page's platform choice: a Google account still signed in (by an earlier test) is offered first, its other-account button leads there.
+	public static void ToPlatformChoice()
+	{
+		Until(() => GameObject.Find("UI_Intro_HiveLoginPage(Clone)") != null, "the login page");
+		if (GameObject.Find("UI_Intro_HiveLoginPage(Clone)/Anchor/PagePanel/LoginPage/LoginAccount") != null)
+			Click("UI_Intro_HiveLoginPage(Clone)/Anchor/PagePanel/LoginPage/LoginAccount/OtherAccountLoginButton");
 	}
 
 	// A click as soon as the object is there.

@@ -16,6 +16,7 @@ public class CampFixture : IDisposable
 		BootFixture.Click("Ui_Provision(Clone)/Anchor/button/OkButton_001");
 		BootFixture.Click("Ui_Provision(Clone)/Anchor/button/OkButton_002");
 		BootFixture.Click("Ui_TitleMsgBox_Basic(Clone)/Bn_MsgBox_01");
+		BootFixture.ToPlatformChoice();
 		BootFixture.Click("UI_Intro_HiveLoginPage(Clone)/Anchor/PagePanel/LoginPage/Beginer_Login/GuestLoginButton");
 		BootFixture.Click("UI_Intro_Message(Clone)/Anchor/PagePanel/TouchMessageSprite");
 		BootFixture.Click("UI_Intro_GuestLoginPage(Clone)/Anchor/Bn_LoginGuestActually");
