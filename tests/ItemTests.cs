@@ -304,7 +304,7 @@ public class ShopPageTests : IDisposable
 		GameClient.ClickPath(Camp + "Bn_ShopBlacksmith");
 		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/ItemListView/ScrollView/scroll_view_item_parent/ItemSlot_0/Item_0");
 		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B1");
-		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tab_Enchant/Bn_Enchant");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tab_Enchant/ItemInfo/Bn_Enchant");
 		const string popup = "UI_shop_blacksmith(Clone)/Anchor/Tab_Enchant/Popup_Enchant(Clone)/";
 		Assert.EndsWith("(+1)\nEnchant this item?", Text(popup + "Enchant_Start/Label_Confirm"));
 		GameClient.ClickPath(popup + "Enchant_Start/Bn_EnchantStart");
@@ -330,8 +330,7 @@ public class ShopPageTests : IDisposable
 		GameClient.ClickPath(Camp + "Bn_ShopBlacksmith");
 		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/ItemListView/ScrollView/scroll_view_item_parent/ItemSlot_0/Item_0");
 		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B1");
-		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tab_Enchant/Bn_Enchant");
-		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tab_Enchant/Popup_Enchant(Clone)/Enchant_Start/Bn_EnchantStart");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tab_Enchant/ItemInfo/Bn_Enchant");
 		Assert.Equal(13, CommonUi._basicMsgBox._msgIndex);
 		Assert.All(_acc.Items, i => Assert.Equal(1, i.Level));
 	}
@@ -378,7 +377,7 @@ public class ShopPageTests : IDisposable
 		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B1");
 		Assert.Equal("Options: 1 ~ 2", Text("UI_shop_blacksmith(Clone)/Anchor/Tab_Polish/ItemInfo/After/Label_Random"));
 		int silver = int.Parse(Text("UI_shop_blacksmith(Clone)/Anchor/Tab_Polish/PolishCost/Label_Silver").Replace(",", "")), stones = int.Parse(Text("UI_shop_blacksmith(Clone)/Anchor/Tab_Polish/PolishCost/Label_Polish"));
-		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tab_Polish/Bn_Polishing");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tab_Polish/ItemInfo/Bn_Polishing");
 		const string popup = "UI_shop_blacksmith(Clone)/Anchor/Tab_Polish/Popup_Polish(Clone)/";
 		Assert.True(GameClient.Settle(() => UnityEngine.GameObject.Find(popup + "Result_Icon/Polishing/Option_0/Label_Option") != null));
 
@@ -397,7 +396,7 @@ public class ShopPageTests : IDisposable
 		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tab_Bn/Bn_Polish_Off");
 		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/ItemListView/ScrollView/scroll_view_item_parent/ItemSlot_0/Item_0");
 		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B1");
-		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tab_Polish/Bn_Polishing");
+		GameClient.ClickPath("UI_shop_blacksmith(Clone)/Anchor/Tab_Polish/ItemInfo/Bn_Polishing");
 		Assert.Equal(56, CommonUi._basicMsgBox._msgIndex);
 		Assert.Empty(_acc.Items.Single(i => i.Code == 100503).Polish);
 		Assert.Equal((50000, 1), (_acc.Silver, _acc.ScochStone));
