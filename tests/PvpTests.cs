@@ -213,8 +213,10 @@ public class PvpTests : IDisposable
 	// The advanced arena opened from the lobby and its fight played to the result page.
 	void FightInTheAdvancedArena()
 	{
+		_game.Send("camp_initialize", Protocol.CampInitialize.MakeInput());	// the client learns the level that opens the arena
 		Open("PvPLobbyPage");
-		Click("UI_PvP_Lobby(Clone)/Anchor/AdvancedPvPIcon/Bn_PvP_Advanced_Open");
+		string icon = "UI_PvP_Lobby(Clone)/Anchor/AdvancedPvPIcon/";	// its button is named for the arena's state (open, or opened before)
+		Click(icon + GameObject.Find(icon).transform.Cast<Transform>().Single(t => t.name != "Bn_PvP_Advanced_Lock").name);
 		Assert.True(RunUntil(() => Stage._curPage is AdvancedArenaPage && Stage._curPage.IsActive(), 300), string.Join("\n", Engine.Errors));
 		Settle();
 		Click("UI_AdvancedArena_Main(Clone)/Anchor/Frame/Bn_Fight");
