@@ -96,7 +96,7 @@ public class ExpeditionTests : IDisposable
 		Assert.True(RunUntil(() => GameObject.Find("UI_Result_Hero(Clone)/Anchor/Popup_ResultWin/Result_Win") != null, 3000), Errors);
 		Press("UI_Result_Hero(Clone)/Anchor/Popup_ResultWin/Bn_CloseResultWinPopup");
 		Assert.True(RunUntil(() => GameObject.Find("UI_Common_PrizeResult(Clone)") != null, 3000), Errors);
-		Press("UI_Common_PrizeResult(Clone)/Anchor/Bn_CommonPrizeResultOk");
+		Press("UI_Common_PrizeResult(Clone)/Anchor/Popup_Result/Bn_CommonPrizeResultOk");
 		Assert.True(RunUntil(() => Stage._curPage is ExpeditionWorldMap && Stage._curPage.IsActive(), 3000), Errors);
 		Assert.Equal(silver + 300, GameData._userData._silver);
 		Assert.All(run.Members, m => Assert.Equal(m.Hp, GameData._expeditionData.GetMemberFromId((uint)m.Id)._hp));

@@ -94,7 +94,7 @@ public class PvpTests : IDisposable
 		Assert.True(RunUntil(() => result.IsActive(), 40000), string.Join("\n", Engine.Errors));
 		if (result._heroResult.IsActivate())	// a win shows the heroes first
 			GameClient.ClickPath("UI_Result_Hero(Clone)/Anchor/Popup_ResultWin/Bn_CloseResultWinPopup");
-		GameClient.ClickPath("UI_Common_PrizeResult(Clone)/Anchor/Bn_CommonPrizeResultOk");
+		GameClient.ClickPath("UI_Common_PrizeResult(Clone)/Anchor/Popup_Result/Bn_CommonPrizeResultOk");
 		Assert.True(Page<PvpPage>().IsActive());
 		Assert.Empty(Errors);
 	}
@@ -213,8 +213,10 @@ public class PvpTests : IDisposable
 	// The advanced arena opened from the lobby and its fight played to the result page.
 	void FightInTheAdvancedArena()
 	{
+		_game.Send("camp_initialize", Protocol.CampInitialize.MakeInput());	// the client learns the level that opens the arena
 		Open("PvPLobbyPage");
-		Click("UI_PvP_Lobby(Clone)/Anchor/AdvancedPvPIcon/Bn_PvP_Advanced_Open");
+		string icon = "UI_PvP_Lobby(Clone)/Anchor/AdvancedPvPIcon/";	// its button is named for the arena's state (open, or opened before)
+		Click(icon + GameObject.Find(icon).transform.Cast<Transform>().Single(t => t.name != "Bn_PvP_Advanced_Lock").name);
 		Assert.True(RunUntil(() => Stage._curPage is AdvancedArenaPage && Stage._curPage.IsActive(), 300), string.Join("\n", Engine.Errors));
 		Settle();
 		Click("UI_AdvancedArena_Main(Clone)/Anchor/Frame/Bn_Fight");

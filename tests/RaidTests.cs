@@ -77,7 +77,7 @@ public class RaidTests : IDisposable
 		Assert.Equal(5000 + GameServer.Handlers.RaidSilver(1, 2), GameData._userData._silver);
 		Assert.Equal(GameServer.Codes.Items[1], (int)GameData.GetEqItemData((uint)_acc.Items.Last().Id)._code);
 		Assert.Equal(GameServer.Handlers.HelperPoint, _friend.FriendPoint);
-		Assert.StartsWith("clicked", Player.Host.Execute("click UI_Common_PrizeResult(Clone)/Anchor/Bn_CommonPrizeResultOk"));
+		Assert.StartsWith("clicked", Player.Host.Execute("click UI_Common_PrizeResult(Clone)/Anchor/Popup_Result/Bn_CommonPrizeResultOk"));
 		Settle();
 		Assert.True(Find("Anchor/Popup_Friend_Reward").activeSelf);	// then the helper's share
 	}
@@ -88,7 +88,7 @@ public class RaidTests : IDisposable
 	{
 		var loner = NewAccount("loner");
 		FightWith(loner, true);
-		Assert.StartsWith("clicked", Player.Host.Execute("click UI_Common_PrizeResult(Clone)/Anchor/Bn_CommonPrizeResultOk"));
+		Assert.StartsWith("clicked", Player.Host.Execute("click UI_Common_PrizeResult(Clone)/Anchor/Popup_Result/Bn_CommonPrizeResultOk"));
 		Settle();
 		Click(Find("Anchor/Popup_Friend_Reward/Helper_0/Bn_Add_Friend"));
 		Assert.Contains(_acc.Nid, loner.FriendRequests);
