@@ -10,7 +10,7 @@ using Xunit;
 // that is never started, the common popups, and a Resources folder holding the tables a test writes.
 public abstract class CoreTestBase : IDisposable
 {
-	readonly string _resourcesRoot = Engine.ResourcesRoot;
+	protected readonly string _resourcesRoot = Engine.ResourcesRoot;
 	protected readonly string Dir = Path.Combine(Path.GetTempPath(), "coretests-" + Guid.NewGuid().ToString("N"));
 
 	protected CoreTestBase()
@@ -309,6 +309,8 @@ public class MapTests : CoreTestBase
 		ServerIP._cdnAddress = new Uri(Dir).AbsoluteUri;
 		ServerIP._cdnSubAddress = string.Empty;
 		Pj1._server = Pj1.Server.Dev;
+		Directory.CreateDirectory(Path.Combine(Engine.ResourcesRoot, "Lobby"));	// the box's prefab, with its buttons
+		File.Copy(Path.Combine(_resourcesRoot, "Lobby", "Ui_TitleMsgBox_Basic.prefab"), Path.Combine(Engine.ResourcesRoot, "Lobby", "Ui_TitleMsgBox_Basic.prefab"));
 		GameObject intro = new GameObject("Intro");
 		GameObject uiRoot = new GameObject("UI Root (2D)");
 		uiRoot.transform.parent = intro.transform;
