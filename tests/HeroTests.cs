@@ -298,7 +298,7 @@ public class PicturePageTests : IDisposable
 		GameServer.Handlers.NewHeroPicRate = 100;
 		_acc.Gold = 100;
 		_game.ToCamp(_acc);
-		GameClient.ClickPath(Menu + "Bn_ShopHeropic");
+		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/ScrollView/Bn_ShopHeropic");
 		GameClient.ClickPath("UI_Shop_Picture(Clone)/Anchor/HighPicture/Bn_Get_HighPic");
 		GameClient.ClickPath(MsgBox + "MsgBox_Basic/Bn_MsgBox_02");
 		Await(MsgBox + "MsgBox_Result_Confirm/UI/Bn_MsgBox_01");

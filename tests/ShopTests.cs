@@ -163,7 +163,7 @@ public class ShopTests : IDisposable
 		Assert.True(Settle(() => { Player.Host.Execute("click " + boxes + "bn_ok"); return _acc.Run.Cleared; }), string.Join("\n", Engine.Errors));
 		Assert.True(Settle(() => { Player.Host.Execute("click \"UI_Reward_Finish(Clone)/Anchor/RewardPage/box_reward/Image Button_camp\""); return Stage is CampStage; }), string.Join("\n", Engine.Errors));
 		Assert.True(Settle(() => GameObject.Find("UI_Popup_PrizeAcquire(Clone)/Anchor/Popup_Goods") != null), string.Join("\n", Engine.Errors));
-		Click("UI_Popup_PrizeAcquire(Clone)/Anchor/Popup_Goods/Bn_Ok");
+		Click("UI_Popup_PrizeAcquire(Clone)/Anchor/Popup_Goods/button/Bn_Ok");
 		const string pack = "UI_EventPopup_Gechild_001(Clone)/Panel/contents/";
 		Assert.True(Settle(() => GameObject.Find(pack + "Bn_buy/Label_price") != null), string.Join("\n", Engine.Errors));
 		Assert.Equal("Premium picture x5", Label(pack + "slot_Package002/Label_text_001"));
