@@ -112,7 +112,7 @@ public class GameClient : IDisposable
 		Settle();
 	}
 
-	// The Player's click command on PATH (on a page with no prefab content the Player makes the button the code names), then Settle.
+	// The Player's click command on PATH, then Settle.
 	public static void ClickPath(string path)
 	{
 		Assert.StartsWith("clicked", Player.Host.Execute("click " + path));
