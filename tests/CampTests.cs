@@ -205,6 +205,26 @@ public class CampTests : IDisposable
 		Assert.Null(GameObject.Find("UI_Popup_AttendanceCheck(Clone)"));
 	}
 
+	// J63 through the page: an event bonus shows as the camp's time-event icon, whose press opens its description; OK closes it.
+	[Fact]
+	public void ATimeEventIconOpensItsDescriptionWhoseOkClosesIt()
+	{
+		Environment.SetEnvironmentVariable("GAME_SERVER_EVENT_BONUSES", "exp_r=2");
+		Operator.Load();
+		Environment.SetEnvironmentVariable("GAME_SERVER_EVENT_BONUSES", null);
+		try
+		{
+			_game.ToCamp(_me);
+			const string popup = "UI_Event_Button(Clone)/Anchor/Menu/UI_EventDescriptionPopup/";
+			Assert.Null(GameObject.Find(popup + "OkButton"));
+			GameClient.ClickPath("UI_Event_Button(Clone)/Anchor/Menu/Slot_0/Bn_Event_Time(Clone)");
+			Assert.Equal("Experience x2", GameObject.Find(popup + "Description/description_001").GetComponent<UILabel>().text);
+			GameClient.ClickPath(popup + "OkButton");
+			Assert.Null(GameObject.Find(popup + "OkButton"));
+		}
+		finally { Handlers.EventBonuses.Clear(); }
+	}
+
 	// J75 through the page: six presses of the options' option tab open the developer menu (five do not); its quest reset starts the
 	// day's quests over and its episode setting sets the last cleared map.
 	[Fact]
