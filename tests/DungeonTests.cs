@@ -166,6 +166,36 @@ public class DungeonTests : IDisposable
 		Assert.True(WaitFor(() => MarkerAt()._nodeNo == roll), Errors);
 	}
 
+	// J38: a chapter's drop in its info popup opens the item info (its name), whose close hides it again.
+	[Fact]
+	public void AChaptersDropOpensItsItemInfoAndItsCloseHidesIt()
+	{
+		_acc = GameClient.NewAccount("dropper");
+		_acc.TutorialState = GameServer.Codes.SkipTutorialState;
+		_acc.LastClearMapId = GameServer.Codes.SkipMapId;
+		_game.ToCamp(_acc);
+		Press("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_World");
+		Assert.True(WaitFor(() => GameClient.Stage._curPage?.GetPageName() == "EpisodePage" && GameClient.Stage._curPage._isInit), Errors);
+		Press("UI_Episode(Clone)/Anchor/ScrollView/scroll_view_item_parent/EpChMapList/EpChMap_1/NodeMap/Bn_Ch_6/Bn_Ch_6");
+		Press("UI_Episode(Clone)/Anchor/ChInfoPopup/Specialties/ItemSlot_0/Item_0");
+		Assert.True(WaitFor(() => Player.Host.Execute("screen").Contains("ItemInfo/Label_Name label=")), Errors);
+		Press("UI_Popup_SpecialtyItemsInfo(Clone)/Anchor/Bn_CloseItemInfoPopup");
+		Assert.Null(GameObject.Find("UI_Popup_SpecialtyItemsInfo(Clone)/Anchor"));
+	}
+
+	// J40: the board's pause menu: continue closes it; back leaves the board for the world map.
+	[Fact]
+	public void ThePauseMenuContinuesOrLeavesForTheWorldMap()
+	{
+		StartMap(0);
+		Press("UI_Dungeon(Clone)/Anchor/Bn_Pause");
+		Press("UI_Dungeon_pause_menu(Clone)/Anchor/Bn_continue");
+		Assert.Null(GameObject.Find("UI_Dungeon_pause_menu(Clone)/Anchor"));
+		Press("UI_Dungeon(Clone)/Anchor/Bn_Pause");
+		Press("UI_Dungeon_pause_menu(Clone)/Anchor/Bn_back");
+		Assert.True(WaitFor(() => GameClient.Stage?._curPage?.GetPageName() == "EpisodePage"), Errors);
+	}
+
 	// J40: the free-dice card from the hand: its picker, card_use, the chosen roll moves the marker; the card leaves hand and stock.
 	[Fact]
 	public void TheFreeDiceCardMovesTheMarkerByTheChosenRoll()
