@@ -42,8 +42,11 @@ public class ExpeditionTests : IDisposable
 	// Episode's ep6 node with level 1 opens the party page; Bn_Auto fills the party, Bn_Expedition starts the run.
 	void StartExpedition()
 	{
-		GameData._expeditionData.Level = 1;
-		Stage._curPage.SetNextPage("ExpeditionPage");
+		Press("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_World");
+		Assert.True(RunUntil(() => Stage._curPage is Episode && Stage._curPage._isInit, 300), Errors);
+		Press("UI_Episode(Clone)/Anchor/EpList/Ep_6/Bn_Ep");
+		Press("UI_Episode(Clone)/Anchor/ScrollView/scroll_view_item_parent/EpChMapList/EpChMap_6/NodeMap/Bn_Ch_1/Bn_Ch_1");
+		Press("UI_Episode(Clone)/Anchor/ChInfoPopup/Bn_EnterChapter");
 		Assert.True(RunUntil(() => Stage._curPage is ExpeditionPage && Stage._curPage.IsActive(), 300), Errors);
 		Settle();
 		Press("UI_Expedition(Clone)/Anchor/Bn_Auto");
