@@ -138,18 +138,24 @@ public class DungeonTests : IDisposable
 		Press("UI_Dungeon_CardFreeDice(Clone)/Anchor/" + pick);
 	}
 
-	// J40: the world map's next chapter, its preparation and start: the board the server built from the chapter's map data, waiting for
-	// the dice once the chapter's title has played; the dice button pressed and released rolls, and the marker moves by the roll.
-	[Fact]
-	public void AChaptersBoardFromTheWorldMapIsItsMapDataAndARollMovesTheMarker()
+	// A new account past the tutorial at the camp: the world map, then chapter 1-6's node, which opens its info popup.
+	void OpenChapterSixInfo(string account)
 	{
-		_acc = GameClient.NewAccount("boarder");
+		_acc = GameClient.NewAccount(account);
 		_acc.TutorialState = GameServer.Codes.SkipTutorialState;
 		_acc.LastClearMapId = GameServer.Codes.SkipMapId;
 		_game.ToCamp(_acc);
 		Press("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_World");
 		Assert.True(WaitFor(() => GameClient.Stage._curPage?.GetPageName() == "EpisodePage" && GameClient.Stage._curPage._isInit), Errors);
 		Press("UI_Episode(Clone)/Anchor/ScrollView/scroll_view_item_parent/EpChMapList/EpChMap_1/NodeMap/Bn_Ch_6/Bn_Ch_6");
+	}
+
+	// J40: the world map's next chapter, its preparation and start: the board the server built from the chapter's map data, waiting for
+	// the dice once the chapter's title has played; the dice button pressed and released rolls, and the marker moves by the roll.
+	[Fact]
+	public void AChaptersBoardFromTheWorldMapIsItsMapDataAndARollMovesTheMarker()
+	{
+		OpenChapterSixInfo("boarder");
 		Press("UI_Episode(Clone)/Anchor/ChInfoPopup/Bn_EnterChapter");
 		Assert.True(WaitFor(() => GameObject.Find("UI_adventure_prepare(Clone)/Anchor/Frame/Bn_Start") != null), Errors);
 		Press("UI_adventure_prepare(Clone)/Anchor/Frame/Bn_Start");
@@ -170,13 +176,7 @@ public class DungeonTests : IDisposable
 	[Fact]
 	public void AChaptersDropOpensItsItemInfoAndItsCloseHidesIt()
 	{
-		_acc = GameClient.NewAccount("dropper");
-		_acc.TutorialState = GameServer.Codes.SkipTutorialState;
-		_acc.LastClearMapId = GameServer.Codes.SkipMapId;
-		_game.ToCamp(_acc);
-		Press("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_World");
-		Assert.True(WaitFor(() => GameClient.Stage._curPage?.GetPageName() == "EpisodePage" && GameClient.Stage._curPage._isInit), Errors);
-		Press("UI_Episode(Clone)/Anchor/ScrollView/scroll_view_item_parent/EpChMapList/EpChMap_1/NodeMap/Bn_Ch_6/Bn_Ch_6");
+		OpenChapterSixInfo("dropper");
 		Press("UI_Episode(Clone)/Anchor/ChInfoPopup/Specialties/ItemSlot_0/Item_0");
 		Assert.True(WaitFor(() => Player.Host.Execute("screen").Contains("ItemInfo/Label_Name label=")), Errors);
 		Press("UI_Popup_SpecialtyItemsInfo(Clone)/Anchor/Bn_CloseItemInfoPopup");

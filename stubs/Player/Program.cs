@@ -211,7 +211,8 @@ namespace Player
 			if (!go.activeInHierarchy) return "not active: " + PathOf(go);
 			Collider[] colliders = go.GetComponents<Collider>();
 			if (colliders.Length > 0 && colliders.All(c => !c.enabled)) return "disabled: " + PathOf(go);
-			if (!ToolLine(go, Line(go)) && Line(go).Length == 0) return "nothing to touch at " + PathOf(go);
+			StringBuilder line = Line(go);
+			if (!ToolLine(go, line) && line.Length == 0) return "nothing to touch at " + PathOf(go);
 			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 			go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 			go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
