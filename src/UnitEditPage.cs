@@ -439,6 +439,7 @@ public class UnitEditPage : BasePage
 			_hero = null;
 			_cellHero = null;
 			_heroNaviPage.Deactivate();
+			_formationEdit.SetUnitView(_formationEdit.GetSelectTeamIndex());
 		}
 	}
 
