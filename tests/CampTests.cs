@@ -284,3 +284,41 @@ public class CampTests : IDisposable
 		Assert.False(cells["Bn_Hero_0_1"].Find("Info/Sprite_Leader").gameObject.activeSelf);
 	}
 }
+
+// The formation page (J16) as the camp opens it (Bn_Deploy), driven by the Player's presses on its own cells and buttons.
+public class DeployPageTests : IDisposable
+{
+	readonly GameClient _game = new GameClient();
+	readonly Account _acc = GameClient.NewAccount("deploy");
+
+	public void Dispose() => _game.Dispose();
+
+	const string Deploy = "UI_Camp_HeroDeployPage(Clone)/Anchor/", Navi = "UI_HeroNavi(Clone)/Anchor/hero_navi/hero_list/scroll_view/scroll_view_item_parent/";
+
+	// J16 then J17: the mage is taken out of team 1 and the knight moved to the back corner; the save sends the team to the server,
+	// and the mage, now in no team, is released on the Thessia page's fire tab.
+	[Fact]
+	public void ATeamIsEditedAndSavedAndTheHeroTakenOutIsReleased()
+	{
+		Hero knight = _acc.Heroes[0], mage = _acc.Heroes[2];
+		_game.ToCamp(_acc);
+		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_Deploy");
+		GameClient.ClickPath(Deploy + "EditView/Hero_0_2/Sprite_Slot");
+		GameClient.ClickPath(Deploy + "EditView/Hero_0_2/Bn_Delete");
+		GameClient.ClickPath(Deploy + "EditView/Hero_0_0/Sprite_Slot");
+		GameClient.ClickPath(Deploy + "EditView/Hero_2_2/Sprite_Slot");
+		GameClient.ClickPath(Deploy + "Bn_EditMenu/Bn_Unit_Save");
+		Assert.Equal("Team members 2", GameObject.Find(Deploy + "EditView/Label_Unit_Value").GetComponent<UILabel>().text);
+		Assert.DoesNotContain(_acc.Teams[0].Slots, s => s.HeroId == mage.Id);
+		Assert.Contains(_acc.Teams[0].Slots, s => s.HeroId == knight.Id && s.X == 2 && s.Y == 2);
+
+		GameClient.ClickPath("UI_Top_CampPage(Clone)/Anchor/Bn_Close");
+		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/ScrollView/Bn_Thessia");
+		GameClient.ClickPath("UI_ThessiaPage(Clone)/Anchor/Tab_Bn/Bn_Fire");
+		GameClient.ClickPath(Navi + GameObject.Find(Navi).transform.Cast<Transform>().Single(t => t.name.EndsWith("Item_" + mage.Code)).name);
+		GameClient.ClickPath("UI_ThessiaPage(Clone)/Anchor/Page_HeroFire/Hero_Select/Fire/Bn_HeroFire");
+		GameClient.ClickPath("UI_MsgBox_Basic(Clone)/Anchor/MsgBox_Basic/Bn_MsgBox_02");
+		Assert.DoesNotContain(mage, _acc.Heroes);
+		Assert.Empty(Engine.Errors);
+	}
+}
