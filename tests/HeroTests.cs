@@ -304,7 +304,7 @@ public class PicturePageTests : IDisposable
 		Await(MsgBox + "MsgBox_Result_Confirm/UI/Bn_MsgBox_01");
 		Assert.Equal("Sentinel", Text(MsgBox + "MsgBox_Result_Confirm/ItemObject/Fx_HeroPicOpenUi(Clone)/Picture/Label_Name"));
 		GameClient.ClickPath(MsgBox + "MsgBox_Result_Confirm/UI/Bn_MsgBox_01");
-		GameClient.ClickPath("UI_Top_CampPage(Clone)/Anchor/Bn_Close");
+		GameClient.ClickPath("UI_Top_CampPage(Clone)/Anchor/Frame/Bn_Close");
 
 		GameClient.ClickPath(Menu + "Bn_Picture");
 		var grid = GameObject.Find("UI_Picture(Clone)/Anchor/Scroll_View/scroll_view_item_parent/UIGrid").transform;	// the cell HtScrollList<n>Item_<picture id>
@@ -317,7 +317,7 @@ public class PicturePageTests : IDisposable
 		Assert.Empty(_acc.HeroPics);
 		Assert.Null(GameObject.Find("UI_Picture(Clone)/Anchor/PictureMenu"));
 
-		GameClient.ClickPath("UI_Top_CampPage(Clone)/Anchor/Bn_Close");
+		GameClient.ClickPath("UI_Top_CampPage(Clone)/Anchor/Frame/Bn_Close");
 		GameClient.ClickPath(Menu + "Bn_Hero");
 		Assert.Equal("Lv 1 Sentinel", Text("UI_HeroPage(Clone)/Anchor/Hero/Label_LevelName"));
 		Assert.Empty(Engine.Errors);

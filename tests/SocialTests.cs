@@ -388,7 +388,7 @@ public class ThessiaQuestPageTests : IDisposable
 
 		_acc.Quests[0].Counts = new[] { 3, 1, 1 }; _acc.Quests[0].State = 4;	// a set done: the battles won, an NPC request done, a gamble made
 		GameClient.ClickPath(Camp);
-		GameClient.ClickPath("UI_Top_CampPage(Clone)/Anchor/Bn_Close");	// the camp asks again
+		GameClient.ClickPath("UI_Top_CampPage(Clone)/Anchor/Frame/Bn_Close");	// the camp asks again
 		int silver = _acc.Silver;
 		Open();
 		GameClient.ClickPath(Tab + "Bn_DailyReward");

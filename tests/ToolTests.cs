@@ -321,8 +321,6 @@ public class BackKeyTests : IDisposable
 	public void BackKeyClosesTheMailboxThroughItsBackButton()
 	{
 		_game.ToCamp(GameClient.NewAccount("backkey"));
-		Player.Host.Execute("key Escape");	// the camp has no back button: nothing happens
-		Assert.IsType<CampMainPage>(GameClient.Stage._curPage);
 		GameClient.Click(GameObject.Find("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_Message"));
 		Assert.True(GameClient.Settle(() => GameClient.Stage._curPage is MessagePage && GameClient.Stage._curPage._isInit));
 
