@@ -189,3 +189,74 @@ public class BootRetryTests : IDisposable
 		Application.platform = RuntimePlatform.Android;
 	}
 }
+
+// J08, J10, J73: the quit button of the intro's login page and of the camp opens box 900, whose cancel closes it and whose OK quits;
+// the options' frame rate button switches the frame rate between 30 and 60.
+public class AppQuitAndFrameRateTests : IDisposable
+{
+	readonly GameClient _game = new GameClient();
+	const string Box = "UI_MsgBox_Basic(Clone)/Anchor/MsgBox_Basic/";
+
+	public void Dispose() { Util._applicationQuit = false; _game.Dispose(); }
+
+	static string Text(string path) => GameObject.Find(path).GetComponent<UILabel>().text;
+
+	[Fact]
+	public void TheQuitButtonsAskBeforeQuittingAndTheFrameRateButtonSwitchesTheRate()
+	{
+		GameClient.ClickPath("UI_Intro_HiveLoginPage(Clone)/Anchor/Bn_AppQuit");
+		Assert.Equal("Quit the game?", Text(Box + "Label_Msg"));
+		GameClient.ClickPath(Box + "Bn_MsgBox_01");
+		Assert.Null(GameObject.Find(Box));
+
+		_game.ToCamp(GameClient.NewAccount("quitter"));
+		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_OpenDevMenu");
+		int rate = OptionConfig.GetFrameRate() == 30 ? 60 : 30;
+		GameClient.ClickPath("UI_Option(Clone)/Anchor/Option/Tab_Option/FrameBtn");
+		Assert.Equal((rate, rate), (Application.targetFrameRate, OptionConfig.GetFrameRate()));
+		GameClient.ClickPath("UI_Option(Clone)/Anchor/Option/Bn_Close");
+
+		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_AppQuit");
+		Assert.Equal("Quit the game?", Text(Box + "Label_Msg"));
+		GameClient.ClickPath(Box + "Bn_MsgBox_02");
+		Assert.True(Engine.QuitRequested);
+		Assert.Empty(Engine.Errors);
+	}
+}
+
+// J02: the back key (Escape, BackButtonMgr) presses the top back button: on the camp its quit button, on a box its cancel, on a page
+// the top bar's close, on the options their close.
+public class BackKeyPageTests : IDisposable
+{
+	readonly GameClient _game = new GameClient();
+	const string Box = "UI_MsgBox_Basic(Clone)/Anchor/MsgBox_Basic/";
+
+	public void Dispose() => _game.Dispose();
+
+	static void Back() { Player.Host.Execute("key Escape"); GameClient.Settle(); }
+
+	[Fact]
+	public void EscapeAsksToQuitOnTheCampAndGoesBackOnAPageAPopupAndTheOptions()
+	{
+		_game.ToCamp(GameClient.NewAccount("backer"));
+		Back();
+		Assert.Equal("Quit the game?", GameObject.Find(Box + "Label_Msg").GetComponent<UILabel>().text);
+		Back();
+		Assert.Null(GameObject.Find(Box));
+
+		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_Hero");
+		Assert.True(GameClient.Settle(() => GameClient.Stage._curPage is HeroPage && GameClient.Stage._curPage._isInit));
+		GameClient.ClickPath("UI_HeroPage(Clone)/Anchor/Bn_Help");
+		Back();
+		Assert.Null(GameObject.Find("UI_MsgBox_Basic(Clone)/Anchor/MsgBox_Help"));
+		Assert.IsType<HeroPage>(GameClient.Stage._curPage);
+		Back();
+		Assert.True(GameClient.Settle(() => GameClient.Stage._curPage is CampMainPage && GameClient.Stage._curPage._isInit));
+
+		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_OpenDevMenu");
+		Back();
+		Assert.False(Pj1._optionPopupPage.IsActive());
+		Assert.Null(GameObject.Find(Box));
+		Assert.Empty(Engine.Errors);
+	}
+}

@@ -478,6 +478,29 @@ public class DungeonTests : IDisposable
 		Assert.Equal(food + 10, GameData._userData._food);
 	}
 
+	// J42: a picture dropped on the board (a heropic node's prize, as the marker takes it) has its row on the reward page after the clear;
+	// the row opens the picture, and the picture closes it.
+	[Fact]
+	public void ADroppedPicturesRowOpensThePictureWhichClosesItself()
+	{
+		StartMap(0);
+		WinBoard();
+		var drop = new Prize();
+		drop.SetHeroPic(10103);
+		GameData._dungeonData.AddAcqPrize(drop);
+		Pj1._dungeon.SetEditDungeonState(DgState.Type.MapClear);
+		Pj1._dungeon._curState.Activate();
+		const string page = "UI_Reward_Finish(Clone)/Anchor/RewardPage/";
+		Assert.True(WaitFor(() => { Player.Host.Execute("click " + page + "box_select/box_obj1/bn_select_box1"); return _acc.Run.Picks == 1 && !Pj1._gameMgr._isRequestWWW; }), Errors);
+		Assert.True(WaitFor(() => { Player.Host.Execute("click " + page + "box_select/bn_ok"); return GameObject.Find(page + "box_reward/Scroll View") != null && GameObject.Find(page + "box_reward/Image Button_item") == null; }), Errors);	// the rows revealed
+		int index = GameData._dungeonData.GetAcqPrizeList().IndexOf(drop);
+		Assert.True(WaitFor(() => { Press(page + "box_reward/Scroll View/scroll_view_item_parent/RewardItem_" + index); return GameObject.Find("UI_Reward_Finish_Picture(Clone)") != null; }), Errors);	// once the last reveal has ended
+		Assert.Equal("Knight", GameObject.Find("UI_Reward_Finish_Picture(Clone)/Anchor/Picture/Label_Name").GetComponent<UILabel>().text);
+		Press("UI_Reward_Finish_Picture(Clone)/Anchor/Picture");
+		Assert.True(WaitFor(() => GameObject.Find("UI_Reward_Finish_Picture(Clone)/Anchor") == null), Errors);
+		Assert.Empty(Engine.Errors);
+	}
+
 	[Fact]
 	public void ASecondRewardBoxCostsGoldAndIsRefusedWithoutIt()
 	{

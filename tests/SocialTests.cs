@@ -397,3 +397,34 @@ public class ThessiaQuestPageTests : IDisposable
 		Assert.Empty(UnityEngine.Engine.Errors);
 	}
 }
+
+// The chat as the camp shows it once chapter 2-1 is cleared: the ticker's button opens the main window, its close returns to the ticker.
+public class ChatWindowTests : IDisposable
+{
+	readonly GameClient _game = new GameClient();
+	readonly Account _me = GameClient.NewAccount("reader"), _bob = GameClient.NewAccount("poster");
+	const string Chat = "UI_Chat(Clone)/";
+
+	public void Dispose() { Handlers.ChatLog.Clear(); _game.Dispose(); }
+
+	// J57: what another player did (his mailed picture taken) reaches this player's main window, which closes again to the ticker.
+	[Fact]
+	public void AnotherPlayersPictureShowsInTheChatWindowThatTheTickerOpensAndItsCloseShuts()
+	{
+		_me.LastClearMapId = "2011";
+		var mail = Handlers.Mail(_bob, Handlers.TitleCoupon, 201, 1, 10103);
+		Handlers.Table["message_acquire"].Run(new Request { In = new XElement("res", new XElement("message_acquire", new XElement("message", new XAttribute("id", (string)mail.Attribute("id"))))), Out = new XElement("res"), Acc = _bob });
+		Handlers.ChatLog[0] = (Accounts.Now - 200, Handlers.ChatLog[0].Text);	// the client shows an event once it is two minutes old
+		_game.ToCamp(_me);
+		_game.Send("event_notice_info", Protocol.EventNoticeInfo.MakeInput());	// the notice banner's poll
+		Assert.True(GameClient.Settle(() => UnityEngine.GameObject.Find(Chat + "Message/ChatMinWindowMsg") != null));
+
+		GameClient.ClickPath(Chat + "Message/Bn_OpenChatMainWindow");
+		var row = UnityEngine.GameObject.Find(Chat + "ChatPanel/EventTab/EventList/ScrollView/scroll_view_item_parent").transform.GetChild(0);
+		Assert.Equal(ChatUtil.ComposeChatEventLabelStr(new ChatMgr.ChatEvent("0", Handlers.ChatLog[0].Text)), row.Find("Label").GetComponent<UILabel>().text);
+		Assert.Contains("poster", row.Find("Label").GetComponent<UILabel>().text);
+		GameClient.ClickPath(Chat + "ChatPanel/Bn_CloseChatMainWindow");
+		Assert.True(GameClient.Settle(() => UnityEngine.GameObject.Find(Chat + "ChatPanel") == null && UnityEngine.GameObject.Find(Chat + "Message/Bn_OpenChatMainWindow") != null));
+		Assert.Empty(UnityEngine.Engine.Errors);
+	}
+}
