@@ -312,7 +312,7 @@ public class DeployPageTests : IDisposable
 		Assert.DoesNotContain(_acc.Teams[0].Slots, s => s.HeroId == mage.Id);
 		Assert.Contains(_acc.Teams[0].Slots, s => s.HeroId == knight.Id && s.X == 2 && s.Y == 2);
 
-		GameClient.ClickPath("UI_Top_CampPage(Clone)/Anchor/Bn_Close");
+		GameClient.ClickPath("UI_Top_CampPage(Clone)/Anchor/Frame/Bn_Close");
 		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/ScrollView/Bn_Thessia");
 		GameClient.ClickPath("UI_ThessiaPage(Clone)/Anchor/Tab_Bn/Bn_Fire");
 		GameClient.ClickPath(Navi + GameObject.Find(Navi).transform.Cast<Transform>().Single(t => t.name.EndsWith("Item_" + mage.Code)).name);
