@@ -451,6 +451,31 @@ public class HeroTabTests : IDisposable
 		Assert.StartsWith("disabled", Player.Host.Execute("click UI_HeroPage(Clone)/Anchor/Page_LevelUp/Slider/Thumb"));
 	}
 
+	// Issue 31: the stats tab trains a stat with its cherry (none of another kind: its button is off); the last try locks the tab.
+	[Fact]
+	public void TheStatsTabTrainsAStatWithACherryAndLocksAtTheLimit()
+	{
+		_acc.Cherries[0] = 1;
+		_acc.Heroes.ForEach(h => h.Dev = 9);
+		OpenHeroPage();
+		const string page = "UI_HeroPage(Clone)/Anchor/Page_StatsUp/";
+		GameClient.ClickPath("UI_HeroPage(Clone)/Anchor/Tab_Bn/Bn_StatsUp");
+		Assert.Equal("1/10", Text(page + "Right/Potentiality/Label_Count"));
+		Assert.StartsWith("disabled", Player.Host.Execute("click " + page + "Right/Cherry_spd/Bn_Up"));
+		int str = int.Parse(Text(page + "Stats_Base/Stats/Label_str"));
+		GameClient.ClickPath(page + "Right/Cherry_str/Bn_Up");
+		Assert.Equal((str.ToString(), "[ffff33]" + (str + 1)), (Text(page + "Preview/Stat/Label_Cur"), Text(page + "Preview/Stat/Label_Next")));
+		GameClient.ClickPath(page + "Right/Bn_UseCherry");
+
+		var hero = _acc.Heroes.Single(h => h.Id == ((HeroPage)GameClient.Stage._curPage).GetHero()._id);
+		Assert.Equal((0, 1, 10), (_acc.Cherries[0], hero.Bonus[0], hero.Dev));	// a first point always takes
+		Assert.Equal((str + 1).ToString(), Text(page + "Stats_Base/Stats/Label_str"));
+		Assert.Equal("0", Text("UI_Top_CampPage(Clone)/Anchor/Cherry/str/Label_Count"));
+		Assert.Equal("0/10", Text(page + "Lock_StatsUp/Potentiality/Label_Count"));
+		Assert.StartsWith("disabled", Player.Host.Execute("click " + page + "Right/Cherry_str/Bn_Up"));
+		Assert.Empty(Engine.Errors);
+	}
+
 	// J15: a grade-up picture picked from the popup is consumed for silver, and the grade-up effect plays.
 	[Fact]
 	public void TheGradeUpTabConsumesThePickedPictureAndPlaysItsEffect()
