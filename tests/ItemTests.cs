@@ -443,3 +443,81 @@ public class ShopPageTests : IDisposable
 		Assert.Empty(UnityEngine.Engine.Errors);
 	}
 }
+
+// Issue 31: the buttons that close what a purchase, a polish and an item put on the anvil leave open, pressed as the Player presses them.
+public class ShopCloseButtonTests : IDisposable
+{
+	readonly GameClient _game = new GameClient();
+	readonly GameServer.Account _acc = GameClient.NewAccount("closer");
+
+	public void Dispose() => _game.Dispose();
+
+	const string Smith = "UI_shop_blacksmith(Clone)/Anchor/";
+
+	// The camp with a grade-3 sword in stock (polish lists grade 3 and up), then the camp's shop button.
+	void Open(string shop)
+	{
+		_acc.Items.Add(new GameServer.Item { Id = _acc.NextId++, Code = 100503 });
+		_game.ToCamp(_acc);
+		_game.Send("item_list", ItemList.MakeInput(true, true));
+		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/ScrollView/" + shop);
+	}
+
+	void PutFirstItemOnTheAnvil()
+	{
+		GameClient.ClickPath(Smith + "ItemListView/ScrollView/scroll_view_item_parent/ItemSlot_0/Item_0");
+		GameClient.ClickPath(Smith + "Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B1");
+	}
+
+	static bool Shown(string path) => UnityEngine.GameObject.Find(path) != null;
+
+	[Fact]
+	public void APolishIsConfirmedWithItsOkAndTheBlacksmithCanBeLeft()
+	{
+		(_acc.Silver, _acc.ScochStone) = (50000, 20);
+		Open("Bn_ShopBlacksmith");
+		GameClient.ClickPath(Smith + "Tab_Bn/Bn_Polish_Off");
+		PutFirstItemOnTheAnvil();
+		GameClient.ClickPath(Smith + "Tab_Polish/ItemInfo/Bn_Polishing");
+		const string popup = Smith + "Tab_Polish/Popup_Polish(Clone)/";
+		Assert.True(GameClient.Settle(() => Shown(popup + "Bn_Polish_Ok")));
+		Assert.True(ShopBlacksmithPage.ImpossibleBack);
+
+		GameClient.ClickPath(popup + "Bn_Polish_Ok");
+		Assert.False(Shown(popup + "Result_Icon"));
+		Assert.NotEmpty(_acc.Items.Single(i => i.Code == 100503).Polish);
+		GameClient.ClickPath("UI_Top_CampPage(Clone)/Anchor/Bn_Close");
+		Assert.IsType<CampMainPage>(GameClient.Stage._curPage);
+		Assert.Empty(UnityEngine.Engine.Errors);
+	}
+
+	[Fact]
+	public void ASilverPurchasesNoticeClosesWithItsOk()
+	{
+		_acc.Gold = 10;
+		Open("Bn_ShopItem");
+		GameClient.ClickPath("UI_Shop_Cash(Clone)/Anchor/Tab_Bn/Bn_Silver_Off");
+		GameClient.ClickPath("UI_Shop_Cash(Clone)/Anchor/Tab_Silver/Bn_Silver_0/Bn_Buy");
+		GameClient.ClickPath("UI_MsgBox_Basic(Clone)/Anchor/MsgBox_Basic/Bn_MsgBox_02");
+		Assert.Equal("You bought 10,000 silver.", UnityEngine.GameObject.Find("UI_Shop_Cash(Clone)/Anchor/Notice/Label").GetComponent<UILabel>().text);
+
+		GameClient.ClickPath("UI_Shop_Cash(Clone)/Anchor/Notice/Bn_Notice_Ok");
+		Assert.False(Shown("UI_Shop_Cash(Clone)/Anchor/Notice"));
+		Assert.Equal((0, 15000), (_acc.Gold, _acc.Silver));
+		Assert.Empty(UnityEngine.Engine.Errors);
+	}
+
+	[Fact]
+	public void TheEnchantTabsDeselectTakesTheItemOffTheAnvil()
+	{
+		Open("Bn_ShopBlacksmith");
+		Assert.StartsWith("no active object", Player.Host.Execute("click " + Smith + "Tab_Enchant/Blacksmith/Bn_Item/OnSelect/Bn_Deselect"));
+		PutFirstItemOnTheAnvil();
+		Assert.True(Shown(Smith + "Tab_Enchant/ItemInfo"));
+
+		GameClient.ClickPath(Smith + "Tab_Enchant/Blacksmith/Bn_Item/OnSelect/Bn_Deselect");
+		Assert.False(Shown(Smith + "Tab_Enchant/Blacksmith/Bn_Item/OnSelect"));
+		Assert.False(Shown(Smith + "Tab_Enchant/ItemInfo"));
+		Assert.Empty(UnityEngine.Engine.Errors);
+	}
+}
