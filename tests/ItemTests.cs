@@ -486,7 +486,9 @@ public class ShopCloseButtonTests : IDisposable
 		GameClient.ClickPath(popup + "Bn_Polish_Ok");
 		Assert.False(Shown(popup + "Result_Icon"));
 		Assert.NotEmpty(_acc.Items.Single(i => i.Code == 100503).Polish);
-		GameClient.ClickPath("UI_Top_CampPage(Clone)/Anchor/Bn_Close");
+		GameClient.ClickPath(Smith + "Tab_Polish/Blacksmith/Bn_Item/OnSelect/Bn_Deselect");
+		Assert.False(Shown(Smith + "Tab_Polish/Blacksmith/Bn_Item/OnSelect"));
+		GameClient.ClickPath("UI_Top_CampPage(Clone)/Anchor/Frame/Bn_Close");
 		Assert.IsType<CampMainPage>(GameClient.Stage._curPage);
 		Assert.Empty(UnityEngine.Engine.Errors);
 	}
