@@ -132,18 +132,27 @@ public class ToolTests : IDisposable
 		Assert.Empty(Engine.Errors);
 	}
 
-	// J84: the editor's selections and action call: the act hero's attack on the target shows its damage count.
+	// J84: the editor's selections and action call: the act hero's attack on the target shows its damage count. In a new
+	// process, as the Player starts the scene: nothing there has loaded NGUI before the battle UI's prefab names its UIButton.
 	[Fact]
 	public void HeroActionViewerPlaysAnActionOnTheTargetAndShowsItsDamage()
 	{
-		Play("HtHeroActionViewer");
-		Assert.StartsWith("called", Run("call HtHeroActionViewer OnActionHeroSelection Hero_101 1,1"));
-		Run("call HtHeroActionViewer OnTargetHeroSelection Hero_103 4,1");
-		Run("set HtHeroActionViewer _countType 1");
-		Assert.StartsWith("no method", Run("call HtHeroActionViewer OnAction 1 0"));
-		Run("call HtHeroActionViewer OnAction 1 0 false false false false");
-		Assert.True(Game.RunUntil(() => Engine.Roots.SelectMany(r => r.GetComponentsInChildren<UILabel>()).Any(l => l.text == "-123"), 60), Errors);
-		Assert.Empty(Engine.Errors);
+		string script = Path.GetTempFileName();
+		const string call = "call HtHeroActionViewer ";
+		File.WriteAllLines(script, new[] { "frames 1", call + "OnActionHeroSelection Hero_101 1,1", call + "OnTargetHeroSelection Hero_103 4,1",
+			"set HtHeroActionViewer _countType 1", call + "OnAction 1 0", call + "OnAction 1 0 false false false false", "frames 20", "screen", "quit" });
+		var start = new System.Diagnostics.ProcessStartInfo("dotnet", "Player.dll --scene HtHeroActionViewer --fps 0 " + script)
+			{ RedirectStandardOutput = true, WorkingDirectory = AppContext.BaseDirectory };
+		using var player = System.Diagnostics.Process.Start(start);
+		string output = player.StandardOutput.ReadToEnd();
+		player.WaitForExit();
+		File.Delete(script);
+
+		Assert.Contains("no method OnAction taking 2 arguments", output);
+		Assert.Contains("Header_0/Count/Label_DamageCnt(Clone) label=\"-123\"", output);
+		Assert.Contains("frame 22, 0 new script errors", output);
+		Assert.DoesNotContain("script error:", output);
+		Assert.Equal(0, player.ExitCode);
 	}
 
 	// J87: the inspector's map and event, then P: the camera at the event's node and the heroes at their offsets from it.

@@ -52,10 +52,21 @@ namespace UnityEngine
 			return go;
 		}
 
+		// as Unity finds a script by name: in the loaded assemblies, then in those they reference (loaded here), as a
+		// scene whose code has not yet touched NGUI still reads a prefab with a UIButton
 		static Type FindType(string name)
 		{
-			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+			var seen = new HashSet<string>();
+			var queue = new Queue<Assembly>(AppDomain.CurrentDomain.GetAssemblies());
+			while (queue.Count > 0)
+			{
+				Assembly a = queue.Dequeue();
+				if (!seen.Add(a.FullName)) continue;
 				if (a.GetType(name) is Type t) return t;
+				foreach (AssemblyName r in a.GetReferencedAssemblies())
+					if (!seen.Contains(r.FullName))
+						try { queue.Enqueue(Assembly.Load(r)); } catch (Exception) { }	// one not shipped
+			}
 			throw new TypeLoadException("prefab component type " + name);
 		}
 
