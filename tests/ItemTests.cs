@@ -443,3 +443,37 @@ public class ShopPageTests : IDisposable
 		Assert.Empty(UnityEngine.Engine.Errors);
 	}
 }
+
+// Issue 32: the cooldown after a break, which the client shows and leaves the upgrade enabled through.
+public class EnchantCooldownTests : IDisposable
+{
+	readonly GameClient _game = new GameClient();
+	readonly GameServer.Account _acc = GameClient.NewAccount("smith");
+
+	public void Dispose() => _game.Dispose();
+
+	// An enchant right after a break goes through and ends in its result and OK.
+	[Fact]
+	public void AnEnchantInTheCooldownAfterABreakEndsInItsResult()
+	{
+		_acc.Silver = 100000;
+		_game.ToCamp(_acc);
+		_game.Send("item_list", ItemList.MakeInput(true, true));
+		while (_acc.Items.Count == 3)	// enchanted on until it breaks
+			_game.Send("item_upgrade", ItemUpgrade.MakeInput(GameData._itemData._eqItemDataList.Cast<ItemData.Item>().First(), new ItemEnchantMaterialPopup.Material[2]));
+
+		const string page = "UI_shop_blacksmith(Clone)/Anchor/", popup = page + "Tab_Enchant/Popup_Enchant(Clone)/";
+		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/ScrollView/Bn_ShopBlacksmith");
+		GameClient.ClickPath(page + "ItemListView/ScrollView/scroll_view_item_parent/ItemSlot_0/Item_0");
+		GameClient.ClickPath(page + "Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B1");
+		GameClient.ClickPath(page + "Tab_Enchant/ItemInfo/Bn_Enchant");
+		GameClient.ClickPath(popup + "Enchant_Start/Bn_EnchantStart");
+		Assert.True(GameClient.RunUntil(() => UnityEngine.GameObject.Find(popup + "Bn_OK") != null, 600), string.Join("\n", UnityEngine.Engine.Errors));
+		GameClient.ClickPath(popup + "Bn_OK");
+		Assert.Empty(UnityEngine.Engine.Errors);
+
+		_acc.Gold = 100;	// the cooldown still holds: its reset costs gold
+		_game.Send("cooltime_reset", CooltimeReset.MakeInput());
+		Assert.Equal(100 - CooltimeReset.GetCooltimeResetGold(0), _acc.Gold);
+	}
+}

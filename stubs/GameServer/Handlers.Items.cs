@@ -200,8 +200,8 @@ namespace GameServer
 			var item = FindItem(a, n?.Element("item"));
 			if (item == null)
 				return "invalid";
-			if (s.UpgradeCooltimeEnd > Accounts.Now)
-				return "cooltime limit";
+			// the cooldown after a break shows, and its reset costs gold, but the client holds the upgrade enabled through it
+			// (every cooltime it reads leaves _itemUpgradeDisabled false), so an enchant in it goes through
 			var (grade, reqLv) = ItemBase[item.Code];
 			bool On(string key) => (string)n.Attribute(key) == "1";
 			long silver = UpgradePrice(item.Level + 1, reqLv, grade) + (On("protect") ? ProtectSilver : 0);
