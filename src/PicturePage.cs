@@ -344,6 +344,7 @@ public class PicturePage : BasePage
 				_select.PlayTweenScaleToObject(Vector3.one, 0.2f);
 			}
 			ViewMenu(false, false);
+			ViewTotalCount();
 		}
 		_select = null;
 		_picScroll.ClearSelection();

@@ -290,6 +290,24 @@ public class PicturePageTests : IDisposable
 		Assert.Empty(Engine.Errors);
 	}
 
+	// Selling one of two copies of a picture drops the page's count of cards.
+	[Fact]
+	public void SellingOneOfTwoCopiesDropsThePagesCount()
+	{
+		for (int i = 0; i < 2; i++) _acc.HeroPics.Add(new XElement("heropic", new XAttribute("id", _acc.NextId++), new XAttribute("hero_code", 10103)));
+		_game.ToCamp(_acc);
+		_game.Send("pic_list", Protocol.PicList.MakeInput());
+		GameClient.ClickPath(Menu + "Bn_Picture");
+		Assert.Equal("Cards 2", Text("UI_Picture(Clone)/Anchor/Count/Label_Value"));
+		const string grid = "UI_Picture(Clone)/Anchor/Scroll_View/scroll_view_item_parent/UIGrid/";
+		GameClient.ClickPath(grid + GameObject.Find(grid).transform.GetChild(0).name);
+		GameClient.ClickPath("UI_Picture(Clone)/Anchor/PictureMenu/Bn_Sell");
+		GameClient.ClickPath(MsgBox + "MsgBox_BuyConfirm/Bn_MsgBox_02");
+		Assert.Single(_acc.HeroPics);
+		Assert.Equal("Cards 1", Text("UI_Picture(Clone)/Anchor/Count/Label_Value"));
+		Assert.Empty(Engine.Errors);
+	}
+
 	// J67 through the pages: the picture shop draws a hero the account does not own (the server's rate set to always), the picture
 	// page summons it after the confirm box, and after the result's OK the camp's close button leads on to the hero page, which lists it.
 	[Fact]
