@@ -21,7 +21,11 @@ public class BootFixture : IDisposable
 		Click("UI_Intro_HiveLoginPage(Clone)/Anchor/PagePanel/LoginPage/Beginer_Login/GuestLoginButton");
 		Click("UI_Intro_Message(Clone)/Anchor/PagePanel/TouchMessageSprite");
 		Click("UI_Intro_GuestLoginPage(Clone)/Anchor/Bn_LoginGuestActually");
-		Until(() => Player.Host.Execute("type UI_Intro_UsernamePage(Clone)/Anchor/PagePanel/UsernamePage/UsernameInput Tester1").StartsWith("typed"), "the username page");
+		Until(() => Player.Host.Execute("type UI_Intro_UsernamePage(Clone)/Anchor/PagePanel/UsernamePage/UsernameInput abc").StartsWith("typed"), "the username page");
+		Click("UI_Intro_UsernamePage(Clone)/Anchor/button/OkButton");
+		ShortNameBox = GameObject.Find("UI_MsgBox_Basic(Clone)/Anchor/MsgBox_Basic/Label_Msg")?.GetComponent<UILabel>().text;
+		Click("UI_MsgBox_Basic(Clone)/Anchor/MsgBox_Basic/Bn_MsgBox_01");
+		Player.Host.Execute("type UI_Intro_UsernamePage(Clone)/Anchor/PagePanel/UsernamePage/UsernameInput Tester1");
 		Click("UI_Intro_UsernamePage(Clone)/Anchor/button/OkButton");
 		Click("UI_Intro_UsernamePage(Clone)/Anchor/button_002/OkButton");
 		Until(() => Stage?._curPage is CampMainPage && GameObject.Find("UI_Camp_MainPage_Temp(Clone)") != null && !Pj1._gameMgr._isRequestWWW, "CampMainPage");
@@ -30,7 +34,7 @@ public class BootFixture : IDisposable
 		BootErrors = string.Join("\n", Engine.Errors.Select(e => e.ToString()).Concat(Bugsnag.Reports.Skip(reports)));
 	}
 
-	public readonly string CampScreen, BootErrors;
+	public readonly string CampScreen, BootErrors, ShortNameBox;	// ShortNameBox: the username page's box for "abc" (weight 3)
 
 	public static CampStage Stage => Pj1._gameMgr?._stageMgr?._curStage as CampStage;
 
@@ -76,6 +80,11 @@ public class BootTests : IClassFixture<BootFixture>
 {
 	readonly BootFixture _boot;
 	public BootTests(BootFixture boot) => _boot = boot;
+
+	// The name's weight (a letter 1, a wide character 2) must be 4 to 16, as the box says.
+	[Fact]
+	public void TheUsernamePageRefusesAThreeLetterNameWithTheWeightItChecks() =>
+		Assert.Equal("The name must be 4 to 16 characters long; a wide character counts as 2.", _boot.ShortNameBox);
 
 	[Fact]
 	public void GuestBootReachesCampWithTheAccountsNameAndCurrencies()
