@@ -9,7 +9,7 @@ using System.Xml.Linq;
 namespace GameServer
 {
 	public class DispatchSlotState { public int Id, State, MonsterId, Food; public long Start, Complete, Initial; public List<int> HeroIds = new List<int>(); }
-	public class ArenaRecord { public int Id, Result, OldScore, OldMax, OppOldScore, OppOldMax; public Account Opponent; public long Time; public bool Revenged, Direct; public XElement Battle; }
+	public class ArenaRecord { public int Id, Result, OldScore, OldMax, OppOldScore, OppOldMax, League, OppLeague; public Account Opponent; public long Time; public bool Revenged, Direct; public XElement Battle; }
 
 	// An account's arena and dispatch state.
 	public class PvpState
@@ -18,7 +18,8 @@ namespace GameServer
 		public long TicketTime = Accounts.Now;
 		public Account Target;	// the opponent of the battle started and not yet ended
 		public int AdvScore = Handlers.AdvBaseScore, AdvMax = Handlers.AdvBaseScore, AdvWin, AdvLose, AdvRevenge;
-		public long AdvLastBattle;
+		public int League = Handlers.AdvLeague(Handlers.AdvBaseScore);	// the advanced arena's league for the season, set anew from the score at each season's end
+		public long AdvLastBattle;	// the time of the last advanced-arena fight, the next one AdvCoolTime later
 		public List<Team> AdvTeams = new List<Team>();
 		public List<ArenaRecord> AdvRecords = new List<ArenaRecord>();
 		public List<DispatchSlotState> Slots;
@@ -62,13 +63,20 @@ namespace GameServer
 
 		// ---- normal arena ----
 
-		/// <summary>Tickets refill one per TicketInterval up to TicketMax; a season's end keeps each account's rank and starts the scores anew.</summary>
+		/// <summary>Tickets refill one per TicketInterval up to TicketMax.</summary>
 		static void PvpUpdate(Account a)
 		{
 			var p = a.Pvp;
 			long n = (Accounts.Now - p.TicketTime) / TicketInterval;
 			p.Ticket = (int)Math.Min(TicketMax, p.Ticket + n);
 			p.TicketTime = p.Ticket >= TicketMax ? Accounts.Now : p.TicketTime + n * TicketInterval;
+			SeasonUpdate();
+		}
+
+		/// <summary>A season's end keeps each account's arena rank and starts the scores anew; in the advanced arena each account moves to the league
+		/// its score has reached (promoted or demoted), its score kept.</summary>
+		static void SeasonUpdate()
+		{
 			if (Accounts.Now < SeasonEnd)
 				return;
 			var ranks = Accounts.All.ToDictionary(x => x, PvpRank);
@@ -77,6 +85,7 @@ namespace GameServer
 				x.Pvp.LastRank = ranks[x];
 				x.Pvp.PrizeAcquired = 0;
 				x.Pvp.Score = PvpBaseScore;
+				x.Pvp.League = AdvLeague(x.Pvp.AdvScore);
 			}
 			SeasonEnd += SeasonLength * (1 + (Accounts.Now - SeasonEnd) / SeasonLength);
 		}
@@ -238,7 +247,7 @@ namespace GameServer
 		// ---- advanced arena (from user level AdvLevel) ----
 
 		public static int AdvLeague(int score) => Math.Clamp(1 + (score - AdvBaseScore + 200) / 200, 1, 8);
-		static int AdvRank(Account a) => 1 + Accounts.All.Count(x => x.Pvp.AdvScore > a.Pvp.AdvScore);
+		static int AdvRank(Account a) => 1 + Accounts.All.Count(x => x.Level >= AdvLevel && x.Pvp.League == a.Pvp.League && x.Pvp.AdvScore > a.Pvp.AdvScore);	// within its league
 
 		static string AdvInfo(Request r)
 		{
@@ -246,7 +255,8 @@ namespace GameServer
 			var p = a.Pvp;
 			if (a.Level < AdvLevel)
 				return "invalid";
-			r.Add(new XElement("adv_pvp_info", At("league", AdvLeague(p.AdvScore)), At("rank", AdvRank(a)), At("pvp_score", p.AdvScore), At("max_pvp_score", p.AdvMax),
+			SeasonUpdate();
+			r.Add(new XElement("adv_pvp_info", At("league", p.League), At("rank", AdvRank(a)), At("pvp_score", p.AdvScore), At("max_pvp_score", p.AdvMax),
 				At("win", p.AdvWin), At("lose", p.AdvLose), At("revenge", p.AdvRevenge), At("cur_season_end", SeasonEnd), At("next_season_start", SeasonEnd + 3600),
 				At("last_battle_datetime", p.AdvLastBattle),
 				new XElement("adv_pvp_teams", TeamNodes(a, p.AdvTeams, "adv_pvp_team")),
@@ -255,8 +265,8 @@ namespace GameServer
 					var o = rec.Opponent;
 					return new XElement("record", At("id", rec.Id), At("battle_id", rec.Id), At("datetime", rec.Time), At("type", rec.Result), At("old_pvp_score", rec.OldScore),
 						At("old_max_pvp_score", rec.OldMax), At("is_direct", rec.Direct ? 1 : 0), At("battle_version", GetVersion(null)), At("possible_to_revenge", rec.Result == 2 && !rec.Direct && !rec.Revenged ? 1 : 0),
-						At("league", AdvLeague(rec.OldScore)), At("level", a.Level),
-						new XElement("opponent", At("user_id", o.Nid), At("username", o.Name), At("league", AdvLeague(rec.OppOldScore)), At("level", o.Level),
+						At("league", rec.League), At("level", a.Level),
+						new XElement("opponent", At("user_id", o.Nid), At("username", o.Name), At("league", rec.OppLeague), At("level", o.Level),
 							At("old_pvp_score", rec.OppOldScore), At("old_max_pvp_score", rec.OppOldMax), At("person_code", o.LeaderPersonCode)));
 				}))));
 			return "success";
@@ -291,7 +301,7 @@ namespace GameServer
 			if (t == null)
 				return "invalid";
 			var p = t.Pvp;
-			r.Add(new XElement("adv_pvp_team_info", At("level", t.Level), At("league", AdvLeague(p.AdvScore)), At("rank", AdvRank(t)), At("pvp_score", p.AdvScore),
+			r.Add(new XElement("adv_pvp_team_info", At("level", t.Level), At("league", p.League), At("rank", AdvRank(t)), At("pvp_score", p.AdvScore),
 				At("max_pvp_score", p.AdvMax), TeamDetail(t, p.AdvTeams, "adv_pvp_team")));
 			return "success";
 		}
@@ -301,7 +311,7 @@ namespace GameServer
 			if (!int.TryParse(r.Attr("adv_pvp_ranking", "league"), out int league) || league < 1 || league > 8)
 				return "invalid";
 			r.Add(new XElement("adv_pvp_ranking", At("league", league), new XElement("top_ranking",
-				Accounts.All.Where(x => x.Level >= AdvLevel && AdvLeague(x.Pvp.AdvScore) == league).OrderByDescending(x => x.Pvp.AdvScore).ThenBy(x => x.Nid).Take(50)
+				Accounts.All.Where(x => x.Level >= AdvLevel && x.Pvp.League == league).OrderByDescending(x => x.Pvp.AdvScore).ThenBy(x => x.Nid).Take(50)
 					.Select(x => new XElement("ranking", At("rank", AdvRank(x)), At("pvp_score", x.Pvp.AdvScore), At("person_code", x.LeaderPersonCode), At("skin_code", Skin(x)),
 						At("user_id", x.Nid), At("username", x.Name))))));
 			return "success";
@@ -366,6 +376,7 @@ namespace GameServer
 			gen.Heroes.ForEach(h => h.Level = Math.Max(1, level));
 			gen.Pvp.AdvTeams = gen.Heroes.Select((h, i) => new Team { Id = i + 1, LeaderHeroId = h.Id, Slots = { new TeamSlot { HeroId = h.Id, X = 1, Y = 1 } } }).ToList();
 			gen.Pvp.AdvScore = gen.Pvp.AdvMax = a.Pvp.AdvScore;
+			gen.Pvp.League = a.Pvp.League;
 			return gen;
 		}
 
@@ -379,7 +390,8 @@ namespace GameServer
 			var p = a.Pvp;
 			string recordId = r.Attr("adv_pvp_battle", "record_id");
 			var revenge = r.Attr("adv_pvp_battle", "revenge") == "1" ? p.AdvRecords.FirstOrDefault(x => x.Id.ToString() == recordId && x.Result == 2 && !x.Direct && !x.Revenged) : null;
-			if (a.Level < AdvLevel || p.AdvTeams.Count != 3 || Accounts.Now < p.AdvLastBattle || (r.Attr("adv_pvp_battle", "revenge") == "1" && revenge == null))
+			SeasonUpdate();
+			if (a.Level < AdvLevel || p.AdvTeams.Count != 3 || Accounts.Now < p.AdvLastBattle + AdvCoolTime || (r.Attr("adv_pvp_battle", "revenge") == "1" && revenge == null))
 				return "invalid";
 			var o = revenge != null ? revenge.Opponent : Accounts.All.Where(x => x != a && x.Level >= AdvLevel && x.Pvp.AdvTeams.Count == 3)
 				.OrderBy(x => Math.Abs(x.Pvp.AdvScore - p.AdvScore)).ThenBy(x => x.Nid).FirstOrDefault() ?? AdvOpponent(a);
@@ -392,11 +404,11 @@ namespace GameServer
 			q.AdvMax = Math.Max(q.AdvMax, q.AdvScore);
 			if (win) { p.AdvWin++; q.AdvLose++; } else { p.AdvLose++; q.AdvWin++; }
 			if (revenge != null) { revenge.Revenged = true; if (win) p.AdvRevenge++; }
-			p.AdvLastBattle = Accounts.Now + AdvCoolTime;
-			p.AdvRecords.Add(new ArenaRecord { Id = id, Result = (revenge != null ? 3 : 1) + (win ? 0 : 1), OldScore = old, OldMax = oldMax, Opponent = o, OppOldScore = oppOld, OppOldMax = oppMax, Time = Accounts.Now, Direct = true, Battle = body });
-			q.AdvRecords.Add(new ArenaRecord { Id = id, Result = win ? 2 : 1, OldScore = oppOld, OldMax = oppMax, Opponent = a, OppOldScore = old, OppOldMax = oldMax, Time = Accounts.Now, Battle = body });
+			p.AdvLastBattle = Accounts.Now;
+			p.AdvRecords.Add(new ArenaRecord { Id = id, Result = (revenge != null ? 3 : 1) + (win ? 0 : 1), OldScore = old, OldMax = oldMax, Opponent = o, OppOldScore = oppOld, OppOldMax = oppMax, League = p.League, OppLeague = q.League, Time = Accounts.Now, Direct = true, Battle = body });
+			q.AdvRecords.Add(new ArenaRecord { Id = id, Result = win ? 2 : 1, OldScore = oppOld, OldMax = oppMax, Opponent = a, OppOldScore = old, OppOldMax = oldMax, League = q.League, OppLeague = p.League, Time = Accounts.Now, Battle = body });
 			r.Add(new XElement(body.Name, At("rank", AdvRank(a)), At("old_pvp_score", old), At("pvp_score", p.AdvScore), At("cur_season_end", SeasonEnd), At("next_season_start", SeasonEnd + 3600),
-				new XElement("opponent", At("user_id", o.Nid), At("username", o.Name), At("level", o.Level), At("old_pvp_score", oppOld), At("old_max_pvp_score", oppMax), At("league", AdvLeague(oppOld))),
+				new XElement("opponent", At("user_id", o.Nid), At("username", o.Name), At("level", o.Level), At("old_pvp_score", oppOld), At("old_max_pvp_score", oppMax), At("league", q.League)),
 				body.Elements()));
 			return "success";
 		}

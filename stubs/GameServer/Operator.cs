@@ -1,5 +1,5 @@
 // Stand-in game server: the operator's data, read from settings (environment) at each start: the level new accounts
-// start at, notices, event bonuses, coupons, the sale schedule, maintenance, the lowest client version served, blocked accounts.
+// start at, notices, event bonuses, coupons, the sale schedule, the arenas' season end, maintenance, the lowest client version served, blocked accounts.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -12,6 +12,7 @@ namespace GameServer
 	{
 		public static int StartLevel = 1;				// GAME_SERVER_START_LEVEL: user level of new accounts
 		public static long SaleStart, SaleEnd;			// GAME_SERVER_SALE=FROM/TO: the limited and gechard sales (none when equal)
+		// GAME_SERVER_SEASON_END=TIME: the end of the arenas' season (then every Handlers.SeasonLength); a week from the start by default
 		public static string Maintenance;				// GAME_SERVER_MAINTENANCE=MAIN|SUB: the maintenance notice; every request answers server_check
 		public static string MinVersion;				// GAME_SERVER_MIN_VERSION: older clients are answered invalid_version
 		public static readonly HashSet<string> Blocked = new HashSet<string>(StringComparer.OrdinalIgnoreCase);	// GAME_SERVER_BLOCKED=NAME,NID,...
@@ -37,6 +38,7 @@ namespace GameServer
 			long now = Accounts.Now;
 			StartLevel = int.TryParse(Env("GAME_SERVER_START_LEVEL"), out int level) && level > 0 ? level : 1;
 			(SaleStart, SaleEnd) = Window(Env("GAME_SERVER_SALE") ?? string.Empty, 0, 0);
+			Handlers.SeasonEnd = Env("GAME_SERVER_SEASON_END") is string end ? Time(end) : now + Handlers.SeasonLength;
 			Maintenance = Env("GAME_SERVER_MAINTENANCE");
 			MinVersion = Env("GAME_SERVER_MIN_VERSION");
 			Blocked.Clear();

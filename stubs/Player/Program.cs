@@ -35,7 +35,7 @@ namespace Player
 				case "--run-type": s.RunType = Enum.Parse<GameMgr.RunType>(args[++i]); break;
 				case "--data": s.Data = args[++i]; break;
 				case "--skip-tutorial": s.SkipTutorial = true; break;
-				case "--start-level": case "--sale": case "--notices": case "--event-bonuses": case "--coupons": case "--maintenance": case "--min-version": case "--blocked": case "--client-version":
+				case "--start-level": case "--sale": case "--season-end": case "--notices": case "--event-bonuses": case "--coupons": case "--maintenance": case "--min-version": case "--blocked": case "--client-version":
 					Environment.SetEnvironmentVariable("GAME_SERVER_" + args[i].Substring(2).Replace('-', '_').ToUpperInvariant(), args[++i]); break;	// the in-process server's operator settings (Operator.cs; the client version Server.cs)
 				case "--fps": s.Fps = float.Parse(args[++i], System.Globalization.CultureInfo.InvariantCulture); break;
 				case "--log": s.Log = args[++i]; break;
