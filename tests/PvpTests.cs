@@ -30,7 +30,7 @@ public class PvpTests : IDisposable
 	}
 
 	// The set-up leaves the intro's sign-in waiting; its answer (about 6 s on) finds the login page gone: not this area's fault.
-	static Exception[] Errors => Engine.Errors.Where(e => !e.StackTrace.Contains("GoogleLogin")).ToArray();
+	internal static Exception[] Errors => Engine.Errors.Where(e => !e.StackTrace.Contains("GoogleLogin")).ToArray();
 
 	// A click on the object at a page path, as the Player's click command gives it.
 	static void Click(string path)
@@ -277,7 +277,7 @@ public class PvpTests : IDisposable
 	}
 
 	// A request made with another account's token.
-	static XmlDocument As(GameServer.Account a, Func<XmlDocument> make)
+	internal static XmlDocument As(GameServer.Account a, Func<XmlDocument> make)
 	{
 		var u = GameData._userData;
 		var (nid, sid) = (u._tokenNid, u._tokenSid);
@@ -285,5 +285,99 @@ public class PvpTests : IDisposable
 		try { return make(); } finally { (u._tokenNid, u._tokenSid) = (nid, sid); }
 	}
 
-	static string Answer(string php, XmlDocument input) => System.Xml.Linq.XElement.Parse(GameServer.Server.Answer(php, input.OuterXml).Substring(38)).Element("result").Value;
+	internal static string Answer(string php, XmlDocument input) => System.Xml.Linq.XElement.Parse(GameServer.Server.Answer(php, input.OuterXml).Substring(38)).Element("result").Value;
+}
+
+// Issue 31 item 8: the advanced arena's revenge page, a season's result and the reward list, as a player opens them from the camp.
+public class AdvancedArenaRevengeTests : IDisposable
+{
+	readonly GameClient _game = new GameClient();
+	readonly GameServer.Account _acc = NewAccount("hero1"), _other = NewAccount("hero2");
+	const string Main = "UI_AdvancedArena_Main(Clone)/Anchor/", Revenge = "UI_AdvancedArena_Revenge(Clone)/Anchor/";
+	const string Record = Main + "StatusBoard/ScrollPanel/ScrollView/scroll_view_item_parent/AdvancedArenaBattleRecordCell(Clone)/";
+
+	// Both accounts at the arena's level, each hero a team of its own; the other's heroes stronger.
+	public AdvancedArenaRevengeTests()
+	{
+		foreach (var a in new[] { _acc, _other })
+		{
+			a.Level = GameServer.Handlers.AdvLevel;
+			a.Pvp.AdvTeams = a.Heroes.Select((h, i) => new GameServer.Team { Id = i + 1, LeaderHeroId = h.Id, Slots = { new GameServer.TeamSlot { HeroId = h.Id, X = 1, Y = 1 } } }).ToList();
+		}
+		_other.Heroes.ForEach(h => h.Level = 10);
+		_game.ToCamp(_acc);
+	}
+
+	public void Dispose() => _game.Dispose();
+
+	// The other account's fight, which picks this one and wins: a lost defence that can be avenged.
+	void Attacked() => Assert.Equal("success", PvpTests.Answer("adv_pvp_battle", PvpTests.As(_other, () => Protocol.AdvancedArenaBattle.MakeInput())));
+
+	// The camp's arena button, then the lobby's advanced arena button (named for the arena's state).
+	static void OpenArena()
+	{
+		ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_Pvp");
+		FromTheLobby();
+	}
+
+	static void FromTheLobby()
+	{
+		string icon = "UI_PvP_Lobby(Clone)/Anchor/AdvancedPvPIcon/";
+		ClickPath(icon + GameObject.Find(icon).transform.Cast<Transform>().Single(t => t.name != "Bn_PvP_Advanced_Lock").name);
+		Assert.True(Stage._curPage is AdvancedArenaPage && Stage._curPage.IsActive(), string.Join("\n", Engine.Errors));
+	}
+
+	static string Label(string path) => GameObject.Find(path).GetComponent<UILabel>().text;
+
+	[Fact]
+	public void ALostDefenceIsAvengedFromItsRecordToTheResult()
+	{
+		Attacked();
+		OpenArena();
+		ClickPath(Record + "Bn_Revenge_Enable");
+		Assert.True(Stage._curPage is AdvancedArenaRevenge);
+		ClickPath(Revenge + "Enemy/UnitView/Unit_0/Bn_UnitInfo_Right_0");
+		Assert.Equal("Lv37 hero2", Label(Revenge + "Tooltips/UnitInfo/iFrame/UnitInfo(Clone)/Label_Name"));
+		ClickPath("UI_Top_CampPage(Clone)/Anchor/Bn_Close");
+		Assert.True(Stage._curPage is AdvancedArenaPage);
+		ClickPath(Record + "Bn_Revenge_Enable");
+		ClickPath(Revenge + "Frame/Bn_Fight");
+		Assert.True(RunUntil(() => Stage._curPage is AdvancedArenaBattleResult, 40000), string.Join("\n", Engine.Errors));
+		Assert.Equal((4, true), (_acc.Pvp.AdvRecords.Last().Result, _acc.Pvp.AdvRecords.First().Revenged));	// a revenge lost to the stronger side
+		Assert.Empty(PvpTests.Errors);
+	}
+
+	// The revenge page offers no fight while the last one's cooldown runs: its cooldown button shows the time left.
+	[Fact]
+	public void WhileCoolingDownTheRevengePageShowsTheTimeLeftInsteadOfTheFight()
+	{
+		Attacked();
+		_acc.Pvp.AdvLastBattle = GameServer.Accounts.Now;	// a fight just now
+		OpenArena();
+		ClickPath(Record + "Bn_Revenge_Enable");
+		Assert.Null(GameObject.Find(Revenge + "Frame/Bn_Fight"));
+		Assert.Matches("^(10:00|09:5[0-9])$", Label(Revenge + "Frame/Bn_Cooltime/Label_Text"));
+	}
+
+	// A season's end moves each account to the league its score reached: the beaten one drops and its next visit shows the demotion,
+	// whose prize button opens the reward list; the list of the league above lists its reward cell.
+	[Fact]
+	public void ASeasonsEndDemotesTheBeatenAccountAndItsResultOpensTheRewards()
+	{
+		OpenArena();	// the league seen last
+		Attacked();
+		GameServer.Handlers.SeasonEnd = GameServer.Accounts.Now - 1;
+		ClickPath("UI_Top_CampPage(Clone)/Anchor/Bn_Close");
+		FromTheLobby();
+		Assert.Equal((1, 2), (_acc.Pvp.League, _other.Pvp.League));
+		Assert.Equal("You dropped to Gemstone.", Label("UI_AdvancedArena_Demotion(Clone)/Anchor/Demotion/Label_text_002"));
+		ClickPath("UI_AdvancedArena_Demotion(Clone)/Anchor/Bn_Prize");
+		Assert.Null(GameObject.Find("UI_AdvancedArena_Demotion(Clone)"));
+		string list = Main + "StatusBoard/ScrollPanel/ScrollView/scroll_view_item_parent/";
+		Assert.Equal("Gemstone reward", Label(list + "Reward_Cell_1(Clone)/Label_Reward"));
+		ClickPath(Main + "StatusBoard/Title/Bn_PopupMenu");
+		ClickPath(Main + "StatusBoard/UI_AdvancedArena_Main_PopupMenu(Clone)/MenuList/Bn_Popup_Menu_2");
+		Assert.NotNull(GameObject.Find(list + "Reward_Cell_2(Clone)"));
+		Assert.Empty(PvpTests.Errors);
+	}
 }
