@@ -338,7 +338,7 @@ public class AdvancedArenaRevengeTests : IDisposable
 		Assert.True(Stage._curPage is AdvancedArenaRevenge);
 		ClickPath(Revenge + "Enemy/UnitView/Unit_0/Bn_UnitInfo_Right_0");
 		Assert.Equal("Lv37 hero2", Label(Revenge + "Tooltips/UnitInfo/iFrame/UnitInfo(Clone)/Label_Name"));
-		ClickPath("UI_Top_CampPage(Clone)/Anchor/Bn_Close");
+		ClickPath("UI_Top_CampPage(Clone)/Anchor/Frame/Bn_Close");
 		Assert.True(Stage._curPage is AdvancedArenaPage);
 		ClickPath(Record + "Bn_Revenge_Enable");
 		ClickPath(Revenge + "Frame/Bn_Fight");
@@ -367,7 +367,7 @@ public class AdvancedArenaRevengeTests : IDisposable
 		OpenArena();	// the league seen last
 		Attacked();
 		GameServer.Handlers.SeasonEnd = GameServer.Accounts.Now - 1;
-		ClickPath("UI_Top_CampPage(Clone)/Anchor/Bn_Close");
+		ClickPath("UI_Top_CampPage(Clone)/Anchor/Frame/Bn_Close");
 		FromTheLobby();
 		Assert.Equal((1, 2), (_acc.Pvp.League, _other.Pvp.League));
 		Assert.Equal("You dropped to Gemstone.", Label("UI_AdvancedArena_Demotion(Clone)/Anchor/Demotion/Label_text_002"));
