@@ -351,9 +351,10 @@ public class HtPurchaseIOS
                     CommonUi._waitingPopup.SetActive(false);
                 }
 
-                // A store failure never reaches ProductPayment, so no result callback fires and
-                // productName and buyingPID keep their old values.
+                // A store failure never reaches ProductPayment: of the result callbacks only the gechard
+                // sale's is told (it unlocks the event icons); productName and buyingPID keep their old values.
                 IsPurchasing = false; // フラグを折っておきます.
+                if (productName.ToString().StartsWith("gechardshady") && ongechardBuyResult != null) ongechardBuyResult(HtPurchase_gechard_buy.BuyResult.Fail, 0, 0);
                 break;
             case InAppPurchaseState.Purchased: // 成功.
                 IOSInAppPurchaseOwnServerTransactionComplete(result);
