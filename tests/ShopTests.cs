@@ -180,3 +180,114 @@ public class ShopTests : IDisposable
 		Assert.True(Engine.Errors.Count == 0, string.Join("\n", Engine.Errors));
 	}
 }
+
+// Issue 31: the camp's sale popups, the loser pack and the dungeon's gold shop on the iPhone build, through their pages: a purchase
+// gets the store's unpaid answer, grants nothing, and the popup closes.
+public class ShopPopupTests : IDisposable
+{
+	readonly GameClient _game = new GameClient();
+	readonly GameServer.Account _acc = NewAccount("popups");
+	const string Lose = "UI_Battle_Result_lose(Clone)/Anchor/";
+
+	public ShopPopupTests()
+	{
+		BuildConfig._platform = BuildConfig.Platform.iPhone;
+		_acc.TutorialState = GameServer.Codes.SkipTutorialState;
+		_acc.LastClearMapId = "4061";	// past 2-7-1 (the sales) and in episode 4 (the loser pack)
+		(GameServer.Operator.SaleStart, GameServer.Operator.SaleEnd) = (GameServer.Accounts.Now - 60, GameServer.Accounts.Now + 3600);
+		GameData._userData._tokenNid = GameData._userData._userNid = _acc.Nid.ToString();
+		GameData._userData._tokenSid = _acc.Session;
+		_game.Send("camp_initialize", Protocol.CampInitialize.MakeInput());	// on through the intro's chain (the store) to the camp
+		Assert.True(Settle(() => Stage is CampStage && Stage._curPage is CampMainPage && Stage._curPage._isInit), string.Join("\n", Engine.Errors));
+		Settle();
+	}
+
+	public void Dispose()
+	{
+		_game.Dispose();
+		BuildConfig._platform = BuildConfig.Platform.Android;
+	}
+
+	void AssertUnpaid()
+	{
+		Assert.False(HtPurchaseIOS.IsPurchasing);
+		Assert.Equal((0, 0), (_acc.Gold, GameData._userData._gold));
+	}
+
+	// The board's first battle lost (its monsters far above the team): the lose page.
+	void LoseABattle()
+	{
+		ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_World");
+		ClickPath("UI_Episode(Clone)/Anchor/ScrollView/scroll_view_item_parent/EpChMapList/EpChMap_1/NodeMap/Bn_Ch_1/Bn_Ch_1");
+		ClickPath("UI_Episode(Clone)/Anchor/ChInfoPopup/EnterChapterStoryMode/Bn_EnterChapter");
+		ClickPath("UI_adventure_prepare(Clone)/Anchor/Frame/Bn_Start");
+		DungeonTests.OnTheBoard();
+		_acc.Run.Chapter = 30;
+		Pj1._dungeon._diceNoList[0] = 1;	// the roll, 2, lands on the first battle node
+		ClickPath("UI_Dungeon(Clone)/Anchor/Bn_dice/Btn_diceImg");
+		ClickPath("UI_Dungeon(Clone)/Anchor/Bn_dice/Btn_diceImg");
+		DungeonTests.PlayBattle();
+		Assert.True(Settle(() => GameObject.Find(Lose + "Bn_go_camp") != null), string.Join("\n", Engine.Errors));
+	}
+
+	// The sale's and the gechard's package: confirmed, unpaid, the popup closed; the gechard's icon opens its popup again after that.
+	[Fact]
+	public void ASalePackageAndAGechardPackageAreBoughtUnpaidAndTheirPopupsClose()
+	{
+		const string aira = "UI_EventPopup_Aira_001(Clone)/", gechard = "UI_EventPopup_Gechild(Clone)/";
+		ClickPath("UI_Event_Button(Clone)/Anchor/Menu/Slot_0/Bn_Event_Aira(Clone)");
+		Assert.Equal("Gold 300\nGrade A picture", GameObject.Find(aira + "contents/slot_Package002/Label_text_001").GetComponent<UILabel>().text);
+		ClickPath(aira + "contents/slot_Package002/Bn_buy");
+		ClickPath(aira + "popup_confirm/Bn_Buy_Popup_Confirm");
+		AssertUnpaid();
+		ClickPath(aira + "contents/Bn_Close_EventPopup");
+		Assert.Null(GameObject.Find(aira));
+		ClickPath("UI_Event_Button(Clone)/Anchor/Menu/Slot_1/Bn_Event_Gechild(Clone)");
+		ClickPath(gechard + "contents/slot_Package003/Bn_buy");
+		ClickPath(gechard + "popup_confirm/Bn_Buy_Popup_Confirm");
+		AssertUnpaid();
+		ClickPath(gechard + "contents/Bn_Close_EventPopup");
+		Assert.Null(GameObject.Find(gechard));
+		ClickPath("UI_Event_Button(Clone)/Anchor/Menu/Slot_1/Bn_Event_Gechild(Clone)");	// the store's refusal left the icons usable
+		Assert.NotNull(GameObject.Find(gechard + "contents/Bn_Close_EventPopup"));
+		Assert.True(Engine.Errors.Count == 0, string.Join("\n", Engine.Errors));
+	}
+
+	// Given up after a lost battle, the world map offers the loser pack (episode 4 reached): bought unpaid, it stays; its close closes it.
+	[Fact]
+	public void TheLoserPackAfterALostBattleIsBoughtUnpaidAndCloses()
+	{
+		LoseABattle();
+		ClickPath(Lose + "Bn_go_camp");
+		ClickPath(Lose + "Pop_up_to_camp/Bn_camp");
+		const string pack = "UI_EventPopup_Gechild_002(Clone)/Panel/contents/";
+		Assert.True(Settle(() => GameObject.Find(pack + "Bn_buy") != null), string.Join("\n", Engine.Errors));
+		Assert.Equal("$8.99", GameObject.Find(pack + "Bn_buy/Label_price").GetComponent<UILabel>().text);
+		ClickPath(pack + "Bn_buy");
+		ClickPath("UI_MsgBox_Basic(Clone)/Anchor/MsgBox_Basic/Bn_MsgBox_02");
+		AssertUnpaid();
+		ClickPath(pack + "Bn_Close_Aira_EventPopup");
+		Assert.Null(GameObject.Find("UI_EventPopup_Gechild_002(Clone)"));
+		Assert.True(Engine.Errors.Count == 0, string.Join("\n", Engine.Errors));
+	}
+
+	// The lose page's revive without gold opens the dungeon's gold shop: the first-purchase offer closed, a pack bought unpaid, the shop closed.
+	[Fact]
+	public void TheDungeonsGoldShopSellsAPackUnpaidAndCloses()
+	{
+		LoseABattle();
+		ClickPath(Lose + "Bn_Rebirth");
+		ClickPath(Lose + "Pop_Rebirth_ask/Bn_rebirth");
+		ClickPath("UI_MsgBox_Basic(Clone)/Anchor/MsgBox_Basic/Bn_MsgBox_02");
+		ClickPath("UI_Shop_CashPopup_First(Clone)/Bn_Close_Shop_CashPopup_First");
+		const string shop = "UI_Shop_CashPopup(Clone)/";
+		ClickPath(shop + "contents/Bn_Gold_2/Bn_Buy");
+		Assert.Equal(55, CommonUi._basicMsgBox._msgIndex);
+		ClickPath("UI_MsgBox_Basic(Clone)/Anchor/MsgBox_Basic/Bn_MsgBox_02");
+		AssertUnpaid();
+		ClickPath(shop + "Bn_Close_Shop_CashPopup");
+		Assert.False(Pj1._dungeon._popupCashShop.IsActive());
+		Assert.NotNull(GameObject.Find(Lose + "Pop_Rebirth_ask/Bn_rebirth_cancle"));
+		Assert.True(Engine.Errors.Count == 0, string.Join("\n", Engine.Errors));
+	}
+}
