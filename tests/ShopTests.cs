@@ -110,7 +110,8 @@ public class ShopTests : IDisposable
 	}
 
 	// The dungeon's gold shop on a defeat: the board's first battle lost (its monsters far above the team), the lose page's revive with
-	// too little gold asks to buy gold, then PopupCashShop opens over it with its packs, whose purchase gets the store's unpaid answer.
+	// too little gold asks to buy gold, then PopupCashShop opens over it with its packs, under the first-purchase offer, which closes; a
+	// pack's purchase gets the store's unpaid answer, and the shop closes back to the revive question.
 	[Fact]
 	public void ALostBattlesReviveWithoutGoldOpensTheDungeonsGoldShopWithItsPacks()
 	{
@@ -137,8 +138,14 @@ public class ShopTests : IDisposable
 		Assert.Equal("$99.99", Label(shop + "Bn_Gold_5/Bn_Buy/Label_buy"));
 		Assert.Equal("50 + 50", Label("UI_Shop_CashPopup_First(Clone)/contents/Bn_Gold_1/Label_Num"));
 		int gold = _acc.Gold;
-		Click("UI_Shop_CashPopup_First(Clone)/contents/Bn_Gold_1/Bn_Buy");	// the iPhone build's store answers unpaid
+		Click("UI_Shop_CashPopup_First(Clone)/Bn_Close_Shop_CashPopup_First");
+		Click(shop + "Bn_Gold_2/Bn_Buy");
+		Assert.Equal(55, CommonUi._basicMsgBox._msgIndex);
+		Click("UI_MsgBox_Basic(Clone)/Anchor/MsgBox_Basic/Bn_MsgBox_02");	// the iPhone build's store answers unpaid
 		AssertNothingBought(gold);
+		Click("UI_Shop_CashPopup(Clone)/Bn_Close_Shop_CashPopup");
+		Assert.False(Pj1._dungeon._popupCashShop.IsActive());
+		Assert.NotNull(GameObject.Find("UI_Battle_Result_lose(Clone)/Anchor/Pop_Rebirth_ask/Bn_rebirth_cancle"));
 		Assert.True(Engine.Errors.Count == 0, string.Join("\n", Engine.Errors));
 	}
 
@@ -268,26 +275,6 @@ public class ShopPopupTests : IDisposable
 		AssertUnpaid();
 		ClickPath(pack + "Bn_Close_Aira_EventPopup");
 		Assert.Null(GameObject.Find("UI_EventPopup_Gechild_002(Clone)"));
-		Assert.True(Engine.Errors.Count == 0, string.Join("\n", Engine.Errors));
-	}
-
-	// The lose page's revive without gold opens the dungeon's gold shop: the first-purchase offer closed, a pack bought unpaid, the shop closed.
-	[Fact]
-	public void TheDungeonsGoldShopSellsAPackUnpaidAndCloses()
-	{
-		LoseABattle();
-		ClickPath(Lose + "Bn_Rebirth");
-		ClickPath(Lose + "Pop_Rebirth_ask/Bn_rebirth");
-		ClickPath("UI_MsgBox_Basic(Clone)/Anchor/MsgBox_Basic/Bn_MsgBox_02");
-		ClickPath("UI_Shop_CashPopup_First(Clone)/Bn_Close_Shop_CashPopup_First");
-		const string shop = "UI_Shop_CashPopup(Clone)/";
-		ClickPath(shop + "contents/Bn_Gold_2/Bn_Buy");
-		Assert.Equal(55, CommonUi._basicMsgBox._msgIndex);
-		ClickPath("UI_MsgBox_Basic(Clone)/Anchor/MsgBox_Basic/Bn_MsgBox_02");
-		AssertUnpaid();
-		ClickPath(shop + "Bn_Close_Shop_CashPopup");
-		Assert.False(Pj1._dungeon._popupCashShop.IsActive());
-		Assert.NotNull(GameObject.Find(Lose + "Pop_Rebirth_ask/Bn_rebirth_cancle"));
 		Assert.True(Engine.Errors.Count == 0, string.Join("\n", Engine.Errors));
 	}
 }
