@@ -21,6 +21,7 @@ namespace GameServer
 		public string Battle;		// pos of the battle in progress
 		public bool Lost, Cleared;
 		public int Picks;		// reward boxes opened
+		public int PicCode;		// the hero of the board's picture nodes
 	}
 
 	public static partial class Handlers
@@ -33,7 +34,7 @@ namespace GameServer
 		// The thief appears on the start's turn, before the first roll, so its node is ahead of the marker (it moves on ahead of it, never back).
 		public const string ThiefNode = "0:3";
 		// Node types along a chapter's path from its first node after the start; the last node is the boss.
-		static readonly string[] Board = { "exp", "battle", "chest", "card", "cure", "battle" };
+		static readonly string[] Board = { "exp", "battle", "chest", "card", "cure", "heropic" };
 		// Chapters of the story episodes 1-4 in play order, and how many are shared before the route chosen (the client's MapUtil).
 		static readonly int[] EpChapters = { 7, 10, 12, 10 }, EpShared = { 7, 7, 6, 7 };
 
@@ -133,7 +134,7 @@ namespace GameServer
 				return "not_enough_food";
 			}
 			a.Food -= MapFoodCost;
-			var run = a.Run = new MapRun { MapId = mapId, Episode = ep, Chapter = ch, Level = level, TeamId = teamId };
+			var run = a.Run = new MapRun { MapId = mapId, Episode = ep, Chapter = ch, Level = level, TeamId = teamId, PicCode = PicCode(a) };
 			foreach (var c in deck)
 				run.Hand[c.Code] = c.Count;
 			// a thief (one more hit point per level) roams the maps above the first level, a prize for each catch
@@ -144,7 +145,8 @@ namespace GameServer
 				new XElement("map", new XAttribute("id", mapId), new XAttribute("episode", ep), new XAttribute("chapter", ch), new XAttribute("level", level)),
 				new XElement("node_map", new XElement("path", new XAttribute("id", 0), new XAttribute("from", "0:0"), new XAttribute("length", length))),
 				new XElement("nodes", run.Nodes.Select(n => new XElement("node", new XAttribute("pos", n.Key), new XAttribute("type", n.Value),
-					n.Value == "exp" ? new XAttribute("exp", ExpNode) : null, n.Value == "card" ? new XAttribute("card_code", Codes.Cards[0]) : null))),
+					n.Value == "exp" ? new XAttribute("exp", ExpNode) : null, n.Value == "card" ? new XAttribute("card_code", Codes.Cards[0]) : null,
+					n.Value == "heropic" ? new XAttribute("hero_code", run.PicCode) : null))),
 				new XElement("chest_prizes", Enumerable.Range(1, 10).Select(l => new XElement("prize", new XAttribute("level", l), new XAttribute("silver", 100 * l)))),
 				new XElement("dice", Rolls(run.Dice, 30)),
 				new XElement("map_clear_config", new XElement("prize_add", new XAttribute("gold", PrizeAddGold))),
@@ -156,9 +158,19 @@ namespace GameServer
 			return "success";
 		}
 
+		/// <summary>The stops the client's node trace (the nodes its board requests carry) reports: a picture node stopped on is taken,
+		/// its picture given at the clear.</summary>
+		static void Trace(Request r)
+		{
+			foreach (var n in r.In.Element("nodes")?.Elements("node") ?? Enumerable.Empty<XElement>())
+				if ((string)n.Attribute("type") == "heropic" && r.Acc.Run?.Nodes.GetValueOrDefault((string)n.Attribute("pos")) == "heropic")
+					r.Acc.Run.Done.Add((string)n.Attribute("pos"));
+		}
+
 		/// <summary>The run and the node the request names, when that node is on the board, of the type and not yet used.</summary>
 		static MapRun RunNode(Request r, string element, string attr, out string pos, params string[] types)
 		{
+			Trace(r);
 			pos = r.Attr(element, attr);
 			var run = r.Acc.Run;
 			return run != null && run.Nodes.TryGetValue(pos, out string type) && types.Contains(type) && !run.Done.Contains(pos) ? run : null;
@@ -321,10 +333,13 @@ namespace GameServer
 			var special = first && run.Level <= 1 && MapClearPrizes.TryGetValue(run.MapId.Substring(0, 3) + "0", out var p) ? GivePrize(a, p.Code, p.Count, 0, 0) : null;
 			if (special != null)
 				special.Name = "prize_special";
-			var pic = Random.Shared.Next(100) < MapPicRate ? GivePrize(a, 201, 1, PicCode(a), ChatHeroPicChapter) : null;
+			// the pictures of the picture nodes the marker stopped on, and one found at the server's rate
+			var pics = run.Nodes.Where(n => n.Value == "heropic" && run.Done.Contains(n.Key)).Select(n => GivePrize(a, 201, 1, run.PicCode, ChatHeroPicChapter)).ToList();
+			if (Random.Shared.Next(100) < MapPicRate)
+				pics.Add(GivePrize(a, 201, 1, PicCode(a), ChatHeroPicChapter));
 			r.Add(new XElement("item_stock", taken.Select(ItemNode)), CardStock(a),
 				first ? new XElement("prize_regular", new XElement("gold", FirstClearGold)) : null, special,
-				pic == null ? null : new XElement("heropic_list", pic.Elements("heropic")),
+				pics.Count == 0 ? null : new XElement("heropic_list", pics.Elements("heropic")),
 				User(a, new XElement("silver", a.Silver), new XElement("gold", a.Gold), a.FoodNode(), new XElement("scoch_stone", a.ScochStone), a.CherryNode(), a.LevelNodes()));
 			return "success";
 		}
@@ -369,6 +384,7 @@ namespace GameServer
 
 		static string NodeThief(Request r)
 		{
+			Trace(r);
 			var run = r.Acc.Run;
 			// the client sends its turn counter before raising it for the turn being played
 			if (run == null || run.ThiefHp < 1 || !run.Nodes.ContainsKey(r.Attr("node_thief", "pos")) || !int.TryParse(r.Attr("node_thief", "turn"), out int turn) || turn + 1 < ThiefTurn)
@@ -381,6 +397,7 @@ namespace GameServer
 		// free dice (12: the next roll is param), pick the stock card param into the hand (14), hit the thief (15); the others act in battle.
 		static string CardUse(Request r)
 		{
+			Trace(r);
 			var a = r.Acc;
 			var run = a.Run;
 			string pos = r.Attr("card_use", "node");
