@@ -478,24 +478,32 @@ public class DungeonTests : IDisposable
 		Assert.Equal(food + 10, GameData._userData._food);
 	}
 
-	// J42: a picture dropped on the board (a heropic node's prize, as the marker takes it) has its row on the reward page after the clear;
-	// the row opens the picture, and the picture closes it.
+	// J42: a picture node on the board (the hero the server picks pictures of): the marker stops on it, the boss is won, and the clear
+	// gives the picture (the node trace told the server); its row on the reward page opens the picture, and the picture closes it.
 	[Fact]
 	public void ADroppedPicturesRowOpensThePictureWhichClosesItself()
 	{
-		StartMap(0);
-		WinBoard();
-		var drop = new Prize();
-		drop.SetHeroPic(10103);
-		GameData._dungeonData.AddAcqPrize(drop);
-		Pj1._dungeon.SetEditDungeonState(DgState.Type.MapClear);
-		Pj1._dungeon._curState.Activate();
+		StartMap(0, 12);
+		foreach (var h in _acc.Heroes) h.Level = 20;	// strong enough for the boss
+		GameServer.Handlers.MapPicRate = 0;	// the node's picture alone
+		int pic = int.Parse(_acc.Run.Nodes.Single(n => n.Value == "heropic").Key.Substring(2));
+		UseCard(0, "dice_" + pic);
+		Assert.True(WaitFor(() => MarkerAt()._nodeNo == pic && Waiting()), Errors);
+		Press("UI_Dungeon(Clone)/Anchor/Bn_dice/Btn_diceImg");
+		Press("UI_Dungeon(Clone)/Anchor/Bn_dice/Btn_diceImg");	// any roll reaches the boss
+		PlayBattle();
+		Assert.True(WaitFor(() => GameObject.Find("UI_Result_Hero(Clone)/Anchor/Popup_ResultWin/Bn_CloseResultWinPopup") != null), Errors);
+		Press("UI_Result_Hero(Clone)/Anchor/Popup_ResultWin/Bn_CloseResultWinPopup");
 		const string page = "UI_Reward_Finish(Clone)/Anchor/RewardPage/";
 		Assert.True(WaitFor(() => { Player.Host.Execute("click " + page + "box_select/box_obj1/bn_select_box1"); return _acc.Run.Picks == 1 && !Pj1._gameMgr._isRequestWWW; }), Errors);
 		Assert.True(WaitFor(() => { Player.Host.Execute("click " + page + "box_select/bn_ok"); return GameObject.Find(page + "box_reward/Scroll View") != null && GameObject.Find(page + "box_reward/Image Button_item") == null; }), Errors);	// the rows revealed
-		int index = GameData._dungeonData.GetAcqPrizeList().IndexOf(drop);
-		Assert.True(WaitFor(() => { Press(page + "box_reward/Scroll View/scroll_view_item_parent/RewardItem_" + index); return GameObject.Find("UI_Reward_Finish_Picture(Clone)") != null; }), Errors);	// once the last reveal has ended
-		Assert.Equal("Knight", GameObject.Find("UI_Reward_Finish_Picture(Clone)/Anchor/Picture/Label_Name").GetComponent<UILabel>().text);
+		GameServer.Handlers.MapPicRate = 30;
+		string code = _acc.Run.PicCode.ToString();
+		Assert.Equal(new[] { code }, _acc.HeroPics.Select(p => (string)p.Attribute("hero_code")));
+		Assert.Contains(GameData._pictureData._heroPicList, p => p.code == code);
+		int row = GameData._dungeonData.GetAcqPrizeList().Cast<Prize>().ToList().FindIndex(p => p._heroPicCode != 0);
+		Assert.True(WaitFor(() => { Press(page + "box_reward/Scroll View/scroll_view_item_parent/RewardItem_" + row); return GameObject.Find("UI_Reward_Finish_Picture(Clone)") != null; }), Errors);	// once the last reveal has ended
+		Assert.Equal(TableData.GetStr("db_hero", code, "name"), GameObject.Find("UI_Reward_Finish_Picture(Clone)/Anchor/Picture/Label_Name").GetComponent<UILabel>().text);
 		Press("UI_Reward_Finish_Picture(Clone)/Anchor/Picture");
 		Assert.True(WaitFor(() => GameObject.Find("UI_Reward_Finish_Picture(Clone)/Anchor") == null), Errors);
 		Assert.Empty(Engine.Errors);
