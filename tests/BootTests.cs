@@ -248,6 +248,8 @@ public class BackKeyPageTests : IDisposable
 	public void EscapeAsksToQuitOnTheCampAndGoesBackOnAPageAPopupAndTheOptions()
 	{
 		_game.ToCamp(GameClient.NewAccount("backer"));
+		Back();	// the day's attendance popup over the camp closes first
+		Assert.Null(GameObject.Find("UI_Popup_AttendanceCheck(Clone)"));
 		Back();
 		Assert.Equal("Quit the game?", GameObject.Find(Box + "Label_Msg").GetComponent<UILabel>().text);
 		Back();
