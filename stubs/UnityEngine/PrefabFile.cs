@@ -56,6 +56,8 @@ namespace UnityEngine
 		// scene whose code has not yet touched NGUI still reads a prefab with a UIButton
 		static Type FindType(string name)
 		{
+			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+				if (a.GetType(name) is Type found) return found;
 			var seen = new HashSet<string>();
 			var queue = new Queue<Assembly>(AppDomain.CurrentDomain.GetAssemblies());
 			while (queue.Count > 0)
