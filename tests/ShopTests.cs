@@ -115,17 +115,7 @@ public class ShopTests : IDisposable
 	[Fact]
 	public void ALostBattlesReviveWithoutGoldOpensTheDungeonsGoldShopWithItsPacks()
 	{
-		Click("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_World");
-		Click("UI_Episode(Clone)/Anchor/ScrollView/scroll_view_item_parent/EpChMapList/EpChMap_1/NodeMap/Bn_Ch_1/Bn_Ch_1");
-		Click("UI_Episode(Clone)/Anchor/ChInfoPopup/EnterChapterStoryMode/Bn_EnterChapter");
-		Click("UI_adventure_prepare(Clone)/Anchor/Frame/Bn_Start");
-		DungeonTests.OnTheBoard();
-		_acc.Run.Chapter = 30;	// monsters far above the team
-		Pj1._dungeon._diceNoList[0] = 1;	// the roll, 1 % 6 + 1 = 2, lands on the first battle node
-		Click("UI_Dungeon(Clone)/Anchor/Bn_dice/Btn_diceImg");
-		Click("UI_Dungeon(Clone)/Anchor/Bn_dice/Btn_diceImg");
-		DungeonTests.PlayBattle();
-		Assert.True(Settle(() => ((BtResultLosePage)Pj1._dungeon._btResultLosePage).IsActive()), string.Join("\n", Engine.Errors));
+		ShopPopupTests.LoseABattle(_acc);
 
 		Click("UI_Battle_Result_lose(Clone)/Anchor/Bn_Rebirth");
 		Click("UI_Battle_Result_lose(Clone)/Anchor/Pop_Rebirth_ask/Bn_rebirth");
@@ -222,14 +212,14 @@ public class ShopPopupTests : IDisposable
 	}
 
 	// The board's first battle lost (its monsters far above the team): the lose page.
-	void LoseABattle()
+	internal static void LoseABattle(GameServer.Account acc)
 	{
 		ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_World");
 		ClickPath("UI_Episode(Clone)/Anchor/ScrollView/scroll_view_item_parent/EpChMapList/EpChMap_1/NodeMap/Bn_Ch_1/Bn_Ch_1");
 		ClickPath("UI_Episode(Clone)/Anchor/ChInfoPopup/EnterChapterStoryMode/Bn_EnterChapter");
 		ClickPath("UI_adventure_prepare(Clone)/Anchor/Frame/Bn_Start");
 		DungeonTests.OnTheBoard();
-		_acc.Run.Chapter = 30;
+		acc.Run.Chapter = 30;	// monsters far above the team
 		Pj1._dungeon._diceNoList[0] = 1;	// the roll, 2, lands on the first battle node
 		ClickPath("UI_Dungeon(Clone)/Anchor/Bn_dice/Btn_diceImg");
 		ClickPath("UI_Dungeon(Clone)/Anchor/Bn_dice/Btn_diceImg");
@@ -264,7 +254,7 @@ public class ShopPopupTests : IDisposable
 	[Fact]
 	public void TheLoserPackAfterALostBattleIsBoughtUnpaidAndCloses()
 	{
-		LoseABattle();
+		LoseABattle(_acc);
 		ClickPath(Lose + "Bn_go_camp");
 		ClickPath(Lose + "Pop_up_to_camp/Bn_camp");
 		const string pack = "UI_EventPopup_Gechild_002(Clone)/Panel/contents/";
