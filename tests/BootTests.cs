@@ -199,6 +199,41 @@ public class BootRetryTests : IDisposable
 	}
 }
 
+// J01 on Android: the build's persistent data is the files folder inside the data folder, so the movie kept beside it stays
+// in the data folder; each first boot in a new data folder asks to download it, and nothing is written outside.
+public class AndroidFirstBootTests : IDisposable
+{
+	readonly string _parent = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "android-boot-" + Guid.NewGuid().ToString("N"));
+
+	[Fact]
+	public void EachFirstBootInANewDataFolderShowsTheDownloadBox()
+	{
+		foreach (string data in new[] { "first", "second" })
+		{
+			Game.Stop();
+			Player.Host.Boot(Player.Settings.Parse(new[] { "--platform", "Android", "--data", System.IO.Path.Combine(_parent, data), "--fps", "0" }));
+			BootFixture.Click("Ui_Provision(Clone)/Anchor/button/OkButton_001");
+			BootFixture.Click("Ui_Provision(Clone)/Anchor/button/OkButton_002");
+			BootFixture.Until(() => GameObject.Find("Ui_TitleMsgBox_Basic(Clone)/Label_Msg")?.GetComponent<UILabel>().text.StartsWith("데이터 업데이트") == true, "the download box in " + data);
+			BootFixture.Click("Ui_TitleMsgBox_Basic(Clone)/Bn_MsgBox_01");
+			BootFixture.Until(() => GameObject.Find("UI_Intro_HiveLoginPage(Clone)") != null, "the login page");
+			Player.Host.Shutdown();
+			Engine.Reset();
+		}
+		Assert.Equal(new[] { "first", "second" }, System.IO.Directory.GetFileSystemEntries(_parent).Select(System.IO.Path.GetFileName).OrderBy(n => n));
+	}
+
+	public void Dispose()
+	{
+		Player.Host.Shutdown();
+		Engine.Reset();
+		BuildConfig._platform = BuildConfig.Platform.Android;
+		BuildConfig.os = "android";
+		Application.platform = RuntimePlatform.Android;
+		if (System.IO.Directory.Exists(_parent)) System.IO.Directory.Delete(_parent, true);
+	}
+}
+
 // J08, J10, J73: the quit button of the intro's login page and of the camp opens box 900, whose cancel closes it and whose OK quits;
 // the options' frame rate button switches the frame rate between 30 and 60.
 public class AppQuitAndFrameRateTests : IDisposable
