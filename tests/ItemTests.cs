@@ -322,6 +322,24 @@ public class ShopPageTests : IDisposable
 		Assert.Empty(UnityEngine.Engine.Errors);
 	}
 
+	// J19: an item sold from its tooltip's Resale closes the tooltip, and the next item sells the same way.
+	[Fact]
+	public void TheStockClosesTheTooltipOfTheItemItSold()
+	{
+		OpenCamp();
+		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_Stock");
+		Assert.True(GameClient.RunUntil(() => !CommonUi._waitingPopup.activeSelf, 60));	// the page links its 200 slots over frames behind the waiting popup
+		const string stock = "UI_Stock(Clone)/Anchor/", resale = stock + "Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B3";
+		for (int left = 2; left >= 1; left--)
+		{
+			GameClient.ClickPath(stock + "item/scroll_view/scroll_view_item_parent/ItemSlot_0/Item_0");
+			GameClient.ClickPath(resale);
+			Assert.Null(UnityEngine.GameObject.Find(resale));
+			Assert.Equal(left, _acc.Items.Count);
+		}
+		Assert.Empty(UnityEngine.Engine.Errors);
+	}
+
 	[Fact]
 	public void AnEnchantShortOfSilverShowsTheSilverBoxAndSendsNothing()
 	{
