@@ -20,9 +20,9 @@ namespace GameServer
 		// Collection pages (db_book_hero_collection): page id, the person codes to collect, the gold prize.
 		public static readonly (int Id, int[] Persons, int Gold)[] BookCollections = { (1, new[] { 101, 102, 103 }, 50), (2, new[] { 101, 544 }, 100) };
 		public static int NewHeroPicRate = 25;	// percent of the hero pictures handed out that are of a db_hero hero whose person the account does not own
-		static readonly int[] PicHeroes = Tables.Rows("db_hero").Select(r => int.Parse(r["code"])).ToArray();
+		static readonly int[] PicHeroes = Tables.Rows("db_hero").Select(r => int.Parse(r["code"])).Where(c => c % 100 is >= 1 and < MaxGrade).ToArray();
 
-		// The hero code of a picture handed out (shop, map clear, contract): at NewHeroPicRate one of db_hero's heroes of a person
+		// The hero code of a picture handed out (shop, map clear, contract): at NewHeroPicRate one of db_hero's heroes of grades 1 to 6 (the grades the client prices) of a person
 		// the account does not own, when there is one, else one of the heroes every account starts with.
 		public static int PicCode(Account a)
 		{
