@@ -340,6 +340,43 @@ public class PicturePageTests : IDisposable
 		Assert.Equal("Lv 1 Sentinel", Text("UI_HeroPage(Clone)/Anchor/Hero/Label_LevelName"));
 		Assert.Empty(Engine.Errors);
 	}
+
+	// Issue 35 through the pages: the shop's Sentinel pictures are of the grades the client prices (1 to 6), so one goes into the
+	// hero page's grade-up and the other sells on the picture page (a grade 7 one was refused and ended in "Connection lost").
+	[Fact]
+	public void TheShopsSentinelPicturesGoIntoAGradeUpAndASale()
+	{
+		GameServer.Handlers.NewHeroPicRate = 100;
+		(_acc.Gold, _acc.Silver) = (200, 50000);
+		_game.ToCamp(_acc);
+		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/ScrollView/Bn_ShopHeropic");
+		GameClient.ClickPath("UI_Shop_Picture(Clone)/Anchor/HighPicture/Bn_Get_HighPic");
+		GameClient.ClickPath(MsgBox + "MsgBox_Basic/Bn_MsgBox_02");
+		Await(MsgBox + "MsgBox_Result_Confirm/UI/Bn_MsgBox_02");
+		GameClient.ClickPath(MsgBox + "MsgBox_Result_Confirm/UI/Bn_MsgBox_02");	// buy another
+		Assert.True(GameClient.RunUntil(() => _acc.HeroPics.Count == 2 && GameObject.Find(MsgBox + "MsgBox_Result_Confirm/UI/Bn_MsgBox_01") != null, 600));
+		GameClient.ClickPath(MsgBox + "MsgBox_Result_Confirm/UI/Bn_MsgBox_01");
+		GameClient.ClickPath("UI_Top_CampPage(Clone)/Anchor/Frame/Bn_Close");
+		string Cell(string list, XElement pic) => list + GameObject.Find(list).transform.Cast<Transform>().First(t => t.name.EndsWith("Item_" + (string)pic.Attribute("id"))).name;
+
+		GameClient.ClickPath(Menu + "Bn_Hero");
+		GameClient.ClickPath("UI_HeroPage(Clone)/Anchor/Tab_Bn/Bn_GradeUp");
+		GameClient.ClickPath("UI_HeroPage(Clone)/Anchor/Page_GradeUp/Picture_0/Bn_Add");
+		GameClient.ClickPath(Cell("UI_Common(Clone)/Anchor/PopupHorizontalScroll/Scroll/ScrollView/scroll_view_item_parent/", _acc.HeroPics[0]));
+		GameClient.ClickPath("UI_HeroPage(Clone)/Anchor/Page_GradeUp/Bn_Grade_Up");
+		var left = _acc.HeroPics.Single();
+		Assert.True(_acc.Silver < 50000);
+		GameClient.ClickPath("UI_Top_CampPage(Clone)/Anchor/Frame/Bn_Close");
+
+		GameClient.ClickPath(Menu + "Bn_Picture");
+		GameClient.ClickPath(Cell("UI_Picture(Clone)/Anchor/Scroll_View/scroll_view_item_parent/UIGrid/", left));
+		GameClient.ClickPath("UI_Picture(Clone)/Anchor/PictureMenu/Bn_Sell");
+		Assert.StartsWith("Sell the picture of Sentinel for", Text(MsgBox + "MsgBox_BuyConfirm/Label_Msg"));
+		GameClient.ClickPath(MsgBox + "MsgBox_BuyConfirm/Bn_MsgBox_02");
+		Assert.Empty(_acc.HeroPics);
+		Assert.Equal(GameServer.Handlers.SellGold((int)left.Attribute("hero_code") % 100), _acc.Gold);
+		Assert.Empty(Engine.Errors);
+	}
 }
 
 // The Thessia page (J17, J18) as the camp opens it, through the Player's clicks.
