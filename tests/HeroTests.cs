@@ -341,7 +341,7 @@ public class PicturePageTests : IDisposable
 		Assert.Empty(Engine.Errors);
 	}
 
-	// Issue 35 through the pages: the shop's Sentinel pictures are of the grades the client prices (1 to 6), so one goes into the
+	// J15, J67: the shop's Sentinel pictures are of the grades the client prices (1 to 6), so one goes into the
 	// hero page's grade-up and the other sells on the picture page (a grade 7 one was refused and ended in "Connection lost").
 	[Fact]
 	public void TheShopsSentinelPicturesGoIntoAGradeUpAndASale()
