@@ -103,11 +103,11 @@ public class ItemTests : IDisposable
 	}
 
 	[Fact]
-	public void CooltimeResetIsPricedByTheItemListConfigAndRefusedWithoutACooldown()
+	public void CooltimeResetIsPricedByTheItemListConfigAndChargedWithoutACooldown()
 	{
 		Assert.Equal(10, CooltimeReset.GetCooltimeResetGold(0));
 		Send("cooltime_reset", CooltimeReset.MakeInput());
-		Assert.Equal(1000, _acc.Gold);
+		Assert.Equal(990, _acc.Gold);
 	}
 
 	// J22
@@ -555,5 +555,32 @@ public class EnchantCooldownTests : IDisposable
 		_acc.Gold = 100;	// the cooldown still holds: its reset costs gold
 		_game.Send("cooltime_reset", CooltimeReset.MakeInput());
 		Assert.Equal(100 - CooltimeReset.GetCooltimeResetGold(0), _acc.Gold);
+	}
+
+	// Issue 35: Bn_Reset with no cooldown running takes its gold and closes its box (a second, short of gold, offers the
+	// gold shop), and the blacksmith goes on to an enchant.
+	[Fact]
+	public void AResetWithNoCooldownTakesItsGoldAndTheEnchantGoesOn()
+	{
+		(_acc.Gold, _acc.Silver) = (15, 100000);
+		_game.ToCamp(_acc);
+		_game.Send("item_list", ItemList.MakeInput(true, true));
+		const string page = "UI_shop_blacksmith(Clone)/Anchor/", box = "UI_MsgBox_Basic(Clone)/Anchor/MsgBox_Basic/";
+		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/ScrollView/Bn_ShopBlacksmith");
+		GameClient.ClickPath(page + "Tab_Enchant/Reset/Bn_Reset");
+		GameClient.ClickPath(box + "Bn_MsgBox_02");
+		Assert.Equal(5, _acc.Gold);
+		Assert.Null(UnityEngine.GameObject.Find(box + "Label_Msg"));
+		GameClient.ClickPath(page + "Tab_Enchant/Reset/Bn_Reset");
+		GameClient.ClickPath(box + "Bn_MsgBox_02");
+		Assert.Equal("Not enough gold. Go to the shop to get more?", UnityEngine.GameObject.Find(box + "Label_Msg").GetComponent<UILabel>().text);
+		GameClient.ClickPath(box + "Bn_MsgBox_01");
+
+		GameClient.ClickPath(page + "ItemListView/ScrollView/scroll_view_item_parent/ItemSlot_0/Item_0");
+		GameClient.ClickPath(page + "Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B1");
+		GameClient.ClickPath(page + "Tab_Enchant/ItemInfo/Bn_Enchant");
+		GameClient.ClickPath(page + "Tab_Enchant/Popup_Enchant(Clone)/Enchant_Start/Bn_EnchantStart");
+		Assert.True(GameClient.RunUntil(() => UnityEngine.GameObject.Find(page + "Tab_Enchant/Popup_Enchant(Clone)/Bn_OK") != null, 600), string.Join("\n", UnityEngine.Engine.Errors));
+		Assert.Empty(UnityEngine.Engine.Errors);
 	}
 }

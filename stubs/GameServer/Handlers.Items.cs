@@ -180,8 +180,11 @@ namespace GameServer
 		{
 			var a = r.Acc;
 			var s = Shop(a);
-			if (r.In.Element("cooltime_reset")?.Element("cooltime")?.Attribute("name")?.Value != "item_upgrade" || s.UpgradeCooltimeEnd <= Accounts.Now)
+			var reset = r.In.Element("cooltime_reset")?.Element("cooltime");
+			if ((string)reset?.Attribute("name") != "item_upgrade")
 				return "invalid";
+			if ((string)reset.Attribute("gold") != CooltimeResetGold.ToString())
+				return "invalid_gold";
 			if (a.Gold < CooltimeResetGold)
 				return "not_enough_gold";
 			a.Gold -= CooltimeResetGold;
