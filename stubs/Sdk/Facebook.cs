@@ -47,8 +47,9 @@ public static class FB
 	}
 
 	// "me?fields=a,b.modifier(..)": the local user has an id and a name; its friends to invite are LocalPlayer.Friends.
-	public static void API(string query, Facebook.HttpMethod method, Action<FBResult> callback)
+	public static void API(string query, Facebook.HttpMethod method, Action<FBResult> answer)
 	{
+		Action<FBResult> callback = result => new UnityEngine.GameObject("FBGraphRequest").AddComponent<RequestDialog>().Answer = () => answer(result);
 		if (!IsLoggedIn)
 		{
 			callback(new FBResult(null, "not logged in"));
@@ -91,7 +92,7 @@ public static class FB
 		new UnityEngine.GameObject("FBRequestDialog").AddComponent<RequestDialog>().Answer = () => callback(reply);
 	}
 
-	// The SDK's request dialog: the request is sent, and its callback heard, on a later frame than the call.
+	// The SDK's request dialog and Graph request: the request is sent, and its callback heard, on a later frame than the call.
 	sealed class RequestDialog : UnityEngine.MonoBehaviour
 	{
 		internal Action Answer;
