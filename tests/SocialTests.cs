@@ -29,6 +29,7 @@ public class SocialTests : IDisposable
 		Environment.SetEnvironmentVariable("PLAYER_FRIENDS", null);
 		Handlers.Notices.Clear(); Handlers.Coupons.Clear(); Handlers.ChatLog.Clear();
 		_game.Dispose();
+		BuildConfig._platform = BuildConfig.Platform.Android;
 	}
 
 	XmlElement LastDoc() => _game.Events.Select(e => e.Data as XmlDocument).Last(d => d != null).DocumentElement;
@@ -158,6 +159,26 @@ public class SocialTests : IDisposable
 		Assert.False(_me.Invites.ContainsKey("Dee"));
 		Assert.Null(GameData.GetExternalFriendInviteData(GameData.ExternalFriendInvitePlatform.facebook, "Dee"));
 		Assert.Equal(124, CommonUi._basicMsgBox._msgIndex);
+	}
+
+	// J54/J73: after the invite tab's Facebook sign-in, the options' log out; the login page's Facebook init asks the friend list
+	// again for the closed tab, answered on a later frame, and the guest logs in again to the camp.
+	[Fact]
+	public void AGuestWhoUsedTheInviteTabLogsOutAndInAgain()
+	{
+		BuildConfig._platform = BuildConfig.Platform.iPhone;	// the Player's build: the camp data's reply starts the iOS store
+		(_me.TutorialState, _me.LastClearMapId) = (Codes.SkipTutorialState, Codes.SkipMapId);	// the login leads to the camp, as with --skip-tutorial
+		OpenInviteTab();
+		GameClient.ClickPath("UI_FriendPage(Clone)/Anchor/Bn_Close");
+		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_OpenDevMenu");
+		GameClient.ClickPath("UI_Option(Clone)/Anchor/Option/Tab_Menu_Bn/Bn_Account_OFF");
+		GameClient.ClickPath("UI_Option(Clone)/Anchor/Option/Tab_Account/Hive/Bn_LogOut");
+		GameClient.ClickPath("UI_MsgBox_Basic(Clone)/Anchor/MsgBox_Basic/Bn_MsgBox_02");
+		Assert.True(GameClient.Settle(() => UnityEngine.GameObject.Find("UI_Intro_HiveLoginPage(Clone)/Anchor/PagePanel/LoginPage/Beginer_Login/GuestLoginButton") != null), string.Join("\n", UnityEngine.Engine.Errors));
+		GameClient.ClickPath("UI_Intro_HiveLoginPage(Clone)/Anchor/PagePanel/LoginPage/Beginer_Login/GuestLoginButton");
+		GameClient.ClickPath("UI_Intro_Message(Clone)/Anchor/PagePanel/TouchMessageSprite");
+		GameClient.ClickPath("UI_Intro_GuestLoginPage(Clone)/Anchor/Bn_LoginGuestActually");
+		Assert.True(GameClient.Settle(() => GameClient.Stage is CampStage && GameClient.Stage._curPage is CampMainPage), string.Join("\n", UnityEngine.Engine.Errors));
 	}
 
 	// ---- J56 mailbox
