@@ -66,7 +66,10 @@ public class BootFixture : IDisposable
 		Player.Host.Execute("frames 5");
 	}
 
-	public void Dispose()
+	public void Dispose() => Reset();
+
+	// The Player stopped and the engine and build back as a new test process has them.
+	public static void Reset()
 	{
 		Player.Host.Shutdown();
 		Engine.Reset();
@@ -191,11 +194,7 @@ public class BootRetryTests : IDisposable
 	public void Dispose()
 	{
 		GameServer.Server.Stop();
-		Player.Host.Shutdown();
-		Engine.Reset();
-		BuildConfig._platform = BuildConfig.Platform.Android;
-		BuildConfig.os = "android";
-		Application.platform = RuntimePlatform.Android;
+		BootFixture.Reset();
 	}
 }
 
@@ -225,11 +224,7 @@ public class AndroidFirstBootTests : IDisposable
 
 	public void Dispose()
 	{
-		Player.Host.Shutdown();
-		Engine.Reset();
-		BuildConfig._platform = BuildConfig.Platform.Android;
-		BuildConfig.os = "android";
-		Application.platform = RuntimePlatform.Android;
+		BootFixture.Reset();
 		if (System.IO.Directory.Exists(_parent)) System.IO.Directory.Delete(_parent, true);
 	}
 }
