@@ -63,7 +63,8 @@ namespace Player
 			if (_ownServer) GameServer.Server.Log = line => Console.WriteLine("[server] " + line);
 			_tempData = s.Data == null ? Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N")) : null;
 			// as on the device, an iPhone build's persistent data is the Documents folder of the app's folder, an Android build's its files folder
-			Engine.PersistentDataPath = s.Platform == BuildConfig.Platform.iPhone && s.Scene == null ? Path.Combine(s.Data ?? _tempData, "Documents") : s.Platform == BuildConfig.Platform.Android && s.Scene == null ? Path.Combine(s.Data ?? _tempData, "files") : s.Data ?? _tempData;
+			string data = s.Data ?? _tempData;
+			Engine.PersistentDataPath = s.Scene != null ? data : s.Platform == BuildConfig.Platform.iPhone ? Path.Combine(data, "Documents") : s.Platform == BuildConfig.Platform.Android ? Path.Combine(data, "files") : data;
 			ServerIP._cdnAddress = ServerIP._serverAddress = ServerIP._qaServerAddress = ServerIP._reviewiOSServerAddress = ServerIP._reviewAndroidServerAddress =
 				ServerIP._testServerAddress = ServerIP._devServerAddress = ServerIP._rimbaudServerAddress = ServerIP._jkkwonServerAddress = ServerIP._devJkkwonServerAddress =
 				ServerIP.kGlobalCloudURL = ServerIP.kAsiaCloudURL = ServerIP.kKoreaCloudURL = ServerIP.kChinaCloudURL = ServerIP.kJapanCloudURL = server;
