@@ -216,8 +216,7 @@ public class AndroidFirstBootTests : IDisposable
 			BootFixture.Until(() => GameObject.Find("Ui_TitleMsgBox_Basic(Clone)/Label_Msg")?.GetComponent<UILabel>().text.StartsWith("데이터 업데이트") == true, "the download box in " + data);
 			BootFixture.Click("Ui_TitleMsgBox_Basic(Clone)/Bn_MsgBox_01");
 			BootFixture.Until(() => GameObject.Find("UI_Intro_HiveLoginPage(Clone)") != null, "the login page");
-			Player.Host.Shutdown();
-			Engine.Reset();
+			BootFixture.Reset();
 		}
 		Assert.Equal(new[] { "first", "second" }, System.IO.Directory.GetFileSystemEntries(_parent).Select(System.IO.Path.GetFileName).OrderBy(n => n));
 	}

@@ -575,7 +575,7 @@ public class EnchantCooldownTests : IDisposable
 		Assert.Equal(100 - CooltimeReset.GetCooltimeResetGold(0), _acc.Gold);
 	}
 
-	// Issue 35: Bn_Reset with no cooldown running takes its gold and closes its box (a second, short of gold, offers the
+	// J21: Bn_Reset with no cooldown running takes its gold and closes its box (a second, short of gold, offers the
 	// gold shop), and the blacksmith goes on to an enchant.
 	[Fact]
 	public void AResetWithNoCooldownTakesItsGoldAndTheEnchantGoesOn()
