@@ -98,7 +98,7 @@ public class AdvancePartyMember {
         // does not linger.
         if (index < GameData._expeditionData.MembersMax)
         {
-            if (infoGo.activeInHierarchy)
+            if (heroCode != 0)
             {
                 string classSprtName = Util.GetHeroClassSpriteName(classType);
                 string gradeSprtName = Util.GetHeroGradeSpriteName(heroCode.ToString());
