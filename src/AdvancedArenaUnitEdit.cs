@@ -356,6 +356,11 @@ public class AdvancedArenaUnitEdit : BasePage
             {
                 Pj1.RequestWww("adv_pvp_info", Protocol.AdvancedArenaInfo.MakeInput());
             }
+            else if (this.tab != ShopCashPage.Tab.Invalid)
+            {
+                CommonUi._topUiOfCampPage.SetPlusHandler(null);
+                CommonUi._topUiOfCampPage.GoToShop(this.tab);
+            }
             else
             {
                 Close();
