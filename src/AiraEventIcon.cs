@@ -37,9 +37,8 @@ public class AiraEventIcon : EventIcon {
 	public override void Deactive() {
 		base	.Deactive();
 
-		// This assumes Active(PopupLimitedSale) has already set the popup; otherwise this call
-		// throws.
-		if(_popupLimitedSale.IsActive()) {
+		// The popup is closed only if Active(PopupLimitedSale) has already set it.
+		if(_popupLimitedSale != null && _popupLimitedSale.IsActive()) {
 			_popupLimitedSale.Deactive();
 		}
 	}
