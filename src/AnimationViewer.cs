@@ -1169,11 +1169,12 @@ public class AnimationViewer : MonoBehaviour
 	
 	private void HeroAppear(string _heroId)
 	{
-		HeroDelete();
+		Destroy(_heroObj);
 		
-		// Spawns the hero as in HeroSelect but leaves _heroObj, the enemy and the UI untouched, so
-		// action methods still refer to the previous hero.
+		// Spawns the hero as in HeroSelect and makes it the current hero, leaving the enemy and the
+		// UI untouched.
 		GameObject _heroObj1 = Instantiate(Resources.Load ("Hero/Hero_" + _heroId)) as GameObject;
+		_heroObj = _heroObj1;
 		_heroObj1.transform.localPosition = new Vector3(-0.41f, -0.15f, -2);
 		_heroObj1.transform.localScale = new Vector3(0.45f,0.45f,0.001f); 
 		_heroObj1.tag = "HeroTag";
