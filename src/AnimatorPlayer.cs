@@ -53,6 +53,7 @@ public class AnimatorPlayer : MonoBehaviour {
 		endEnabled	= _endEnabled;
 		setLoop		= _setLoop;
 		
+		StopAllCoroutines ();
 		StartCoroutine (Play( name ));
 	}
 	
