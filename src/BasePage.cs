@@ -84,12 +84,13 @@ public abstract class BasePage
     }
 
     /// <summary>
-    /// With no previous page recorded this only queues the name for the stage. Otherwise it ignores
-    /// nextPageName and restores the last recorded page directly.
+    /// With no previous page recorded, or no page in the history to restore, this only queues the
+    /// name for the stage. Otherwise it ignores nextPageName and restores the last recorded page
+    /// directly.
     /// </summary>
     public void SetNextPage(string nextPageName)
     {
-        if (UiUtil.PreviousPage == null)
+        if (UiUtil.PreviousPage == null || Pj1._gameMgr._stageMgr._curStage._prePage == null)
         {
             Util.Assert(_nextPageName.Length == 0);
             _nextPageName = nextPageName;
