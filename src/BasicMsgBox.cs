@@ -582,6 +582,7 @@ public class BasicMsgBox
 			string name = TableData.GetStr("db_hero", common.Param2.ToString(), "name");
 			labelDesc.text = string.Format(TableData.GetStr("db_popupString", "401", "text"), name);
 			labelDesc.gameObject.SetActive(true);
+			commonDescItem.SetActive(true);
 			if (title == null)
 			{
 				labelTitle.text = TableData.GetStr("db_text_ui", "title_picture_open", "text");
