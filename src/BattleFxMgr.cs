@@ -182,10 +182,9 @@ public class BattleFxMgr
         fxPos.z += _zDict[fxName];
         fx.transform.position = fxPos;
 
-        if (dir == -1)
         {
             Vector3 scale = fx.transform.localScale;
-            scale.x *= -1;
+            scale.x = _preLoadFxDict[fxName].transform.localScale.x * (dir == -1 ? -1 : 1);
             fx.transform.localScale = scale;
         }
 
@@ -268,7 +267,10 @@ public class BattleFxMgr
                     playingFxs.RemoveAt(idx);
                     // Finished objects go back into the pool under the same key they played under.
                     // Mirrored "_r" objects and plain objects therefore never mix.
-                    GetUnusedFxList(fxName).Add(playingFx._fxGo);
+                    if (playingFx._fxGo != null)
+                    {
+                        GetUnusedFxList(fxName).Add(playingFx._fxGo);
+                    }
                 }
                 else
                 {
