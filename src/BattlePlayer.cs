@@ -1184,11 +1184,11 @@ public class BattlePlayer
 		BtBaseState.Type curStateType = _curState.GetStateType();
 		BtBaseState.Type newStateType = BtBaseState.Type.Invalid;
 		bool doDeactivateCurState = true;
-		// Giving up during the Turn state jumps straight to BattleEndProtocolState, even if the
-		// state has not ended or play is paused. It also forces Play so that the later states can
-		// go on.
+		// Giving up during the Turn state jumps straight to BattleEndProtocolState (or Finale when
+		// it is not registered), even if the state has not ended or play is paused. It also forces
+		// Play so that the later states can go on.
 		if (curStateType == BtBaseState.Type.Turn && _isGiveup) {
-			newStateType = BtBaseState.Type.BattleEndProtocolState;
+			newStateType = _battlePlayerStateTable.ContainsKey(BtBaseState.Type.BattleEndProtocolState) ? BtBaseState.Type.BattleEndProtocolState : BtBaseState.Type.Finale;
 			_playOrder = PlayOrder.Play;
 		}
 		else if (_curState.IsEnd() && _playOrder == PlayOrder.Play) {
