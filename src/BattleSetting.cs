@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Xml;
+using System.Globalization;
 using System.Collections.Generic;
 
 /// <summary>
@@ -83,22 +84,22 @@ public class BattleSetting
 		//
 		XmlNode battleSettingNode = _battleSettingDoc.DocumentElement ;
 		
-		kNormalPlayTimeScale = Convert.ToDouble(battleSettingNode["normal_play"].Attributes["rate"].Value) ;
+		kNormalPlayTimeScale = Convert.ToDouble(battleSettingNode["normal_play"].Attributes["rate"].Value, CultureInfo.InvariantCulture) ;
 		// Label text for the fast play button, kept separate from the rate so the shown number
 		// need not match the scale.
 		kAutoFastPlayTimeText = battleSettingNode["fast_play"].Attributes["text"].Value ;
-		kAutoFastPlayTimeScale = Convert.ToDouble(battleSettingNode["fast_play"].Attributes["rate"].Value) ;
+		kAutoFastPlayTimeScale = Convert.ToDouble(battleSettingNode["fast_play"].Attributes["rate"].Value, CultureInfo.InvariantCulture) ;
 		
 		XmlNode battlePrepareNode = battleSettingNode["battle_prepare"] ;
-		kBattlePreparePreSpaceTime = Convert.ToSingle(battlePrepareNode.Attributes["pre_space_time"].Value) ;
-		kBattlePreparePostSpaceTime = Convert.ToSingle(battlePrepareNode.Attributes["post_space_time"].Value) ;
-		kBattlePrepareAppearGapTime = Convert.ToSingle(battlePrepareNode.Attributes["hero_appear_gap_time"].Value) ;
-		kBattlePrepareZRecoverTime = Convert.ToSingle(battlePrepareNode.Attributes["hero_z_recover_time"].Value) ;
-		kBattlePrepareUI_StartFight_modTime = Convert.ToSingle(battlePrepareNode.Attributes["ui_start_fight_mod_time"].Value) ;
+		kBattlePreparePreSpaceTime = Convert.ToSingle(battlePrepareNode.Attributes["pre_space_time"].Value, CultureInfo.InvariantCulture) ;
+		kBattlePreparePostSpaceTime = Convert.ToSingle(battlePrepareNode.Attributes["post_space_time"].Value, CultureInfo.InvariantCulture) ;
+		kBattlePrepareAppearGapTime = Convert.ToSingle(battlePrepareNode.Attributes["hero_appear_gap_time"].Value, CultureInfo.InvariantCulture) ;
+		kBattlePrepareZRecoverTime = Convert.ToSingle(battlePrepareNode.Attributes["hero_z_recover_time"].Value, CultureInfo.InvariantCulture) ;
+		kBattlePrepareUI_StartFight_modTime = Convert.ToSingle(battlePrepareNode.Attributes["ui_start_fight_mod_time"].Value, CultureInfo.InvariantCulture) ;
 	
-		kSkillStartFxActHeroModelScale = Convert.ToSingle(battleSettingNode["skill_start_fx"].Attributes["act_hero_model_scale"].Value) ;
-		kSkillStartFxTimeScale = Convert.ToSingle(battleSettingNode["skill_start_fx"].Attributes["time_scale"].Value) ;
-		kSkillStartFxDurSec = Convert.ToSingle(battleSettingNode["skill_start_fx"].Attributes["dur_sec"].Value) ;
+		kSkillStartFxActHeroModelScale = Convert.ToSingle(battleSettingNode["skill_start_fx"].Attributes["act_hero_model_scale"].Value, CultureInfo.InvariantCulture) ;
+		kSkillStartFxTimeScale = Convert.ToSingle(battleSettingNode["skill_start_fx"].Attributes["time_scale"].Value, CultureInfo.InvariantCulture) ;
+		kSkillStartFxDurSec = Convert.ToSingle(battleSettingNode["skill_start_fx"].Attributes["dur_sec"].Value, CultureInfo.InvariantCulture) ;
 		// The attribute name is spelled "dart_color_rgba" in the data; renaming it here breaks the
 		// lookup.
 		kSkillStartFxDarkColor = ConvertToColor(battleSettingNode["skill_start_fx"].Attributes["dart_color_rgba"].Value) ;
@@ -119,7 +120,7 @@ public class BattleSetting
 		//
 		// ヒーロー動作
 		//
-		kHeroActPartMoveDur = Convert.ToSingle(battleSettingNode["hero_action"].Attributes["move_dur"].Value) ;
+		kHeroActPartMoveDur = Convert.ToSingle(battleSettingNode["hero_action"].Attributes["move_dur"].Value, CultureInfo.InvariantCulture) ;
 	}
 	
 	// ===============================================
@@ -129,10 +130,10 @@ public class BattleSetting
 		// default move colour; fewer than four throws.
 		List<string> strList = Util.Split(rgba, ",") ;
 		return new Color(
-			Convert.ToSingle(strList[0]),
-			Convert.ToSingle(strList[1]),
-			Convert.ToSingle(strList[2]),
-			Convert.ToSingle(strList[3])
+			Convert.ToSingle(strList[0], CultureInfo.InvariantCulture),
+			Convert.ToSingle(strList[1], CultureInfo.InvariantCulture),
+			Convert.ToSingle(strList[2], CultureInfo.InvariantCulture),
+			Convert.ToSingle(strList[3], CultureInfo.InvariantCulture)
 		) ;
 	}
 	

@@ -1247,7 +1247,7 @@ public class MapXMLLoader
 
         data._maxTileX = Convert.ToInt32(root.Attributes.GetNamedItem("TileSizeX").Value);
         data._maxTileY = Convert.ToInt32(root.Attributes.GetNamedItem("TileSizeY").Value);
-        data._tileOffsetY = (float)Convert.ToDouble(root.Attributes.GetNamedItem("Tile_Offset").Value);
+        data._tileOffsetY = (float)Convert.ToDouble(root.Attributes.GetNamedItem("Tile_Offset").Value, System.Globalization.CultureInfo.InvariantCulture);
         
 
         //Defalt 타일셋 로드

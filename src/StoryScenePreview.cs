@@ -115,10 +115,10 @@ public class StoryScenePreview : MonoBehaviour
 			string _yString = _splitString[1];
 
 			float _xFloat;
-			float.TryParse(_xString, out _xFloat);
+			float.TryParse(_xString, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out _xFloat);
 
 			float _yFloat;
-			float.TryParse(_yString, out _yFloat);
+			float.TryParse(_yString, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out _yFloat);
 
 
 			// x is scaled by 5.8, and y by 8 when it is at or below zero or by 3 when above. For

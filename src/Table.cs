@@ -315,7 +315,7 @@ public class TableData
         if (retStr.Length == 0)
             return 0;
 
-        return Convert.ToSingle(retStr);
+        return Convert.ToSingle(retStr, System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public static double GetDouble(string tableName, string key, string colName)

@@ -876,10 +876,10 @@ public class Util
 			XmlNode row1Node = gridNode["row_1"];
 			XmlNode row2Node = gridNode["row_2"];
 
-			_yList      = new float[] { Convert.ToSingle(row0Node.Attributes["y"].Value),      Convert.ToSingle(row1Node.Attributes["y"].Value),      Convert.ToSingle(row2Node.Attributes["y"].Value) };
-			_leftXList  = new float[] { Convert.ToSingle(row0Node.Attributes["x_left"].Value), Convert.ToSingle(row1Node.Attributes["x_left"].Value), Convert.ToSingle(row2Node.Attributes["x_left"].Value) };
-			_rightXList = new float[] { Convert.ToSingle(row0Node.Attributes["x_right"].Value), Convert.ToSingle(row1Node.Attributes["x_right"].Value), Convert.ToSingle(row2Node.Attributes["x_right"].Value) };
-			_zList      = new float[] { Convert.ToSingle(row0Node.Attributes["z"].Value),       Convert.ToSingle(row1Node.Attributes["z"].Value),      Convert.ToSingle(row2Node.Attributes["z"].Value) };
+			_yList      = new float[] { Convert.ToSingle(row0Node.Attributes["y"].Value, System.Globalization.CultureInfo.InvariantCulture),      Convert.ToSingle(row1Node.Attributes["y"].Value, System.Globalization.CultureInfo.InvariantCulture),      Convert.ToSingle(row2Node.Attributes["y"].Value, System.Globalization.CultureInfo.InvariantCulture) };
+			_leftXList  = new float[] { Convert.ToSingle(row0Node.Attributes["x_left"].Value, System.Globalization.CultureInfo.InvariantCulture), Convert.ToSingle(row1Node.Attributes["x_left"].Value, System.Globalization.CultureInfo.InvariantCulture), Convert.ToSingle(row2Node.Attributes["x_left"].Value, System.Globalization.CultureInfo.InvariantCulture) };
+			_rightXList = new float[] { Convert.ToSingle(row0Node.Attributes["x_right"].Value, System.Globalization.CultureInfo.InvariantCulture), Convert.ToSingle(row1Node.Attributes["x_right"].Value, System.Globalization.CultureInfo.InvariantCulture), Convert.ToSingle(row2Node.Attributes["x_right"].Value, System.Globalization.CultureInfo.InvariantCulture) };
+			_zList      = new float[] { Convert.ToSingle(row0Node.Attributes["z"].Value, System.Globalization.CultureInfo.InvariantCulture),       Convert.ToSingle(row1Node.Attributes["z"].Value, System.Globalization.CultureInfo.InvariantCulture),      Convert.ToSingle(row2Node.Attributes["z"].Value, System.Globalization.CultureInfo.InvariantCulture) };
 		}
 
 
