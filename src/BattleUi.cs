@@ -459,9 +459,10 @@ public class BattleUi
         }
 
         // After the third defeat on one side the counter reaches 3, which is past the end of the 3
-        // slot arrays, so a further call here would index out of range.
-        ActivateForWantedBattle(thumbUi_user[user_defeatIndex]._name, thumbUi_user[user_defeatIndex]._level.ToString(),
-                                        thumbUi_enemy[enemy_defeatIndex]._name, thumbUi_enemy[enemy_defeatIndex]._level.ToString());
+        // slot arrays, so the next round intro opens only while both counters are in range.
+        if (user_defeatIndex < thumbUi_user.Length && enemy_defeatIndex < thumbUi_enemy.Length)
+            ActivateForWantedBattle(thumbUi_user[user_defeatIndex]._name, thumbUi_user[user_defeatIndex]._level.ToString(),
+                                            thumbUi_enemy[enemy_defeatIndex]._name, thumbUi_enemy[enemy_defeatIndex]._level.ToString());
     }
 
     public void ActiveForAdvPvPDefeat(string winner)
@@ -479,7 +480,8 @@ public class BattleUi
             user_defeatIndex++;
         }
 
-        ActiveForAdvancedArenaBattle();
+        if (user_defeatIndex < thumbUi_user.Length && enemy_defeatIndex < thumbUi_enemy.Length)
+            ActiveForAdvancedArenaBattle();
     }
 
     private void ActivateForWantedBattle(string leftUserName = null, string leftUserLv = null,
