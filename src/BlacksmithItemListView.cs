@@ -389,7 +389,7 @@ public class BlacksmithItemListView
 			for(int i = 0; i < listDataCount; i++)
 			{
 				BlacksmithItemListCell itemListCell = new BlacksmithItemListCell();
-				itemListCell.Index = _itemListScroll.GetScrollDataCount() + i;
+				itemListCell.Index = i;
 				itemListCell.Init(sampleGo, parentGo);
 
 				
