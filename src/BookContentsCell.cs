@@ -252,6 +252,16 @@ public class BookContentsCell : VerticalScrollCell
             _seletGo.SetActive(select);
         }
         
+        _contentGo.SetActive(false);
+        if (_completeGo != null)
+        {
+            _completeGo.SetActive(false);
+        }
+        if (_rewardGo != null)
+        {
+            _rewardGo.SetActive(false);
+        }
+
         // Complete and acquired uses the complete view, complete but not acquired the reward view,
         // otherwise plain content. A missing view drops to the next branch.
         if(_completeGo != null && complete && acquired)
