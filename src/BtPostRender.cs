@@ -22,7 +22,7 @@ public class BtPostRender
         targetMesh.vertices = new Vector3[] { new Vector3(-0.5f, 0.5f, 0), new Vector3(0.5f, 0.5f, 0), new Vector3(-0.5f, -0.5f, 0), new Vector3(0.5f, -0.5f, 0) };
 
         // UVs are paired with the vertex order above, not laid out in corner order.
-        targetMesh.uv = new Vector2[] { Vector2.zero, Vector2.one, new Vector2(0, 1), new Vector2(1, 0) };
+        targetMesh.uv = new Vector2[] { new Vector2(0, 1), Vector2.one, Vector2.zero, new Vector2(1, 0) };
         targetMesh.triangles = new int[] { 0, 1, 2, 1, 3, 2 };
         targetMesh.RecalculateNormals();
         targetMesh.RecalculateBounds();
