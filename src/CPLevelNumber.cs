@@ -64,9 +64,9 @@ public class CPLevelNumber : MonoBehaviour
         for (int i = 0; i < nTotalLength; ++i)
         {
            
-            // The offset is added to the current position, so reused objects move a further
-            // _offsetX * i on every call.
-            _numberGo[i].transform.localPosition = new Vector3(_numberGo[i].transform.localPosition.x + _offsetX * i, _numberGo[i].transform.localPosition.y + _offsetY, _numberGo[i].transform.localPosition.z);
+            // Each object is placed from this transform plus the given offset, shifted by
+            // _offsetX * i.
+            _numberGo[i].transform.localPosition = new Vector3(transform.localPosition.x + offsetPos.x + _offsetX * i, transform.localPosition.y + offsetPos.y + _offsetY, transform.localPosition.z + offsetPos.z);
                 if (i == 0)
                 {
                     _numberGo[i].GetComponent<tk2dSprite>().SetSprite("n_" + type);
