@@ -591,6 +591,19 @@ public class PopupPictureScroll
                     InsertPicture(_picDataList[i]);
                 }					
 		    }
+			// Grade picks whose id is below every hero grade in the list are placed at the end.
+			gradeList = gradeTempList.GetEnumerator();
+			while(gradeList.MoveNext())
+			{
+				int leftSelCount = 0;
+				for(int j = 0; j < _selectedPicList.Count; j++)
+				{
+					if(_selectedPicList[j].id == gradeList.Current.Key.id)
+						leftSelCount++;
+				}
+				if(gradeList.Current.Value > 0 && gradeList.Current.Value > leftSelCount)
+					InsertGradePic(System.Convert.ToInt32(gradeList.Current.Key.id));
+			}
 			gradeTempList.Clear();
         }
 		
@@ -813,13 +826,13 @@ public class PopupPictureScroll
 	{
 		int IComparer<PictureData.HeroPic>.Compare (PictureData.HeroPic pic1, PictureData.HeroPic pic2)
 		{
-			// Any comparison involving the tutorial ids "-1" or "-2" returns -1 whichever side
-			// they are on. The comparer is not symmetric for them, so their final order depends on
-			// the sort's internal steps.
-			if(pic1.id == "-1" || pic1.id == "-2"
-				|| pic2.id == "-1" || pic2.id == "-2")
+			// The tutorial ids "-1" and "-2" come before every other picture. Between themselves
+			// they fall through to the normal comparison.
+			bool tut1 = pic1.id == "-1" || pic1.id == "-2";
+			bool tut2 = pic2.id == "-1" || pic2.id == "-2";
+			if(tut1 != tut2)
 			{
-				return -1;
+				return tut1 ? -1 : 1;
 			}
 			
 			int code1 = System.Convert.ToInt32(pic1.code);
