@@ -120,10 +120,13 @@ public class ChatMainEventMsgTab
 				}
 			}
 			else {
-				// At the top of the list the cap is enforced at once. The oldest entry and its
-				// cell share the same last index, because the list and the scroll hold the same
-				// items in the same order.
-				if (_chatEventList.Count == kMaxScrollCellCnt) {
+				// At the top of the list the cap is enforced at once. Events that waited while the
+				// view was mid-list get their cells first, so the list and the scroll hold the same
+				// items in the same order and the oldest entry and its cell share the last index.
+				for (int waitIndex = _chatEventList.Count - _verticalScroll.GetScrollDataCount() - 1; waitIndex >= 0; --waitIndex) {
+					AddEventMsg(_chatEventList[waitIndex]);
+				}
+				while (_chatEventList.Count >= kMaxScrollCellCnt) {
 					int lastIndex = _chatEventList.Count - 1;
 					_chatEventList.RemoveAt(lastIndex);
 					EventMsgScrollCell deleteCell = _verticalScroll.PopItem(lastIndex) as EventMsgScrollCell;
