@@ -467,8 +467,8 @@ public class CinemaPlayer{
 			
 			// Once a choice has been made: when not inside the chosen case, switch markers are
 			// skipped, and a case whose param 1 equals the choice enters it; any other case
-			// rejects the commands after it. When inside the chosen case, the next case or
-			// switch_end leaves it.
+			// rejects the commands after it until the switch ends. When inside the chosen case,
+			// the next case or switch_end leaves it.
 			if( (_selectScenarioIndex != -1) ){
 				bool reject = false;
 				while( _cmdQueue.Count>0 ){
@@ -477,6 +477,7 @@ public class CinemaPlayer{
 						case "scenario_switch":
 						case "scenario_switch_end":
 							{
+								reject = false;
 								cmd = (_cmdQueue.Dequeue() as CnCmd);
 								continue;
 							}
@@ -509,6 +510,7 @@ public class CinemaPlayer{
 						case "scenario_switch_end":
 							{
 								_activateScenarioSelect = false;
+								reject = false;
 								cmd = (_cmdQueue.Dequeue() as CnCmd);
 								continue;
 							}
