@@ -22,10 +22,10 @@ public class CinemaTrigger{
 	}
 	
 	public bool IsHereAnyScene(DgNode.NodeId nodeId){
-		// Only checked at level 0. The matching rows are filtered out and then cleared from the
-		// table's own list, so later lookups for this map see fewer rows.
+		// Only checked at level 0. The matching rows are filtered on a copy of the table's
+		// list, so later lookups for this map still see every row.
 		if( GameData._dungeonData._level==0 ){
-			List<List<string>> sceneTable = _table._rows[_mapResId];
+			List<List<string>> sceneTable = new List<List<string>>(_table._rows[_mapResId]);
 			List<int> removeInxList = new List<int>();
 			string nodeIdStr = string.Format("{0}:{1}",nodeId._pathId,nodeId._nodeNo);
 			int nodeIndexOf = _table._colNames.IndexOf("node");
