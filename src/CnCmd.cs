@@ -45,9 +45,9 @@ public class CnCmd {
 	// 1번부터 노드상의 파라미터 순서와 같음
 	public string GetParam( int index ) {
 		// Index 0 and negatives give an empty string. The upper bound checks against the count
-		// itself, so the last entry of _paramIndexOfs can never be reached, and a null row is not
+		// itself, since parameter indices start at 1, and a null row is not
 		// guarded here.
-		if( (index==0) || (index < 0) || ( index >= _cinemaPlayer._paramIndexOfs.Count ) ) return string.Empty;
+		if( (index==0) || (index < 0) || ( index > _cinemaPlayer._paramIndexOfs.Count ) ) return string.Empty;
 		return _cmdNode[_cinemaPlayer._paramIndexOfs[index-1]];	// -1은 인덱스가 1부터 이므로
 	}
 	
