@@ -17,6 +17,8 @@ public class CnCmdMarkerTurn : CnCmd {
 		
 		if( Pj1._dungeon._userMarkerData == null ) return;
 		
+		if( Pj1._dungeon._userMarkerData._marker == null ) return;
+		
 		Vector3 scl = Pj1._dungeon._userMarkerData._marker.transform.localScale;
 		Pj1._dungeon._userMarkerData._marker.transform.localScale = new Vector3(scl.x*-1f , scl.y , scl.z );
 	}
