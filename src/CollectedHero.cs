@@ -353,7 +353,11 @@ public class CollectedHero
 		_contentScroll.Repositioning();
 
 		// 왼쪽 컨텐츠의 0번째 인덱스를 선택
-		SelectContent(_contentScroll.GetScrollData(0) as BookContentsCell);
+		BookContentsCell firstCell = _contentScroll.GetScrollDataCount() > 0 ? _contentScroll.GetScrollData(0) as BookContentsCell : null;
+		if (firstCell != null)
+		{
+			SelectContent(firstCell);
+		}
 	}
 
 	/// <summary>
