@@ -292,6 +292,9 @@ public class CommonItem
 		
         sprt_lock.gameObject.SetActive(false);
 
+        DeselectedItem();
+        CanSelect();
+
         SetItem(null);
 		// Must run after sprt_Slot is read from posSlot, because the depths and the scale come
 		// from it.
@@ -305,7 +308,12 @@ public class CommonItem
 	
 	public void FullInit(GameObject posSlot)
 	{
-		this._itemGo.SetActive(true);
+		if(null != this._itemGo)
+		{
+			this._itemGo.SetActive(true);
+			Pj1._gameMgr.UnregisterUiBtnOnClickHandler(this);
+			UnityEngine.Object.Destroy(this._itemGo);
+		}
 		
 		this._itemGo = Util.AddUiObj(posSlot.transform.parent.gameObject, CommonUi._item);
 		this._itemGo.name = string.Format("Item_{0}", _commonItemInstanceId);
@@ -605,9 +613,10 @@ public class CommonItem
         {
             if (slotParent.transform.GetChild(i).name.StartsWith("ItemSlot_"))
             {
-                // These items are not pooled and not marked _singleCreate. Uninit hands them to
-                // MoveEmptyObject, which does not find them in the pool.
+                // These items are not pooled. They are marked _singleCreate, so Uninit destroys
+                // them.
                 CommonItem item = new CommonItem();
+                item._singleCreate = true;
                 item.PreInit();
                 item.LinkInit(slotParent.transform.GetChild(i).gameObject);
 				item._onClickEventHandler = onClickEventHandler;
@@ -669,6 +678,7 @@ public class CommonItem
 	public void SetItem(ItemData.Item itemData = null, bool active_equipLabel = true, int heroLevel = 0)
 	{
 		_itemData = itemData;
+		_itemCode = 0;
 
         if (null != itemData)
         {
