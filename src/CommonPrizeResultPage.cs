@@ -92,6 +92,7 @@ public class CommonPrizeResultPage
 
         _title_winGo.SetActive(false);
         _title_loseGo.SetActive(false);
+        _popupGo.transform.Find("Result_Clear").gameObject.SetActive(false);
     }
 
     public bool IsActive()
@@ -134,9 +135,9 @@ public class CommonPrizeResultPage
 
     public void Draw()
     {
-        // A prize whose type is outside 1..5 and is neither item nor picture gets no icon, but its
-        // row stays in _prizeList. Later, _iconList[i] and _prizeList[i] no longer refer to the
-        // same prize.
+        // A prize whose type is outside 1..5 and is neither item nor picture gets no icon, and its
+        // row is removed from _prizeList, so _iconList[i] and _prizeList[i] refer to the same
+        // prize.
         for (int i = 0; i < _prizeList.Count; i++)
         {
             CommonPrize prize = _prizeList[i];
@@ -161,6 +162,11 @@ public class CommonPrizeResultPage
                 PicturePrizeIcon picture = new PicturePrizeIcon();
                 picture.Init(i, itemObj, OnClickHandler);
                 _iconList.Add(picture);
+            }
+            else
+            {
+                _prizeList.RemoveAt(i);
+                i--;
             }
         }
 
