@@ -85,6 +85,11 @@ public class CommonRankInfoCell : VerticalScrollCell {
 			return;
 		}
 
+		// While expanded, only buttons inside this row count.
+		if(IsSelect () && ! uiObj.transform.IsChildOf(_verItemGo.transform)) {
+			return;
+		}
+
 		switch( uiObj.name ) {
 		// This slot name is matched and deliberately does nothing.
 		case "아이템 슬롯":

@@ -34,6 +34,11 @@ namespace UnityEngine
 			}
 			Engine.ActiveChanged(go, before);
 		}
+		public bool IsChildOf(Transform p)
+		{
+			for (Transform t = this; t != null; t = t._parent) if (t == p) return true;
+			return false;
+		}
 		static float Div(float a, float b) => b == 0f ? a : a / b;
 		static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
 
