@@ -176,6 +176,7 @@ public class CommonTopUI
 				// not drift. Example: 300 - 700%300 = 200 seconds until the next point.
 				fVarDTime = (long)GameData._userData._foodUpdateInterval - fVarDTime % (long)GameData._userData._foodUpdateInterval;
 				GameData._userData._foodUpdateTime = fVarDTime + unixTimestampUtcNow;
+				UpdateCash(null, null, null);
 			}
 			// Only an exact zero reaches this branch, because the catch-up block above always
 			// leaves a positive remainder.
