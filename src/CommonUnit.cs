@@ -80,6 +80,7 @@ public class CommonUnit
 		_isCompare = isCompare;
 
 		_tooltipRemoveWhen_Bn_Hero_clicked = tooltipRemoveWhen_Bn_Hero_clicked;
+		_heroInfoDic = new Dictionary<GameObject, Hero>();
 
 		// The leader's level and table name make up the title, so the leader id has to be present
 		// in the team.
@@ -571,6 +572,7 @@ public class CommonUnit
 			{
 				var tooltip = new CommonTooltip();
 				tooltip.Init(_tooltipGo.transform.parent.gameObject, tooltipPos, _tooltip._useOppositeSideAdditionalView, false);
+				tooltip._onCloseHandler = HeroInfoHandler;
 				tooltip.SetFrameHeroInfoWithItem(new CommonHeroInfo(), heroInfo.hero, heroInfo.itemList, _tooltipRemoveWhen_Bn_Hero_clicked, _isReverse);
 
 				_selectedTooltip = tooltip;
@@ -579,8 +581,8 @@ public class CommonUnit
 			{
 				var tooltip = new CommonTooltip();
 				tooltip.Init(_tooltipGo.transform.parent.gameObject, tooltipPos, _tooltip._useOppositeSideAdditionalView, false);
-				// The close handler clears the selection mark when this tooltip closes; the item
-				// tooltip sets no handler, so its mark stays until another hero is picked.
+				// The close handler clears the selection mark when this tooltip closes, as it does
+				// for the item tooltip.
 				tooltip._onCloseHandler = HeroInfoHandler;
 				tooltip.SetFrameHeroInfo(new CommonHeroInfo(), heroInfo.heroInfo, heroInfo.heroItemList, _tooltipRemoveWhen_Bn_Hero_clicked, _isReverse);
 
