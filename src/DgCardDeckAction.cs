@@ -672,10 +672,10 @@ public class DgCardDeckAction
 				 */
 				if(Pj1._dungeon.GetDungeonTypeName() != "temple"){
 					TeamData.Team team = GameData.GetTeam(GameData._dungeonData._teamId);
-					// Looks at every regular hero, not only this team, and enables the card if any
-					// has sp below 100.
-					for(int n = 0; n < GameData._heroData._regularHeroDataList.Count; n++){
-						if(GameData._heroData._regularHeroDataList[n]._sp < 100){
+					// Looks at every hero in this team and enables the card if any has sp below 100.
+					for(int n = 0; n < team._dpHeroList.Count; n++){
+						HeroData.Hero data = GameData._heroData.GetHeroData(team._dpHeroList[n]._id);
+						if(data._sp < 100){
 							eatCard_spActive = true;
 							break;
 						}
@@ -776,8 +776,9 @@ public class DgCardDeckAction
 				 */
 				if(Pj1._dungeon.GetDungeonTypeName() != "temple"){
 					TeamData.Team team = GameData.GetTeam(GameData._dungeonData._teamId);
-					for(int n = 0; n < GameData._heroData._regularHeroDataList.Count; n++){
-						if(GameData._heroData._regularHeroDataList[n]._sp < 100){
+					for(int n = 0; n < team._dpHeroList.Count; n++){
+						HeroData.Hero data = GameData._heroData.GetHeroData(team._dpHeroList[n]._id);
+						if(data._sp < 100){
 							eatRootCard_spActive = true;
 							break;
 						}
