@@ -42,6 +42,8 @@ public class DgCardReviveUi
 
 	public void Uninit()
 	{
+		if(_isActive)
+			Pj1._gameMgr.UnregisterUiBtnOnClickHandler(this);
 		_isActive = false;
 
 		UnityEngine.Object.Destroy(_reviveUi);
