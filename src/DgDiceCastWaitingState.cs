@@ -57,6 +57,7 @@ public class DgDiceCastWaitingState : DgState
                 // shows them once it closes.
                 Pj1._dungeon._dungeonUi._dgDiceControlAction.SetDiceButton(false);
                 Pj1._dungeon._dungeonUi._dgCardDeckAction.HideCardDeck();
+                _diceStartActivate = false;
             }
             Pj1._dungeon._dungeonUi._dgDiceControlAction.SetDicePressButtonActive(true);
             Pj1._dungeon._dungeonUi._dgDiceControlAction.SetDiceReleaseButtonActive(false);
