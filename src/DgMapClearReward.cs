@@ -630,7 +630,7 @@ public class DgMapClearReward
         {
             // This test must match the creation branches so that prizes without an entry do not
             // block the camp button.
-            if (prize._itemCode != 0 || prize._heroPicCode != 0 || prize.isCherry())
+            if ((prize._itemCode != 0 && !prize._itemSelled) || prize._heroPicCode != 0 || prize.isCherry())
             {
                 if (prize._isLocked)
                 {
