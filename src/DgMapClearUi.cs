@@ -689,6 +689,7 @@ public class DgMapClearUi
                             {
                                 if (GameData._userData._gold < GameData._dungeonData._mapClearPrizeAddGold)
                                 {
+                                    uiObj.SetActive(true);
                                     CommonUi._basicMsgBox.Activate(OnQuitPopup, 7, null, null, "Gold_Buy");
                                     return;
                                 }
