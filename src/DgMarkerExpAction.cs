@@ -34,6 +34,7 @@ public class DgMarkerExpAction  {
 
 	public void Activate(int curLevel, int exp)
     {
+		_isLevelUp = false;
 		_expFxKey = Pj1._fxMgr.PlayFx(_expFxName, Pj1._dungeon._userMarkerData._marker.transform, 
 			Vector3.zero, Vector3.zero, -1, FxFeedBackFunc);
 		GameObject fx = Pj1._fxMgr.GetFx(_expFxKey);
@@ -59,10 +60,13 @@ public class DgMarkerExpAction  {
 				ep -= nextExp;
 				GameData._userData._level += 1;
 
-				// When the cap is hit the loop exits here without storing the leftover in _exp.
+				// When the cap is hit the exp is kept toward the capped level and the loop exits.
 				if (GameData._userData._level > curLevel)
 				{
 					GameData._userData._level = curLevel;
+					ep += nextExp;
+					GameData._userData._exp = ep;
+					GameData._userData._nextExp = nextExp;
 					break;
 				}
 				
