@@ -91,6 +91,10 @@ public class DgPauseMenuUi : DgPauseMenuUiBase {
         {
             _silverGo.SetActive(false);
         }
+        else
+        {
+            _silverGo.SetActive(true);
+        }
         ProcessInsertItemData();
 
         // Both labels read the flag that ProcessInsertItemData resets to true and
@@ -99,9 +103,9 @@ public class DgPauseMenuUi : DgPauseMenuUiBase {
         _infoLabelGo.SetActive(!_noRewardLabelShow);
 
         var dungeon = Pj1._dungeon;
-        // The direct cast throws InvalidCastException when the current state is another type, so
-        // the null check below only covers a missing state.
-        var curState = (DgDiceCastWaitingState)dungeon._curState;
+        // The map is only stopped when the current state is the dice-cast waiting state; any other
+        // or missing state gives null.
+        var curState = dungeon._curState as DgDiceCastWaitingState;
         if (curState != null)
         {
             curState.GetMapViewer().StopPosition();

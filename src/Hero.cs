@@ -576,6 +576,8 @@ public class BtResultLosePage : BtResultPage
 		_silverLabel.text = GameData._dungeonData._totalSilver.ToString();
 		if(GameData._dungeonData._totalSilver == 0){
 			_silverGo.SetActive(false);
+		}else{
+			_silverGo.SetActive(true);
 		}
 		
 		_isActive = true;
