@@ -420,7 +420,7 @@ public class DgResultHeroUi
 					for( int i=0; i<_heroIdList.Count; ++i )
 					{
 						int				heroID			= (int)_heroIdList[i];
-						HeroData.Hero	heroData		= GameData._heroData.GetHeroData( (uint)heroID );
+						HeroData.Hero	heroData		= ( DgResultHeroUi.Battle.Expedition == _battle ) ? GameData._expeditionData.GetMemberFromId( (uint)heroID ) : GameData._heroData.GetHeroData( (uint)heroID );
 
 						if( 0 < heroData._hp || (((null != Pj1._dungeon)
 							&& (Pj1._dungeon.GetCurNode().GetNodeType() == DgNode.Type.Monster)
@@ -456,7 +456,7 @@ public class DgResultHeroUi
 					Transform		ui				= _pageUi.transform.Find( string.Format("Anchor/Popup_ResultWin/Hero_{0}", i) );
 
 					int				heroID			= (int)_heroIdList[i];
-					HeroData.Hero	heroData		= GameData._heroData.GetHeroData( (uint)heroID );
+					HeroData.Hero	heroData		= ( DgResultHeroUi.Battle.Expedition == _battle ) ? GameData._expeditionData.GetMemberFromId( (uint)heroID ) : GameData._heroData.GetHeroData( (uint)heroID );
 
 					PreStatus		preStatus		= null;
 					foreach( PreStatus							curStatus in _heroPreStatus )
@@ -516,9 +516,9 @@ public class DgResultHeroUi
 									break;
 								}
 
-								if( level > heroData.GetMaxLevel() )
+								if( nowLevel > heroData.GetMaxLevel() )
 								{
-									level	= heroData.GetMaxLevel();
+									nowLevel	= heroData.GetMaxLevel();
 								
 									ui.Find( "Slider_Exp" ).GetComponent<UISlider>().value	= 1.0f;
 
