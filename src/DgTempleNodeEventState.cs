@@ -185,7 +185,8 @@ public class DgTempleNodeEventState : DgState
 
 				// After a catch last turn, a pending monster dice number blocks the move this
 				// time.
-				if(_preMonsterCatch && tedata._diceNoList[tedata._curDiceNoIdx] > 0)
+				if(_preMonsterCatch && tedata._curDiceNoIdx < tedata._diceNoList.Count &&
+				   tedata._diceNoList[tedata._curDiceNoIdx] > 0)
 				{
 					isMonsterMovePass = false;
 				}
