@@ -407,9 +407,9 @@ public class DispatchPage : BasePage
 
 		// 실제 어디까지 슬롯이 들어있는지 파악. ( 화면상 위치는 적당히 Slot_5와 Slot_10 중간쯤이라고 판단. )
 		uint maxSlotIdWithNode = 0;
-		// Ids 0 to 15 are scanned, although the check above allows ids up to 16. Slots missing
+		// Ids 0 to 16 are scanned, covering every id the check above allows. Slots missing
 		// from the response are cleared, but their entries stay in _slotDict.
-		for( uint i = 0 ; i < 16 ; i++ ) {
+		for( uint i = 0 ; i <= 16 ; i++ ) {
 			XmlNode slotNode = dispatchListNode.SelectSingleNode(string.Format("./slot_list/slot[@id='{0}']", i));
 			if( slotNode != null ) {
 				// update DispatchSlot.
