@@ -35,13 +35,14 @@ public class DownloadMovie : MonoBehaviour
 			string path = Util.PathForDocumentFiles(fileName);
 			if (path == string.Empty)
 			{
-				// An empty or existing path returns without setting _isEnd; the manager then waits
-				// for it.
+				// An empty or existing path ends the download at once.
+				_isEnd = true;
 				return;
 			}
 
 			if(File.Exists(path))
 			{
+				_isEnd = true;
 				return;
 			}
 			
