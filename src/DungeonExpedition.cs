@@ -147,9 +147,10 @@ public class DungeonExpedition : Dungeon
 			ocd._targetObject = node._typeObjGo;
 			_btnObjectList.Add(ocd);
 			
-			node.SetNodeType(DgNode.Type.Special_Chest, false);
-			node._expeditionIndex = i;
-			node.RegisterObjectDestroyFunc(ObjectDestroyFunc);
+			DgNode chestNode = GetNode(new DgNode.NodeId(0, i * 2 + 1));
+			chestNode.SetNodeType(DgNode.Type.Special_Chest, false);
+			chestNode._expeditionIndex = i;
+			chestNode.RegisterObjectDestroyFunc(ObjectDestroyFunc);
 
 			GameObject	btnObject2 = Util.AddUiObj(btnMain.transform.parent.gameObject, btnMain, true);
 			btnObject2.transform.localScale = Vector3.one;
@@ -158,7 +159,7 @@ public class DungeonExpedition : Dungeon
 
 			ObjectClickData	ocd2 = new ObjectClickData();
 			ocd2._btnObject = btnObject2;
-			ocd2._targetObject = node._typeObjGo;
+			ocd2._targetObject = chestNode._typeObjGo;
 			_btnObjectList.Add(ocd2);
 		}
 		
