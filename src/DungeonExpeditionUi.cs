@@ -178,7 +178,7 @@ public class DungeonExpeditionUi : DungeonUiBase
 
             // The ratios are taken from expedition data before heroData is replaced by the base
             // hero record below, which carries class, appearance and level.
-            float hp = (float)heroData._hp / (float)heroData._hpMax;
+            float hp = heroData._hp == -1 ? 1f : (float)heroData._hp / (float)heroData._hpMax;
             float sp = 0;
             if (heroData._sp > 0)
                 sp = (float)heroData._sp / 100f;
