@@ -101,9 +101,14 @@ public class EventIconPage
 				if (airaEvent != null)
 				{
 					airaEvent.Uninit();
-					// Removing an entry does not re-index the remaining icons. Their stored Index
-					// values may then point past the list or at the wrong entry.
+					// Removing an entry does not re-index the remaining icons, so the whole bar is
+					// rebuilt when the removed banner was not the last one.
 					_eventIconList.Remove(_eventIconList[i]);
+					if (i < _eventIconList.Count)
+					{
+						Active(_pageGo.layer, _view, _markerBonusView);
+						return;
+					}
 					break;
 				}
 			}
@@ -133,6 +138,11 @@ public class EventIconPage
 				{
 					gechildEvent.Uninit();
 					_eventIconList.Remove(_eventIconList[i]);
+					if (i < _eventIconList.Count)
+					{
+						Active(_pageGo.layer, _view, _markerBonusView);
+						return;
+					}
 					break;
 				}
 			}
@@ -353,6 +363,7 @@ public class EventIconPage
                             _popupLimitedSale.Deactive();
                             icon.Uninit();
                             _eventIconList.Remove(icon);
+                            Active(_pageGo.layer, _view, _markerBonusView);
                         }
                         break;
                     }
