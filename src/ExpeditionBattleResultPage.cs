@@ -190,6 +190,7 @@ public class ExpeditionBattleResultPage{
                         item.Type = CommonPrize.CommonType.Item_Fixed;
                         item.Param1 = System.Convert.ToInt32(elem.Attributes["code"].Value);
                         item.Param2 = System.Convert.ToInt32(elem.Attributes["id"].Value);
+                        _prizeItemId = (uint)item.Param2;
                         _prizeResult.AddPrizeData(item);
                         break;
 
