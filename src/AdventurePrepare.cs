@@ -486,7 +486,8 @@ public class AdventurePrepare
 	{
 		// Sends a request only when the active marker changes, and updates the local state at once
 		// without waiting for the reply.
-		if (code != GameData._userData.GetActiveMarker()._code) {
+		UserData.Marker activeMarker = GameData._userData.GetActiveMarker();
+		if (activeMarker == null || code != activeMarker._code) {
 			Pj1.RequestWww("marker_active", Protocol.MarkerActive.MakeInput(code), true);
 			GameData._userData.ActiveMarker(code);
 		}

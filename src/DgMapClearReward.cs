@@ -112,7 +112,7 @@ public class DgMapClearReward
 
             // 기본 사용 마커를 가져온다.
             UserData.Marker baseMarker = GameData._userData.GetActiveMarker();
-            string baseSilverR = TableData.GetStr("db_marker", baseMarker._code, "silver_r");
+            string baseSilverR = baseMarker == null ? null : TableData.GetStr("db_marker", baseMarker._code, "silver_r");
             float baseSilverAdd = 0f;
             // A missing, empty or "0" table value means no marker bonus. The value is a percent,
             // e.g. "10" is 10%.

@@ -233,8 +233,8 @@ public class EventIconPage
 		if (_markerBonusView != MarkerBonus.None)
 		{
             UserData.Marker marker = GameData._userData.GetActiveMarker();
-            int silverR = TableData.GetInt("db_marker", marker._code.ToString(), "silver_r");
-            int expR = TableData.GetInt("db_marker", marker._code.ToString(), "exp_r");
+            int silverR = marker == null ? 0 : TableData.GetInt("db_marker", marker._code.ToString(), "silver_r");
+            int expR = marker == null ? 0 : TableData.GetInt("db_marker", marker._code.ToString(), "exp_r");
 
 			// A blank event with only the matching rate set, so Draw shows just that bonus.
 			EventData.Event evtData = new EventData.Event();

@@ -847,7 +847,8 @@ public class MarkerChangePage
 		string markerCode = _markerCode.ToString();
 		// The local active marker is changed straight after sending the request, without waiting
 		// for the reply.
-		if( markerCode != GameData._userData.GetActiveMarker()._code )
+		UserData.Marker activeMarker = GameData._userData.GetActiveMarker();
+		if( activeMarker == null || markerCode != activeMarker._code )
 		{
 			Pj1.RequestWww("marker_active", Protocol.MarkerActive.MakeInput(markerCode), true);
 			GameData._userData.ActiveMarker(markerCode);
