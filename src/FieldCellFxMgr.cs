@@ -33,6 +33,7 @@ public class FieldCellFxMgr
 	{
 		Object.Destroy( _fieldCellsGo ) ;
 		_fieldCellsGo = null ;
+		_fxList.Clear() ;
 	}
 	
 	public void Update()
