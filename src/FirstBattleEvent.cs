@@ -234,6 +234,8 @@ public class FirstBattleEvent : MonoBehaviour {
 		_weightPosition = 0.0f;
 		_positionSpeed = 3.0f;
 		_hero1Move = true;
+		while (_hero1Move)
+			yield return null;
 		StartCoroutine(HeroAction_Skill(_hero1, _monster1, true, _fxHero1a, _fxHero1b, _fxMonster1));
 		// SkillTimeScale sets timeScale itself, so overlapping calls, and the direct sets below,
 		// overwrite one another; the last write wins.
@@ -242,6 +244,8 @@ public class FirstBattleEvent : MonoBehaviour {
 		_weightPosition = 0.0f;
 		_positionSpeed = 3.0f;
 		_hero2Move = true;
+		while (_hero2Move)
+			yield return null;
 		StartCoroutine(HeroAction_Skill(_hero2, _monster2, true, _fxHero2a, _fxHero2b, _fxMonster2));
 		StartCoroutine(SkillTimeScale());
 		yield return new WaitForSeconds(_attackGapTime);
@@ -270,6 +274,8 @@ public class FirstBattleEvent : MonoBehaviour {
 		_weightPosition = 0.0f;
 		_positionSpeed = 3.0f;
 		_hero3Move = true;
+		while (_hero3Move)
+			yield return null;
 		StartCoroutine(HeroAction_Skill(_hero3, _monster4, true, _fxHero3a, _fxHero3b, _fxMonster4));
 		StartCoroutine(SkillTimeScale());
 		// Monster 5 has no attacker of its own and is hit 1.8 seconds after monster 4 so the skill
