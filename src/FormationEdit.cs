@@ -119,7 +119,9 @@ public class FormationEdit
     // leader == hero.
     public HeroData.Hero GetLeader()
     {
-        return GameData._heroData.GetHeroData(GetSelectTeam()._leaderHeroId);
+        if (_type == Type.Expedition)
+            return GameData._expeditionData.GetMemberFromId(_team._leaderHeroId);
+        return GameData._heroData.GetHeroData(_team._leaderHeroId);
     }
 
     /// <summary>
