@@ -294,8 +294,8 @@ public class Formula
 	}
 	
 	/// <summary>
-	/// Stats here are built from GetItemBonus and cherry bonuses, not from the table values that
-	/// GetHtCoreFinalStat uses.
+	/// Each stat is the table base stat plus the cherry and item bonuses, as DbtUtil sums them
+	/// for CSShare.
 	/// </summary>
 	public static int FinalPhysicalAtt( HeroData.Hero hero )
 	{
@@ -303,19 +303,19 @@ public class Formula
 		int		jobType		= hero._classType;
 		int		armType		= hero._armType;
 		
-		int		str			= ( hero.GetItemBonus( ItemUtil.Atrb.힘 ) +
+		int		str			= ( hero.GetBaseStat( ItemUtil.Atrb.힘 ) +
 		                        	hero._cherryBonusStr +
 		                        	hero.GetItemBonus( ItemUtil.Atrb.힘 ) );	// 힘 값
-		int		spd			= ( hero.GetItemBonus( ItemUtil.Atrb.민 ) +	
+		int		spd			= ( hero.GetBaseStat( ItemUtil.Atrb.민 ) +	
 		                        	hero._cherryBonusSpd +
 		                        	hero.GetItemBonus( ItemUtil.Atrb.민 ) );	// 민 값
-		int		spr			= ( hero.GetItemBonus( ItemUtil.Atrb.기 ) +
+		int		spr			= ( hero.GetBaseStat( ItemUtil.Atrb.기 ) +
 		                        	hero._cherryBonusSpr +
 		                        	hero.GetItemBonus( ItemUtil.Atrb.기 ) );	// 기 값
-		int		intg		= ( hero.GetItemBonus( ItemUtil.Atrb.지 ) +
+		int		intg		= ( hero.GetBaseStat( ItemUtil.Atrb.지 ) +
 		                        	hero._cherryBonusInt +
 		                        	hero.GetItemBonus( ItemUtil.Atrb.지 ) );	// 지 값
-		int		vit			= ( hero.GetItemBonus( ItemUtil.Atrb.체 ) +
+		int		vit			= ( hero.GetBaseStat( ItemUtil.Atrb.체 ) +
 		                        	hero._cherryBonusVit +
 		                        	hero.GetItemBonus( ItemUtil.Atrb.체 ) );	// 체 값
 		
@@ -662,7 +662,7 @@ public class Formula
 				break;
 		}
 		
-		float dmg = 1 - 0.026f*target_phyDef/(5+0.026f*target_phyDef) + attacker_phyAtt;
+		float dmg = (1 - 0.026f*target_phyDef/(5+0.026f*target_phyDef)) * attacker_phyAtt;
 		
 		dmg = UnityEngine.Random.Range(ratio_min,ratio_max) / 100f * dmg;
 		
