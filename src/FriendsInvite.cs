@@ -720,9 +720,12 @@ public class FriendsInvite
 			}
 		}
 
-		// Rebuilt even when the reply is empty, so a login cell or an empty list replaces the old
-		// content.
-		ComposeFriendList();
+		// While the screen is active, rebuilt even when the reply is empty, so a login cell or an
+		// empty list replaces the old content.
+		if (_isActive && _verticalScrollGo != null && _scrollFeedBack != null)
+		{
+			ComposeFriendList();
+		}
 	}
 
 	private static void InviteFacebookFriend(Dictionary<string, object> fbFriendInfo)
