@@ -93,6 +93,11 @@ public class FullCinemaMgr
 			_controlUI.Uninit();
 			_controlUI = null;
 		}
+		if (Pj1._dungeon != null && Pj1._dungeon._tileMapMgr != null)
+		{
+			Pj1._dungeon._tileMapMgr.SetVisibleMap(true);
+			Pj1._dungeon._tileMapMgr.SetVisibleBackGround(true);
+		}
 		Pj1._chatMgr.SetVisibleInstantly(true);
 	}
 
