@@ -148,9 +148,9 @@ public class FxMgr
 						Animator[] animators = _fxData._fxObj.GetComponentsInChildren<Animator> ();
 						for (int i = 0; i < animators.Length; ++i) {
 							var info = animators [i].GetCurrentAnimatorStateInfo (0);
-							// Any animator whose current state has nonzero length keeps the effect
-							// alive, even a finished or looping state.
-							if (info.length != 0) {
+							// Any animator whose current state has nonzero length and is looping or
+							// not yet at its end keeps the effect alive.
+							if (info.length != 0 && (info.loop || info.normalizedTime < 1f)) {
 								IsPlaying = false;
 								break;
 							}

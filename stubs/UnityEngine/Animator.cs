@@ -32,6 +32,7 @@ namespace UnityEngine
 		internal int hash;
 		public float length { get; internal set; }
 		public bool loop { get; internal set; }
+		public float normalizedTime { get; internal set; }
 		public bool IsName(string name) => Animator.StringToHash(name) == hash;
 	}
 
@@ -97,6 +98,7 @@ namespace UnityEngine
 			hash = state,
 			length = clip != null ? clip.length : played ? StateLength : 0f,
 			loop = clip != null && clip.loop,
+			normalizedTime = clip != null && clip.length > 0f ? time / clip.length : 1f,
 		};
 	}
 }
