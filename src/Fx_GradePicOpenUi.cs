@@ -24,6 +24,7 @@ public class Fx_GradePicOpenUi:MonoBehaviour
 	/// -1 means no sound has been started yet.
 	/// </summary>
 	private int									soundkey					=-1;
+	private bool								startRequested				= false;
 
 	private string HeroPackSprtName
 	{
@@ -81,10 +82,11 @@ public class Fx_GradePicOpenUi:MonoBehaviour
 
 	/// <summary>
 	/// Jumps to the end state of Start at once, stops the draw sound and runs the callback; Start
-	/// is not stopped here, so if it is still running the callback can fire a second time.
+	/// is stopped here, so the callback fires only once.
 	/// </summary>
 	public void Skip()
 	{
+		StopCoroutine("Start");
 		_heroPicOpenFx.SetActive(false);
 		_heroPackSprite.alpha = 0;
 		_heroPackSprite.GetComponent<TweenPosition>().enabled = false;
@@ -108,6 +110,9 @@ public class Fx_GradePicOpenUi:MonoBehaviour
 
 	IEnumerator Start()
 	{
+		if(!startRequested)
+			yield break;
+		startRequested = false;
 		_heroPackSprite.alpha = 1;
 		_heroPackSprite.spriteName = HeroPackSprtName;
 		_heroPackSprite.GetComponent<TweenPosition>().enabled = true;
@@ -135,6 +140,7 @@ public class Fx_GradePicOpenUi:MonoBehaviour
 		soundkey = Pj1._soundMgr.AddSound( "sfx_portrait_draw", false );
 		// Started by name so OnDisable can stop it with StopCoroutine("Start"), and every
 		// re-enable replays the reveal and sound.
+		startRequested = true;
 		StartCoroutine("Start");
 	}
 
