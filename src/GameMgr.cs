@@ -479,7 +479,7 @@ public class GameMgr : MonoBehaviour
     private Thread _thread;
 
     /// <summary>
-    /// Runs on a background thread started from Init, which does not wait for it. Each non-null
+    /// Runs on the main thread from Init, which waits for it to finish. Each non-null
     /// asset's skeleton data is built ahead of first use.
     /// </summary>
     private void CreateThreadSkeleton()
@@ -677,10 +677,8 @@ public class GameMgr : MonoBehaviour
 
         _initvalue = 0.925f;
 
-        _thread = new Thread(CreateThreadSkeleton);
-        // A background thread does not keep the process alive at quit.
-        _thread.IsBackground = true;
-        _thread.Start();
+        // Skeleton data is built on the main thread before any model or UI uses it.
+        CreateThreadSkeleton();
 
         yield return null;
 
