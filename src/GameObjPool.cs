@@ -79,7 +79,7 @@ public class GameObjPool
 			}
 		}
 
-		Util.SetParent( parent, ret_go,  false, false , false );
+		Util.SetParent( parent, ret_go, keepLocalPos, keepLocalRot, keepLocalScale );
 
 		if ( ret_go != null )
 		{
