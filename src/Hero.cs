@@ -273,10 +273,15 @@ public class BtHeroUi
 		var stateTr = _gaugeTr.Find("State");
 		GameObject addedGo  = null;
 
-		var existTr = stateTr.Find(string.Format("State_{0}", _stateSkillIconDataList.Count));
+		int nameIdx = _stateSkillIconDataList.Count;
+		var existTr = stateTr.Find(string.Format("State_{0}", nameIdx));
+		while (existTr != null && _stateSkillIconDataList.Exists(d => d._iconGo == existTr.gameObject)) {
+			++nameIdx;
+			existTr = stateTr.Find(string.Format("State_{0}", nameIdx));
+		}
 		if (existTr == null) {
 			addedGo = Util.AddUiObj(stateTr.gameObject, stateTr.Find("State_0").gameObject);
-			addedGo.name    = string.Format("State_{0}", _stateSkillIconDataList.Count);
+			addedGo.name    = string.Format("State_{0}", nameIdx);
 		}
 		else {
 			addedGo = existTr.gameObject;
