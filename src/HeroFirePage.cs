@@ -143,8 +143,8 @@ public class HeroFirePage
 			break;
 		}
 		
-		// Every event is reported as handled while the page is active, not just HeroDeleteOutput.
-		return true;
+		// Only HeroDeleteOutput is reported as handled while the page is active.
+		return false;
 	}
 	
 	public void OnClick (GameObject uiObj)
