@@ -45,6 +45,8 @@ public class HeroNaviExpedition
     public void Active(bool includeTeam = false)
     {
         _isActive = true;
+        if (_heroNaviScrollList != null)
+            _heroNaviScrollList.Uninit();
         _heroNaviScrollList = new HeroNaviScrollList();
         _heroNaviScrollList.Init(_pageGo.transform.Find("hero_navi/hero_list"), _selectCb);
         _heroNaviScrollList._feedBackFunc = DrawFeedBack;
