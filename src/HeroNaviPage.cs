@@ -498,8 +498,10 @@ public class HeroNaviPage
 		// read.
 		heroCodeList.InsertRange (0, _heroNaviScrollList._heroCodeList);
 		ResetHeroList (heroCodeList);
-		// This assumes something was selected; selectIdx -1 would index out of range.
-		_heroNaviScrollList._htHorScrollList.OnClick (_heroNaviScrollList._htHorScrollList._uiHeroList [selectIdx]._go);
+		// The selection is clicked again only when something was selected; selectIdx -1 means none.
+		if (selectIdx != -1) {
+			_heroNaviScrollList._htHorScrollList.OnClick (_heroNaviScrollList._htHorScrollList._uiHeroList [selectIdx]._go);
+		}
 
 	}
 
