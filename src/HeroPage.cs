@@ -1509,7 +1509,11 @@ public class HeroPage : BasePage {
                     }
                     else {
                         hasAvailPart = true;
-                        _cellDataList[i].SetPower(false);
+                        bool canEquipLevel = _hero._level >= ItemUtil.GetIntValue(_cellDataList[i].itemData._code.ToString(), ItemUtil.DbAtrbBase.reqLv);
+                        _cellDataList[i].SetPower(canEquipLevel);
+                        if (canEquipLevel) {
+                            break;
+                        }
                     }
                 }
                 // Reached only when the item has no available part at all, and the item is then
