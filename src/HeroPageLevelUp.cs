@@ -380,14 +380,17 @@ public class HeroPageLevelUp {
 
 		switch(uiObj.name) {
 			case "Bn_Use_1": {
+				SnapshotHero(GameData.Cherry.Exp1);
 				RequestUsedExpCherry(GameData.Cherry.Exp1);
 				break;
 			}
 			case "Bn_Use_2": {
+				SnapshotHero(GameData.Cherry.Exp2);
 				RequestUsedExpCherry(GameData.Cherry.Exp2);
 				break;
 			}
 			case "Bn_Use_3": {
+				SnapshotHero(GameData.Cherry.Exp3);
 				RequestUsedExpCherry(GameData.Cherry.Exp3);
 				break;
 			}
@@ -442,6 +445,16 @@ public class HeroPageLevelUp {
 				CommonUi._basicMsgBox.AtiveHelp(BasicMsgBox.Page.레벨강화);
 				break;
 			}
+		}
+	}
+
+	void SnapshotHero(GameData.Cherry expCherry) {
+		tempHero = new HeroData.Hero[2];
+		tempHero[0] = _heroPage.GetHero().Copy();
+		tempHero[1] = tempHero[0].Copy();
+		int exp = tempHero[0]._exp + (int)(GameData.kCherryExpDict[expCherry] * _cherryCount);
+		if (exp >= tempHero[0]._nextExp) {
+			tempHero[1]._level = (int)GetResultAddExp(exp)["Level"];
 		}
 	}
 
@@ -571,7 +584,7 @@ public class HeroPageLevelUp {
 		}
 
 		uint cherryCount = GameData._userData._cherryCntDict[expCherry];
-		if (cherryCount <= 0) {
+		if (cherryCount < (uint)_cherryCount) {
 			return;
 		}
 
