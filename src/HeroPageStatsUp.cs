@@ -282,15 +282,15 @@ public class HeroPageStatsUp
                     }
                     _developedHeroCode = heroData._code;
 
-                    if (!isReset) {
+                    if (!isReset && _selectGo != null) {
                         PlayFx(success);
 
                         // Resets only the local copy; PlayFx has already stored the result in the
                         // field isSuccess.
                         if( success ) success = false;
 
-                        // Assumes _selectGo is still a cherry button here. If the user deselected
-                        // while the request was pending, this lookup fails.
+                        // _selectGo is a cherry button here; when the selection was cleared while
+                        // the request was pending, the page is redrawn by the other branch instead.
                         var cherry = _btnStatUpDic[ _selectGo ];
                         var cntC = GameData._userData._cherryCntDict[ cherry ];
                         // Keeps the same cherry selected while any are left so the player can try
