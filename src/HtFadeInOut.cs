@@ -87,6 +87,7 @@ public class HtFadeInOut : MonoBehaviour
 	public void FadeCancle()
 	{
 		_fadePanel.alpha = 0.0f;
+		_state = State.None;
 	}
 
 	/// <summary>
