@@ -224,6 +224,10 @@ public class HtHorScrollList {
         clipRange.x = 0;
         _panel.clipRange = clipRange;
 
+        var panelPos = _panel.transform.localPosition;
+        panelPos.x = 0;
+        _panel.transform.localPosition = panelPos;
+
         Update();
     }
     public List<HtHorScrollListItem> _uiHeroList = new List<HtHorScrollListItem>();
@@ -746,6 +750,8 @@ public class HtHorScrollList {
 
 		if(itemIdx == _selectedItemIdx) {
 			ClearSelection();
+		} else if(itemIdx < _selectedItemIdx) {
+			_selectedItemIdx--;
 		}
 		_itemDeleteGapTween.Start(_uiHeroList[itemIdx].GetPixelWidth() + _itemGapPixel, 0f, 0.5f, HtTween.TweenGraph.Cos);
 		_itemDeleteGapTween._customData = itemIdx;
@@ -881,6 +887,9 @@ public class HtHorScrollList {
 
 	// 선택된 아이템을 스크롤의 오른쪽 끝에 위치시키는 애니메이션.
 	public void GotoSelectItem() {
+		if(_selectedItemIdx == -1) {
+			return;
+		}
 
 		// Items within the last _perfectShowItemCnt can't be aligned to the right edge, so those
 		// go to the tail instead.
