@@ -17,7 +17,7 @@ public class HtLoginPageOld
     };
 
     /// <summary>
-    /// The state is never reset in Activate, so a second activation keeps the previous state when
+    /// The state is reset to None in Activate, so a second activation falls back to None when
     /// no saved platform matches.
     /// </summary>
     LoginState _loginState;
@@ -81,6 +81,8 @@ public class HtLoginPageOld
 
         for( int i = 0; i < iconPanel.childCount; ++i )
             iconPanel.GetChild( i ).gameObject.SetActive( false );
+
+        _loginState = LoginState.None;
 
         string lastPlatformNo = HtLocalLoginData.LoadLastLoginedPlatform();
         if( lastPlatformNo != null )
