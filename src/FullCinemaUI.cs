@@ -61,7 +61,7 @@ public class FullCinemaUI
 		// "Hello".
 		if( str.StartsWith("(fs_") ){
 			string font_size = str.Substring( "(fs_".Length );
-			string [] strs = font_size.Split(')');
+			string [] strs = font_size.Split(new char[] { ')' }, 2);
 			// With no closing bracket the label keeps its previous text and size; a non-numeric
 			// size makes Convert.ToInt32 throw.
 			if (strs.Length > 1) {

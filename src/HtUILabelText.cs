@@ -74,7 +74,7 @@ public class HtUILabelText : MonoBehaviour
 					if (uiLabelCmpt.text.StartsWith("(fs_"))
 					{
 						string tempStr = uiLabelCmpt.text.Substring("(fs_".Length);
-						string[] splitTemp = tempStr.Split(')');
+						string[] splitTemp = tempStr.Split(new char[] { ')' }, 2);
 						if (splitTemp.Length > 1)
 						{
 							int fontSize = System.Convert.ToInt32(splitTemp[0]);
