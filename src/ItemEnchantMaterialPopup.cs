@@ -200,6 +200,7 @@ public class ItemEnchantMaterialPopup {
 				_tempMats[i] = mat;
 			}
 			if (_selectMats[i] == null) {
+				_tempMats[i] = mat;
 				_selectMats[i] = mat;
 				break;
 			}			
