@@ -280,14 +280,16 @@ public class ItemEnchantPage
     public bool OnGameEvent(Pj1.GameEvent gameEvent, object eventData)
     {
         // While inactive, events are not claimed, so other handlers can process them. The two
-        // timer events are claimed without any redraw here.
+        // timer events refresh the cooldown view and are claimed here.
         if (!IsActive())
             return false;
         switch (gameEvent)
         {
             case Pj1.GameEvent.UnixTimeSecPass:
+                CoolTimeView();
                 return true;
             case Pj1.GameEvent.CooltimeResetOutput:
+                CoolTimeView();
                 return true;
             default:
                 return false;
@@ -568,9 +570,9 @@ public class ItemEnchantPage
 
     private void GoToShop(ShopCashPage.Tab tabPage = ShopCashPage.Tab.Gold)
     {
-        // Needs an item to be selected, because the item's id is stored so it can be reselected
-        // after returning from the shop.
-        ActiveSelectItemId = (int)_selectItem.GetItemData()._id;
+        // When an item is selected, its id is stored so it can be reselected after returning
+        // from the shop.
+        ActiveSelectItemId = _selectItem.GetItemData() != null ? (int)_selectItem.GetItemData()._id : -1;
         ShopCashPage shop = Pj1._gameMgr._stageMgr._curStage._pageTable["ShopCashPage"] as ShopCashPage;
         shop._tabPage = tabPage;
         shop.Activate();
