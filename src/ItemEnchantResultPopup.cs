@@ -330,8 +330,8 @@ public class ItemEnchantResultPopup : MonoBehaviour {
 
     /// <summary>
     /// An upgraded item node means Success and an upgrade_failed destroy node means Destroy; a
-    /// success reply with neither is Fail. A reply whose result is not "success" sets nothing, so
-    /// the try effect keeps looping.
+    /// success reply with neither is Fail. A reply whose result is not "success" sets nothing and
+    /// closes the popup.
     /// </summary>
     private void RecieveEnchant( XmlDocument outputDoc ) {
         XmlNode cmdNode = outputDoc.DocumentElement;
@@ -351,6 +351,12 @@ public class ItemEnchantResultPopup : MonoBehaviour {
             if( _upgradeResult == ItemEnchantPage.UpgradeResult.Invalid ) {
                 _upgradeResult = ItemEnchantPage.UpgradeResult.Fail;
             }
+        }
+        else {
+            TimeCbMgr.Clear( this );
+            _enchantFx.Clear();
+            MostFrontTouchPanelForSkip.Off();
+            Deactivate();
         }
     }
 }
