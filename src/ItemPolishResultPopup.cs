@@ -61,6 +61,7 @@ public class ItemPolishResultPopup
         _fxItemPolishGo = null;
         _fxLabelLightGo = null;
         _go = null;
+        _init = false;
     }
 
     public bool IsActive()
