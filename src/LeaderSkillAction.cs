@@ -160,8 +160,8 @@ public class LeaderSkillAction : BaseAction
 			if (_curTargetGroupIdx < _targetGroupList.Count)
 			{
 				ArrayList targetHeroIidList = _targetGroupList[_curTargetGroupIdx] as ArrayList;
-				// Heroes that cannot be found get no effect or sound. Their state nodes are still
-				// walked.
+				// Heroes that cannot be found get no effect or sound. Their state nodes are
+				// skipped.
 				foreach (int targetHeroIid in targetHeroIidList)
 				{
 					BtHero targetHero_ = Pj1._battlePlayer.GetHero(targetHeroIid.ToString());
@@ -182,6 +182,10 @@ public class LeaderSkillAction : BaseAction
 						Pj1._soundMgr.AddSound("sfx_get_buff", false);
 					}
 					
+					if (targetHero_ == null)
+					{
+						continue;
+					}
 					XmlNodeList stateNodeList = _leaderSkillNode.SelectNodes(string.Format("./target/hero[@iid='{0}']", 
 					                                                                       targetHeroIid));
 					Util.Assert(stateNodeList.Count > 0);
