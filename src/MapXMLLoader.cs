@@ -425,7 +425,7 @@ public class MapXMLLoader
 
 			// The tk2dSprite component is fetched once per tile and shared by every name lookup
 			// for that tile.
-			tk2dSprite tk = data._tileSet.GetComponent<tk2dSprite> ();
+			tk2dSprite tk = data._tileSet != null ? data._tileSet.GetComponent<tk2dSprite> () : null;
             string tkName = br.ReadString();
             // A saved sprite name overrides the raw index that was just read.
             if(tkName != string.Format("0"))
@@ -1084,8 +1084,8 @@ public class MapXMLLoader
             // prefabs share a name, each match appends a prefabindex attribute.
             for (int i = 0; i < set.prefabs.Length; ++i)
             {
-                // A null entry in set.prefabs throws here. A null set throws on .prefabs.
-                if (set.prefabs[i].name == obj.Value.name)
+                // A null entry in set.prefabs is skipped. A null set throws on .prefabs.
+                if (set.prefabs[i] != null && set.prefabs[i].name == obj.Value.name)
                 {
                     XmlAttribute indexAtt = doc.CreateAttribute("prefabindex");
                     indexAtt.InnerText = i.ToString();
@@ -1127,7 +1127,7 @@ public class MapXMLLoader
             
             for(int i = 0; i < set.prefabs.Length; ++i)
             {
-                if (set.prefabs[i].name == obj.Value.name)
+                if (set.prefabs[i] != null && set.prefabs[i].name == obj.Value.name)
                 {
                     XmlAttribute indexAtt = doc.CreateAttribute("prefabindex");
                     indexAtt.InnerText = i.ToString();
@@ -1849,6 +1849,7 @@ public class MapXMLLoader
 	    string path = null;
 
 	    WWW www = new WWW("jar:file://" + Application.dataPath +"!/assets/"+xmlName);
+	    while (!www.isDone) { }
 	    path = Application.persistentDataPath +"/"+ xmlName;
 	    File.WriteAllBytes(path, www.bytes);
 
