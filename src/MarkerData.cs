@@ -78,8 +78,8 @@ public class MarkerData
 
     /// <summary>
     /// Swaps in the textures "skeleton_&lt;index&gt;" and "skeleton_&lt;index&gt;_alpha" on the
-    /// shared material and remembers the old ones for Uninit. A second call overwrites the saved
-    /// textures with the already swapped ones.
+    /// shared material and remembers the old ones for Uninit. A second call keeps the textures
+    /// saved by the first.
     /// </summary>
     public void ChangeMarker(int index)
     {
@@ -91,8 +91,11 @@ public class MarkerData
             _marker.GetComponent<SkeletonComponent>().reflashmaterial = false;
             _copyTex = ResourcesBundle.Load("Marker/Texture/skeleton_"+index.ToString(),typeof(Texture)) as Texture;
             _copyAlphaTex = ResourcesBundle.Load("Marker/Texture/skeleton_"+index.ToString()+"_alpha",typeof(Texture)) as Texture;
-            _preTex = _marker.renderer.sharedMaterial.GetTexture("_MainTex");
-            _preAlphaTex = _marker.renderer.sharedMaterial.GetTexture("_AlphaTex");
+            if(_preTex == null)
+            {
+                _preTex = _marker.renderer.sharedMaterial.GetTexture("_MainTex");
+                _preAlphaTex = _marker.renderer.sharedMaterial.GetTexture("_AlphaTex");
+            }
             _marker.renderer.sharedMaterial.SetTexture("_MainTex",_copyTex);
             _marker.renderer.sharedMaterial.SetTexture("_AlphaTex",_copyAlphaTex);
         }
