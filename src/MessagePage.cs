@@ -155,6 +155,7 @@ public class MessagePage : BasePage
 						if (isDeleted == true)
 						{
 							isDeleteMessage = true;
+							GameData._messageData.Delete(index);
 							_messageScroll.DeleteItem(index);
 						}
 					}
@@ -165,6 +166,12 @@ public class MessagePage : BasePage
 					// Repositions once after all expired cells are removed rather than once per
 					// deletion.
 					_messageScroll.Repositioning();
+
+					for (int i = 0; i < _messageScroll.GetScrollDataCount(); ++i)
+					{
+						MessageCell cell = _messageScroll.GetScrollData(i) as MessageCell;
+						if (cell != null) cell.Index = i;
+					}
 				}
 
 				return true;
