@@ -361,6 +361,9 @@ public class MessagePrizeHeroPicIcon : MessagePrizeIcon
 			string heroClass = TableData.GetStr("db_hero", prize.GetParam(CommonPrize.ParamType.code).ToString(), "class");
 			string heroClassSpriteName = Util.GetHeroClassSpriteName(heroClass);
 
+			sprt_class.gameObject.SetActive(true);
+			txur_pic.gameObject.SetActive(true);
+
 			Vector3 pos = lbl_name.transform.localPosition;
 			pos.x = 16;
 			lbl_name.transform.localPosition = pos;
