@@ -149,6 +149,7 @@ public class NePathChoice : NodeEvent
 		// Clearing the choice and timer lets the next activation start again from the idle arrows.
 		_buttonChoice = -1;
 		_changeTimer = 0.0f;
+		_bPush = false;
 	}
 
 
