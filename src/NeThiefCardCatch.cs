@@ -33,7 +33,7 @@ public class NeThiefCardCatch : NodeEvent
     // HP below 1 plays the final capture animation; any other value plays the normal one.
     if (Pj1._dungeon.GetThiefEvent()._hp < 1)
     {
-      animName = "finalcapture";
+      animName = "FinalCapture";
     }
     else
     {
