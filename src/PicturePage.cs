@@ -453,6 +453,15 @@ public class PicturePage : BasePage
 				}
 				InsertHero(pic);
 			}
+			if(op == SortOption.Grade)
+			{
+				foreach(KeyValuePair<PictureData.HeroPic, int> rest in gradeDic)
+				{
+					int restGrade = System.Convert.ToInt32(rest.Key.id);
+					if(rest.Value > 0 && !_gradePicScrollDic.ContainsKey(restGrade.ToString()))
+						InsertGradePic(restGrade);
+				}
+			}
 			gradeDic.Clear();
 		} 
 		if(picCodeArr != null)
