@@ -111,7 +111,8 @@ public class PopupHeroCall
     
 	void RequestHeroCall(string id)
     {
-		// Top camp UI clicks stay off until the result box closes with "Ok".
+		// Top camp UI clicks stay off until the result box closes with "Ok", or until a failed
+		// reply turns them back on.
 		CommonUi._topUiOfCampPage.OnClickEvent = false;
         Pj1.RequestWww("heropic2_use", Protocol.HeroPicUse.MakeInput(id));
     }
@@ -161,6 +162,11 @@ public class PopupHeroCall
 		    }
 		    Pj1._gameMgr.FxCallbackPlay("HeroCall", callbacks);
 			Pj1._soundMgr.AddSound("sfx_hero_recall", false);
+		}
+		else
+		{
+			Deactive();
+			CommonUi._topUiOfCampPage.OnClickEvent = true;
 		}
 	}
 	

@@ -73,6 +73,9 @@ namespace Protocol
                         break;
                 }
                 CommonUi.SetDevErrorPopup(msg);
+                // Fired for a failed result too, so the summon popup can turn the camp top UI
+                // clicks back on.
+                Pj1._gameMgr.OnGameEvent(Pj1.GameEvent.HeroPicUseOutput, outputDoc);
             }
         }
     }
