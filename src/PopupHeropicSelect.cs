@@ -40,6 +40,7 @@ public class PopupHeropicSelect
 		_onSelectPicture = onHandler;
 		_scrollView = _popupGo.transform.FindChild("ScrollView").GetComponent<UIScrollView>();
 		_gridGo = _scrollView.gameObject.transform.Find("UIGrid").gameObject;
+		_scrollBuffer = _gridGo;
 
 		Pj1._gameMgr.RegisterUiBtnOnClickHandler(this, OnClick);
 	}
@@ -143,6 +144,7 @@ public class PopupHeropicSelect
 			// destroys them again.
 			Pic pic = new Pic(_sampleGo, _scrollBuffer, GameData._pictureData._heroPicList [i], i);
 			_picList.Add (pic);
+			pic.IsSelect = _selectPicList.Contains (pic.Heropic);
 		}
 	}
 
