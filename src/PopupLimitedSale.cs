@@ -393,9 +393,8 @@ public class PopupLimitedSale
 			strTime = string.Format("{0} : ({1})", strTime, str_month_day);
 		}
 
-		// The label only changes while the Gechard end date is not yet past, whichever merchant is
-		// active.
-		long remainSeconds = GameData._limitedSaleDataGechard.EndDate - Util.GetUnixTimestampUtcNow(true);
+		// The label only changes while the active merchant's end date is not yet past.
+		long remainSeconds = (_activeType == ActiveType.Aira ? GameData._limitedSaleData.EndDate : GameData._limitedSaleDataGechard.EndDate) - Util.GetUnixTimestampUtcNow(true);
 		if (lbl_time.text != strTime && remainSeconds >= 0)
 		{
 			lbl_time.text = strTime;
