@@ -837,7 +837,7 @@ namespace Protocol
                 bool bIncludedCache = Caching.IsVersionCached(Util._dbBundleCrcCodeUrl, Util._dbBundleCrcCode);
                 XmlElement crcNode = resNode.AppendChild(xmlDoc.CreateElement("crc_code")) as XmlElement;
                 uint code = (uint)Util._dbBundleCrcCode;
-                crcNode.SetAttribute("db", string.Format("{0}_{1})", code, bIncludedCache));
+                crcNode.SetAttribute("db", string.Format("{0}_{1}", code, bIncludedCache));
             }
             catch
             { }
