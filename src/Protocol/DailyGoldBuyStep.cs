@@ -113,8 +113,8 @@ namespace Protocol
 			marketNode.SetAttribute("developer_payload", developer_payload);
 			marketNode.SetAttribute("market", GoldBuyStep.GetMarket());
 			marketNode.SetAttribute("currency", currencyCode);
-			// double.ToString uses the current culture, so the decimal separator can vary.
-			marketNode.SetAttribute("price", price.ToString());
+			// Formatted with the invariant culture so the decimal separator is always a dot.
+			marketNode.SetAttribute("price", price.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			
 			return xmlDoc;
 		}
