@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 
 namespace Protocol
@@ -187,7 +188,7 @@ public class GechardBuyStep
 		gechard_buy.SetAttribute( "developer_payload" , developer_payload );
 		gechard_buy.SetAttribute( "market" , GoldBuyStep.GetMarket() );
 		gechard_buy.SetAttribute( "currency" , currencyCode );
-		gechard_buy.SetAttribute( "price" , priceConvert.ToString() );
+		gechard_buy.SetAttribute( "price" , priceConvert.ToString( CultureInfo.InvariantCulture ) );
 		
 		return doc;
 	}
@@ -445,7 +446,7 @@ public class GoldBuyStep
 		gold_buy.SetAttribute( "developer_payload" , developer_payload );
 		gold_buy.SetAttribute( "market" , GetMarket() );
 		gold_buy.SetAttribute( "currency" , currencyCode );
-		gold_buy.SetAttribute( "price" , priceConvert.ToString() );
+		gold_buy.SetAttribute( "price" , priceConvert.ToString( CultureInfo.InvariantCulture ) );
 		
 		return doc;
 	}
@@ -718,7 +719,7 @@ public class LimitedSaleBuyStep
 		limited_sale_buy.SetAttribute( "developer_payload" , developer_payload );
 		limited_sale_buy.SetAttribute( "market" , GoldBuyStep.GetMarket() );
 		limited_sale_buy.SetAttribute( "currency" , currencyCode );
-		limited_sale_buy.SetAttribute( "price" , priceConvert.ToString() );
+		limited_sale_buy.SetAttribute( "price" , priceConvert.ToString( CultureInfo.InvariantCulture ) );
 		
 		return doc;
 	}
