@@ -108,9 +108,8 @@ namespace Protocol
 			buyElement.SetAttribute("developer_payload", developer_payload);
 			buyElement.SetAttribute("market", GoldBuyStep.GetMarket());
 			buyElement.SetAttribute("currency", currency);
-			// ToString uses the current culture, so some locales may write a comma as the decimal
-			// separator.
-			buyElement.SetAttribute("price", market_price.ToString());
+			// ToString uses the invariant culture, so the decimal separator is always a dot.
+			buyElement.SetAttribute("price", market_price.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			
 			return doc;
 		}
