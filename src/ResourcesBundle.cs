@@ -308,7 +308,7 @@ public class ResourcesBundle
 				{
 					// With sizeCheck, materials whose main texture is 256 px wide or less are
 					// kept, e.g. a 256-wide atlas stays and a 512-wide one is unloaded.
-					if (sizeCheck && mats[i].mainTexture.width <= 256)
+					if (sizeCheck && mats[i].mainTexture != null && mats[i].mainTexture.width <= 256)
 					{
 						continue;
 					}
