@@ -105,6 +105,7 @@ public class RoutineCheckModule : MonoBehaviour
 					XmlNodeList typeList = baseNode.SelectNodes("type");
 					
 					string dataValue = string.Empty;
+					bool isFound = false;
 					
 					for(int ii = 0; ii < typeList.Count; ii++)
 					{
@@ -119,9 +120,13 @@ public class RoutineCheckModule : MonoBehaviour
 							subData = subData.Replace("\\n","\n");
 							
 							Pj1._titleMain._titlePopup.Active(mainData, subData, Pj1._languageCode, new TitlePopup.FeedBackFunc(OnRouineClick));
+							isFound = true;
 							break;
 						}
 					}
+					
+					if(!isFound)
+						_isEnd = true;
 				}
 				catch
 				{
