@@ -39,7 +39,7 @@ public class ShipMoveComtrol : MonoBehaviour
 		//진행
 		float length = (_timer/_actionTime);
 		
-		float length2 = ((_positionList.Count-2) * length);		
+		float length2 = ((_positionList.Count-1) * length);		
 		int index = (int)length2;
 		length2 -=  (int)length2;
 		
