@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Xml;
 
 /// <summary>
-/// Food tab of the cash shop; one FoodProduct per silver-list entry, bound to buttons named
+/// Food tab of the cash shop; one FoodProduct per food-list entry, bound to buttons named
 /// Bn_Food_0, Bn_Food_1 and so on.
 /// </summary>
 public class ShopFoodPage
@@ -23,9 +23,9 @@ public class ShopFoodPage
 
 		_tabFoodGo.SetActive(false);
 
-		// The button count comes from the silver list, yet prices and flags are read from the food
-		// list by the same index, so the two lists must line up.
-		for(int i = 0; i < GameData._cashData._silverList.Count; ++i)
+		// The button count comes from the food list, and prices and flags are read from the food
+		// list by the same index.
+		for(int i = 0; i < GameData._cashData._foodList.Count; ++i)
 		{
 			string targetPath = string.Format("Bn_Food_{0}", i);
 			FoodProduct product = new FoodProduct();
