@@ -177,7 +177,9 @@ public class ShopHeroPicPage : BasePage
 		// open confirm dialog's discount is refreshed only while a gold draw is selected.
 		case Pj1.GameEvent.AnimationTimeSecPass :
 			FreePictureCooltime();
-			SetDiscount(20, Util.GetRemainingTimeSpan((long)GameData._pictureData.lastBuyGoldTime));
+			if (_shopHeroPicPageGo != null) {
+				SetDiscount(20, Util.GetRemainingTimeSpan((long)GameData._pictureData.lastBuyGoldTime));
+			}
 			if (CommonUi._basicMsgBox.IsActive() && _selectPic==PicType.High) {
 				CommonUi._basicMsgBox.SetDiscount(20, Util.GetRemainingTimeSpan((long)GameData._pictureData.lastBuyGoldTime));
 			}			
