@@ -42,6 +42,7 @@ public class SoundMgr {
 
         _soundFactory.Uninit();
         _soundFactory = null;
+        _bgmName = string.Empty;
 
     }
 
