@@ -134,6 +134,17 @@ public class StockItemPage {
 	public void Deactive()
     {
 		_isActive = false ;
+		// Still in multi sell mode means the pending items were never requested, so their silver
+		// added by ItemSellTemp is taken back; once requested, the server's silver stands.
+		if( _multiSell )
+		{
+			foreach( ItemData.Item item in _itemSellList )
+			{
+				int itemLevel = ItemUtil.GetIntValue(item._code.ToString(), ItemUtil.DbAtrbBase.reqLv);
+				int itemGrade = ItemUtil.GetIntValue(item._code.ToString(), ItemUtil.DbAtrbBase.grade);
+				GameData._userData._silver -= (int)HtCore.EvalItemPrice(itemLevel, itemGrade);
+			}
+		}
 	    _multiSell = false ;
 		_itemSellList.Clear() ;
 		_stockItemList.Clear() ;
@@ -219,13 +230,12 @@ public class StockItemPage {
 	
 	bool PlusHandler( ShopCashPage.Tab tab )
 	{
-		_btnTab_Plus = tab ;
-		
 		// Returns false while a sale is pending so the caller defers its own handling until
 		// ItemSellOutput goes to the shop.
 		bool bottomUiDeactive = _itemSellList.Count > 0 ;
 		if( bottomUiDeactive == true )
 		{
+			_btnTab_Plus = tab ;
 			RequestItemSell() ;
 		}
 		return (bottomUiDeactive == false) ;
