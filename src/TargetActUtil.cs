@@ -86,7 +86,7 @@ public class TargetActUtil
 	public static void SpConsumption(BtHero hero, int resultSp = -1)
 	{
 		int newSp = hero._sp;
-		if(resultSp != -1 && hero._sp == resultSp)
+		if(resultSp != -1)
 		{
 			newSp = resultSp;
 		}
