@@ -208,7 +208,9 @@ public class TeamData
 		
 		public static bool operator != (Team src, Team des)
 		{
-			// Reads fields on both sides without a null check, so comparing against null throws.
+			// A null on either side is equal only to another null.
+			if (object.ReferenceEquals(src, des)) return false;
+			if ((object)src == null || (object)des == null) return true;
 			if (des._id != src._id) return true;
 			if (des._leaderHeroId != src._leaderHeroId) return true;
 			if (des._dpHeroList.Count != src._dpHeroList.Count) return true;
