@@ -25,6 +25,7 @@ public class TileMapMgr
     bool _firstUpdate;
     Vector3 _oldPos = Vector3.zero;
     int _renderQueue = -1;
+    bool _decoBuilt;
     //-----------------------------------------------------------------
     public void SetCullOffsetSize(float size)
     {
@@ -207,10 +208,13 @@ public class TileMapMgr
 
                 data._tileInstance = tileInstance;
 
-                ProcessTileTkObjectData(i, data, rootScale);
-                ProcessUpperTkObjectData(i, data, rootScale);
-                ProcessTileObjectData(i, data, rootScale);
-                ProcessUpperObjectData(i, data, rootScale);
+                if (!_decoBuilt)
+                {
+                    ProcessTileTkObjectData(i, data, rootScale);
+                    ProcessUpperTkObjectData(i, data, rootScale);
+                    ProcessTileObjectData(i, data, rootScale);
+                    ProcessUpperObjectData(i, data, rootScale);
+                }
                 ProcessSubTileData(i, data, rootScale);
             }
         }
@@ -387,6 +391,7 @@ public class TileMapMgr
         
         _cullDecoGo.transform.localScale = new Vector3(_tileScale, _tileScale, 1);
 		root.localScale = rootLocalScale;
+		_decoBuilt = true;
     }
 	//-----------------------------------------------------------------
 	private void ProcessSubTileData(int index, TileData data, Vector3 rootScale)
