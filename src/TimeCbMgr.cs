@@ -50,6 +50,8 @@ internal class TimeCbMgr
 				// shift under this loop.
 				data._timeCbHandler(data._callBackParam); //콜백 호출
 				_timeCbDataList.Remove(data);
+				if( i > _timeCbDataList.Count )
+					i = _timeCbDataList.Count;
 			}
 		}
 	}
