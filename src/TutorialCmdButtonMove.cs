@@ -14,7 +14,7 @@ public class TutorialCmdButtonMove : TutorialCmd
 
 	public override void Activate()
 	{
-		Vector2 position = new Vector2((float)Convert.ToDouble(GetParam(2)), (float)Convert.ToDouble(GetParam(3)));
+		Vector2 position = new Vector2((float)Convert.ToDouble(GetParam(2), System.Globalization.CultureInfo.InvariantCulture), (float)Convert.ToDouble(GetParam(3), System.Globalization.CultureInfo.InvariantCulture));
 		_tutorialEventPlayer.ObjectActive(GetParam(1), true, position);
 	}
 }

@@ -17,7 +17,7 @@ public class TutorialCmdScrollMove : TutorialCmd
 		GameObject panelGo = GameObject.Find(GetParam(1));
 		if (panelGo != null)
 		{
-			SpringPanel.Begin(panelGo, new Vector3((float)Convert.ToDouble(GetParam(2)), (float)Convert.ToDouble(GetParam(3)), 0f), 13f);
+			SpringPanel.Begin(panelGo, new Vector3((float)Convert.ToDouble(GetParam(2), System.Globalization.CultureInfo.InvariantCulture), (float)Convert.ToDouble(GetParam(3), System.Globalization.CultureInfo.InvariantCulture), 0f), 13f);
 		}
 	}
 }

@@ -18,7 +18,7 @@ public class TutorialCmdWaitNextCommand : TutorialCmd {
 		{
 				string waitTimeStr = GetParam(1);
 				// Unparsable text throws here; a null parameter gives a wait of zero.
-				_waitTime = (float)Convert.ToDouble(waitTimeStr);
+				_waitTime = (float)Convert.ToDouble(waitTimeStr, System.Globalization.CultureInfo.InvariantCulture);
 				_startTime = Time.time;
 		}
 		
