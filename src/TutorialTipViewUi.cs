@@ -238,7 +238,10 @@ public class TutorialTipViewUi
 
 		if( Pj1._battlePlayer != null )
 		{
-			_preBattleState					= Pj1._battlePlayer._playOrder;
+			if( isFirstCreate )
+			{
+				_preBattleState				= Pj1._battlePlayer._playOrder;
+			}
 			Pj1._battlePlayer._playOrder	= BattlePlayer.PlayOrder.Pause;
 		}
 
