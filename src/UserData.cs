@@ -230,7 +230,7 @@ public class UserData
     }
 
     /// <summary>
-    /// With no active marker, marker is null and the lookup throws.
+    /// With no active marker, every bonus is zero.
     /// </summary>
     public Dictionary<ItemUtil.Atrb, int> GetMarkerBonus()
     {
@@ -244,7 +244,7 @@ public class UserData
 
         for (int i = 0; i < dbKey.Length; i++)
         {
-            bonusDic[atrb[i]] = TableData.GetInt("db_marker", marker._code.ToString(), dbKey[i]);
+            bonusDic[atrb[i]] = marker == null ? 0 : TableData.GetInt("db_marker", marker._code.ToString(), dbKey[i]);
         }
 
         return bonusDic;
