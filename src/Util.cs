@@ -175,9 +175,7 @@ public class Util
     {
         int gold, silver, food, fpoint, scochStone, picid, heroCode, itemid, itemcode, itemlevel, cardCode,
             gradepictype, gradepiccount, cardCount, cherryexp, cherryvit, cherryint, cherryspr, cherryspd, cherrystr;
-        // setData false keeps gold, items, pictures and cherries out of the user's data. Card
-        // counts are still added to _cardCntTable inside GetPrizeData, because that step does not
-        // check setData.
+        // setData false keeps gold, items, pictures, cards and cherries out of the user's data.
         GetPrizeData(prizeNode, out gold, out silver, out food, out fpoint, out scochStone,
             out picid, out heroCode, out gradepictype, out gradepiccount,
             out itemid, out itemcode, out itemlevel, out cardCode, out cardCount, 
@@ -548,11 +546,11 @@ public class Util
         }
 
         XmlNodeList cardNodeList = prizeNode.SelectNodes("card");
-        if (cardNodeList.Count > 0)
+        if (setData && cardNodeList.Count > 0)
         {
             foreach (XmlNode cardNode in cardNodeList)
             {
-                // Card counts are merged into _cardCntTable whatever the value of setData.
+                // Card counts are merged into _cardCntTable only with setData.
                 uint cardCodeValue = Convert.ToUInt32(cardNode.Attributes["code"].Value);
                 int cardCountValue = Convert.ToInt32(cardNode.Attributes["count"].Value);
 
@@ -1067,9 +1065,9 @@ public class Util
 			tgtTr.localScale = Vector3.one;
 		}
 
-        // The font is applied to the prefab asset's transform, not to the new instance.
-        if (prefab != null)
-            SetFont(prefab.transform);
+        // The font is applied to the new instance.
+        if (tgtObj != null)
+            SetFont(tgtObj.transform);
 
         if (resetLayerAsParent && tgtObj != null && parent != null)
             SetLayer(tgtObj.transform, parent.layer);
@@ -1251,9 +1249,8 @@ public class Util
     }
 	
 	/// <summary>
-	/// Adds HtPopupSound to the page root once for each large box_tooltip or frame_com_pattern
-	/// sprite found, so one root can receive several components. The size check is width and height
-	/// both over 400.
+	/// Adds HtPopupSound to each large box_tooltip or frame_com_pattern sprite found. The size
+	/// check is width and height both over 400.
 	/// </summary>
 	public static void SetPopupSound(Transform tr)
 	{
@@ -1270,8 +1267,8 @@ public class Util
                         if (uiSprites[i].width > 400
                         && uiSprites[i].height > 400)
                         {
-                            tr.gameObject.AddComponent<HtPopupSound>();
-                            popupTrList.Add(tr);
+                            uiSprites[i].gameObject.AddComponent<HtPopupSound>();
+                            popupTrList.Add(uiSprites[i].transform);
                         }
                         break;
                 }
@@ -2389,6 +2386,9 @@ public class Util
         // 표시해야 할 아이템의 개수.
         int previewNeededCnt = maxPreviewListCnt;
 
+        if (previewList.Count < previewNeededCnt && !specialtyItemSubTypeList.Exists(s => s != "0"))
+            return false;
+
         // Takes one unused item for each subtype in turn, cycling until previewList reaches
         // maxPreviewListCnt. Subtype "0" is skipped.
         for (int i = 0; ; ++i)
@@ -2396,15 +2396,15 @@ public class Util
             if (i == specialtyItemSubTypeList.Count)
                 i = 0;
 
-            string subType = specialtyItemSubTypeList[i];
-
-            if (subType == "0")
-                continue;
-
             if (previewList.Count == previewNeededCnt)
             {
                 break;
             }
+
+            string subType = specialtyItemSubTypeList[i];
+
+            if (subType == "0")
+                continue;
 
             int j = 0;
             for (; j < specialtyItemCodeList.Count; ++j)
