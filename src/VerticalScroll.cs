@@ -378,23 +378,26 @@ public class VerticalScroll
 		
 		for(int i=0; i < _scrollViewItemList.Count; i++)
 		{
-			float z = _scrollViewItemList[i].GetGameObject().transform.localPosition.z;
-			
-			float x = (_scrollViewItemList[i].width + _scrollViewItemList[i].Gap.x) * listIndex;
-			float y = i == 0 ? 0 : CalculationHeight(i);
-			Vector3 pos = new Vector3(x, y, z);
-			pos += basePos;
-			
-			//이동하는 스프링으로 바로 갈 수 있도록
-			SpringPosition sp = _scrollViewItemList[i].GetGameObject().GetComponent<SpringPosition>();
-			if (sp != null)
+			if (_scrollViewItemList[i].GetGameObject() != null)
 			{
-				GameObject.Destroy(sp);
+				float z = _scrollViewItemList[i].GetGameObject().transform.localPosition.z;
+				
+				float x = (_scrollViewItemList[i].width + _scrollViewItemList[i].Gap.x) * listIndex;
+				float y = i == 0 ? 0 : CalculationHeight(i);
+				Vector3 pos = new Vector3(x, y, z);
+				pos += basePos;
+				
+				//이동하는 스프링으로 바로 갈 수 있도록
+				SpringPosition sp = _scrollViewItemList[i].GetGameObject().GetComponent<SpringPosition>();
+				if (sp != null)
+				{
+					GameObject.Destroy(sp);
+				}
+				
+				_scrollViewItemList[i].Pos = pos;
+				
+				_scrollViewItemList[i].GetGameObject().transform.localPosition = pos;
 			}
-			
-			_scrollViewItemList[i].Pos = pos;
-			
-			_scrollViewItemList[i].GetGameObject().transform.localPosition = pos;
 			
 			if (maxPerLine > 0)
 			{
