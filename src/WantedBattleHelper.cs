@@ -160,9 +160,10 @@ public class WantedBattleHelper {
 		_isActive = false;
 		
 		for (int i = 0; i < _helper.Length; i++) {
-			// Passes id 0, which only resets the stored id; labels and visibility stay as they
-			// were.
+			// Passes id 0, which only resets the stored id; the row and its prize boxes are then
+			// hidden.
 			_helper[i].SetHelper(0, null, 0, 0, 0, 0, 0);
+			_helper[i].Init(_helper[i].go);
 		}
 		_helperInfo = null;
 		
