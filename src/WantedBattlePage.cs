@@ -137,10 +137,10 @@ public class WantedBattlePage{
                     XmlNode stateWinner = battleResultNode.SelectSingleNode("battle/fin_stat/winner");
                     string winnerTeam = stateWinner.Attributes["team"].Value;
                     // The winner keeps its current unit; the loser's index advances. Example:
-                    // right wins stage one, so _rightIndex goes 0 to 1 and the next non-empty
-                    // right unit is searched from index 1.
-                    if(winnerTeam == "right") Pj1._battlePlayer._rightUserInfo = GetUserInfo(++_rightIndex, _rightUserInfo);
-                    else Pj1._battlePlayer._leftUserInfo = GetUserInfo(++_leftIndex, _leftUserInfo);
+                    // right wins stage one, so _leftIndex goes 0 to 1 and the next non-empty
+                    // left unit is searched from index 1.
+                    if(winnerTeam == "right") Pj1._battlePlayer._leftUserInfo = GetUserInfo(++_leftIndex, _leftUserInfo);
+                    else Pj1._battlePlayer._rightUserInfo = GetUserInfo(++_rightIndex, _rightUserInfo);
 					
                     bool okBattle = Pj1._battlePlayer.ActivateBattleSeq_ForManualBattle(battleStartNode, battleResultNode);
 					Pj1._battlePlayer._playOrder = BattlePlayer.PlayOrder.Pause;
@@ -195,6 +195,8 @@ public class WantedBattlePage{
         for ( int i = index; i < units.Length; i++ ){
             if ( units[i].IsEmpty() == false )
             {
+                if ( object.ReferenceEquals(units, _rightUserInfo) ) _rightIndex = i;
+                else if ( object.ReferenceEquals(units, _leftUserInfo) ) _leftIndex = i;
                 BattlePlayer.UserInfo userInfo = new BattlePlayer.UserInfo(units[i].UserLevel.ToString(), units[i].Id.ToString(), units[i].UserName);
                 return userInfo;
             }
