@@ -51,6 +51,8 @@ public class WantedBattleWin {
                 prizeData.Type = CommonPrize.CommonType.Item_Fixed;
                 prizeData.Param1 = System.Convert.ToInt32(itemNode.Attributes["code"].Value);
                 prizeData.Param2 = System.Convert.ToInt32(itemNode.Attributes["id"].Value);
+                _prizeItemCode = System.Convert.ToUInt32(itemNode.Attributes["code"].Value);
+                _prizeItemLevel = System.Convert.ToInt32(itemNode.Attributes["level"].Value);
                 _resultPage.AddPrizeData(prizeData);
             }
         }
@@ -93,7 +95,7 @@ public class WantedBattleWin {
                     if(uiObj.name.StartsWith("Item_")) {
                         CommonTooltip tooltip = new CommonTooltip();
                         tooltip.Init(_resultPage._pageGo.transform.Find("Anchor/Tooltips").gameObject, CommonUi._tooltipCenterPos, false, false);
-                        // _prizeItemCode and _prizeItemLevel are only ever 0 in this class, so the
+                        // _prizeItemCode and _prizeItemLevel hold the item prize set in Active, so the
                         // tooltip is built from those values.
                         tooltip.SetFrameItemInfo(new CommonItemInfo(), new ItemData.Item(_prizeItemCode, _prizeItemLevel), null, null, null, TextMacro.TextUI.Text_확인, null, null, null, SelectCallBack);
                     }
