@@ -348,6 +348,8 @@ public class WantedPage : BasePage
         // Enemy teams are stored in arrival order; a fourth team element would go past the
         // three-slot arrays and throw.
         uint id = 0;
+        Array.Clear( _enemyTeamData, 0, _enemyTeamData.Length );
+        Array.Clear( _enemyNode, 0, _enemyNode.Length );
         XmlNodeList teamNodeList = responseNode.SelectNodes( "raid_info/monster_teams/team" );
         foreach( XmlNode teamNode in teamNodeList )
         {
