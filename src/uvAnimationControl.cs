@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Scrolls the first four mesh UVs at _uvAnimationSpeed texels per second, based on the material's
-/// first texture.
+/// main texture.
 /// </summary>
 public class uvAnimationControl : MonoBehaviour
 {
@@ -35,7 +35,7 @@ public class uvAnimationControl : MonoBehaviour
 				
 				if (gameObject.renderer != null && gameObject.renderer.material != null)
 				{
-					_uvTexture = (Texture2D)gameObject.renderer.material.GetTexture(0);
+					_uvTexture = (Texture2D)gameObject.renderer.material.mainTexture;
 				}	
 			}
 		}
