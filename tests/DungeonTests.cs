@@ -435,6 +435,22 @@ public class DungeonTests : IDisposable
 		Assert.Equal(_acc.Silver, GameData._userData._silver);
 	}
 
+	// A further box the player cannot pay for yet: the gold popup opens and the box's gold button stays on offer (DgMapClearUi).
+	[Fact]
+	public void AFurtherRewardBoxWithTooLittleGoldStaysOnOffer()
+	{
+		StartMap(0);
+		WinBoard();
+		Pj1._dungeon.SetEditDungeonState(DgState.Type.MapClear);
+		Pj1._dungeon._curState.Activate();
+		const string boxes = "UI_Reward_Finish(Clone)/Anchor/RewardPage/box_select/";
+		Assert.True(WaitFor(() => { Player.Host.Execute("click " + boxes + "box_obj1/bn_select_box1"); return _acc.Run.Picks == 1 && !Pj1._gameMgr._isRequestWWW; }), Errors);
+		_acc.Gold = GameData._userData._gold = GameData._dungeonData._mapClearPrizeAddGold - 1;
+		Assert.True(WaitFor(() => { Player.Host.Execute("click " + boxes + "box_obj2/bn_gold2"); return CommonUi._basicMsgBox.IsActive(); }), Errors);
+		Assert.NotNull(GameObject.Find(boxes + "box_obj2/bn_gold2"));	// Find sees active objects only
+		Assert.Equal(1, _acc.Run.Picks);
+	}
+
 	// The marker passes battle nodes without a fight and stops on the boss: the board is won with its boss, fought or not the others.
 	[Fact]
 	public void NoRewardBoxOpensBeforeTheBossIsWonAndOneOpensOnceItIs()
