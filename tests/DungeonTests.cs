@@ -196,6 +196,20 @@ public class DungeonTests : IDisposable
 		Assert.True(WaitFor(() => GameClient.Stage?._curPage?.GetPageName() == "EpisodePage"), Errors);
 	}
 
+	// Issue 38: the pause menu hides the silver box while none is earned; after a chest's silver it shows it again.
+	[Fact]
+	public void ThePauseMenuShowsTheSilverOfAChestOpenedAfterAnEarlierPause()
+	{
+		StartMap(0, 12);
+		Press("UI_Dungeon(Clone)/Anchor/Bn_Pause");
+		Assert.Null(GameObject.Find("UI_Dungeon_pause_menu(Clone)/Anchor/get_silver"));
+		Press("UI_Dungeon_pause_menu(Clone)/Anchor/Bn_continue");
+		UseCard(0, "dice_3");	// node 3 is the board's chest
+		Assert.True(WaitFor(() => MarkerAt()._nodeNo == 3 && GameData._dungeonData._totalSilver > 0 && Waiting()), Errors);
+		Press("UI_Dungeon(Clone)/Anchor/Bn_Pause");
+		Assert.Equal(GameData._dungeonData._totalSilver.ToString(), GameObject.Find("UI_Dungeon_pause_menu(Clone)/Anchor/get_silver/Label_silver")?.GetComponent<UILabel>().text);
+	}
+
 	// J40: the free-dice card from the hand: its picker, card_use, the chosen roll moves the marker; the card leaves hand and stock.
 	[Fact]
 	public void TheFreeDiceCardMovesTheMarkerByTheChosenRoll()
