@@ -465,6 +465,20 @@ public class DungeonTests : IDisposable
 		Assert.Equal(1, _acc.Run.Picks);
 	}
 
+	// A movie over the board (as the map clear's end movie plays) hides the map and its background; its end shows them again.
+	[Fact]
+	public void AMovieOverTheBoardHidesTheMapAndShowsItAgainWhenItEnds()
+	{
+		StartMap(0);
+		GameObject map = Pj1._dungeon._tileMapMgr._cullDecoGo;
+		Assert.True(map.activeSelf);
+		Pj1._fullCinemaMgr.Start("001");
+		Assert.True(Pj1._fullCinemaMgr.IsActive());
+		Assert.False(map.activeSelf);
+		Assert.True(WaitFor(() => !Pj1._fullCinemaMgr.IsActive(), 60000), Errors);
+		Assert.True(map.activeSelf);
+	}
+
 	// The marker passes battle nodes without a fight and stops on the boss: the board is won with its boss, fought or not the others.
 	[Fact]
 	public void NoRewardBoxOpensBeforeTheBossIsWonAndOneOpensOnceItIs()
