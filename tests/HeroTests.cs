@@ -341,6 +341,25 @@ public class PicturePageTests : IDisposable
 		Assert.Empty(Engine.Errors);
 	}
 
+	// A summon the server refuses (the picture gone meanwhile) gives the camp's top bar back: its close leaves the picture page.
+	[Fact]
+	public void ARefusedSummonLeavesTheTopBarsCloseWorking()
+	{
+		var pic = new XElement("heropic", new XAttribute("id", _acc.NextId++), new XAttribute("hero_code", 54407));
+		_acc.HeroPics.Add(pic);
+		_game.ToCamp(_acc);
+		_game.Send("pic_list", Protocol.PicList.MakeInput());
+		GameClient.ClickPath(Menu + "Bn_Picture");
+		const string grid = "UI_Picture(Clone)/Anchor/Scroll_View/scroll_view_item_parent/UIGrid/";
+		GameClient.ClickPath(grid + GameObject.Find(grid).transform.Cast<Transform>().Single(t => t.name.EndsWith("Item_" + (string)pic.Attribute("id"))).name);
+		GameClient.ClickPath("UI_Picture(Clone)/Anchor/PictureMenu/Bn_Call");
+		_acc.HeroPics.Clear();
+		GameClient.ClickPath(MsgBox + "MsgBox_Basic_Confirm/Bn_MsgBox_02");
+		GameClient.Settle();
+		GameClient.ClickPath("UI_Top_CampPage(Clone)/Anchor/Frame/Bn_Close");
+		Assert.True(GameClient.RunUntil(() => GameObject.Find(Menu + "Bn_Picture") != null && GameObject.Find("UI_Picture(Clone)/Anchor") == null, 300));
+	}
+
 	// J15, J67: the shop's Sentinel pictures are of the grades the client prices (1 to 6), so one goes into the
 	// hero page's grade-up and the other sells on the picture page (a grade 7 one was refused and ended in "Connection lost").
 	[Fact]

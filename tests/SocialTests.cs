@@ -344,6 +344,28 @@ public class MailboxPageTests : IDisposable
 		Assert.True(GameClient.Settle(() => row == null));	// the prize box's OK deletes the row
 		Assert.Empty(UnityEngine.Engine.Errors);
 	}
+
+	// A mail that runs out while the mailbox is open leaves the list; the rows after it still claim and delete their own mail.
+	[Fact]
+	public void AfterAMailRunsOutTheNextRowClaimsAndLeavesItsOwnMail()
+	{
+		var gone = Handlers.Mail(_acc, Handlers.TitleCoupon, 2, 100, 0);
+		gone.SetAttributeValue("expired_date", Accounts.Now + 3);
+		var mail = Handlers.Mail(_acc, Handlers.TitleCoupon, 2, 700, 0);
+		var next = Handlers.Mail(_acc, Handlers.TitleCoupon, 2, 300, 0);
+		int silver = _acc.Silver;
+		_game.ToCamp(_acc);
+		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_Message");
+		const string list = "UI_Message(Clone)/Anchor/Message/Message_List/ScrollView/scroll_view_item_parent/message_Normal_";
+		Assert.True(GameClient.Settle(() => UnityEngine.GameObject.Find(list + (string)gone.Attribute("id")) == null));
+
+		GameClient.ClickPath(list + (string)mail.Attribute("id") + "/message_ani/Bn_Accept");
+		Assert.Equal(silver + 700, _acc.Silver);
+		Assert.StartsWith("clicked", Player.Host.Execute("click UI_Popup_PrizeAcquire(Clone)/Anchor/Popup_Goods/button/Bn_Ok"));
+		Assert.True(GameClient.Settle(() => UnityEngine.GameObject.Find(list + (string)mail.Attribute("id")) == null));
+		GameClient.ClickPath(list + (string)next.Attribute("id") + "/message_ani/Bn_Accept");
+		Assert.Equal(silver + 1000, _acc.Silver);
+	}
 }
 
 // The friend list as the camp opens it (Bn_Friend): a friend row's delete button, pressed through the Player, breaks the friendship.
