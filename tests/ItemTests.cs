@@ -340,6 +340,44 @@ public class ShopPageTests : IDisposable
 		Assert.Empty(UnityEngine.Engine.Errors);
 	}
 
+	// Items picked for multi sell add their price at once; leaving the tab unsold takes it back.
+	[Fact]
+	public void TheStockGivesBackTheSilverOfItemsPickedButNotSold()
+	{
+		OpenCamp();
+		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_Stock");
+		Assert.True(GameClient.RunUntil(() => !CommonUi._waitingPopup.activeSelf, 60));
+		const string stock = "UI_Stock(Clone)/Anchor/";
+		int silver = GameData._userData._silver;
+		GameClient.ClickPath(stock + "item/Bn_sale");
+		GameClient.ClickPath(stock + "item/scroll_view/scroll_view_item_parent/ItemSlot_0/Item_0");
+		Assert.True(GameData._userData._silver > silver);
+		GameClient.ClickPath(stock + "Tab_Bn/Bn_card_Off");
+		Assert.Equal(silver, GameData._userData._silver);
+		Assert.Equal(3, _acc.Items.Count);
+		Assert.Empty(UnityEngine.Engine.Errors);
+	}
+
+	// A top-bar plus pressed with nothing picked goes straight to the shop; a later sale in the storage stays there.
+	[Fact]
+	public void AStorageSaleAfterAVisitToTheShopStaysInTheStorage()
+	{
+		OpenCamp();
+		const string stock = "UI_Stock(Clone)/Anchor/", resale = stock + "Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B3";
+		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_Stock");
+		Assert.True(GameClient.RunUntil(() => !CommonUi._waitingPopup.activeSelf, 60));
+		GameClient.ClickPath("UI_Top_CampPage(Clone)/Anchor/Cash/Silver/Bn_SilverPlus");
+		Assert.IsType<ShopCashPage>(Pj1._gameMgr._stageMgr._curStage._curPage);
+		GameClient.ClickPath("UI_Top_CampPage(Clone)/Anchor/Frame/Bn_Close");
+		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_Stock");
+		Assert.True(GameClient.RunUntil(() => !CommonUi._waitingPopup.activeSelf, 60));
+		GameClient.ClickPath(stock + "item/scroll_view/scroll_view_item_parent/ItemSlot_0/Item_0");
+		GameClient.ClickPath(resale);
+		Assert.Equal(2, _acc.Items.Count);
+		Assert.IsType<StockPage2>(Pj1._gameMgr._stageMgr._curStage._curPage);
+		Assert.Empty(UnityEngine.Engine.Errors);
+	}
+
 	[Fact]
 	public void AnEnchantShortOfSilverShowsTheSilverBoxAndSendsNothing()
 	{
