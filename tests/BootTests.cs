@@ -6,7 +6,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// Issue 11: one boot through the Player's frame loop and typed commands, from the intro to CampMainPage (server stand-in set past the tutorial).
+// One boot through the Player's frame loop and typed commands, from the intro to CampMainPage (server stand-in set past the tutorial).
 public class BootFixture : IDisposable
 {
 	public BootFixture()
@@ -102,7 +102,7 @@ public class BootTests : IClassFixture<BootFixture>
 		Assert.Equal(string.Empty, _boot.BootErrors);
 	}
 
-	// Issue 8: ShopCashPage from CampStage's page table, opened on a tab, then another tab's button.
+	// ShopCashPage from CampStage's page table, opened on a tab, then another tab's button.
 	[Fact]
 	public void ShopCashPageOpensOnItsTabAndSwitchesOnATabClick()
 	{
@@ -123,7 +123,7 @@ public class BootTests : IClassFixture<BootFixture>
 		Assert.Null(GameObject.Find("UI_Shop_Cash(Clone)/Anchor/Tab_Bn/Bn_Food_Off"));
 	}
 
-	// Issue 16: each camp menu button, pressed as the Player presses it, opens its page (the option button its popup).
+	// Each camp menu button, pressed as the Player presses it, opens its page (the option button its popup).
 	[Fact]
 	public void TheCampMenuButtonsOpenTheirPagesFromThePlayersClicks()
 	{
@@ -145,7 +145,7 @@ public class BootTests : IClassFixture<BootFixture>
 		Pj1._optionPopupPage.Deactivate();
 	}
 
-	// Issue 16: the inputs a click cannot give: a slider drag (the volume kept in tenths), a popup list's choice (its first one is
+	// The inputs a click cannot give: a slider drag (the volume kept in tenths), a popup list's choice (its first one is
 	// not lost) and the application's pause and resume (local pushes scheduled, then cleared).
 	[Fact]
 	public void TheOptionsTakeASliderDragAPopupChoiceAndThePausedAppSchedulesItsPushes()
@@ -173,7 +173,7 @@ public class BootTests : IClassFixture<BootFixture>
 	}
 }
 
-// J01: with no server at the version check the title's network box shows; its OK retries (it does not send the player to the
+// With no server at the version check the title's network box shows; its OK retries (it does not send the player to the
 // market and quit), so the boot goes on to the terms page once the server answers.
 public class BootRetryTests : IDisposable
 {
@@ -198,7 +198,7 @@ public class BootRetryTests : IDisposable
 	}
 }
 
-// J01 on Android: the build's persistent data is the files folder inside the data folder, so the movie kept beside it stays
+// On Android: the build's persistent data is the files folder inside the data folder, so the movie kept beside it stays
 // in the data folder; each first boot in a new data folder asks to download it, and nothing is written outside.
 public class AndroidFirstBootTests : IDisposable
 {
@@ -228,7 +228,7 @@ public class AndroidFirstBootTests : IDisposable
 	}
 }
 
-// J08, J10, J73: the quit button of the intro's login page and of the camp opens box 900, whose cancel closes it and whose OK quits;
+// The quit button of the intro's login page and of the camp opens box 900, whose cancel closes it and whose OK quits;
 // the options' frame rate button switches the frame rate between 30 and 60.
 public class AppQuitAndFrameRateTests : IDisposable
 {
@@ -262,7 +262,7 @@ public class AppQuitAndFrameRateTests : IDisposable
 	}
 }
 
-// J02: the back key (Escape, BackButtonMgr) presses the top back button: on the camp its quit button, on a box its cancel, on a page
+// The back key (Escape, BackButtonMgr) presses the top back button: on the camp its quit button, on a box its cancel, on a page
 // the top bar's close, on the options their close.
 public class BackKeyPageTests : IDisposable
 {

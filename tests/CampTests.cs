@@ -42,7 +42,7 @@ public class CampFixture : IDisposable
 	}
 }
 
-// Camp jobs on the booted camp: daily supply contracts (J11), the gold tab's contract (J25), the options popup's account link (J73).
+// On the booted camp: daily supply contracts, the gold tab's contract, the options popup's account link.
 public class CampPageTests : IClassFixture<CampFixture>
 {
 	public CampPageTests(CampFixture camp) => BackToCamp();
@@ -139,7 +139,7 @@ public class CampTests : IDisposable
 		Assert.Equal(0, GameData._messageData.GetCount());
 	}
 
-	// J32: the sale schedule opens the limited sale and the gechard sale to an account past map 2-7-1, where the game shows them:
+	// The sale schedule opens the limited sale and the gechard sale to an account past map 2-7-1, where the game shows them:
 	// camp_initialize brings the sale's packages, gechard_info the gechard's three. Before the schedule's start the gechard sale is
 	// closed until that time (when the camp asks again); short of 2-7-1 it stays closed.
 	[Fact]
@@ -167,7 +167,7 @@ public class CampTests : IDisposable
 		Assert.Equal(3, GameData._limitedSaleDataGechard.PackageCount);
 	}
 
-	// J64: the live sender (the Hive login prize) names event_code; the retired CBT survey's event_id request claims nothing.
+	// The live sender (the Hive login prize) names event_code; the retired CBT survey's event_id request claims nothing.
 	[Fact]
 	public void AnEventPrizeIsRecordedOnceAndTheSurveysEventIdClaimsNothing()
 	{
@@ -185,7 +185,7 @@ public class CampTests : IDisposable
 
 	const string Dev = "UI_Dev(Clone)/Anchor/Menu/";
 
-	// J62 through the page: past the second episode's first map, the camp checks attendance and its calendar shows each day's prize,
+	// Through the page: past the second episode's first map, the camp checks attendance and its calendar shows each day's prize,
 	// today marked; today's prize is mailed.
 	[Fact]
 	public void TheAttendanceCalendarShowsEachDaysPrizeAndMailsTodays()
@@ -205,7 +205,7 @@ public class CampTests : IDisposable
 		Assert.Null(GameObject.Find("UI_Popup_AttendanceCheck(Clone)"));
 	}
 
-	// J63 through the page: an event bonus shows as the camp's time-event icon, whose press opens its description; OK closes it.
+	// Through the page: an event bonus shows as the camp's time-event icon, whose press opens its description; OK closes it.
 	[Fact]
 	public void ATimeEventIconOpensItsDescriptionWhoseOkClosesIt()
 	{
@@ -225,7 +225,7 @@ public class CampTests : IDisposable
 		finally { Handlers.EventBonuses.Clear(); }
 	}
 
-	// J75 through the page: six presses of the options' option tab open the developer menu (five do not); its quest reset starts the
+	// Through the page: six presses of the options' option tab open the developer menu (five do not); its quest reset starts the
 	// day's quests over and its episode setting sets the last cleared map.
 	[Fact]
 	public void SixOptionPressesOpenTheDevMenuWhoseQuestResetAndEpisodeSettingAnswer()
@@ -265,7 +265,7 @@ public class CampTests : IDisposable
 		Assert.Equal("4231", _me.LastClearMapId);
 	}
 
-	// J55: a friend's unit info (the friend request cell's Bn_UnitInfo) asks team_info and fills the grid with the friend's ace team.
+	// A friend's unit info (the friend request cell's Bn_UnitInfo) asks team_info and fills the grid with the friend's ace team.
 	[Fact]
 	public void AFriendsUnitInfoShowsTheirAceTeamWithItsLeader()
 	{
@@ -285,7 +285,7 @@ public class CampTests : IDisposable
 	}
 }
 
-// The formation page (J16) as the camp opens it (Bn_Deploy), driven by the Player's presses on its own cells and buttons.
+// The formation page as the camp opens it (Bn_Deploy), driven by the Player's presses on its own cells and buttons.
 public class DeployPageTests : IDisposable
 {
 	readonly GameClient _game = new GameClient();
@@ -295,7 +295,7 @@ public class DeployPageTests : IDisposable
 
 	const string Deploy = "UI_Camp_HeroDeployPage(Clone)/Anchor/", Navi = "UI_HeroNavi(Clone)/Anchor/hero_navi/hero_list/scroll_view/scroll_view_item_parent/";
 
-	// J16 then J17: the mage is taken out of team 1 and the knight moved to the back corner; the save sends the team to the server,
+	// The mage is taken out of team 1 and the knight moved to the back corner; the save sends the team to the server,
 	// and the mage, now in no team, is released on the Thessia page's fire tab.
 	[Fact]
 	public void ATeamIsEditedAndSavedAndTheHeroTakenOutIsReleased()

@@ -6,7 +6,7 @@ using System.Xml;
 using UnityEngine;
 using Xunit;
 
-// The part of the "Game" scene and of GameMgr.Init these jobs run on: the UI page root, a GameMgr
+// The part of the "Game" scene and of GameMgr.Init these tests run on: the UI page root, a GameMgr
 // that is never started, the common popups, and a Resources folder holding the tables a test writes.
 public abstract class CoreTestBase : IDisposable
 {

@@ -6,7 +6,7 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// Issue 18: every table key the game's code names (literally, by a popup index or through a key it composes) is a
+// Every table key the game's code names (literally, by a popup index or through a key it composes) is a
 // shipped row, in both copies of the table the game reads (Db/ and Db/en-us/), and every text the code formats values
 // into carries the {n} the code passes.
 public class DataKeyTests

@@ -150,7 +150,7 @@ public class DungeonTests : IDisposable
 		Press("UI_Episode(Clone)/Anchor/ScrollView/scroll_view_item_parent/EpChMapList/EpChMap_1/NodeMap/Bn_Ch_6/Bn_Ch_6");
 	}
 
-	// J40: the world map's next chapter, its preparation and start: the board the server built from the chapter's map data, waiting for
+	// The world map's next chapter, its preparation and start: the board the server built from the chapter's map data, waiting for
 	// the dice once the chapter's title has played; the dice button pressed and released rolls, and the marker moves by the roll.
 	[Fact]
 	public void AChaptersBoardFromTheWorldMapIsItsMapDataAndARollMovesTheMarker()
@@ -172,7 +172,7 @@ public class DungeonTests : IDisposable
 		Assert.True(WaitFor(() => MarkerAt()._nodeNo == roll), Errors);
 	}
 
-	// J38: a chapter's drop in its info popup opens the item info (its name), whose close hides it again.
+	// A chapter's drop in its info popup opens the item info (its name), whose close hides it again.
 	[Fact]
 	public void AChaptersDropOpensItsItemInfoAndItsCloseHidesIt()
 	{
@@ -183,7 +183,7 @@ public class DungeonTests : IDisposable
 		Assert.Null(GameObject.Find("UI_Popup_SpecialtyItemsInfo(Clone)/Anchor"));
 	}
 
-	// J40: the board's pause menu: continue closes it; back leaves the board for the world map.
+	// The board's pause menu: continue closes it; back leaves the board for the world map.
 	[Fact]
 	public void ThePauseMenuContinuesOrLeavesForTheWorldMap()
 	{
@@ -196,7 +196,7 @@ public class DungeonTests : IDisposable
 		Assert.True(WaitFor(() => GameClient.Stage?._curPage?.GetPageName() == "EpisodePage"), Errors);
 	}
 
-	// Issue 38: the pause menu hides the silver box while none is earned; after a chest's silver it shows it again.
+	// The pause menu hides the silver box while none is earned; after a chest's silver it shows it again.
 	[Fact]
 	public void ThePauseMenuShowsTheSilverOfAChestOpenedAfterAnEarlierPause()
 	{
@@ -210,7 +210,7 @@ public class DungeonTests : IDisposable
 		Assert.Equal(GameData._dungeonData._totalSilver.ToString(), GameObject.Find("UI_Dungeon_pause_menu(Clone)/Anchor/get_silver/Label_silver")?.GetComponent<UILabel>().text);
 	}
 
-	// J40: the free-dice card from the hand: its picker, card_use, the chosen roll moves the marker; the card leaves hand and stock.
+	// The free-dice card from the hand: its picker, card_use, the chosen roll moves the marker; the card leaves hand and stock.
 	[Fact]
 	public void TheFreeDiceCardMovesTheMarkerByTheChosenRoll()
 	{
@@ -225,7 +225,7 @@ public class DungeonTests : IDisposable
 
 	static bool Waiting() => Pj1._dungeon._curState.GetStateType() == DgState.Type.DiceCastWaiting && !Pj1._dungeon._cardUseAction.IsActive();
 
-	// J40: the thief of a level-1 map appears on the start's turn ahead of the marker and moves on ahead; a roll that reaches it stops on
+	// The thief of a level-1 map appears on the start's turn ahead of the marker and moves on ahead; a roll that reaches it stops on
 	// its node, and the catch (node_thief) takes a hit point and pays.
 	[Fact]
 	public void CatchingTheThiefTakesAHitPointAndPaysItsPrize()
@@ -292,7 +292,7 @@ public class DungeonTests : IDisposable
 		Assert.Equal(0, _acc.Cards[9]);
 	}
 
-	// J41: the revive button of the dungeon's hero panel, its gold prompt, node_revive: the hero stands again and the gold is spent.
+	// The revive button of the dungeon's hero panel, its gold prompt, node_revive: the hero stands again and the gold is spent.
 	[Fact]
 	public void AFallenHeroRevivedForGoldStandsAgainAtFullHp()
 	{
@@ -363,7 +363,7 @@ public class DungeonTests : IDisposable
 		}, 60000), battle._curState?.GetStateType() + " " + Errors);
 	}
 
-	// J40: a battle node on the board: node_battle_start (the player's side named), the battle through the core, node_battle_end;
+	// A battle node on the board: node_battle_start (the player's side named), the battle through the core, node_battle_end;
 	// the result page takes each hero's HP, SP and exp from the reply, and the win raises the user's exp.
 	[Fact]
 	public void ABattleNodeWonOnTheBoardShowsTheResultPageAndRaisesTheUsersExp()
@@ -382,7 +382,7 @@ public class DungeonTests : IDisposable
 		Assert.True(reports == Bugsnag.Reports.Count, string.Join("\n", Bugsnag.Reports.Skip(reports)));	// GameMgr's reported script errors
 	}
 
-	// J41: a lost node battle shows the lose page; the run is lost until a retry, and no exp is gained. The page waits for the player
+	// A lost node battle shows the lose page; the run is lost until a retry, and no exp is gained. The page waits for the player
 	// while its counter runs (its animation's length): revive without the gold is refused with its message; with it, node_battle_retry
 	// fights the battle again; lost again, giving up (map_fail) ends the run and leaves for the world map.
 	[Fact]
@@ -429,7 +429,7 @@ public class DungeonTests : IDisposable
 			_acc.Run.Done.Add(n.Key);
 	}
 
-	// J42: the won board's clear screen: a reward box (map_clear_prize), then bn_ok (map_clear) pays the clear.
+	// The won board's clear screen: a reward box (map_clear_prize), then bn_ok (map_clear) pays the clear.
 	[Fact]
 	public void ClearingTheBoardOpensARewardBoxThenPaysTheClear()
 	{
@@ -497,7 +497,7 @@ public class DungeonTests : IDisposable
 		Assert.Equal(1, _acc.Run.Picks);
 	}
 
-	// J42: a map clear raises the user's exp on the core's curve (here to level 2), finds a hero picture at the server's rate (the picture
+	// A map clear raises the user's exp on the core's curve (here to level 2), finds a hero picture at the server's rate (the picture
 	// list and every player's chat get it), and a chapter's first clear pays the prize map_info listed for it until then.
 	[Fact]
 	public void AMapClearRaisesTheUsersLevelFindsAPictureAndPaysTheChaptersFirstPrize()
@@ -522,7 +522,7 @@ public class DungeonTests : IDisposable
 		Assert.Equal(food + 10, GameData._userData._food);
 	}
 
-	// J42: a picture node on the board (the hero the server picks pictures of): the marker stops on it, the boss is won, and the clear
+	// A picture node on the board (the hero the server picks pictures of): the marker stops on it, the boss is won, and the clear
 	// gives the picture (the node trace told the server); its row on the reward page opens the picture, and the picture closes it.
 	[Fact]
 	public void ADroppedPicturesRowOpensThePictureWhichClosesItself()

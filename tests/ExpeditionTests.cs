@@ -5,7 +5,7 @@ using System.Xml;
 using UnityEngine;
 using Xunit;
 
-// J45-J46: the expedition's pages, UnitEditFrame and Protocol classes against the server stand-in.
+// The expedition's pages, UnitEditFrame and Protocol classes against the server stand-in.
 public class ExpeditionTests : IDisposable
 {
 	readonly GameClient _game = new GameClient();
@@ -183,7 +183,7 @@ public class ExpeditionTests : IDisposable
 		Assert.Single(_game.Events, e => e.Event == Pj1.GameEvent.ExpeditionStartOutput);
 	}
 
-	// J46: the dungeon's chest of a cleared stage brings the totals (the prize came with the win); an uncleared stage's is refused.
+	// The dungeon's chest of a cleared stage brings the totals (the prize came with the win); an uncleared stage's is refused.
 	[Fact]
 	public void AChestOfAClearedStageBringsTheTotalsAndNoSecondPrize()
 	{

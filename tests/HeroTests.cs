@@ -4,7 +4,7 @@ using System.Xml.Linq;
 using UnityEngine;
 using Xunit;
 
-// Heroes and pictures (J12-J18, J66-J67): the game's requests for a logged-in camp account against the server stand-in.
+// Heroes and pictures: the game's requests for a logged-in camp account against the server stand-in.
 public class HeroTests : IDisposable
 {
 	readonly GameClient _game = new GameClient();
@@ -26,7 +26,7 @@ public class HeroTests : IDisposable
 	ItemData.Item Item(int i) => GameData._itemData._eqItemDataList.Cast<ItemData.Item>().First(x => x._id == _acc.Items[i].Id);
 	XElement Pic(int code) { var p = new XElement("heropic", new XAttribute("id", _acc.NextId++), new XAttribute("hero_code", code)); _acc.HeroPics.Add(p); return p; }
 
-	// J12: equip a stock item on a hero (HeroPage's hero_equip), then take it off (hero_unequip).
+	// Equip a stock item on a hero (HeroPage's hero_equip), then take it off (hero_unequip).
 	[Fact]
 	public void EquipAndUnequipMoveTheItemBetweenStockAndHero()
 	{
@@ -64,7 +64,7 @@ public class HeroTests : IDisposable
 		Assert.Equal(_acc.Heroes[0].Id, _acc.Items[0].HeroId);
 	}
 
-	// J13: exp cherries raise the hero's level by the HtCore curve, capped by the user's level.
+	// Exp cherries raise the hero's level by the HtCore curve, capped by the user's level.
 	[Fact]
 	public void ExpCherriesLevelTheHeroUpToTheUsersLevel()
 	{
@@ -91,7 +91,7 @@ public class HeroTests : IDisposable
 		Assert.Equal((1, 0, 1), (ServerHero(0).Level, ServerHero(0).Exp, _acc.Cherries[5]));
 	}
 
-	// J14: a stat cherry spends one potential point; the first try at a stat always succeeds.
+	// A stat cherry spends one potential point; the first try at a stat always succeeds.
 	[Fact]
 	public void StatTrainingRaisesTheCherryBonusAndAResetCostsGold()
 	{
@@ -128,7 +128,7 @@ public class HeroTests : IDisposable
 		Assert.Equal(5u, GameData._userData._cherryCntDict[GameData.Cherry.Vit]);
 	}
 
-	// J15: pictures give grade exp for silver; enough exp raises the hero's grade (its code).
+	// Pictures give grade exp for silver; enough exp raises the hero's grade (its code).
 	[Fact]
 	public void ConsumingPicturesGradesTheHeroUpForSilver()
 	{
@@ -156,7 +156,7 @@ public class HeroTests : IDisposable
 		Assert.Contains(pic, _acc.HeroPics);
 	}
 
-	// J16: the edited formation is saved; an extra team costs the gold camp_initialize announces.
+	// The edited formation is saved; an extra team costs the gold camp_initialize announces.
 	[Fact]
 	public void TeamEditSavesTheFormationAndTeamAddBuysATeam()
 	{
@@ -187,7 +187,7 @@ public class HeroTests : IDisposable
 		Assert.Equal(_acc.Heroes.Select(h => h.Id), _acc.Teams[0].Slots.Select(s => s.HeroId));
 	}
 
-	// J17: releasing a hero outside every team pays exp cherries by level and frees its items.
+	// Releasing a hero outside every team pays exp cherries by level and frees its items.
 	[Fact]
 	public void ReleasingAHeroPaysExpCherriesAndIsRefusedWhileInATeam()
 	{
@@ -206,7 +206,7 @@ public class HeroTests : IDisposable
 		Assert.Equal((200, 0), (_acc.Cherries[5], _acc.Items[0].HeroId));
 	}
 
-	// J18: only a skin the account owns can be worn; taking it off goes back to skin 0.
+	// Only a skin the account owns can be worn; taking it off goes back to skin 0.
 	[Fact]
 	public void OnlyAnOwnedSkinCanBeWorn()
 	{
@@ -223,7 +223,7 @@ public class HeroTests : IDisposable
 		Assert.Equal(0, ServerHero(0).SkinCode);
 	}
 
-	// J66: a completed collection page pays its gold once; an incomplete one pays nothing.
+	// A completed collection page pays its gold once; an incomplete one pays nothing.
 	[Fact]
 	public void ACompletedBookPagePaysItsGoldOnce()
 	{
@@ -241,7 +241,7 @@ public class HeroTests : IDisposable
 		Assert.Equal(50, _acc.Gold);
 	}
 
-	// J67: a picture of a new person summons that hero (its sale: PicturePageTests).
+	// A picture of a new person summons that hero (its sale: PicturePageTests).
 	[Fact]
 	public void APictureOfANewPersonSummonsThatHero()
 	{
@@ -270,7 +270,7 @@ public class PicturePageTests : IDisposable
 	static string Text(string path) => GameObject.Find(path).GetComponent<UILabel>().text;
 	static void Await(string path) => Assert.True(GameClient.RunUntil(() => GameObject.Find(path) != null, 600), path + "\n" + string.Join("\n", Engine.Errors));
 
-	// J67 through the page: a picture sells, after the confirm box, for the gold the box names by its grade.
+	// Through the page: a picture sells, after the confirm box, for the gold the box names by its grade.
 	[Fact]
 	public void APictureSellsForTheGoldItsConfirmBoxNames()
 	{
@@ -308,7 +308,7 @@ public class PicturePageTests : IDisposable
 		Assert.Empty(Engine.Errors);
 	}
 
-	// J67 through the pages: the picture shop draws a hero the account does not own (the server's rate set to always), the picture
+	// Through the pages: the picture shop draws a hero the account does not own (the server's rate set to always), the picture
 	// page summons it after the confirm box, and after the result's OK the camp's close button leads on to the hero page, which lists it.
 	[Fact]
 	public void APictureOfAHeroNotOwnedIsSummonedAndTheHeroShowsOnTheHeroPage()
@@ -360,7 +360,7 @@ public class PicturePageTests : IDisposable
 		Assert.True(GameClient.RunUntil(() => GameObject.Find(Menu + "Bn_Picture") != null && GameObject.Find("UI_Picture(Clone)/Anchor") == null, 300));
 	}
 
-	// J15, J67: the shop's Sentinel pictures are of the grades the client prices (1 to 6), so one goes into the
+	// The shop's Sentinel pictures are of the grades the client prices (1 to 6), so one goes into the
 	// hero page's grade-up and the other sells on the picture page (a grade 7 one was refused and ended in "Connection lost").
 	[Fact]
 	public void TheShopsSentinelPicturesGoIntoAGradeUpAndASale()
@@ -398,7 +398,7 @@ public class PicturePageTests : IDisposable
 	}
 }
 
-// The Thessia page (J17, J18) as the camp opens it, through the Player's clicks.
+// The Thessia page as the camp opens it, through the Player's clicks.
 public class HeroPageTests : IDisposable
 {
 	readonly GameClient _game = new GameClient();
@@ -412,7 +412,7 @@ public class HeroPageTests : IDisposable
 	static string NaviCell(int code) => "UI_HeroNavi(Clone)/Anchor/hero_navi/hero_list/scroll_view/scroll_view_item_parent/"
 		+ GameObject.Find("UI_HeroNavi(Clone)/Anchor/hero_navi/hero_list/scroll_view/scroll_view_item_parent").transform.Cast<Transform>().Single(t => t.name.EndsWith("Item_" + code)).name;
 
-	// J17 through the page: the Thessia page's fire tab lists the account's heroes; one in a team cannot be chosen, one out of every team
+	// Through the page: the Thessia page's fire tab lists the account's heroes; one in a team cannot be chosen, one out of every team
 	// is released after the confirm box for the exp cherries its level pays.
 	[Fact]
 	public void TheFireTabReleasesAHeroOutsideTheTeamsForExpCherries()
@@ -438,7 +438,7 @@ public class HeroPageTests : IDisposable
 		Assert.Empty(Engine.Errors);
 	}
 
-	// J18 through the page: the Thessia page opens on its skin tab, which lists db_hero_skin's rows for the heroes the account owns;
+	// Through the page: the Thessia page opens on its skin tab, which lists db_hero_skin's rows for the heroes the account owns;
 	// an owned skin is worn and taken off with the preview's buttons.
 	[Fact]
 	public void TheSkinTabWearsAnOwnedSkinAndTakesItOff()
@@ -479,7 +479,7 @@ public class HeroTabTests : IDisposable
 
 	static string Text(string path) => GameObject.Find(path).GetComponent<UILabel>().text;
 
-	// J12: the equip tab lists the stock; an item's tooltip equips it into its slot.
+	// The equip tab lists the stock; an item's tooltip equips it into its slot.
 	[Fact]
 	public void TheEquipTabPutsAStockItemIntoTheHerosSlot()
 	{
@@ -495,7 +495,7 @@ public class HeroTabTests : IDisposable
 		Assert.Empty(Engine.Errors);
 	}
 
-	// J13: the level-up tab's plus button picks a cherry on the slider; Bn_UseExp spends it.
+	// The level-up tab's plus button picks a cherry on the slider; Bn_UseExp spends it.
 	[Fact]
 	public void TheLevelUpTabSpendsTheCherriesPickedOnItsSlider()
 	{
@@ -525,7 +525,7 @@ public class HeroTabTests : IDisposable
 		Assert.StartsWith("disabled", Player.Host.Execute("click UI_HeroPage(Clone)/Anchor/Page_LevelUp/Slider/Thumb"));
 	}
 
-	// Issue 31: the stats tab trains a stat with its cherry (none of another kind: its button is off); the last try locks the tab.
+	// The stats tab trains a stat with its cherry (none of another kind: its button is off); the last try locks the tab.
 	[Fact]
 	public void TheStatsTabTrainsAStatWithACherryAndLocksAtTheLimit()
 	{
@@ -550,7 +550,7 @@ public class HeroTabTests : IDisposable
 		Assert.Empty(Engine.Errors);
 	}
 
-	// J15: a grade-up picture picked from the popup is consumed for silver, and the grade-up effect plays.
+	// A grade-up picture picked from the popup is consumed for silver, and the grade-up effect plays.
 	[Fact]
 	public void TheGradeUpTabConsumesThePickedPictureAndPlaysItsEffect()
 	{
@@ -574,7 +574,7 @@ public class HeroTabTests : IDisposable
 	}
 }
 
-// J66: the book as the camp opens it (Bn_Heropic): its collection tab lists db_book's heroes, the account's ones collected.
+// The book as the camp opens it (Bn_Heropic): its collection tab lists db_book's heroes, the account's ones collected.
 public class BookPageTests : IDisposable
 {
 	readonly GameClient _game = new GameClient();

@@ -39,7 +39,6 @@ public class ItemTests : IDisposable
 	static int Price(ItemData.Item i) => (int)HtCore.EvalItemPrice(ItemUtil.GetIntValue(i._code.ToString(), ItemUtil.DbAtrbBase.reqLv), ItemUtil.GetIntValue(i._code.ToString(), ItemUtil.DbAtrbBase.grade));
 	void AssertWallet(int gold, int silver) { Assert.Equal((gold, silver), (_acc.Gold, _acc.Silver)); Assert.Equal((gold, silver), (GameData._userData._gold, GameData._userData._silver)); }
 
-	// J19
 	[Fact]
 	public void SellingStockItemsPaysTheClientsPriceAndRemovesThem()
 	{
@@ -67,7 +66,6 @@ public class ItemTests : IDisposable
 		Assert.Equal(35, _acc.ItemSlots);
 	}
 
-	// J20
 	[Fact]
 	public void SellingCardsPaysAFifthOfTheirPrice()
 	{
@@ -80,7 +78,7 @@ public class ItemTests : IDisposable
 		Assert.Equal(1, (int)GameData._itemData._cardCntTable[1u]);
 	}
 
-	// J21: pray3 lifts the level-2 chance (95%) to 100%.
+	// pray3 lifts the level-2 chance (95%) to 100%.
 	[Fact]
 	public void EnchantWithPrayScrollRaisesTheLevelForTheShownPrice()
 	{
@@ -110,7 +108,6 @@ public class ItemTests : IDisposable
 		Assert.Equal(990, _acc.Gold);
 	}
 
-	// J22
 	[Fact]
 	public void ExtractMeltsItemsIntoExpCherriesAndScochStones()
 	{
@@ -122,7 +119,6 @@ public class ItemTests : IDisposable
 		Assert.Equal(2u, GameData._userData._cherryCntDict[GameData.Cherry.Exp1]);
 	}
 
-	// J23
 	[Fact]
 	public void PolishTakesTheHtCorePriceAndGivesOneOrTwoOptions()
 	{
@@ -134,7 +130,7 @@ public class ItemTests : IDisposable
 		Assert.Equal(20 - stone, GameData._userData.ScochStone);
 	}
 
-	// J22, J23: an item's grade and required level come from its db_itemBase row: a grade-4 item (the extract and polish tabs list grade 3 and up)
+	// An item's grade and required level come from its db_itemBase row: a grade-4 item (the extract and polish tabs list grade 3 and up)
 	// polishes at its grade's HtCore price and melts into exp cherries (grade times level) and scoch stones (its grade).
 	[Fact]
 	public void AGradeFourItemIsPolishedAndMeltedByItsTableRow()
@@ -161,7 +157,6 @@ public class ItemTests : IDisposable
 		Assert.Equal(50000, _acc.Silver);
 	}
 
-	// J24
 	[Fact]
 	public void CashShopPackagesAreBoughtWithGold()
 	{
@@ -191,7 +186,6 @@ public class ItemTests : IDisposable
 		Assert.False(_game.Raised(Pj1.GameEvent.SilverBuyOutput) || _game.Raised(Pj1.GameEvent.ScochStoneBuyOutput));
 	}
 
-	// J26
 	[Fact]
 	public void MarkerBoughtAtTheTablePriceCanBeActivated()
 	{
@@ -206,7 +200,6 @@ public class ItemTests : IDisposable
 		Assert.Single(_game.Events, e => e.Event == Pj1.GameEvent.MarkerActiveOutput);
 	}
 
-	// J27
 	[Fact]
 	public void ItemStoreListsItemsToBuyWithSilver()
 	{
@@ -220,7 +213,6 @@ public class ItemTests : IDisposable
 		Assert.Equal(5, GameData._shopItemData._itemNormalData._itemList.Count);
 	}
 
-	// J29
 	[Fact]
 	public void PictureShopSellsAPictureForSilverAndGivesOneFreeADay()
 	{
@@ -233,7 +225,6 @@ public class ItemTests : IDisposable
 		Assert.Equal(2, _acc.HeroPics.Count);
 	}
 
-	// J30
 	[Fact]
 	public void ItemGambleDrawsFromTheSlotsTypeAndRefusesAMismatch()
 	{
@@ -262,7 +253,6 @@ public class ItemTests : IDisposable
 		Assert.Equal(1000 - GameData._gambleData._itemGambleUpdateCooltimeResetGold, GameData._userData._gold);
 	}
 
-	// J31
 	[Fact]
 	public void CardGambleAndCardBuyAddCardsForSilver()
 	{
@@ -296,7 +286,7 @@ public class ShopPageTests : IDisposable
 
 	const string Camp = "UI_Camp_MainPage_Temp(Clone)/Anchor/ScrollView/", MsgBox = "UI_MsgBox_Basic(Clone)/Anchor/";
 
-	// J21: an item picked from the list goes on the anvil; the result popup's start button enchants it and shows the outcome.
+	// An item picked from the list goes on the anvil; the result popup's start button enchants it and shows the outcome.
 	[Fact]
 	public void TheBlacksmithEnchantsTheItemPutOnTheAnvil()
 	{
@@ -322,7 +312,7 @@ public class ShopPageTests : IDisposable
 		Assert.Empty(UnityEngine.Engine.Errors);
 	}
 
-	// J19: an item sold from its tooltip's Resale closes the tooltip, and the next item sells the same way.
+	// An item sold from its tooltip's Resale closes the tooltip, and the next item sells the same way.
 	[Fact]
 	public void TheStockClosesTheTooltipOfTheItemItSold()
 	{
@@ -400,7 +390,7 @@ public class ShopPageTests : IDisposable
 		GameClient.ClickPath(Camp + "Bn_ShopBlacksmith");
 	}
 
-	// J22: the picked item melts into cherries and stones, shown row by row on the extract popup.
+	// The picked item melts into cherries and stones, shown row by row on the extract popup.
 	[Fact]
 	public void TheBlacksmithExtractsThePickedItemAndListsWhatItGave()
 	{
@@ -422,7 +412,7 @@ public class ShopPageTests : IDisposable
 		Assert.Empty(UnityEngine.Engine.Errors);
 	}
 
-	// J23: polishing the picked item gives it one or two options, shown on the result popup.
+	// Polishing the picked item gives it one or two options, shown on the result popup.
 	[Fact]
 	public void TheBlacksmithPolishesThePickedItemAndShowsItsNewOptions()
 	{
@@ -458,7 +448,7 @@ public class ShopPageTests : IDisposable
 		Assert.Equal((50000, 1), (_acc.Silver, _acc.ScochStone));
 	}
 
-	// J30: the gamble house shows its slots as their clips end; a slot's buy box names its item type and draws one.
+	// The gamble house shows its slots as their clips end; a slot's buy box names its item type and draws one.
 	[Fact]
 	public void TheGambleHouseSellsTheSlotsItemForSilver()
 	{
@@ -481,7 +471,7 @@ public class ShopPageTests : IDisposable
 		Assert.Empty(UnityEngine.Engine.Errors);
 	}
 
-	// J29: a normal picture bought for silver after the shop's confirm box.
+	// A normal picture bought for silver after the shop's confirm box.
 	[Fact]
 	public void ThePictureShopSellsANormalPictureAfterItsConfirmBox()
 	{
@@ -500,7 +490,7 @@ public class ShopPageTests : IDisposable
 	}
 }
 
-// Issue 31: the buttons that close what a purchase, a polish and an item put on the anvil leave open, pressed as the Player presses them.
+// The buttons that close what a purchase, a polish and an item put on the anvil leave open, pressed as the Player presses them.
 public class ShopCloseButtonTests : IDisposable
 {
 	readonly GameClient _game = new GameClient();
@@ -580,7 +570,7 @@ public class ShopCloseButtonTests : IDisposable
 	}
 }
 
-// Issue 32: the cooldown after a break, which the client shows and leaves the upgrade enabled through.
+// The cooldown after a break, which the client shows and leaves the upgrade enabled through.
 public class EnchantCooldownTests : IDisposable
 {
 	readonly GameClient _game = new GameClient();
@@ -613,7 +603,7 @@ public class EnchantCooldownTests : IDisposable
 		Assert.Equal(100 - CooltimeReset.GetCooltimeResetGold(0), _acc.Gold);
 	}
 
-	// J21: Bn_Reset with no cooldown running takes its gold and closes its box (a second, short of gold, offers the
+	// Bn_Reset with no cooldown running takes its gold and closes its box (a second, short of gold, offers the
 	// gold shop), and the blacksmith goes on to an enchant.
 	[Fact]
 	public void AResetWithNoCooldownTakesItsGoldAndTheEnchantGoesOn()

@@ -5,7 +5,7 @@ using System.Xml;
 using System.Xml.Linq;
 using Xunit;
 
-// Issue 9: one request of each new Protocol family, sent as the game sends it and answered with XML made here, through GameMgr's reply handling.
+// One request of each new Protocol family, sent as the game sends it and answered with XML made here, through GameMgr's reply handling.
 public class ProtocolTests : IDisposable
 {
 	readonly GameClient _game = new GameClient();

@@ -5,7 +5,7 @@ using System.Xml;
 using UnityEngine;
 using Xunit;
 
-// J49-J51, J60: the camp's own pages and Protocol classes against the server stand-in.
+// The camp's own pages and Protocol classes against the server stand-in.
 public class PvpTests : IDisposable
 {
 	readonly GameClient _game = new GameClient();
@@ -60,7 +60,7 @@ public class PvpTests : IDisposable
 		Assert.Equal(1, _acc.Pvp.Ticket);
 	}
 
-	// J50: Bn_Fight -> pvp_battle_start -> the battle through the native core -> pvp_battle_end: the server scores the core's winner.
+	// Bn_Fight -> pvp_battle_start -> the battle through the native core -> pvp_battle_end: the server scores the core's winner.
 	[Fact]
 	public void ANormalArenaFightIsPlayedThroughTheCoreAndScoredByTheServer()
 	{
@@ -117,7 +117,7 @@ public class PvpTests : IDisposable
 		Assert.Equal(GameServer.Handlers.PvpBaseScore, other.Pvp.Score);
 	}
 
-	// J60: a map monster's prepare popup, one hero placed from the bottom list, Bn_Dispatch: the server takes the slot's food.
+	// A map monster's prepare popup, one hero placed from the bottom list, Bn_Dispatch: the server takes the slot's food.
 	[Fact]
 	public void AHeroIsDispatchedAfterAMapMonsterForItsFood()
 	{
@@ -223,7 +223,7 @@ public class PvpTests : IDisposable
 		Assert.True(RunUntil(() => Stage._curPage is AdvancedArenaBattleResult, 40000), string.Join("\n", Engine.Errors));
 	}
 
-	// J51: Bn_Fight -> adv_pvp_battle (the server plays the three teams through the core) -> the battle page replays each battle -> result page.
+	// Bn_Fight -> adv_pvp_battle (the server plays the three teams through the core) -> the battle page replays each battle -> result page.
 	[Fact]
 	public void AnAdvancedArenaFightReplaysTheServersBattlesToTheResultPage()
 	{
@@ -237,7 +237,7 @@ public class PvpTests : IDisposable
 		Assert.Empty(Errors);
 	}
 
-	// J51 with no other account at the level: an opponent made as the normal arena makes one (the starting heroes, a team each) and the
+	// With no other account at the level: an opponent made as the normal arena makes one (the starting heroes, a team each) and the
 	// fight reaches the result page; its record lists it. New accounts start at the operator's level.
 	[Fact]
 	public void WithNoOtherAccountAtTheLevelTheAdvancedArenaMeetsAMadeOpponent()
@@ -288,7 +288,7 @@ public class PvpTests : IDisposable
 	internal static string Answer(string php, XmlDocument input) => System.Xml.Linq.XElement.Parse(GameServer.Server.Answer(php, input.OuterXml).Substring(38)).Element("result").Value;
 }
 
-// Issue 31 item 8: the advanced arena's revenge page, a season's result and the reward list, as a player opens them from the camp.
+// The advanced arena's revenge page, a season's result and the reward list, as a player opens them from the camp.
 public class AdvancedArenaRevengeTests : IDisposable
 {
 	readonly GameClient _game = new GameClient();

@@ -5,7 +5,7 @@ using System.Xml;
 using UnityEngine;
 using Xunit;
 
-// J59 (wanted raid boss) and J76 (tamper report): the game's own pages and Protocol classes against the server stand-in.
+// The wanted raid boss and the tamper report: the game's own pages and Protocol classes against the server stand-in.
 public class RaidTests : IDisposable
 {
 	readonly GameClient _game = new GameClient();
@@ -184,7 +184,7 @@ public class RaidTests : IDisposable
 		Assert.Same(raid, Wanted._wanted._puclibWanted.GetRaidInfo());
 	}
 
-	// J76: the tamper report's reply shows the forced-quit box; any button quits.
+	// The tamper report's reply shows the forced-quit box; any button quits.
 	[Fact]
 	public void TheTamperReportsReplyShowsTheQuitBoxAndItsButtonQuits()
 	{

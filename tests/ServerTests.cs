@@ -57,7 +57,7 @@ public class GameClient : IDisposable
 		return a;
 	}
 
-	// The server's session in the game's token (login itself is the login jobs' part).
+	// The server's session in the game's token (login itself is the login tests' part).
 	static void UseSession(GameServer.Account a)
 	{
 		GameData._userData._tokenNid = GameData._userData._userNid = a.Nid.ToString();
@@ -126,7 +126,7 @@ public class GameClient : IDisposable
 	}
 }
 
-// Issue 12: signup, login and camp_initialize through the game's Protocol classes and GameMgr's reply handling, against the server stand-in.
+// Signup, login and camp_initialize through the game's Protocol classes and GameMgr's reply handling, against the server stand-in.
 public class ServerTests : IDisposable
 {
 	readonly GameClient _game = new GameClient();
@@ -177,7 +177,7 @@ public class ServerTests : IDisposable
 		Assert.Equal(901, CommonUi._basicMsgBox._msgIndex);
 	}
 
-	// J03: the operator's maintenance holds every request back with server_check (the game's inspection box); a client older than the
+	// The operator's maintenance holds every request back with server_check (the game's inspection box); a client older than the
 	// lowest version served gets invalid_version (the update box); the client's own version passes.
 	[Fact]
 	public void MaintenanceAndAnOldClientAreHeldBackWithTheirBoxes()

@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 19, J25: the cash shop's gold tab and the dungeon's PopupCashShop on the default iPhone build: the packs at the prices the
+// The cash shop's gold tab and the dungeon's PopupCashShop on the default iPhone build: the packs at the prices the
 // iOS store lists, and real-money purchases that reach the store's unpaid answer and the game's own handling of it.
 public class ShopTests : IDisposable
 {
@@ -139,7 +139,7 @@ public class ShopTests : IDisposable
 		Assert.True(Engine.Errors.Count == 0, string.Join("\n", Engine.Errors));
 	}
 
-	// Issue 2, J33: chapter 1-7's first clear (its story-level run, map 1071) pays gold, and the world map offers the starter pack
+	// Chapter 1-7's first clear (its story-level run, map 1071) pays gold, and the world map offers the starter pack
 	// (Gechild_001) after the chapter's prize: its products and the store's price; its purchase gets the store's unpaid answer.
 	[Fact]
 	public void ChapterOneSevensFirstClearOffersTheStarterPackWhosePurchaseGetsTheUnpaidAnswer()
@@ -178,7 +178,7 @@ public class ShopTests : IDisposable
 	}
 }
 
-// Issue 31: the camp's sale popups, the loser pack and the dungeon's gold shop on the iPhone build, through their pages: a purchase
+// The camp's sale popups, the loser pack and the dungeon's gold shop on the iPhone build, through their pages: a purchase
 // gets the store's unpaid answer, grants nothing, and the popup closes.
 public class ShopPopupTests : IDisposable
 {

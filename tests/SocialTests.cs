@@ -38,7 +38,7 @@ public class SocialTests : IDisposable
 
 	void MakeFriends() { _me.Friends.Add(_bob.Nid); _bob.Friends.Add(_me.Nid); }
 
-	// ---- J53 friends
+	// ---- friends
 	[Fact]
 	public void FindRequestAndAcceptMakeBothFriendsInTheFriendList()
 	{
@@ -97,7 +97,7 @@ public class SocialTests : IDisposable
 		Assert.Equal(2 * Handlers.FriendGift, _me.FriendPoint);
 	}
 
-	// ---- J54 invite
+	// ---- invite
 	[Fact]
 	public void AnInviteIsRecordedWithItsRewardMailAndTheDailyLimitStopsTheEleventh()
 	{
@@ -130,7 +130,7 @@ public class SocialTests : IDisposable
 
 	static string Label(string path) => UnityEngine.GameObject.Find(path).GetComponent<UILabel>().text;
 
-	// J54 through the page: the SNS invite tab lists the local user's Facebook friends; inviting one sends external_friend_invite,
+	// Through the page: the SNS invite tab lists the local user's Facebook friends; inviting one sends external_friend_invite,
 	// which records the invite and mails its reward, and the friend's invite button goes.
 	[Fact]
 	public void TheInviteTabListsTheFacebookFriendsAndInvitesOne()
@@ -161,7 +161,7 @@ public class SocialTests : IDisposable
 		Assert.Equal(124, CommonUi._basicMsgBox._msgIndex);
 	}
 
-	// J54/J73: after the invite tab's Facebook sign-in, the options' log out; the login page's Facebook init asks the friend list
+	// After the invite tab's Facebook sign-in, the options' log out; the login page's Facebook init asks the friend list
 	// again for the closed tab, answered on a later frame, and the guest logs in again to the camp.
 	[Fact]
 	public void AGuestWhoUsedTheInviteTabLogsOutAndInAgain()
@@ -181,7 +181,7 @@ public class SocialTests : IDisposable
 		Assert.True(GameClient.Settle(() => GameClient.Stage is CampStage && GameClient.Stage._curPage is CampMainPage), string.Join("\n", UnityEngine.Engine.Errors));
 	}
 
-	// ---- J56 mailbox
+	// ---- mailbox
 	[Fact]
 	public void AMailListedAndAcquiredGivesItsPrizeOnce()
 	{
@@ -203,7 +203,7 @@ public class SocialTests : IDisposable
 		Assert.Equal(silver + 700, _me.Silver);
 	}
 
-	// ---- J57 chat events, J58 notices
+	// ---- chat events, notices
 	[Fact]
 	public void ChatEventsAndNoticesOfAReplyReachTheTickerAndTheBanner()
 	{
@@ -221,7 +221,7 @@ public class SocialTests : IDisposable
 		Assert.Equal(ChatUtil.ComposeChatEventLabelStr(new ChatMgr.ChatEvent("0", Handlers.ChatLog[0].Text)), ticker.text);
 	}
 
-	// J57: the actions ChatMgr announces reach every player's chat with what its texts name: a bought picture's hero, a gambled item.
+	// The actions ChatMgr announces reach every player's chat with what its texts name: a bought picture's hero, a gambled item.
 	[Fact]
 	public void APictureBuyAndAnItemGambleReachEveryPlayersChat()
 	{
@@ -237,7 +237,7 @@ public class SocialTests : IDisposable
 		Assert.All(events, e => Assert.NotEmpty(ChatUtil.ComposeChatEventLabelStr(e)));
 	}
 
-	// ---- J61 daily quests
+	// ---- daily quests
 	[Fact]
 	public void AnAcceptedNpcRequestPaysOnceAndCountsForThessia()
 	{
@@ -265,7 +265,7 @@ public class SocialTests : IDisposable
 		Assert.Equal(new[] { 0, 1, 0 }, _me.Quests[0].Counts);	// the NPC request done counts for Thessia
 	}
 
-	// ---- J62 attendance
+	// ---- attendance
 	[Fact]
 	public void TheFirstAttendanceOfTheDayShowsTheCalendarAndMailsTheDaysPrize()
 	{
@@ -279,7 +279,7 @@ public class SocialTests : IDisposable
 		Assert.Single(_me.Messages);
 	}
 
-	// ---- J63 event bonuses
+	// ---- event bonuses
 	[Fact]
 	public void EventBonusesOfTheServerFillTheEventData()
 	{
@@ -295,7 +295,7 @@ public class SocialTests : IDisposable
 		finally { Handlers.EventBonuses.Clear(); }
 	}
 
-	// ---- J65 coupons
+	// ---- coupons
 	[Fact]
 	public void ACouponMailsItsPrizeOnceAndOncePerEvent()
 	{
@@ -322,7 +322,7 @@ public class MailboxPageTests : IDisposable
 
 	public void Dispose() => _game.Dispose();
 
-	// J56: the row of the prefab's sample takes the touch (its Animator starts disabled) and the mail's silver is paid.
+	// The row of the prefab's sample takes the touch (its Animator starts disabled) and the mail's silver is paid.
 	[Fact]
 	public void AMailRowsAcceptButtonPaysItsSilverAndTheRowLeaves()
 	{
@@ -376,7 +376,7 @@ public class FriendPageTests : IDisposable
 
 	public void Dispose() => _game.Dispose();
 
-	// J53: the row plays its delete state (its Animator starts disabled, as the prefab gives it) and then leaves the list.
+	// The row plays its delete state (its Animator starts disabled, as the prefab gives it) and then leaves the list.
 	[Fact]
 	public void AFriendRowsDeleteButtonBreaksTheFriendshipAndTheRowLeaves()
 	{
@@ -414,7 +414,7 @@ public class ThessiaQuestPageTests : IDisposable
 		GameClient.ClickPath("UI_DailyQuest(Clone)/Anchor/Tab_Bn_Thessia/Bn_Quest_Off");
 	}
 
-	// J61: accepted, reopened in progress (a row for each of her three quests) and given up, each answer closing her page back to the
+	// Accepted, reopened in progress (a row for each of her three quests) and given up, each answer closing her page back to the
 	// camp, which asks for the quests again; a set done (the server's counts) pays its prize.
 	[Fact]
 	public void HerQuestIsAcceptedReopenedInProgressGivenUpAndPaysWhenDone()
@@ -450,7 +450,7 @@ public class ChatWindowTests : IDisposable
 
 	public void Dispose() { Handlers.ChatLog.Clear(); _game.Dispose(); }
 
-	// J57: what another player did (his mailed picture taken) reaches this player's main window, which closes again to the ticker.
+	// What another player did (his mailed picture taken) reaches this player's main window, which closes again to the ticker.
 	[Fact]
 	public void AnotherPlayersPictureShowsInTheChatWindowThatTheTickerOpensAndItsCloseShuts()
 	{

@@ -5,7 +5,7 @@ using System.Xml;
 using UnityEngine;
 using Xunit;
 
-// J38/J39 (episode page, temple day nodes, adventure preparation), J43 (weekday temple dungeon), J44 (legacy daily dungeon requests):
+// The episode page, temple day nodes, adventure preparation, the weekday temple dungeon, the legacy daily dungeon requests:
 // the game's own pages, dungeon and Protocol classes against the server stand-in.
 public class TempleTests : IDisposable
 {
@@ -44,7 +44,7 @@ public class TempleTests : IDisposable
 	// The node's button: the template clone under the day's anchor, named as it (Bn_Ch_10001 = Sunday).
 	static GameObject DayNode(int week) => GameObject.Find("UI_Episode(Clone)").transform.Find(string.Format("Anchor/ScrollView/scroll_view_item_parent/EpChMapList/EpChMap_5/NodeMap/Bn_Ch_1000{0}/Bn_Ch_1000{0}", week + 1)).gameObject;
 
-	// J38 + J39: the temple episode asks dailydungeon_info, opens today's node only; entering it, preparation's temple start sends dailydungeon_start.
+	// The temple episode asks dailydungeon_info, opens today's node only; entering it, preparation's temple start sends dailydungeon_start.
 	[Fact]
 	public void TheTempleEpisodeOpensTodaysNodeAndItsPreparationStartsTheRun()
 	{
@@ -123,7 +123,7 @@ public class TempleTests : IDisposable
 	// A press on the object at the path, as the Player gives it.
 	static void Press(string path) { string r = Player.Host.Execute("click " + path); Assert.True(r.StartsWith("clicked"), r + "\n" + string.Join("\n", Engine.Errors.Distinct().TakeLast(3))); Settle(); }
 
-	// J43: DungeonTemple builds the week's board (two paths of 24, linked pairs sharing a server position) with the gargoyle; on auto play
+	// DungeonTemple builds the week's board (two paths of 24, linked pairs sharing a server position) with the gargoyle; on auto play
 	// it runs itself: cherry, card and exp nodes answered by the server, the gargoyle, the goal, dailydungeon_end and back to the episode page.
 	[Fact]
 	public void TheTempleBoardRunsOnAutoPlayToTheGoalAndBanksTheCherries()
@@ -150,7 +150,7 @@ public class TempleTests : IDisposable
 		Assert.True(Settle(() => Stage is CampStage && Stage._curPage?.GetPageName() == "EpisodePage"), string.Join("\n", Engine.Errors.Distinct().TakeLast(4)));
 	}
 
-	// J43: the free-dice card of the hand (DgTempleCardUseAction): its picker, dailydungeon_card_use, the chosen roll moves the marker; the card leaves hand and stock.
+	// The free-dice card of the hand (DgTempleCardUseAction): its picker, dailydungeon_card_use, the chosen roll moves the marker; the card leaves hand and stock.
 	[Fact]
 	public void TheFreeDiceCardMovesTheMarkerByTheChosenRoll()
 	{
@@ -215,7 +215,7 @@ public class TempleTests : IDisposable
 		Assert.Equal(heroes.Select(x => x + GameServer.Handlers.ExpNode), _acc.Heroes.Select(h => h.Exp));
 	}
 
-	// J44: the legacy daily board's gargoyle statue battle: start, a lost battle, a retry refused without gold and paid with it.
+	// The legacy daily board's gargoyle statue battle: start, a lost battle, a retry refused without gold and paid with it.
 	[Fact]
 	public void ALostStatueBattleIsRetriedForGoldAndRefusedWithout()
 	{

@@ -5,7 +5,7 @@ using System.Xml;
 using UnityEngine;
 using Xunit;
 
-// Issue 21: the project's tool scenes played from the Player (--scene NAME) as in the editor, driven by clicks, keys and the
+// The project's tool scenes played from the Player (--scene NAME) as in the editor, driven by clicks, keys and the
 // commands that stand in for the editor (set, call); and the device back key in the game.
 public class ToolTests : IDisposable
 {
@@ -48,7 +48,7 @@ public class ToolTests : IDisposable
 		return doc;
 	}
 
-	// J85: a hero picked from the list, its special action given an effect from the list and a frame, saved to HeroActionViewer.xml.
+	// A hero picked from the list, its special action given an effect from the list and a frame, saved to HeroActionViewer.xml.
 	[Fact]
 	public void HeroToolSavesTheHerosSpecialActionToHeroActionViewerXml()
 	{
@@ -76,7 +76,7 @@ public class ToolTests : IDisposable
 		Assert.Empty(Engine.Errors);
 	}
 
-	// J86: Xml_Save adds a special step 1 (the second skill group shows on the next pick) and creates a hero's entry only once.
+	// Xml_Save adds a special step 1 (the second skill group shows on the next pick) and creates a hero's entry only once.
 	[Fact]
 	public void XmlSaveAddsASpecialStepAndCreatesTheHeroOnce()
 	{
@@ -132,7 +132,7 @@ public class ToolTests : IDisposable
 		Assert.Empty(Engine.Errors);
 	}
 
-	// J84: the editor's selections and action call: the act hero's attack on the target shows its damage count. In a new
+	// The editor's selections and action call: the act hero's attack on the target shows its damage count. In a new
 	// process, as the Player starts the scene: nothing there has loaded NGUI before the battle UI's prefab names its UIButton.
 	[Fact]
 	public void HeroActionViewerPlaysAnActionOnTheTargetAndShowsItsDamage()
@@ -155,7 +155,7 @@ public class ToolTests : IDisposable
 		Assert.Equal(0, player.ExitCode);
 	}
 
-	// J87: the inspector's map and event, then P: the camera at the event's node and the heroes at their offsets from it.
+	// The inspector's map and event, then P: the camera at the event's node and the heroes at their offsets from it.
 	[Fact]
 	public void StoryScenePreviewPlacesTheEventsHeroesAroundItsNode()
 	{
@@ -174,7 +174,7 @@ public class ToolTests : IDisposable
 		Assert.Empty(Engine.Errors);
 	}
 
-	// J88: the Win and Attack buttons play on all four heroes; the thumbnail page hides them.
+	// The Win and Attack buttons play on all four heroes; the thumbnail page hides them.
 	[Fact]
 	public void ImageResourceTestPlaysWinAndAttackOnAllFourHeroes()
 	{
@@ -189,7 +189,7 @@ public class ToolTests : IDisposable
 		Assert.All(heroes, h => Assert.Equal("Attack_F", Anim("ImageResourceTest/HeroSpineGroup/" + h)));
 	}
 
-	// J89: the scripted battle: both leader skills, the four turns of team A and one of team B, the last hit killing B5.
+	// The scripted battle: both leader skills, the four turns of team A and one of team B, the last hit killing B5.
 	[Fact]
 	public void BattleControlTestPlaysItsScriptedBattle()
 	{
@@ -205,7 +205,7 @@ public class ToolTests : IDisposable
 		Assert.Empty(Engine.Errors);
 	}
 
-	// J90: each key of the Spine bench plays its animation; the arrows walk the hero at its speed and stop in Idle.
+	// Each key of the Spine bench plays its animation; the arrows walk the hero at its speed and stop in Idle.
 	[Fact]
 	public void SpineBenchPlaysTheAnimationOfEachKey()
 	{
@@ -223,7 +223,7 @@ public class ToolTests : IDisposable
 		Assert.Equal("Idle", Anim(hero));
 	}
 
-	// J90: each key of the SmoothMoves bench plays its clip; opposite arrows cancel each other.
+	// Each key of the SmoothMoves bench plays its clip; opposite arrows cancel each other.
 	[Fact]
 	public void SmoothMovesBenchPlaysTheClipOfEachKey()
 	{
@@ -244,7 +244,7 @@ public class ToolTests : IDisposable
 		Assert.True(Plays(hero, "Idle"));
 	}
 
-	// J90: each key of the character bench cross-fades to its clip.
+	// Each key of the character bench cross-fades to its clip.
 	[Fact]
 	public void CharacterBenchPlaysTheClipOfEachKey()
 	{
@@ -258,7 +258,7 @@ public class ToolTests : IDisposable
 		Assert.Equal(0.5f, Find("Character_Ani/ChracterObj").transform.localPosition.y, 3);
 	}
 
-	// J92: the pack opens into three hero pieces; each touched piece reveals its book, and OK shows once all three are open.
+	// The pack opens into three hero pieces; each touched piece reveals its book, and OK shows once all three are open.
 	[Fact]
 	public void PackOpenTestRevealsItsThreeBooks()
 	{
@@ -298,7 +298,7 @@ public class ToolTests : IDisposable
 		}
 	}
 
-	// J93: the map editor's load, XML save and binary save, as its editor script calls them: the saved binary equals the loaded one,
+	// The map editor's load, XML save and binary save, as its editor script calls them: the saved binary equals the loaded one,
 	// and the XML loads back; a binary map read as XML fails.
 	[Fact]
 	public void MapEditorLoadsABinaryMapAndSavesItAsXmlAndAsAnEqualBinary()

@@ -3,8 +3,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J68-J71: a new account's first chapter as the login chain starts it (TutorialMgr.TutorialCampInitProcess): the opening movie (J71),
-// chapter 1-1's story (J70) and tutorial guidance (J68), the dungeon's tip viewer (J69); through the Player's press against the server
+// A new account's first chapter as the login chain starts it (TutorialMgr.TutorialCampInitProcess): the opening movie,
+// chapter 1-1's story and tutorial guidance, the dungeon's tip viewer; through the Player's press against the server
 // stand-in.
 public class TutorialTests : IDisposable
 {
@@ -59,7 +59,7 @@ public class TutorialTests : IDisposable
 		Assert.True(WaitFor(() => Pj1._dungeon is DungeonNormal && Pj1._dungeon._curState != null && !Pj1._loadingWindow.IsActive()), Errors);
 	}
 
-	// J71: the opening movie shows its captions as it plays and holds while paused; at its end the first battle demo follows.
+	// The opening movie shows its captions as it plays and holds while paused; at its end the first battle demo follows.
 	[Fact]
 	public void TheOpeningMovieShowsItsCaptionsAndHoldsWhilePausedThenTheFirstBattleDemoFollows()
 	{
@@ -75,7 +75,7 @@ public class TutorialTests : IDisposable
 		Assert.True(WaitFor(() => GameObject.Find("Event_FirstBattleDemo(Clone)") != null), Errors);
 	}
 
-	// J70 + J68: chapter 1-1 opens with its story scene (db_story_trigger at the start node); the scene arms the first battle's tutorial,
+	// Chapter 1-1 opens with its story scene (db_story_trigger at the start node); the scene arms the first battle's tutorial,
 	// which pauses the battle, speaks, and waits for the auto button alone.
 	[Fact]
 	public void ChapterOneOnesStoryAndItsFirstBattlesTutorialGuideTheNewPlayer()
@@ -107,7 +107,7 @@ public class TutorialTests : IDisposable
 		Assert.NotEqual(BattlePlayer.PlayOrder.Pause, Pj1._battlePlayer._playOrder);
 	}
 
-	// J68: at the login after chapter 1-1's story run (map 1011) is cleared, the world map's guidance
+	// At the login after chapter 1-1's story run (map 1011) is cleared, the world map's guidance
 	// speaks, then leads through chapter 1-2's node, its entry and its start, one button at a time.
 	[Fact]
 	public void AfterChapterOneOneTheWorldMapsGuidanceLeadsIntoChapterOneTwo()
@@ -131,7 +131,7 @@ public class TutorialTests : IDisposable
 		Assert.Equal("1021", account.Run.MapId);
 	}
 
-	// J69: the dungeon's tip menu opens the card tip: its cards' names and texts, its steps shown one after another for their animation's
+	// The dungeon's tip menu opens the card tip: its cards' names and texts, its steps shown one after another for their animation's
 	// length, Bn_Up wrapping to the first; Bn_Close closes it.
 	[Fact]
 	public void TheCardTipShowsItsCardsStepsOnAndClosesBackToTheBoard()

@@ -43,7 +43,7 @@ namespace GameServer
 			("hero_revive", "gold", 10), ("battle_retry", "gold", 10),
 		};
 
-		// Each job area registers its requests in its own file (Handlers.<Area>.cs).
+		// Each area registers its requests in its own file (Handlers.<Area>.cs).
 		static partial void RegisterHeroes();
 		static partial void RegisterItems();
 		static partial void RegisterDungeons();
