@@ -113,8 +113,8 @@ public class BtPrepareState : BtBaseState
         // Example: each living hero at index i starts its entrance at pre-space + i × gap, and its
         // depth returns kBattlePrepareZRecoverTime later. Dead heroes still use up their index
         // slot.
-        float num = this._activeTime + BattleSetting.kBattlePreparePreSpaceTime;
-        float num2 = this._activeTime;
+        float firstAppearTime = this._activeTime + BattleSetting.kBattlePreparePreSpaceTime;
+        float lastZRecoverTime = this._activeTime;
         // Living heroes are drawn one unit further in z than the background until their depth is
         // restored.
         float z = this._battle._battleBgGo.transform.position.z + 1f;
@@ -128,17 +128,16 @@ public class BtPrepareState : BtBaseState
                 // with the start-fight page.
                 Util.Assert(btHero._heroCmpt.GetHeroHeaderUi().activeInHierarchy, string.Empty);
                 btHero._heroCmpt.GetHeroHeaderUi().SetActive(false);
-                float num3 = num + BattleSetting.kBattlePrepareAppearGapTime * (float)i;
-                float triggerTime = num3;
-                float num4 = num3 + BattleSetting.kBattlePrepareZRecoverTime;
+                float triggerTime = firstAppearTime + BattleSetting.kBattlePrepareAppearGapTime * i;
+                float zRecoverTime = triggerTime + BattleSetting.kBattlePrepareZRecoverTime;
                 // Holds the latest depth-restore time; the start-fight page and the end time are
                 // both measured from it.
-                num2 = Mathf.Max(num2, num4);
+                lastZRecoverTime = Mathf.Max(lastZRecoverTime, zRecoverTime);
                 BtPrepareAppearBattle btPrepareAppearBattle = new BtPrepareAppearBattle();
                 btPrepareAppearBattle._triggerTime = triggerTime;
                 btPrepareAppearBattle._btHero = btHero;
                 BtPrepareZRecover btPrepareZRecover = new BtPrepareZRecover();
-                btPrepareZRecover._triggerTime = num4;
+                btPrepareZRecover._triggerTime = zRecoverTime;
                 btPrepareZRecover._btHero = btHero;
                 btPrepareZRecover._recoverZ = btHero._heroCmpt.gameObject.transform.position.z;
                 Vector3 position = btHero._heroCmpt.gameObject.transform.position;
@@ -152,8 +151,8 @@ public class BtPrepareState : BtBaseState
                 Ani.Play(btHero.GetHeroSkelAni(), "Idle_Attack", null, null);
             }
         }
-        this._uiStartFightTime = num2 + BattleSetting.kBattlePrepareUI_StartFight_modTime;
-        this._deactiveTime = num2 + BattleSetting.kBattlePreparePostSpaceTime;
+        this._uiStartFightTime = lastZRecoverTime + BattleSetting.kBattlePrepareUI_StartFight_modTime;
+        this._deactiveTime = lastZRecoverTime + BattleSetting.kBattlePreparePostSpaceTime;
     }
 
     public override void Deactivate()
