@@ -27,11 +27,11 @@ public class CnCmdStoryPosition : CnCmd
 		{
 			Pj1._dungeon._dungeonUi._cpDungeonPlayData._cameraMoveDuration = (float)Convert.ToDouble(param3);
 		}
-		bool flag = false;
+		bool moveMarker = false;
 		string param4 = base.GetParam(4);
 		if (param4 != string.Empty && param4 != "0")
 		{
-			flag = true;
+			moveMarker = true;
 		}
 		if (base.GetCmd() == "story_position")
 		{
@@ -41,17 +41,16 @@ public class CnCmdStoryPosition : CnCmd
 			// "1,2" with rate (0.5,0.5) adds (0.5,1).
 			position.x += Convert.ToSingle(param.Substring(0, param.IndexOf(","))) * screenRateVector.x;
 			position.y += Convert.ToSingle(param.Substring(param.IndexOf(",") + 1)) * screenRateVector.y;
-			if (flag)
+			if (moveMarker)
 			{
 				if (Pj1._dungeon != null && Pj1._dungeon._tileMapMgr != null)
 				{
 					// Depth grows with x and with |y| times the row width, so markers further
 					// along the map sort in front.
-					float num = 0.98f / Pj1._dungeon._tileMapMgr._tileScale;
-					float num2 = position.x * (float)Pj1._dungeon._tileMapMgr._tileMap._tileSize;
-					float num3 = position.y;
-					float num4 = (num2 * num + (float)Pj1._dungeon._tileMapMgr._tileMap._maxTileX * Mathf.Abs(num3 * num)) * 0.001f;
-					Pj1._dungeon._userMarkerData._marker.transform.position = new Vector3(num2, num3, -num4 * num);
+					float scale = 0.98f / Pj1._dungeon._tileMapMgr._tileScale;
+					float markerX = position.x * Pj1._dungeon._tileMapMgr._tileMap._tileSize;
+					float depth = (markerX * scale + Pj1._dungeon._tileMapMgr._tileMap._maxTileX * Mathf.Abs(position.y * scale)) * 0.001f;
+					Pj1._dungeon._userMarkerData._marker.transform.position = new Vector3(markerX, position.y, -depth * scale);
 				}
 				else
 				{
@@ -66,7 +65,7 @@ public class CnCmdStoryPosition : CnCmd
 			// Param 1 is a node number on layer 0.
 			DgNode.NodeId nodeId = new DgNode.NodeId(0, Convert.ToInt32(param));
 			Vector3 pos = Pj1._dungeon.GetNode(nodeId).GetPos();
-			if (flag)
+			if (moveMarker)
 			{
 				Pj1._dungeon._userMarkerData._marker.transform.position = pos;
 			}
