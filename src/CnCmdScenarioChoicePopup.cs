@@ -18,25 +18,25 @@ public class CnCmdScenarioChoicePopup : CnCmd
 		// command ends at once.
 		if (GameData._dungeonData._replayStory)
 		{
-			int num = 0;
+			int choiceIndex = 0;
 			for (int i = 0; i < MapUtil._choiceMapList.Count; i++)
 			{
 				// Choice map ids carry the episode id in their thousands, so 3012 / 1000 gives
 				// episode 3.
-				int num2 = MapUtil._choiceMapList[i] / 1000;
-				if (num2 == GameData._dungeonData._epId)
+				int epId = MapUtil._choiceMapList[i] / 1000;
+				if (epId == GameData._dungeonData._epId)
 				{
-					num = MapUtil.GetChoiceIndex(MapUtil._choiceMapList[i]);
+					choiceIndex = MapUtil.GetChoiceIndex(MapUtil._choiceMapList[i]);
 					// A negative stored index falls back to the first choice.
-					if (num < 0)
+					if (choiceIndex < 0)
 					{
-						num = 0;
+						choiceIndex = 0;
 					}
 					break;
 				}
 			}
-			this._cinemaPlayer._selectScenarioIndex = num;
-			MapUtil._story_Choices_Index = num;
+			this._cinemaPlayer._selectScenarioIndex = choiceIndex;
+			MapUtil._story_Choices_Index = choiceIndex;
 			this._isEnd = true;
 			this._cinemaPlayer._bubbleMgr.ClearAllObject();
 		}
@@ -52,32 +52,32 @@ public class CnCmdScenarioChoicePopup : CnCmd
 			namePersonCodes[2] = base.GetParam(3);
 			namePersonCodes[3] = base.GetParam(4);
 			namePersonCodes[4] = base.GetParam(5);
-			string text = base.GetText();
-			string[] array = text.Split(new char[]
+			string choiceText = base.GetText();
+			string[] choiceLabels = choiceText.Split(new char[]
 			{
 				'/'
 			});
 			// The text holds one label per choice, split on '/', so "A/B" gives two choices,
 			// Select_0 and Select_1.
-			this._choiceCount = array.Length;
+			this._choiceCount = choiceLabels.Length;
 			for (int j = 0; j < this._choiceCount; j++)
 			{
-				string text2 = "Select_" + j;
-				Transform transform = this._cinemaPlayer._storyGo.transform.Find("Anchor/" + text2);
-				transform.gameObject.SetActive(true);
-				transform.FindChild(text2).gameObject.SetActive(true);
+				string selectName = "Select_" + j;
+				Transform selectTr = this._cinemaPlayer._storyGo.transform.Find("Anchor/" + selectName);
+				selectTr.gameObject.SetActive(true);
+				selectTr.FindChild(selectName).gameObject.SetActive(true);
 				// Each hero model goes into the list so Deactivate can destroy it.
-				GameObject gameObject = Pj1._gameMgr.PopHeroModelFromHeroPersonCode(transform.gameObject, namePersonCodes[j], 0, false, false, false);
-				this._heroObjList.Add(gameObject);
-				Transform transform2 = transform.FindChild("Sprite_Hero");
-				gameObject.transform.parent = transform.transform;
+				GameObject heroModelGo = Pj1._gameMgr.PopHeroModelFromHeroPersonCode(selectTr.gameObject, namePersonCodes[j], 0, false, false, false);
+				this._heroObjList.Add(heroModelGo);
+				Transform heroSpriteTr = selectTr.FindChild("Sprite_Hero");
+				heroModelGo.transform.parent = selectTr.transform;
 				// Set one unit nearer along z than the hero sprite so the model draws in front of
 				// it.
-				gameObject.transform.localPosition = new Vector3(transform2.localPosition.x, transform2.localPosition.y, transform2.localPosition.z - 1f);
-				gameObject.transform.localScale = transform2.localScale;
+				heroModelGo.transform.localPosition = new Vector3(heroSpriteTr.localPosition.x, heroSpriteTr.localPosition.y, heroSpriteTr.localPosition.z - 1f);
+				heroModelGo.transform.localScale = heroSpriteTr.localScale;
 				// One layer above the slot so the model renders over the NGUI slot.
-				UiUtil.SetUiLayer(gameObject.transform, transform.gameObject.layer + 1);
-				transform.FindChild("Label_contents").GetComponent<UILabel>().text = array[j];
+				UiUtil.SetUiLayer(heroModelGo.transform, selectTr.gameObject.layer + 1);
+				selectTr.FindChild("Label_contents").GetComponent<UILabel>().text = choiceLabels[j];
 			}
 			// Skip, pause and play stay hidden while choosing; Deactivate restores only pause and
 			// skip.
@@ -111,27 +111,27 @@ public class CnCmdScenarioChoicePopup : CnCmd
 		if (name.StartsWith("Select_"))
 		{
 			// The index is taken from the touched object name, such as "Select_2" giving 2.
-			int num = Convert.ToInt32(name.Substring("Select_".Length));
-			this._cinemaPlayer._selectScenarioIndex = num;
+			int selectIndex = Convert.ToInt32(name.Substring("Select_".Length));
+			this._cinemaPlayer._selectScenarioIndex = selectIndex;
 			for (int i = 0; i < this._choiceCount; i++)
 			{
-				string text = "Select_" + i;
-				Transform transform = this._cinemaPlayer._storyGo.transform.Find("Anchor/" + text);
-				if (i != num)
+				string selectName = "Select_" + i;
+				Transform selectTr = this._cinemaPlayer._storyGo.transform.Find("Anchor/" + selectName);
+				if (i != selectIndex)
 				{
-					transform.gameObject.SetActive(false);
+					selectTr.gameObject.SetActive(false);
 				}
 				else
 				{
-					transform.FindChild(text).gameObject.SetActive(false);
-					this._playAnimator = transform.GetComponent<Animator>();
+					selectTr.FindChild(selectName).gameObject.SetActive(false);
+					this._playAnimator = selectTr.GetComponent<Animator>();
 					this._playAnimator.Play(this._playName);
 					// Zero marks "animation started, length not yet read"; Update replaces it with
 					// the clip length.
 					this._disableAnimationTime = 0f;
 				}
 			}
-			MapUtil._story_Choices_Index = num;
+			MapUtil._story_Choices_Index = selectIndex;
 		}
 	}
 
