@@ -9,31 +9,31 @@ public class CashPrizeIcon : ResultPrizeIcon
 {
 	public override void Draw(CommonPrize prize)
 	{
-		GameObject gameObject = this._go.transform.Find("unlock_goods").gameObject;
-		GameObject gameObject2 = this._go.transform.Find("Item_info").gameObject;
-		UISprite component = gameObject.transform.Find("unlock_item").GetComponent<UISprite>();
-		UILabel component2 = gameObject2.transform.Find("Label_grade7").GetComponent<UILabel>();
+		GameObject goodsGo = this._go.transform.Find("unlock_goods").gameObject;
+		GameObject infoGo = this._go.transform.Find("Item_info").gameObject;
+		UISprite goodsSprite = goodsGo.transform.Find("unlock_item").GetComponent<UISprite>();
+		UILabel amountLabel = infoGo.transform.Find("Label_grade7").GetComponent<UILabel>();
 		// Lifts the shop effect one layer above the icon so it renders on top.
-		NGUITools.SetLayer(gameObject.transform.Find("shop_effect").gameObject, this._go.layer + 1);
-		gameObject.SetActive(true);
-		gameObject2.SetActive(true);
+		NGUITools.SetLayer(goodsGo.transform.Find("shop_effect").gameObject, this._go.layer + 1);
+		goodsGo.SetActive(true);
+		infoGo.SetActive(true);
 		switch (prize.Type)
 		{
 		case CommonPrize.CommonType.Silver:
-			component.spriteName = "icon_silvercoin";
+			goodsSprite.spriteName = "icon_silvercoin";
 			break;
 		case CommonPrize.CommonType.Gold:
-			component.spriteName = "icon_goldcoin";
+			goodsSprite.spriteName = "icon_goldcoin";
 			break;
 		case CommonPrize.CommonType.Stone:
-			component.spriteName = "polish_stone";
+			goodsSprite.spriteName = "polish_stone";
 			break;
 		case CommonPrize.CommonType.Fpoint:
-			component.spriteName = "icon_fspoint";
+			goodsSprite.spriteName = "icon_fspoint";
 			break;
 		}
 		// N0 adds group separators and no decimals, e.g. 1234567 shows as "1,234,567" in an en-US
 		// culture.
-		component2.text = string.Format("{0:N0}", prize.Param1);
+		amountLabel.text = string.Format("{0:N0}", prize.Param1);
 	}
 }
