@@ -83,25 +83,25 @@ public class FriendListScrollCell : VerticalScrollCell
             return;
         }
         Friend.FriendData friendData = Friend.GetFriendData(this.Index, Friend.FRIEND_TYPE.FRIEND);
-        UISprite component = this._verItemGo.transform.Find("friends_ani/Sprite_PvpClass").GetComponent<UISprite>();
+        UISprite pvpClassSprite = this._verItemGo.transform.Find("friends_ani/Sprite_PvpClass").GetComponent<UISprite>();
         string spriteName = string.Format("pvpClass_{0:D3}", friendData._adv_pvp_tier);
-        component.spriteName = spriteName;
-        UITexture component2 = this._verItemGo.transform.Find("friends_ani/Sprite_Profile").GetComponent<UITexture>();
+        pvpClassSprite.spriteName = spriteName;
+        UITexture profileTexture = this._verItemGo.transform.Find("friends_ani/Sprite_Profile").GetComponent<UITexture>();
         string textureName = string.Format("thumb{0}", Util.GetThreeFiguresHeroPersonCodeStr(friendData._person_code.ToString(), true));
-        Util.SetHeroThumb(component2, textureName, friendData._clothes_index, UIDrawCall.Clipping.AlphaClip);
-        Rect uvRect = component2.uvRect;
+        Util.SetHeroThumb(profileTexture, textureName, friendData._clothes_index, UIDrawCall.Clipping.AlphaClip);
+        Rect uvRect = profileTexture.uvRect;
         // Crops the thumbnail to its upper 65%: y 0.35 plus height 0.65 reaches the top edge at
         // 1.0.
         uvRect.y = 0.35f;
         uvRect.height = 0.65f;
-        component2.uvRect = uvRect;
-        string text = string.Format("Lv{0}. {1}", friendData._level, friendData._sid);
-        this._verItemGo.transform.Find("friends_ani/Label_Name").GetComponent<UILabel>().text = text;
-        this._verItemGo.transform.Find("friends_ani/Label_ConnectTime").GetComponent<UILabel>().text = string.Format(TableData.GetStr("db_text_ui", "text_recent_login", "text"), Util.GetTimeString(friendData._last_login_date));
+        profileTexture.uvRect = uvRect;
+        string nameText = string.Format("Lv{0}. {1}", friendData._level, friendData._sid);
+        this._verItemGo.transform.Find("friends_ani/Label_Name").GetComponent<UILabel>().text = nameText;
+        this._verItemGo.transform.Find("friends_ani/Label_ConnectTime").GetComponent<UILabel>().text = string.Format(TableData.GetStr("db_text_ui", "text_recent_login", "nameText"), Util.GetTimeString(friendData._last_login_date));
         // Sending opens 86400 seconds (24 hours) after the last send; e.g. last send 1000 gives
         // 87400.
-        int num = Convert.ToInt32(friendData._last_point_send) + 86400;
-        TimeSpan remainingTimeSpan = Util.GetRemainingTimeSpan(num);
+        int sendOpenTime = Convert.ToInt32(friendData._last_point_send) + 86400;
+        TimeSpan remainingTimeSpan = Util.GetRemainingTimeSpan(sendOpenTime);
         // A pending gift to collect takes priority over the send cooldown state.
         if (friendData._has_received_point)
         {
@@ -115,8 +115,8 @@ public class FriendListScrollCell : VerticalScrollCell
             this._btnTake.SetActive(false);
             this._btnSend.SetActive(false);
             this._btnTime.SetActive(true);
-            string text2 = Util.GetRemainingTime(num.ToString());
-            this._btnTime.transform.Find("Label").GetComponent<UILabel>().text = text2;
+            string remainingTimeText = Util.GetRemainingTime(sendOpenTime.ToString());
+            this._btnTime.transform.Find("Label").GetComponent<UILabel>().text = remainingTimeText;
             return;
         }
         this._btnTake.SetActive(false);

@@ -85,19 +85,19 @@ public class FriendReqListScrollCell : VerticalScrollCell
             return;
         }
         Friend.FriendData friendData = Friend.GetFriendData(this.Index, Friend.FRIEND_TYPE.FRIEND_REQ);
-        UISprite component = this._verItemGo.transform.Find("friends_ani/Sprite_PvpClass").GetComponent<UISprite>();
+        UISprite pvpClassSprite = this._verItemGo.transform.Find("friends_ani/Sprite_PvpClass").GetComponent<UISprite>();
         string spriteName = string.Format("pvpClass_{0:D3}", friendData._adv_pvp_tier);
-        component.spriteName = spriteName;
-        UITexture component2 = this._verItemGo.transform.Find("friends_ani/Sprite_Profile").GetComponent<UITexture>();
+        pvpClassSprite.spriteName = spriteName;
+        UITexture profileTexture = this._verItemGo.transform.Find("friends_ani/Sprite_Profile").GetComponent<UITexture>();
         string textureName = string.Format("thumb{0}", Util.GetThreeFiguresHeroPersonCodeStr(friendData._person_code.ToString(), true));
-        Util.SetHeroThumb(component2, textureName, friendData._clothes_index, UIDrawCall.Clipping.AlphaClip);
-        Rect uvRect = component2.uvRect;
+        Util.SetHeroThumb(profileTexture, textureName, friendData._clothes_index, UIDrawCall.Clipping.AlphaClip);
+        Rect uvRect = profileTexture.uvRect;
         uvRect.y = 0.35f;
         uvRect.height = 0.65f;
-        component2.uvRect = uvRect;
-        string text = string.Format("Lv{0}. {1}", friendData._level, friendData._sid);
-        this._verItemGo.transform.Find("friends_ani/Label_Name").GetComponent<UILabel>().text = text;
-        this._verItemGo.transform.Find("friends_ani/Label_ConnectTime").GetComponent<UILabel>().text = string.Format(TableData.GetStr("db_text_ui", "text_recent_login", "text"), Util.GetTimeString(friendData._last_login_date));
+        profileTexture.uvRect = uvRect;
+        string nameText = string.Format("Lv{0}. {1}", friendData._level, friendData._sid);
+        this._verItemGo.transform.Find("friends_ani/Label_Name").GetComponent<UILabel>().text = nameText;
+        this._verItemGo.transform.Find("friends_ani/Label_ConnectTime").GetComponent<UILabel>().text = string.Format(TableData.GetStr("db_text_ui", "text_recent_login", "nameText"), Util.GetTimeString(friendData._last_login_date));
     }
 
     /// <summary>
