@@ -139,10 +139,10 @@ public class Episode : BasePage
             {
                 if (node != null)
                 {
-                    string text = TableData.GetStr("db_text_chapter_title", "ep6ch" + (int)diffi);
-                    node.Find("Close/Name/Label_Name").GetComponent<UILabel>().text = text;
-                    node.Find("Open/Name/Label_Name").GetComponent<UILabel>().text = text;
-                    node.Find("Select/Name/Label_Name").GetComponent<UILabel>().text = text;
+                    string chapterTitle = TableData.GetStr("db_text_chapter_title", "ep6ch" + (int)diffi);
+                    node.Find("Close/Name/Label_Name").GetComponent<UILabel>().text = chapterTitle;
+                    node.Find("Open/Name/Label_Name").GetComponent<UILabel>().text = chapterTitle;
+                    node.Find("Select/Name/Label_Name").GetComponent<UILabel>().text = chapterTitle;
 
                     string[] strKeys = { "ep_normal", "ep_hard", "ep_elite" };
                     /// strKeys 갯수만큼 난이도 텍스트 테이블이 있기 때문에
@@ -150,14 +150,14 @@ public class Episode : BasePage
                     string strDifficult = TableData.GetStr("db_text_ui", strKeys[(int)diffi - 1]);
 
                     string formatValue = TableData.GetStr("db_text_ui", "expedition_type");
-                    string text2 = string.Format("{0} {1}",
+                    string membersText = string.Format("{0} {1}",
                         string.Format(formatValue, GameData._expeditionData.GetMembersMax((int)diffi)), strDifficult);
-                    node.FindChild("Open/Name/LB_MapLv").GetComponent<UILabel>().text = text2;
-                    node.FindChild("Select/Name/LB_MapLv").GetComponent<UILabel>().text = text2;
+                    node.FindChild("Open/Name/LB_MapLv").GetComponent<UILabel>().text = membersText;
+                    node.FindChild("Select/Name/LB_MapLv").GetComponent<UILabel>().text = membersText;
 
-                    string text3 = string.Format(TableData.GetStr("db_text_ui", "expedition_req_level"),
+                    string reqLevelText = string.Format(TableData.GetStr("db_text_ui", "expedition_req_level"),
                         GameData._expeditionData.GetReqLevel(diffi));
-                    node.Find("Close/Name/LB_openLevel").GetComponent<UILabel>().text = text3;
+                    node.Find("Close/Name/LB_openLevel").GetComponent<UILabel>().text = reqLevelText;
                 }
             }
 
