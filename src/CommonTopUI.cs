@@ -198,10 +198,9 @@ public class CommonTopUI
 			{
 				// Shown as minutes:seconds. Minutes are not wrapped at 60, so 3700 seconds shows
 				// as "61:40".
-				int num1 = (int)(fVarDTime / (long)60);
-				int num2 = (int)(fVarDTime % (long)60);
-				object[] objArray = new object[] { num1, num2 };
-				empty = string.Format("{0:00}:{1:00}", objArray);
+				int minutes = (int)(fVarDTime / 60);
+				int seconds = (int)(fVarDTime % 60);
+				empty = string.Format("{0:00}:{1:00}", minutes, seconds);
 			}
 		}
 		// An empty label means food is full or a point was just granted this tick.
@@ -242,8 +241,7 @@ public class CommonTopUI
 			{
 				// Only Minutes and Seconds are formatted, so any hours in the remaining time are
 				// not shown.
-				object[] minutes = new object[] { remainingTimeSpan.Minutes, remainingTimeSpan.Seconds };
-				empty = string.Format("{0:00}:{1:00}", minutes);
+				empty = string.Format("{0:00}:{1:00}", remainingTimeSpan.Minutes, remainingTimeSpan.Seconds);
 			}
 		}
 		_topUi.transform.Find("Anchor/Cash/BattlePoint/Label_Time").GetComponent<UILabel>().text = empty;
