@@ -37,8 +37,8 @@ public class CommonTroopInfo
 		int rank;
 		int point;
 		int bestPoint;
-		UILabel component = _troopInfoGo.transform.Find("Label_Name").GetComponent<UILabel>();
-		component.text = string.Format("Lv{0} {1}", userLevel, userName);
+		UILabel nameLabel = _troopInfoGo.transform.Find("Label_Name").GetComponent<UILabel>();
+		nameLabel.text = string.Format("Lv{0} {1}", userLevel, userName);
 		// Rank data comes from the stored opponent info, not from the user arguments.
 		AdvancedArenaData.BaseInfo otherInfo = GameData._advancedArenaData.GetOtherInfo();
 		int curTier = (int)otherInfo.CurTier;
@@ -50,8 +50,8 @@ public class CommonTroopInfo
 		for (int i = 0; i < 3; i++)
 		{
 			string str = string.Format("Bn_Unit_{0}/Info", i);
-			Transform transforms = _troopInfoGo.transform.Find(str);
-			UILabel uILabel = transforms.Find("Label_Power").GetComponent<UILabel>();
+			Transform infoTr = _troopInfoGo.transform.Find(str);
+			UILabel powerLabel = infoTr.Find("Label_Power").GetComponent<UILabel>();
 			TeamData.Team otherTeam = GameData._advancedArenaData.GetOtherTeam(i);
 			int totalPower = 0;
 			for (int j = 0; j < otherTeam._dpHeroList.Count; j++)
@@ -62,19 +62,19 @@ public class CommonTroopInfo
 				// heroes.
 				if (otherTeam._dpHeroList[j]._id == otherTeam._leaderHeroId)
 				{
-					UITexture componentInChildren = transforms.Find("Texture_Thumb").GetComponent<UITexture>();
-					UISprite uISprite = transforms.Find("Sprite_Grade").GetComponent<UISprite>();
-					UISprite component1 = transforms.Find("Sprite_Grade_Bg").GetComponent<UISprite>();
-					Util.SetHeroThumb(componentInChildren, heroData._code, heroData._clothesIndex, false, UIDrawCall.Clipping.AlphaClip);
+					UITexture thumbTexture = infoTr.Find("Texture_Thumb").GetComponent<UITexture>();
+					UISprite gradeSprite = infoTr.Find("Sprite_Grade").GetComponent<UISprite>();
+					UISprite gradeBgSprite = infoTr.Find("Sprite_Grade_Bg").GetComponent<UISprite>();
+					Util.SetHeroThumb(thumbTexture, heroData._code, heroData._clothesIndex, false, UIDrawCall.Clipping.AlphaClip);
 					string heroGradeSpriteName = Util.GetHeroGradeSpriteName(heroData._code.ToString());
 					string heroGradeBgSpriteName = Util.GetHeroGradeBgSpriteName(heroData._code.ToString());
-					uISprite.spriteName = heroGradeSpriteName;
-					component1.spriteName = heroGradeBgSpriteName;
+					gradeSprite.spriteName = heroGradeSpriteName;
+					gradeBgSprite.spriteName = heroGradeBgSpriteName;
 				}
 				// Each hero's power includes that hero's equipped items.
 				totalPower = totalPower + heroData.GetTotalPower(GameData._advancedArenaData.GetOtherItemList(heroData._id));
 			}
-			uILabel.text = string.Format("{0:N0}", totalPower);
+			powerLabel.text = string.Format("{0:N0}", totalPower);
 		}
 	}
 
