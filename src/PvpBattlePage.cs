@@ -160,8 +160,8 @@ public class PvpBattlePage
 	{
 		if (button == BasicMsgBox.Button.ButtonClosed)
 		{
-			string flag1 = customData01 as string;
-			if (flag1 == "BreakFriend")
+			string customId = customData01 as string;
+			if (customId == "BreakFriend")
 			{
 			}
 			return;
