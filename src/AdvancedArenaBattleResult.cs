@@ -55,13 +55,13 @@ public class AdvancedArenaBattleResult : BasePage
             this.lbl_battle_time = this.trsf_result.Find("Anchor/Label_Battle_Time").GetComponent<UILabel>();
             // 3 teams by 5 heroes. Slot [2,4] is bound to "Anchor/Members/Unit_2/4".
             this.adv_statistics_slot_unit = new AdvancedArenaStatisticsSlot[3, 5];
-            for (int index1 = 0; index1 < this.adv_statistics_slot_unit.GetLength(0); ++index1)
+            for (int team = 0; team < this.adv_statistics_slot_unit.GetLength(0); ++team)
             {
-                for (int index2 = 0; index2 < this.adv_statistics_slot_unit.GetLength(1); ++index2)
+                for (int slot = 0; slot < this.adv_statistics_slot_unit.GetLength(1); ++slot)
                 {
-                    this.adv_statistics_slot_unit[index1, index2] = new AdvancedArenaStatisticsSlot();
-                    string path = string.Format("Anchor/Members/Unit_{0}/{1}", (object) index1, (object) index2);
-                    this.adv_statistics_slot_unit[index1, index2].Init(this.trsf_result.Find(path));
+                    this.adv_statistics_slot_unit[team, slot] = new AdvancedArenaStatisticsSlot();
+                    string path = string.Format("Anchor/Members/Unit_{0}/{1}", team, slot);
+                    this.adv_statistics_slot_unit[team, slot].Init(this.trsf_result.Find(path));
                 }
             }
         }
@@ -73,10 +73,10 @@ public class AdvancedArenaBattleResult : BasePage
         this.comp_rating = (AdvancedArenaStatisticsCompnent) null;
         if (this.adv_statistics_slot_unit != null)
         {
-            for (int index1 = 0; index1 < this.adv_statistics_slot_unit.GetLength(0); ++index1)
+            for (int team = 0; team < this.adv_statistics_slot_unit.GetLength(0); ++team)
             {
-                for (int index2 = 0; index2 < this.adv_statistics_slot_unit.GetLength(1); ++index2)
-                    this.adv_statistics_slot_unit[index1, index2].Uninit();
+                for (int slot = 0; slot < this.adv_statistics_slot_unit.GetLength(1); ++slot)
+                    this.adv_statistics_slot_unit[team, slot].Uninit();
             }
         }
         this.adv_statistics_slot_unit = (AdvancedArenaStatisticsSlot[,]) null;
@@ -193,35 +193,29 @@ public class AdvancedArenaBattleResult : BasePage
     {
         // "N0" groups thousands by the current culture, for example 12345 shows as "12,345". The
         // table text must contain {0}.
-        string str1 = string.Format("{0:N0}", (object) GameData._advancedArenaData.GetTotalActionCount());
-        string str2 = TableData.GetStr("db_advanced_arena", "advanced_arena_total_actor_count", "text");
-        string format = str2;
-        object[] objArray = new object[1];
-        int index = 0;
-        string str3 = str1;
-        objArray[index] = (object) str3;
-        string str4 = string.Format(format, objArray);
-        this.lbl_battle_time.text = str4;
+        string actionCount = string.Format("{0:N0}", GameData._advancedArenaData.GetTotalActionCount());
+        string format = TableData.GetStr("db_advanced_arena", "advanced_arena_total_actor_count", "text");
+        this.lbl_battle_time.text = string.Format(format, actionCount);
     }
 
     private void DrawStatisticsSlot()
     {
         // The enum names "left" and "right" are the keys GetBattleTeamArr expects.
-        string str = this.viewTeam.ToString();
-        TeamData.Team[] battleTeamArr = GameData._advancedArenaData.GetBattleTeamArr(str);
-        for (int index1 = 0; index1 < this.adv_statistics_slot_unit.GetLength(0); ++index1)
+        string teamKey = this.viewTeam.ToString();
+        TeamData.Team[] battleTeamArr = GameData._advancedArenaData.GetBattleTeamArr(teamKey);
+        for (int team = 0; team < this.adv_statistics_slot_unit.GetLength(0); ++team)
         {
-            for (int index2 = 0; index2 < this.adv_statistics_slot_unit.GetLength(1); ++index2)
+            for (int slot = 0; slot < this.adv_statistics_slot_unit.GetLength(1); ++slot)
             {
                 // Slots beyond the team's hero count are drawn empty, so a team with 3 heroes
                 // leaves slots 3 and 4 blank.
-                if (index2 < battleTeamArr[index1]._dpHeroList.Count)
+                if (slot < battleTeamArr[team]._dpHeroList.Count)
                 {
-                    TeamData.Team.DpHero dpHero = battleTeamArr[index1]._dpHeroList[index2];
-                    this.adv_statistics_slot_unit[index1, index2].Draw(str, dpHero);
+                    TeamData.Team.DpHero dpHero = battleTeamArr[team]._dpHeroList[slot];
+                    this.adv_statistics_slot_unit[team, slot].Draw(teamKey, dpHero);
                 }
                 else
-                    this.adv_statistics_slot_unit[index1, index2].DrawEmpty();
+                    this.adv_statistics_slot_unit[team, slot].DrawEmpty();
             }
         }
     }
