@@ -75,8 +75,7 @@ public class CommonTopUI
 	public void Active(int pageLayer, string topUiName = null)
 	{
 		// The bar is drawn one layer above the page that shows it.
-		int num = pageLayer + 1;
-		NGUITools.SetLayer(_topUi, num);
+		NGUITools.SetLayer(_topUi, pageLayer + 1);
 		_topUi.SetActive(true);
 		if (topUiName != null)
 		{
@@ -112,8 +111,8 @@ public class CommonTopUI
 			// Both the fraction and the value in _nextExp are only valid after DrawExpProgressBar
 			// has refreshed it for the current level.
 			float nextExp = (float)GameData._userData._exp / (float)GameData._userData._nextExp;
-			string str = string.Format("{0:N0} / {1:N0} ({2:P1})", GameData._userData._exp, GameData._userData._nextExp, nextExp);
-			_popupExpValue.transform.Find("Label_Text").GetComponent<UILabel>().text = str;
+			string expText = string.Format("{0:N0} / {1:N0} ({2:P1})", GameData._userData._exp, GameData._userData._nextExp, nextExp);
+			_popupExpValue.transform.Find("Label_Text").GetComponent<UILabel>().text = expText;
 		}
 		else
 		{
@@ -129,8 +128,7 @@ public class CommonTopUI
 		// here.
 		GameData._userData._nextExp = (int)HtCore.eval_user_levelup_exp(GameData._userData._level);
 		// A _nextExp of zero gives a float division result of infinity or NaN, not an exception.
-		float single = (float)GameData._userData._exp / (float)GameData._userData._nextExp;
-		_expProgressBar.value = single;
+		_expProgressBar.value = (float)GameData._userData._exp / (float)GameData._userData._nextExp;
 	}
 
 	private void EndUpdateCashFx()
@@ -158,15 +156,15 @@ public class CommonTopUI
 			// Seconds until the next food point. Negative means one or more refill intervals have
 			// already passed.
 			long fVarDTime = GameData._userData._foodUpdateTime - unixTimestampUtcNow;
-			if (fVarDTime < (long)0)
+			if (fVarDTime < 0)
 			{
 				fVarDTime = -fVarDTime;
 				// Counts whole intervals elapsed plus the one that was due. Example: interval 300,
 				// 700 seconds overdue gives 700/300+1 = 3 points.
-				int num = (int)(fVarDTime / (long)GameData._userData._foodUpdateInterval) + 1;
-				if (GameData._userData._food + num <= GameData._userData._foodMax)
+				int refilled = (int)(fVarDTime / GameData._userData._foodUpdateInterval) + 1;
+				if (GameData._userData._food + refilled <= GameData._userData._foodMax)
 				{
-					GameData._userData._food = GameData._userData._food + num;
+					GameData._userData._food = GameData._userData._food + refilled;
 				}
 				else
 				{
@@ -174,13 +172,13 @@ public class CommonTopUI
 				}
 				// Carries the leftover part of the current interval forward so refill timing does
 				// not drift. Example: 300 - 700%300 = 200 seconds until the next point.
-				fVarDTime = (long)GameData._userData._foodUpdateInterval - fVarDTime % (long)GameData._userData._foodUpdateInterval;
+				fVarDTime = GameData._userData._foodUpdateInterval - fVarDTime % GameData._userData._foodUpdateInterval;
 				GameData._userData._foodUpdateTime = fVarDTime + unixTimestampUtcNow;
 				UpdateCash(null, null, null);
 			}
 			// Only an exact zero reaches this branch, because the catch-up block above always
 			// leaves a positive remainder.
-			if (fVarDTime <= (long)0)
+			if (fVarDTime <= 0)
 			{
 				if (GameData._userData._food < GameData._userData._foodMax)
 				{
@@ -190,7 +188,7 @@ public class CommonTopUI
 					{
 						GameData._userData._food = GameData._userData._foodMax;
 					}
-					GameData._userData._foodUpdateTime = unixTimestampUtcNow + (long)GameData._userData._foodUpdateInterval;
+					GameData._userData._foodUpdateTime = unixTimestampUtcNow + GameData._userData._foodUpdateInterval;
 					UpdateCash(null, null, null);
 				}
 			}
@@ -295,10 +293,10 @@ public class CommonTopUI
 			return;
 		}
 		// The close button works even while the shop is locked by the tutorial.
-		string str = uiObj.name;
-		if (str != null)
+		string buttonName = uiObj.name;
+		if (buttonName != null)
 		{
-			if (str == "Bn_Close" && _onCloseHandler != null)
+			if (buttonName == "Bn_Close" && _onCloseHandler != null)
 			{
 				_onCloseHandler();
 			}
@@ -309,25 +307,25 @@ public class CommonTopUI
 		{
 			return;
 		}
-		string str1 = uiObj.name;
-		if (str1 != null)
+		buttonName = uiObj.name;
+		if (buttonName != null)
 		{
-			if (str1 == "Bn_FoodPlus")
+			if (buttonName == "Bn_FoodPlus")
 			{
 				GoToShop(ShopCashPage.Tab.Food);
 				return;
 			}
-			if (str1 == "Bn_GoldPlus")
+			if (buttonName == "Bn_GoldPlus")
 			{
 				GoToShop(ShopCashPage.Tab.Gold);
 				return;
 			}
-			if (str1 == "Bn_SilverPlus")
+			if (buttonName == "Bn_SilverPlus")
 			{
 				GoToShop(ShopCashPage.Tab.Silver);
 				return;
 			}
-			if (str1 == "Bn_ScochStonePlus")
+			if (buttonName == "Bn_ScochStonePlus")
 			{
 				// The stone shop tab also needs its own tutorial flag.
 				if (TutorialGlobalData._activePolishPage)
@@ -338,7 +336,7 @@ public class CommonTopUI
 			}
 			else
 			{
-				if (str1 != "Bn_Popup_Exp")
+				if (buttonName != "Bn_Popup_Exp")
 				{
 					return;
 				}
