@@ -292,11 +292,11 @@ public class DailyQuestUi
                     if (!_thessiaQuestWindowRetry &&
                         _dailyQuestMgr.GetThessiaQuest()._state != DailyQuestMgr.DAILYQUESTSTATE.COMPLETE)
                     {
-                        var str = Util.GetRemainingTimeSimple(_dailyQuestMgr.GetThessiaQuest()._expired_date.ToString());
+                        var remainingTime = Util.GetRemainingTimeSimple(_dailyQuestMgr.GetThessiaQuest()._expired_date.ToString());
                         // A null result means the expiry time has passed. The label is set to zero
                         // and the quest info is requested again. ReflashThessiaQuestInfo later
                         // clears the pending flag when the answer arrives.
-                        if (str == null)
+                        if (remainingTime == null)
                         {
                             _questTabTitleTimeLabel.text = "00:00:00";
                             _thessiaQuestWindowRetry = true;
@@ -304,7 +304,7 @@ public class DailyQuestUi
                         }
                         else
                         {
-                            _questTabTitleTimeLabel.text = str;
+                            _questTabTitleTimeLabel.text = remainingTime;
                         }
                     }
                     else
@@ -322,8 +322,8 @@ public class DailyQuestUi
                     if ( _npcQuestWindowRetry == -1 && 
                         _dailyQuestMgr.GetNPCQuest(_currentNpc + 1)._state != DailyQuestMgr.DAILYQUESTSTATE.COMPLETE)
                     {
-                        var str = Util.GetRemainingTimeSimple(_dailyQuestMgr.GetNPCQuest(_currentNpc + 1)._expired_date.ToString());
-                        if (str == null)
+                        var remainingTime = Util.GetRemainingTimeSimple(_dailyQuestMgr.GetNPCQuest(_currentNpc + 1)._expired_date.ToString());
+                        if (remainingTime == null)
                         {
                             _questTabTitleTimeLabel.text = "00:00:00";
                             // The pending NPC index is stored so that ReflashNpcQuestInfo knows
@@ -333,7 +333,7 @@ public class DailyQuestUi
                         }
                         else
                         {
-                            _questTabTitleTimeLabel.text = str;
+                            _questTabTitleTimeLabel.text = remainingTime;
                         }
                     }
                     else
@@ -1043,9 +1043,9 @@ public class DailyQuestUi
             return;
         }
 
-        string str02 = customData02 as string;
+        string customId = customData02 as string;
 
-        if (str02 == "GiveUp")
+        if (customId == "GiveUp")
         {
             if (button == BasicMsgBox.Button.Button02)
             {
@@ -1220,8 +1220,6 @@ public class DailyQuestUi
         {
             return;
         }
-
-        string str01 = customData01 as string;
 
         if (button == BasicMsgBox.Button.Button02)
         {
