@@ -71,9 +71,9 @@ public class Episode : BasePage
             {
                 // Other episodes get a clone of the template under the anchor object, renamed to
                 // the anchor's name so the chapter id can be parsed from it below.
-                GameObject obj = Util.AddChildInButton(nodeGo, cloneGo, true);
-                obj.name = nodeGo.name;
-                node = obj.transform;
+                GameObject nodeClone = Util.AddChildInButton(nodeGo, cloneGo, true);
+                nodeClone.name = nodeGo.name;
+                node = nodeClone.transform;
 
                 if (node != null)
                 {
@@ -671,8 +671,7 @@ public class Episode : BasePage
             get
             {
                 string strID = string.Format("ep{0}", epId);
-                string str = TableData.GetStr("db_text_chapter_title", strID, "text");
-                return str;
+                return TableData.GetStr("db_text_chapter_title", strID, "text");
             }
         }
 
