@@ -27,7 +27,7 @@ public class AdvancedArenaBoard
     public void Init(Transform parentPage)
     {
         this.trsf_board = parentPage.Find("Anchor/StatusBoard");
-        if ((UnityEngine.Object)this.trsf_board == (UnityEngine.Object)null)
+        if (this.trsf_board == null)
         {
             Util.Assert(false, "AdvancedArenaBoard.cs/Init()/trsf_board ? null");
         }
@@ -52,47 +52,47 @@ public class AdvancedArenaBoard
     {
         if (this.adv_popup_menu != null)
             this.adv_popup_menu.Uninit();
-        this.adv_popup_menu = (AdvancedArenaPopupMenu)null;
+        this.adv_popup_menu = null;
         if (this.adv_panel != null)
             this.adv_panel.Uninit();
-        this.adv_panel = (AdvancedArenaBoardPanel)null;
+        this.adv_panel = null;
         if (this.adv_board_title != null)
             this.adv_board_title.Uninit();
-        this.adv_board_title = (AdvancedArenaBoardTitle)null;
-        this.go_btn_rankOff = (GameObject)null;
-        this.go_btn_rankOn = (GameObject)null;
-        this.go_btn_registerOff = (GameObject)null;
-        this.go_btn_registerOn = (GameObject)null;
-        this.go_btn_rewardOff = (GameObject)null;
-        this.go_btn_rewardOn = (GameObject)null;
-        this.trsf_board = (Transform)null;
+        this.adv_board_title = null;
+        this.go_btn_rankOff = null;
+        this.go_btn_rankOn = null;
+        this.go_btn_registerOff = null;
+        this.go_btn_registerOn = null;
+        this.go_btn_rewardOff = null;
+        this.go_btn_rewardOn = null;
+        this.trsf_board = null;
     }
 
     /// <summary>
-    /// When a panel exists, its return value replaces the flag set above.
+    /// When a panel exists, its return value replaces the handled value set above.
     /// </summary>
     public bool OnGameEvent(Pj1.GameEvent gameEvent, object eventData)
     {
-        bool flag = false;
+        bool handled = false;
         switch (gameEvent)
         {
             case Pj1.GameEvent.UnixTimeSecPass:
                 if (this.adv_board_title != null)
                     this.adv_board_title.DrawTime();
-                flag = true;
+                handled = true;
                 break;
             case Pj1.GameEvent.AdvPvPInfoOutput:
                 this.ReceiveAdvPvPInfo();
-                flag = true;
+                handled = true;
                 break;
             case Pj1.GameEvent.AdvPvPRankingListOutput:
                 this.ReceiveAdvRankingList();
-                flag = true;
+                handled = true;
                 break;
         }
         if (this.adv_panel != null)
-            flag = this.adv_panel.OnGameEvent(gameEvent, eventData);
-        return flag;
+            handled = this.adv_panel.OnGameEvent(gameEvent, eventData);
+        return handled;
     }
 
     /// <summary>
@@ -132,20 +132,20 @@ public class AdvancedArenaBoard
     public void DrawTitle(AdvancedArenaData.Tier tier)
     {
         this.view_tier_rank = tier;
-        string key = string.Format("advanced_arena_league_{0}", (object)(int)tier);
-        string str = TableData.GetStr("db_text_ui", key, "text");
-        this.adv_board_title.DrawTitle(str);
+        string key = string.Format("advanced_arena_league_{0}", (int)tier);
+        string title = TableData.GetStr("db_text_ui", key, "text");
+        this.adv_board_title.DrawTitle(title);
         this.adv_board_title.DrawTier((int)this.view_tier_rank);
         this.adv_popup_menu.Deactive();
     }
 
     /// <summary>
-    /// flag means the tab changed. Re-selecting the current tab redraws from cached data. Switching
+    /// tabChanged means the tab changed. Re-selecting the current tab redraws from cached data. Switching
     /// tabs requests fresh data from the server, except 보상, which is drawn directly.
     /// </summary>
     public void TabManager(AdvancedArenaBoard.Tab clickTab)
     {
-        bool flag = this.tab != clickTab;
+        bool tabChanged = this.tab != clickTab;
         this.tab = clickTab;
         this.go_btn_rankOff.SetActive(this.tab != AdvancedArenaBoard.Tab.랭킹);
         this.go_btn_rankOn.SetActive(this.tab == AdvancedArenaBoard.Tab.랭킹);
@@ -157,7 +157,7 @@ public class AdvancedArenaBoard
         // tier.
         bool isActive = this.tab != AdvancedArenaBoard.Tab.전투기록;
         this.adv_board_title.SetVisiblePopupMenu(isActive);
-        if (!flag)
+        if (!tabChanged)
         {
             switch (this.tab)
             {
