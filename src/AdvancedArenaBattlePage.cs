@@ -32,10 +32,10 @@ public class AdvancedArenaBattlePage : BasePage
     public override void Uninit()
     {
         base.Uninit();
-        this.matchUserInfo = (AdvancedArenaData.BaseInfo) null;
-        this._leftUserInfo = (BattlePlayer.UserInfo) null;
-        this._rightUserInfo = (BattlePlayer.UserInfo) null;
-        this._battleDoc = (XmlDocument) null;
+        this.matchUserInfo = null;
+        this._leftUserInfo = null;
+        this._rightUserInfo = null;
+        this._battleDoc = null;
     }
 
     public override void Activate()
@@ -64,7 +64,7 @@ public class AdvancedArenaBattlePage : BasePage
             Pj1._battlePlayer.DeactivateBattleSeq();
         Pj1._battlePlayer.DeactivateBattleEnv();
         Pj1._battlePlayer.Uninit();
-        Pj1._battlePlayer = (BattlePlayer) null;
+        Pj1._battlePlayer = null;
         // Battle assets are unloaded only after the player is released, so they are no longer
         // referenced.
         ResourcesBundle.UnloadAllMemoryData(false, true);
@@ -90,10 +90,10 @@ public class AdvancedArenaBattlePage : BasePage
         Pj1._battlePlayer.DeactivateBattleSeq();
         // Next round index. With _totalBattleCount 3, ending round 0 gives 1, so round 1 is loaded
         // paused and the winning side's name is passed to the defeat UI.
-        int num = Pj1._battlePlayer._curBattleSeqIdx + 1;
-        if (num < Pj1._battlePlayer._totalBattleCount)
+        int nextRound = Pj1._battlePlayer._curBattleSeqIdx + 1;
+        if (nextRound < Pj1._battlePlayer._totalBattleCount)
         {
-            Pj1._battlePlayer.ActivateBattleSeq_ForSimResultPlay(num);
+            Pj1._battlePlayer.ActivateBattleSeq_ForSimResultPlay(nextRound);
             Pj1._battlePlayer._playOrder = BattlePlayer.PlayOrder.Pause;
             string type = winTeam != BattlePlayer.Team.left ? "right" : "left";
             Pj1._battlePlayer._newBattleUi.ActiveForAdvPvPDefeat(type);
@@ -105,7 +105,7 @@ public class AdvancedArenaBattlePage : BasePage
             GameData._advancedArenaData.BattleType = Pj1._battlePlayer._battleType;
             GameData._advancedArenaData.BattleWinTeam = winTeam;
             XmlNode documentElement = this._battleDoc.DocumentElement;
-            XmlNodeList nodeList = (XmlNodeList) null;
+            XmlNodeList nodeList = null;
             // The XPath root differs by battle type. For any other type the list stays null and is
             // passed on as null.
             if (Pj1._battlePlayer._battleType == BattlePlayer.BattleType.AdvPvPBattle)
@@ -128,9 +128,8 @@ public class AdvancedArenaBattlePage : BasePage
 
     public override bool OnGameEvent(Pj1.GameEvent gameEvent, object eventData)
     {
-        bool flag = false;
         if (!this.IsActive())
-            return flag;
+            return false;
         // While the page is active it consumes AdvPvPInfoOutput without acting on it.
         if (gameEvent == Pj1.GameEvent.AdvPvPInfoOutput)
             return true;
@@ -245,20 +244,20 @@ public class AdvancedArenaBattlePage : BasePage
     {
         BattleUi.AdvThumbInfo[] battleLeftThumbInfo = new BattleUi.AdvThumbInfo[3];
         BattleUi.AdvThumbInfo[] battleRightThumbInfo = new BattleUi.AdvThumbInfo[3];
-        TeamData.Team[] battleTeamArr1 = GameData._advancedArenaData.GetBattleTeamArr("left");
-        TeamData.Team[] battleTeamArr2 = GameData._advancedArenaData.GetBattleTeamArr("right");
+        TeamData.Team[] leftTeams = GameData._advancedArenaData.GetBattleTeamArr("left");
+        TeamData.Team[] rightTeams = GameData._advancedArenaData.GetBattleTeamArr("right");
         for (int index = 0; index < battleLeftThumbInfo.Length; ++index)
         {
-            uint _leaderHeroId = battleTeamArr1[index]._leaderHeroId;
-            TeamData.Team.DpHero dpHero = battleTeamArr1[index].GetDpHero(_leaderHeroId);
+            uint leaderHeroId = leftTeams[index]._leaderHeroId;
+            TeamData.Team.DpHero dpHero = leftTeams[index].GetDpHero(leaderHeroId);
             battleLeftThumbInfo[index] = new BattleUi.AdvThumbInfo();
             battleLeftThumbInfo[index].HeroCode = (int) dpHero._code;
             battleLeftThumbInfo[index].SkinCode = dpHero._clothesIndex;
         }
         for (int index = 0; index < battleRightThumbInfo.Length; ++index)
         {
-            uint _leaderHeroId = battleTeamArr2[index]._leaderHeroId;
-            TeamData.Team.DpHero dpHero = battleTeamArr2[index].GetDpHero(_leaderHeroId);
+            uint leaderHeroId = rightTeams[index]._leaderHeroId;
+            TeamData.Team.DpHero dpHero = rightTeams[index].GetDpHero(leaderHeroId);
             battleRightThumbInfo[index] = new BattleUi.AdvThumbInfo();
             battleRightThumbInfo[index].HeroCode = (int) dpHero._code;
             battleRightThumbInfo[index].SkinCode = dpHero._clothesIndex;
