@@ -99,13 +99,13 @@ public class AdvancedArenaBoardPanel
                 _scrollViewTopItemDataIdx--;
                 _scrollViewBottomItemDataIdx--;
 
-                Vector3 pos2 = Vector3.zero;
-                pos2.y = -(_scrollViewTopItemDataIdx * 70);
-                pos2 = pos2 + _startPos;
+                Vector3 recordPos = Vector3.zero;
+                recordPos.y = -(_scrollViewTopItemDataIdx * 70);
+                recordPos = recordPos + _startPos;
 
                 AdvancedArenaData.Record record = GameData._advancedArenaData.GetRecord(_scrollViewTopItemDataIdx);
                 record._currentCell = item;
-                record._currentCell.GetGameObject().transform.localPosition = pos2;
+                record._currentCell.GetGameObject().transform.localPosition = recordPos;
                 record._currentCell.Index = _scrollViewTopItemDataIdx;
                 AdvancedArenaRecordCell recordCell = record._currentCell as AdvancedArenaRecordCell;
                 recordCell.Draw();
@@ -121,13 +121,13 @@ public class AdvancedArenaBoardPanel
                 _scrollViewTopItemDataIdx--;
                 _scrollViewBottomItemDataIdx--;
 
-                Vector3 pos = Vector3.zero;
-                pos.y = -(_scrollViewTopItemDataIdx * 70);
-                pos = pos + _startPos;
+                Vector3 rankingPos = Vector3.zero;
+                rankingPos.y = -(_scrollViewTopItemDataIdx * 70);
+                rankingPos = rankingPos + _startPos;
 
                 AdvancedArenaData.Ranking ranking = GameData._advancedArenaData.GetRanking(_scrollViewTopItemDataIdx);
                 ranking._currentCell = item;
-                ranking._currentCell.GetGameObject().transform.localPosition = pos;
+                ranking._currentCell.GetGameObject().transform.localPosition = rankingPos;
                 ranking._currentCell.Index = _scrollViewTopItemDataIdx;
                 AdvancedArenaRankingCell rankingCell = ranking._currentCell as AdvancedArenaRankingCell;
                 rankingCell.Draw();
@@ -166,13 +166,13 @@ public class AdvancedArenaBoardPanel
                 _scrollViewTopItemDataIdx++;
                 _scrollViewBottomItemDataIdx++;
 
-                Vector3 pos2 = Vector3.zero;
-                pos2.y = -(_scrollViewBottomItemDataIdx * 70);
-                pos2 = pos2 + _startPos;
+                Vector3 recordPos = Vector3.zero;
+                recordPos.y = -(_scrollViewBottomItemDataIdx * 70);
+                recordPos = recordPos + _startPos;
 
                 AdvancedArenaData.Record record = GameData._advancedArenaData.GetRecord(_scrollViewBottomItemDataIdx);
                 record._currentCell = item;
-                record._currentCell.GetGameObject().transform.localPosition = pos2;
+                record._currentCell.GetGameObject().transform.localPosition = recordPos;
                 record._currentCell.Index = _scrollViewBottomItemDataIdx;
                 AdvancedArenaRecordCell recordCell = record._currentCell as AdvancedArenaRecordCell;
                 recordCell.Draw();
@@ -195,13 +195,13 @@ public class AdvancedArenaBoardPanel
                 _scrollViewTopItemDataIdx++;
                 _scrollViewBottomItemDataIdx++;
 
-                Vector3 pos = Vector3.zero;
-                pos.y = -(_scrollViewBottomItemDataIdx * 70);
-                pos = pos + _startPos;
+                Vector3 rankingPos = Vector3.zero;
+                rankingPos.y = -(_scrollViewBottomItemDataIdx * 70);
+                rankingPos = rankingPos + _startPos;
 
                 AdvancedArenaData.Ranking ranking = GameData._advancedArenaData.GetRanking(_scrollViewBottomItemDataIdx);
                 ranking._currentCell = item;
-                ranking._currentCell.GetGameObject().transform.localPosition = pos;
+                ranking._currentCell.GetGameObject().transform.localPosition = rankingPos;
                 ranking._currentCell.Index = _scrollViewBottomItemDataIdx;
                 AdvancedArenaRankingCell rankingCell = ranking._currentCell as AdvancedArenaRankingCell;
                 rankingCell.Draw();
@@ -506,8 +506,8 @@ public class AdvancedArenaBoardPanel
         // Only the second button confirms. Any other button closes the box without a request.
         if (btn == BasicMsgBox.Button.Button02)
         {
-            string str = data2 as string;
-            if (str == "ReplayOk")
+            string customId = data2 as string;
+            if (customId == "ReplayOk")
             {
                 AdvancedArenaData.Record record = GameData._advancedArenaData.GetRecord(selectedCellIndex);
                 Pj1.RequestWww("adv_pvp_battle_replay", Protocol.AdvancedArenaReplay.MakeInput(record.Id), true);
