@@ -40,19 +40,19 @@ public class BtFinaleState : BtBaseState
         Pj1._soundMgr.AllClearSound();
 
         // Defaults to a win; only the branches below can turn it into a loss.
-        bool flag = true;
-        XmlNode xmlNode = null;
+        bool isWin = true;
+        XmlNode finStat = null;
         if (this._simResultBattleFinStatNode != null)
         {
             if (this._simResultBattleFinStatNode.SelectSingleNode("./winner").Attributes["team"].Value == Pj1._battlePlayer._userTeam.ToString())
             {
-                flag = true;
+                isWin = true;
             }
             else
             {
-                flag = false;
+                isWin = false;
             }
-            xmlNode = this._simResultBattleFinStatNode;
+            finStat = this._simResultBattleFinStatNode;
         }
         else if (Pj1._battlePlayer._battleStartNode != null && Pj1._battlePlayer._manualBattleResultDoc != null)
         {
@@ -60,22 +60,22 @@ public class BtFinaleState : BtBaseState
             // battle start.
             if (Pj1._battlePlayer._battleStartNode.SelectSingleNode("./init_stat").Attributes["user_side"].Value != Pj1._battlePlayer._manualBattleResultDoc.SelectSingleNode("./battle/fin_stat/winner").Attributes["team"].Value)
             {
-                flag = false;
+                isWin = false;
             }
-            xmlNode = Pj1._battlePlayer._manualBattleResultDoc.DocumentElement.SelectSingleNode("./fin_stat");
+            finStat = Pj1._battlePlayer._manualBattleResultDoc.DocumentElement.SelectSingleNode("./fin_stat");
         }
         else if (Pj1._battlePlayer._pvpSimResultDoc != null && Pj1._battlePlayer._manualBattleResultDoc != null)
         {
-            XmlNode xmlNode2 = Pj1._battlePlayer._pvpSimResultDoc.DocumentElement.SelectSingleNode("./node_battle_start/init_stat");
-            XmlNode xmlNode3 = Pj1._battlePlayer._manualBattleResultDoc.SelectSingleNode("./battle/fin_stat/winner");
-            if (xmlNode2.Attributes["user_side"].Value != xmlNode3.Attributes["team"].Value)
+            XmlNode initStat = Pj1._battlePlayer._pvpSimResultDoc.DocumentElement.SelectSingleNode("./node_battle_start/init_stat");
+            XmlNode winner = Pj1._battlePlayer._manualBattleResultDoc.SelectSingleNode("./battle/fin_stat/winner");
+            if (initStat.Attributes["user_side"].Value != winner.Attributes["team"].Value)
             {
-                flag = false;
+                isWin = false;
             }
-            xmlNode = Pj1._battlePlayer._manualBattleResultDoc.DocumentElement.SelectSingleNode("./fin_stat");
+            finStat = Pj1._battlePlayer._manualBattleResultDoc.DocumentElement.SelectSingleNode("./fin_stat");
         }
         // If no result source is found, the lose banner is shown.
-        if (xmlNode != null && flag)
+        if (finStat != null && isWin)
         {
             Pj1._battlePlayer._newBattleUi._pageGo.transform.Find("Anchor/Win").gameObject.SetActive(true);
         }
@@ -83,31 +83,31 @@ public class BtFinaleState : BtBaseState
         {
             Pj1._battlePlayer._newBattleUi._pageGo.transform.Find("Anchor/Lose").gameObject.SetActive(true);
         }
-        float num = 0f;
-        List<BtHero> list = Pj1._battlePlayer._leftTeamHeroList;
+        float winAnimDur = 0f;
+        List<BtHero> winners = Pj1._battlePlayer._leftTeamHeroList;
         // With no result, the right team is treated as the winner.
-        if (xmlNode == null || xmlNode["winner"].Attributes["team"].Value == "right")
+        if (finStat == null || finStat["winner"].Attributes["team"].Value == "right")
         {
-            list = Pj1._battlePlayer._rightTeamHeroList;
+            winners = Pj1._battlePlayer._rightTeamHeroList;
         }
-        for (int i = 0; i < list.Count; i++)
+        for (int i = 0; i < winners.Count; i++)
         {
-            BtHero btHero = list[i];
+            BtHero btHero = winners[i];
             // Only living heroes play the animation, and the wait time is the longest of their
             // animations; with none alive it is 0, so the state ends at once.
             if (btHero._hp > 0)
             {
-                num = Mathf.Max(Ani.GetDur(btHero.GetHeroSkelAni(), "Win", 0f), num);
+                winAnimDur = Mathf.Max(Ani.GetDur(btHero.GetHeroSkelAni(), "Win", 0f), winAnimDur);
                 Ani.Play(btHero.GetHeroSkelAni(), "Win", null, null);
-                string text = Util.ComposeHeroCharacterSoundName("mlv_win", TableData.GetStr("db_hero", btHero._heroCode.ToString(), "character"));
+                string voiceName = Util.ComposeHeroCharacterSoundName("mlv_win", TableData.GetStr("db_hero", btHero._heroCode.ToString(), "character"));
                 // A hero whose character has no voice name plays no sound.
-                if (text.Length > 0)
+                if (voiceName.Length > 0)
                 {
-                    Pj1._soundMgr.AddSound(text, false);
+                    Pj1._soundMgr.AddSound(voiceName, false);
                 }
             }
         }
-        this._endTargetTime = Time.time + num;
+        this._endTargetTime = Time.time + winAnimDur;
     }
 
     public override void Deactivate()
