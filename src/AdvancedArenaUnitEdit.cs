@@ -381,13 +381,13 @@ public class AdvancedArenaUnitEdit : BasePage
         {
             if (tab == ShopCashPage.Tab.Invalid)
             {
-                string text01 = data1 as string;
+                string customId = data1 as string;
 
-                if (text01 == "Cancel")
+                if (customId == "Cancel")
                 {
                     Close();
                 }
-                else if(text01 == "CannotSave")
+                else if(customId == "CannotSave")
                 {
                     Close();
                 }
@@ -400,9 +400,9 @@ public class AdvancedArenaUnitEdit : BasePage
         }
         else if(btn == BasicMsgBox.Button.Button02)
         {
-            string text02 = data2 as string;
+            string customId = data2 as string;
 
-            if (text02 == "Save")
+            if (customId == "Save")
             {
                 if (CanSave())
                 {

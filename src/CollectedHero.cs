@@ -574,11 +574,11 @@ public class CollectedHero
 
 		// This builds the same person code, 0, grade digit key as DrawTexture, except that an
 		// unknown grade gives digit 0 here instead of 1.
-		string str = String.Format("{0}0{1}", selectThumb.PersonCode, grade);
+		string heroPicCode = String.Format("{0}0{1}", selectThumb.PersonCode, grade);
 		CommonUi.TooltipClear();
 		CommonTooltip tooltip = new CommonTooltip();
 		tooltip.Init(_bookPage.GetUIObject().transform.Find("Anchor/Tooltips").gameObject, Vector3.zero, true, true);
-		tooltip.SetFramePictureInfo(new CommonPictureInfo(), null, str);
+		tooltip.SetFramePictureInfo(new CommonPictureInfo(), null, heroPicCode);
 	}
 
 	/// <summary>
