@@ -125,26 +125,26 @@ public class BtTurnState : BtBaseState
         if (Pj1._battlePlayer._isBtManualPossible)
         {
             StringBuilder stringBuilder = new StringBuilder(1048576);
-            int num = HtCore.PrepareTurn(this._battle.IsManualBattle(), stringBuilder);
+            int prepareResult = HtCore.PrepareTurn(this._battle.IsManualBattle(), stringBuilder);
             // -1 from PrepareTurn means the battle is over.
-            if (num != -1)
+            if (prepareResult != -1)
             {
-                bool flag = false;
+                bool userSelects = false;
                 if (stringBuilder.Length > 0)
                 {
                     XmlDocument xmlDocument = new XmlDocument();
                     xmlDocument.LoadXml(stringBuilder.ToString());
-                    XmlNode xmlNode = xmlDocument.DocumentElement.SelectSingleNode("./actor");
-                    string actorIid = xmlNode.Attributes["iid"].Value;
+                    XmlNode actorNode = xmlDocument.DocumentElement.SelectSingleNode("./actor");
+                    string actorIid = actorNode.Attributes["iid"].Value;
                     BtHero hero = Pj1._battlePlayer.GetHero(actorIid);
                     // Only left-side heroes that are not summoned (summon master "0") let the user
                     // pick an action.
                     if (hero.GetSide() == BtHero.Side.Left && hero._summonMasterIid == "0")
                     {
-                        flag = true;
+                        userSelects = true;
                     }
                 }
-                if (flag && 0 != Pj1._battlePlayer.IsManualBattle())
+                if (userSelects && 0 != Pj1._battlePlayer.IsManualBattle())
                 {
                     this._internalState = BtTurnState.InternalState.Select;
                     Pj1._battlePlayer._btActionSelectPage.Activate(stringBuilder, this);
@@ -167,10 +167,10 @@ public class BtTurnState : BtBaseState
         {
             Util.Assert(this._pvpSimTurnListNode != null, string.Empty);
             // The index goes up after it is used, so the lookup stops at the first missing count.
-            XmlNode xmlNode2 = this._pvpSimTurnListNode.SelectSingleNode(string.Format("./turn[@count='{0}']", this._pvpSimTurnIdx++));
-            if (xmlNode2 != null)
+            XmlNode turnNode = this._pvpSimTurnListNode.SelectSingleNode(string.Format("./turn[@count='{0}']", this._pvpSimTurnIdx++));
+            if (turnNode != null)
             {
-                this.ProcessTurn(xmlNode2);
+                this.ProcessTurn(turnNode);
             }
             else
             {
@@ -190,13 +190,13 @@ public class BtTurnState : BtBaseState
             this._userSelResults.Append(userSelectionResult);
         }
         StringBuilder stringBuilder = new StringBuilder(1048576);
-        int num = HtCore.ProcessTurn(userSelectionResult, stringBuilder);
+        int turnCount = HtCore.ProcessTurn(userSelectionResult, stringBuilder);
         XmlDocument xmlDocument = new XmlDocument();
         xmlDocument.LoadXml(stringBuilder.ToString());
         // The turn number returned by the core engine picks which turn to play out of its output.
-        XmlNode xmlNode = xmlDocument.DocumentElement.SelectSingleNode(string.Format("./turn_list/turn[@count='{0}']", num));
-        Util.Assert(xmlNode != null, string.Empty);
-        this.ProcessTurn(xmlNode);
+        XmlNode turnNode = xmlDocument.DocumentElement.SelectSingleNode(string.Format("./turn_list/turn[@count='{0}']", turnCount));
+        Util.Assert(turnNode != null, string.Empty);
+        this.ProcessTurn(turnNode);
     }
 
     public void ProcessTurn(XmlNode turnNode)
