@@ -232,7 +232,7 @@ public class BasicMsgBox
 	/// </summary>
 	public void Activate(ResultHandler resultHandler, int index, string[] plusString = null, object customData01 = null, object customData02 = null, Icon icon = Icon.None, string iconText = null, Type _msgBox = Type.Basic, string additionalInfoForReport = null)
 	{
-		string str = null;
+		string msg = null;
 		string btn01 = null;
 		string btn02 = null;
 
@@ -241,19 +241,19 @@ public class BasicMsgBox
 		TableData.GetTableList("db_popupString", index.ToString(), out tableList);
 		if (tableList.Count == 0)
 			Util.Assert(false, "tableList.Count == 0");
-		str = tableList[0] as string;
+		msg = tableList[0] as string;
 		if (tableList.Count > 1) btn01 = tableList[1] as string;
 		if (tableList.Count > 2) btn02 = tableList[2] as string;
 		if (plusString != null)
 		{
 			// plusString fills {0}, {1}… in the table text; a placeholder beyond its length throws
 			// FormatException.
-			str = string.Format(str, plusString);
+			msg = string.Format(msg, plusString);
 		}
 
 		if (additionalInfoForReport != null && additionalInfoForReport.Length > 0)
 		{
-			str += "\n" + additionalInfoForReport;
+			msg += "\n" + additionalInfoForReport;
 		}
 
 		_isActive = true;
@@ -278,10 +278,10 @@ public class BasicMsgBox
 		{
 			// Particle fixing runs only when the box has a message label, and before the literal
 			// "\n" escapes become real newlines.
-			str = replace을를은는이가(str);
+			msg = replace을를은는이가(msg);
 
 
-			(t.Find("Label_Msg")).GetComponent<UILabel>().text = str.Replace("\\n", "\n");
+			(t.Find("Label_Msg")).GetComponent<UILabel>().text = msg.Replace("\\n", "\n");
 		}
 
 		var trBtnOk = t.transform.Find("Bn_MsgBox_01");
@@ -419,19 +419,19 @@ public class BasicMsgBox
 
 		string tableId = "db_help";
 		int rkey = (int)page;
-		string str = TableData.GetStr(tableId, rkey.ToString());
+		string helpText = TableData.GetStr(tableId, rkey.ToString());
 		// "{" and "}" in the help text mark highlighted words; they become NGUI colour tags, and
 		// the default colour is set at the start.
-		str = string.Format("[dbe3e3]{0}", str);
-		str = str.Replace("{", "[ff840d]");
-		str = str.Replace("}", "[dbe3e3]");
+		helpText = string.Format("[dbe3e3]{0}", helpText);
+		helpText = helpText.Replace("{", "[ff840d]");
+		helpText = helpText.Replace("}", "[dbe3e3]");
 		// Scrolls the help text back to the top each time it opens.
 		var clipRange = panel.clipRange;
 		clipRange.x = 0;
 		clipRange.y = 0;
 		panel.clipRange = clipRange;
 		panel.transform.localPosition = Vector3.zero;
-		label.text = str;
+		label.text = helpText;
 
 		BoxCollider boxCollider = label.GetComponent<BoxCollider>();
 		// The collider is fitted to the label after the text is set, so the whole text can be
