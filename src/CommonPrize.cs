@@ -122,47 +122,47 @@ public class CommonPrize
 	{
 		get 
 		{
-			bool flag = false;
+			bool isItem = false;
 			
 			// Relies on every item type lying in the numeric range 301 to 376; a new item value
 			// outside that range is not counted.
 			if( Type >= CommonType.Item_Fixed && Type <= CommonType.Item_신물장신구 )
 			{
-				flag = true;
+				isItem = true;
 			}
 			
-			return flag;
+			return isItem;
 		}
 	}
 	public bool IsPicture
 	{
 		get 
 		{
-			bool flag = false;
+			bool isPicture = false;
 			
 			// Covers values 201 to 226, the fixed, random, normal, advanced and lettered picture
 			// types.
 			if( Type >= CommonType.Pic_Fixed && Type <= CommonType.Pic_S )
 			{
-				flag = true;
+				isPicture = true;
 			}
 			
-			return flag;
+			return isPicture;
 		}
 	}
 	public bool IsGradePicture
 	{
 		get 
 		{
-			bool flag = false;
+			bool isGradePicture = false;
 			
 			// Covers 421 to 426 only; hero pack, hero and etc follow and are excluded.
 			if( Type >= CommonType.GradePic_GradeE && Type <= CommonType.GradePic_GradeS)
 			{
-				flag = true;
+				isGradePicture = true;
 			}
 			
-			return flag;
+			return isGradePicture;
 		}
 	}
 	
@@ -171,9 +171,7 @@ public class CommonPrize
 		get 
 		{
 			// Never true: no type is treated as a skin.
-			bool flag = false;
-			
-			return flag;
+			return false;
 		}
 	}	
 	
