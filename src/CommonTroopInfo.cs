@@ -49,8 +49,8 @@ public class CommonTroopInfo
 		// Always draws exactly three teams, indexed 0 to 2.
 		for (int i = 0; i < 3; i++)
 		{
-			string str = string.Format("Bn_Unit_{0}/Info", i);
-			Transform infoTr = _troopInfoGo.transform.Find(str);
+			string infoPath = string.Format("Bn_Unit_{0}/Info", i);
+			Transform infoTr = _troopInfoGo.transform.Find(infoPath);
 			UILabel powerLabel = infoTr.Find("Label_Power").GetComponent<UILabel>();
 			TeamData.Team otherTeam = GameData._advancedArenaData.GetOtherTeam(i);
 			int totalPower = 0;
@@ -150,22 +150,22 @@ public class CommonTroopInfo
 		{
 			return;
 		}
-		string str = uiObj.name;
-		if (str != null)
+		string buttonName = uiObj.name;
+		if (buttonName != null)
 		{
-			if (!(str == "Bn_Tooltip_Close"))
+			if (!(buttonName == "Bn_Tooltip_Close"))
 			{
-				if (str == "Bn_Unit_0" || str == "Bn_UnitInfo_0")
+				if (buttonName == "Bn_Unit_0" || buttonName == "Bn_UnitInfo_0")
 				{
 					UnitInfo(0);
 					return;
 				}
-				if (str == "Bn_Unit_1" || str == "Bn_UnitInfo_1")
+				if (buttonName == "Bn_Unit_1" || buttonName == "Bn_UnitInfo_1")
 				{
 					UnitInfo(1);
 					return;
 				}
-				if (str != "Bn_Unit_2" && str != "Bn_UnitInfo_2")
+				if (buttonName != "Bn_Unit_2" && buttonName != "Bn_UnitInfo_2")
 				{
 					return;
 				}
@@ -193,10 +193,10 @@ public class CommonTroopInfo
 				localPosition = CommonUi._tooltipLeftPos;
 			}
 		}
-		string str = GameData._advancedArenaData.GetOtherTeam(index)._id.ToString();
+		string unitId = GameData._advancedArenaData.GetOtherTeam(index)._id.ToString();
 		CommonTooltip commonTooltip = new CommonTooltip();
 		commonTooltip.Init(_tooltipGo.transform.parent.gameObject, localPosition, false, false);
 		// The team id is passed as the string key that the unit tooltip shows.
-		commonTooltip.SetFrame(new CommonUnit(), resNode, str, userName, userLevel, _tooltip._useOppositeSideAdditionalView, isCompare, true);
+		commonTooltip.SetFrame(new CommonUnit(), resNode, unitId, userName, userLevel, _tooltip._useOppositeSideAdditionalView, isCompare, true);
 	}
 }

@@ -261,12 +261,12 @@ public class DgMapClearUi
                     GameObject levelLabelGo = prizeSelObj._chestRoot.transform.FindChild("Level_Label").gameObject;
                     levelLabelGo.SetActive(true);
 
-                    string str = string.Empty;
+                    string levelText = string.Empty;
                     if (_clearChestLevel + 2 >= 10)
-                        str = "LV. MAX";
+                        levelText = "LV. MAX";
                     else
-                        str = "LV. " + (_clearChestLevel + 2);
-                    levelLabelGo.GetComponent<UILabel>().text = str;
+                        levelText = "LV. " + (_clearChestLevel + 2);
+                    levelLabelGo.GetComponent<UILabel>().text = levelText;
                 }
 
                 _box_state = BOX_OPEN.idle;
@@ -324,12 +324,12 @@ public class DgMapClearUi
                                 {
                                     Ani.Play(prizeSelObj._chestSkel, "clear_Idle" + _clearChestLevel.ToString());
 
-                                    string str = string.Empty;
+                                    string levelText = string.Empty;
                                     if (_clearChestLevel + 2 >= 10)
-                                        str = "LV. MAX";
+                                        levelText = "LV. MAX";
                                     else
-                                        str = "LV. " + (_clearChestLevel + 2);
-                                    prizeSelObj._chestRoot.transform.FindChild("Level_Label").GetComponent<UILabel>().text = str;
+                                        levelText = "LV. " + (_clearChestLevel + 2);
+                                    prizeSelObj._chestRoot.transform.FindChild("Level_Label").GetComponent<UILabel>().text = levelText;
                                 }
                             }
                         }
