@@ -47,9 +47,7 @@ public abstract class BaseAction
 
     public virtual void Deactivate()
     {
-        bool flag = true;
-
-        Util.Assert(_isActive == flag);
+        Util.Assert(_isActive);
         _isActive = false;
 
         // When the action ends, the hero's sp is forced back to the value given at construction if

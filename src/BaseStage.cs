@@ -147,8 +147,6 @@ public abstract class BaseStage
 
     public virtual void Update()
     {
-        bool flag = true;
-
         if (_curPage != null)
         {
             string nextPageName = _curPage.GetNextPageName();
@@ -156,7 +154,7 @@ public abstract class BaseStage
             {
                 // The requested page must already be registered in _pageTable under exactly that
                 // name.
-                Util.Assert(_pageTable.ContainsKey(nextPageName) == flag);
+                Util.Assert(_pageTable.ContainsKey(nextPageName));
                 if (Pj1._tutorialMgr != null && Pj1._tutorialMgr.GetTutorialUi() != null)
                 {
                     Pj1._tutorialMgr.GetTutorialUi().ClearTipBtn();
