@@ -1114,13 +1114,13 @@ public class BattlePlayer
 			}
 		} else if(Pj1._battlePlayer._battleEndOutput_battleResultNode != null){
 			XmlNode battleResultNode = Pj1._battlePlayer._battleEndOutput_battleResultNode;
-			string str = battleResultNode["result"].FirstChild.Value;
+			string result = battleResultNode["result"].FirstChild.Value;
 
-			if(str == "win")
+			if(result == "win")
 				return _userTeam;
 			else
 			{
-				Util.Assert(str == "lose", "");
+				Util.Assert(result == "lose", "");
 				return resultTeam;
 			}
 		}

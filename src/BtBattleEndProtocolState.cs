@@ -150,12 +150,12 @@ public class BtBattleEndProtocolState : BtBaseState
                     Util.Assert(Pj1._battlePlayer._battleEndOutput_battleResultNode != null, string.Empty);
 
                     XmlNode resultNode = Pj1._battlePlayer._battleEndOutput_battleResultNode.SelectSingleNode("result");
-                    string str = resultNode.InnerText;
+                    string battleResult = resultNode.InnerText;
 
                     // On a loss every hero in the current expedition team has its HP set to 0
                     // before the per-hero values below are applied, so a hero listed there with an
                     // hp attribute ends with that value instead.
-                    if (str == "lose")
+                    if (battleResult == "lose")
                     {
                         for (int i = 0; i < GameData._expeditionData.GetCurTeam()._dpHeroList.Count; i++)
                         {

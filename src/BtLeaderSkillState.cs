@@ -26,12 +26,12 @@ public class BtLeaderSkillState : BtBaseState
     {
         // Init must run only once between calls to Uninit, or actions would be added twice.
         Util.Assert(this._lsActionList.Count == 0, string.Empty);
-        foreach (XmlNode xmlNode in leaderSkillNodeList)
+        foreach (XmlNode leaderSkillNode in leaderSkillNodeList)
         {
-            int num = Convert.ToInt32(xmlNode.Attributes["hero_iid"].Value);
-            BtHero hero = Pj1._battlePlayer.GetHero(num.ToString());
+            int heroIid = Convert.ToInt32(leaderSkillNode.Attributes["hero_iid"].Value);
+            BtHero hero = Pj1._battlePlayer.GetHero(heroIid.ToString());
             LeaderSkillAction leaderSkillAction = new LeaderSkillAction(hero, hero._sp);
-            leaderSkillAction.Init(xmlNode);
+            leaderSkillAction.Init(leaderSkillNode);
             // An action with no target groups is freed at once, so it never plays.
             if (leaderSkillAction._targetGroupList.Count > 0)
             {
@@ -48,9 +48,8 @@ public class BtLeaderSkillState : BtBaseState
     public override void Uninit()
     {
         base.Uninit();
-        foreach (object obj in this._lsActionList)
+        foreach (LeaderSkillAction leaderSkillAction in this._lsActionList)
         {
-            LeaderSkillAction leaderSkillAction = (LeaderSkillAction)obj;
             leaderSkillAction.Uninit();
         }
         this._lsActionList.Clear();
