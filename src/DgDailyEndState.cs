@@ -67,19 +67,19 @@ public class DgDailyEndState : DgState
 	//==================================================
 	public bool OnGameEvent(Pj1.GameEvent gameEvent, object eventData)
 	{
-		bool flag = false;
+		bool handled = false;
 		switch (gameEvent)
 		{
 		case Pj1.GameEvent.DailyDungeonEndOutput:
 		{
 			XmlDocument xmlDocument = eventData as XmlDocument;
-			XmlNode xmlNode1 = xmlDocument.DocumentElement;
+			XmlNode root = xmlDocument.DocumentElement;
 			
-			XmlNode cherryNode = xmlNode1["dailydungeon_end"].SelectSingleNode("cherry");
+			XmlNode cherryNode = root["dailydungeon_end"].SelectSingleNode("cherry");
 			int normalCount = 0;
 			string cherryType = GetCherryRewardData(cherryNode, out normalCount);
 			
-			XmlNode perfectNode = xmlNode1["dailydungeon_end"].SelectSingleNode("cherry_perfect");
+			XmlNode perfectNode = root["dailydungeon_end"].SelectSingleNode("cherry_perfect");
 			int perfectCount = 0;
 			string perfectType = GetCherryRewardData(perfectNode, out perfectCount);
 			
@@ -103,12 +103,12 @@ public class DgDailyEndState : DgState
 				            hero._classType == (int)HeroData.ClassType.PRIEST) ? 0 : 100;
 			}
 			
-			flag = true;
+			handled = true;
 			break;
 		}
 			
 		}
-		return flag;
+		return handled;
 	}
 
 	/// <summary>

@@ -68,9 +68,9 @@ public class DgTempleEndState : DgState
 				XmlNode documentElement = xmlDocument.DocumentElement;
 				// The result of the cherry parse is not used here. A reply without this node would
 				// throw.
-				XmlNode xmlNode = documentElement["dailydungeon_end"].SelectSingleNode("cherry");
-				int num;
-				this.GetCherryRewardData(xmlNode, out num);
+				XmlNode cherryNode = documentElement["dailydungeon_end"].SelectSingleNode("cherry");
+				int cherryCount;
+				this.GetCherryRewardData(cherryNode, out cherryCount);
 				GameData._dungeonData._cardDeck.Clear();
 				TeamData.Team team = GameData.GetTeam(GameData._dungeonData._teamId);
 				for (int i = 0; i < team._dpHeroList.Count; i++)
