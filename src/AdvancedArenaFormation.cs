@@ -61,19 +61,18 @@ public class AdvancedArenaFormation : FormationEdit
 
 	public void DrawPower(TeamData.Team team)
 	{
-		int num = 0;
+		int totalPower = 0;
 		for (int i = 0; i < team._dpHeroList.Count; i++)
 		{
 			HeroData.Hero heroData = GameData._heroData.GetHeroData(team._dpHeroList[i]._id);
-			num += heroData.GetTotalPower(null);
+			totalPower += heroData.GetTotalPower(null);
 		}
 		// Thousands separators follow the current culture, e.g. 12345 shows as "12,345".
-		lbl_total_power.text = $"{num:N0}";
+		lbl_total_power.text = $"{totalPower:N0}";
 	}
 
 	public override void TitleView()
 	{
-		string text = $"({GetHeroCount()}/5)";
-		lbl_unit_value.text = text;
+		lbl_unit_value.text = $"({GetHeroCount()}/5)";
 	}
 }

@@ -34,8 +34,8 @@ public class BinaryDBParser
 			table._keyNames.Add( colname );
 		}
 		
-		int num = Br.ReadInt32();
-		for( int i = 0; i < num; ++i )
+		int rowCount = Br.ReadInt32();
+		for( int i = 0; i < rowCount; ++i )
 		{
 			int infonum = Br.ReadInt32();
 			List<string> _rowInfo = new List<string>();
@@ -96,8 +96,8 @@ public class BinaryDBParser
 			}
 		}
 		
-		int num = Br.ReadInt32();
-		for( int i = 0; i < num; ++i )
+		int rowCount = Br.ReadInt32();
+		for( int i = 0; i < rowCount; ++i )
 		{
 			int infonum = Br.ReadInt32();
 			List<string> _rowInfo = new List<string>();
@@ -151,8 +151,8 @@ public class BinaryDBParser
 			}
 		}
 		
-		int num = Br.ReadInt32();
-		for( int i = 0; i < num; ++i )
+		int rowCount = Br.ReadInt32();
+		for( int i = 0; i < rowCount; ++i )
 		{
 			int infonum = Br.ReadInt32();
 			List<string> _rowInfo = new List<string>();

@@ -149,8 +149,8 @@ public class CherryUtil
 	/// </summary>
 	public static string GetCherryName(int type)
 	{
-		string str = GetCherryTypeName( type );
-		return GetCherryName( str );
+		string typeName = GetCherryTypeName( type );
+		return GetCherryName( typeName );
 	}
 	
 	/// <summary>

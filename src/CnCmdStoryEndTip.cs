@@ -14,23 +14,23 @@ public class CnCmdStoryEndTip : CnCmd
 	public override void Activate()
 	{
 		string actorId = base.GetActorId();
-		int num = Convert.ToInt32(actorId);
+		int tipType = Convert.ToInt32(actorId);
 		string cmd = base.GetCmd();
 		switch (cmd)
 		{
 		case "tutorial_story_tip":
-			Pj1._tutorialTipViewUi.CreateTipView((TutorialTipViewUi.TipType)num);
+			Pj1._tutorialTipViewUi.CreateTipView((TutorialTipViewUi.TipType)tipType);
 			break;
 		case "tutorial_story_tip_button":
-			Pj1._tutorialMgr.CreateTip((TutorialTipViewUi.TipType)num);
+			Pj1._tutorialMgr.CreateTip((TutorialTipViewUi.TipType)tipType);
 			break;
 		case "tutorial_story_end_tip":
-			TutorialGlobalData._createStroyTipView = num;
+			TutorialGlobalData._createStroyTipView = tipType;
 			break;
 		case "tutorial_story_end_tip_button":
 			// Buttons accumulate in a list, while only one deferred tip view is kept and a later
 			// one overwrites it.
-			TutorialGlobalData._createStoryTipButton.Add(num);
+			TutorialGlobalData._createStoryTipButton.Add(tipType);
 			break;
 		}
 	}

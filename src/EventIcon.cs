@@ -135,13 +135,13 @@ public class TimeEventIcon : EventIcon
 		// prefab text.
 		if (eventData.IsSilver)
 		{
-			string text = string.Format("+{0}", eventData.silver_rate);
-			silverGo.transform.Find("Label_num").GetComponent<UILabel>().text = text;
+			string rateText = string.Format("+{0}", eventData.silver_rate);
+			silverGo.transform.Find("Label_num").GetComponent<UILabel>().text = rateText;
 		}
 		else if (eventData.IsExp)
 		{
-			string text = string.Format("+{0}", eventData.exp_rate);
-			expGo.transform.Find("Label_num").GetComponent<UILabel>().text = text;
+			string rateText = string.Format("+{0}", eventData.exp_rate);
+			expGo.transform.Find("Label_num").GetComponent<UILabel>().text = rateText;
 		}
         else if (eventData.IsFood)
         {
@@ -155,8 +155,8 @@ public class TimeEventIcon : EventIcon
 		}
 		else if (eventData.IsWanted)
 		{
-			string text = string.Format("+{0}", eventData.wanted_rate);
-			wantedGo.transform.Find("Label_num").GetComponent<UILabel>().text = text;
+			string rateText = string.Format("+{0}", eventData.wanted_rate);
+			wantedGo.transform.Find("Label_num").GetComponent<UILabel>().text = rateText;
 		}
 
 		silverGo.SetActive(eventData.IsSilver);
