@@ -29,7 +29,7 @@ public class AdvancedArenaBattleResult : BasePage
         base.Init();
         // If the UI page fails to load, only an assert is raised and every field stays null.
         GameObject uiPage = Util.AddUiPage(14, "UiPage/AdvancedArena/UI_AdvancedArena_BattleResult", true, true, true, true);
-        if ((UnityEngine.Object) uiPage == (UnityEngine.Object) null)
+        if (uiPage == null)
         {
             Util.Assert(false, "AdvancedArenaBattleResult.cs/Init()/pageGo ? null");
         }
@@ -70,7 +70,7 @@ public class AdvancedArenaBattleResult : BasePage
     public override void Uninit()
     {
         base.Uninit();
-        this.comp_rating = (AdvancedArenaStatisticsCompnent) null;
+        this.comp_rating = null;
         if (this.adv_statistics_slot_unit != null)
         {
             for (int team = 0; team < this.adv_statistics_slot_unit.GetLength(0); ++team)
@@ -79,18 +79,18 @@ public class AdvancedArenaBattleResult : BasePage
                     this.adv_statistics_slot_unit[team, slot].Uninit();
             }
         }
-        this.adv_statistics_slot_unit = (AdvancedArenaStatisticsSlot[,]) null;
-        this.lbl_battle_time = (UILabel) null;
-        this.go_rating = (GameObject) null;
-        this.go_replay_end = (GameObject) null;
-        this.go_replay_lose = (GameObject) null;
-        this.go_result_lose = (GameObject) null;
-        this.go_replay_win = (GameObject) null;
-        this.go_result_win = (GameObject) null;
+        this.adv_statistics_slot_unit = null;
+        this.lbl_battle_time = null;
+        this.go_rating = null;
+        this.go_replay_end = null;
+        this.go_replay_lose = null;
+        this.go_result_lose = null;
+        this.go_replay_win = null;
+        this.go_result_win = null;
         // The page object is destroyed only if Init created it.
-        if ((UnityEngine.Object) this.trsf_result != (UnityEngine.Object) null)
-            UnityEngine.Object.Destroy((UnityEngine.Object) this.trsf_result.gameObject);
-        this.trsf_result = (Transform) null;
+        if (this.trsf_result != null)
+            UnityEngine.Object.Destroy(this.trsf_result.gameObject);
+        this.trsf_result = null;
     }
 
     public override void Activate()
