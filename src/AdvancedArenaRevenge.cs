@@ -315,9 +315,9 @@ public class AdvancedArenaRevenge : BasePage
 			TimeSpan timeSpan = Util.GetRemainingTimeSpan(GameData._advancedArenaData.NextPlayTime);
 			// Shows only minutes and seconds; a remaining time of 1:05:09 would show as "05:09"
 			// because the hours are dropped.
-			string text = string.Format("{0:D2}:{1:D2}", timeSpan.Minutes, timeSpan.Seconds);
+			string cooltimeText = string.Format("{0:D2}:{1:D2}", timeSpan.Minutes, timeSpan.Seconds);
 			
-			this.lbl_cooltime.text = text;
+			this.lbl_cooltime.text = cooltimeText;
 		}
 	}
 
