@@ -64,17 +64,17 @@ public class HeroData
 			}
 			set
 			{
-				int num = value;
+				int gain = value;
 				// Clamps the gain so that a hero at its level cap stops one point short of
 				// _nextExp and never crosses into a level it cannot take. For example, with _exp
 				// 90, _nextExp 100 and a gain of 25 at the cap, the stored gain becomes 100 - 90 -
 				// 1 = 9. This reads _level, _exp, _nextExp and _code when the value is assigned,
 				// so set those first.
-				if (_level >= GetMaxLevel() && _exp + num >= _nextExp)
+				if (_level >= GetMaxLevel() && _exp + gain >= _nextExp)
 				{
-					num = _nextExp - _exp - 1;
+					gain = _nextExp - _exp - 1;
 				}
-				get_exp = num;
+				get_exp = gain;
 			}
 		}
 
@@ -145,8 +145,7 @@ public class HeroData
 		public string GetGrade()
 		{
 			Util.Assert(_code != 0, string.Empty);
-			string str = TableData.GetStr("db_hero", _code.ToString(), "grade");
-			return str;
+			return TableData.GetStr("db_hero", _code.ToString(), "grade");
 		}
 
 		/// <summary>
@@ -231,27 +230,27 @@ public class HeroData
 		public void SetSkillData()
 		{
 			Util.Assert(_code != 0, string.Empty);
-			string[] array = new string[3]
+			string[] skillColumns = new string[3]
 			{
 				"l_skill",
 				"u_skill",
 				"m_skill"
 			};
-			string[] array2 = new string[3]
+			string[] iconColumns = new string[3]
 			{
 				"l_skillicon",
 				"u_skillicon",
 				"m_skillicon"
 			};
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < skillColumns.Length; i++)
 			{
-				string text = TableData.GetStr("db_hero", _code.ToString(), array[i]);
-				if (text != null && text != string.Empty && text != "0")
+				string skillId = TableData.GetStr("db_hero", _code.ToString(), skillColumns[i]);
+				if (skillId != null && skillId != string.Empty && skillId != "0")
 				{
 					SkillData skillData = new SkillData();
-					skillData._id = Convert.ToUInt32(text);
-					skillData._iconId = TableData.GetStr("db_hero", _code.ToString(), array2[i]);
-					skillData._type = TableData.GetStr("db_skill", text, "type");
+					skillData._id = Convert.ToUInt32(skillId);
+					skillData._iconId = TableData.GetStr("db_hero", _code.ToString(), iconColumns[i]);
+					skillData._type = TableData.GetStr("db_skill", skillId, "type");
 					if (!CheckSkillData(skillData._id))
 					{
 						_skillDataList.Add(skillData);
@@ -277,29 +276,29 @@ public class HeroData
 
 		public void AddItemBonus(ItemData.Item itemData, bool isSubtract = false)
 		{
-			string text = itemData._code.ToString();
-			string text2 = itemData._level.ToString();
-			string key = TableData.MakeKey(text, text2, null);
-			int intValue = ItemUtil.GetIntValue(text, ItemUtil.DbAtrbBase.mType);
-			int intValue2 = ItemUtil.GetIntValue(key, ItemUtil.DbAtrbUpgrade.main);
-			int intValue3 = ItemUtil.GetIntValue(text, ItemUtil.DbAtrbBase.sb1Type);
-			int intValue4 = ItemUtil.GetIntValue(key, ItemUtil.DbAtrbUpgrade.sb1);
-			int intValue5 = ItemUtil.GetIntValue(text, ItemUtil.DbAtrbBase.sb2Type);
-			int intValue6 = ItemUtil.GetIntValue(key, ItemUtil.DbAtrbUpgrade.sb2);
-			int intValue7 = ItemUtil.GetIntValue(text, ItemUtil.DbAtrbBase.sp1Type);
-			int intValue8 = ItemUtil.GetIntValue(key, ItemUtil.DbAtrbUpgrade.sp1);
-			int intValue9 = ItemUtil.GetIntValue(text, ItemUtil.DbAtrbBase.sp2Type);
-			int intValue10 = ItemUtil.GetIntValue(key, ItemUtil.DbAtrbUpgrade.sp2);
+			string code = itemData._code.ToString();
+			string level = itemData._level.ToString();
+			string key = TableData.MakeKey(code, level, null);
+			int mainType = ItemUtil.GetIntValue(code, ItemUtil.DbAtrbBase.mType);
+			int mainValue = ItemUtil.GetIntValue(key, ItemUtil.DbAtrbUpgrade.main);
+			int sb1Type = ItemUtil.GetIntValue(code, ItemUtil.DbAtrbBase.sb1Type);
+			int sb1Value = ItemUtil.GetIntValue(key, ItemUtil.DbAtrbUpgrade.sb1);
+			int sb2Type = ItemUtil.GetIntValue(code, ItemUtil.DbAtrbBase.sb2Type);
+			int sb2Value = ItemUtil.GetIntValue(key, ItemUtil.DbAtrbUpgrade.sb2);
+			int sp1Type = ItemUtil.GetIntValue(code, ItemUtil.DbAtrbBase.sp1Type);
+			int sp1Value = ItemUtil.GetIntValue(key, ItemUtil.DbAtrbUpgrade.sp1);
+			int sp2Type = ItemUtil.GetIntValue(code, ItemUtil.DbAtrbBase.sp2Type);
+			int sp2Value = ItemUtil.GetIntValue(key, ItemUtil.DbAtrbUpgrade.sp2);
 			// Each item adds up to five bonuses: the main stat, two sb slots and two sp slots. The
 			// attribute type for each comes from the base item row keyed by the code, and the
 			// amount comes from the upgrade row keyed by both code and level. Passing isSubtract
 			// with the same item removes exactly what adding it put in, as long as the item's
 			// level and polish have not changed in between.
-			AddItemAtrbValue((ItemUtil.Atrb)intValue, intValue2, _itemBonusDic, isSubtract);
-			AddItemAtrbValue((ItemUtil.Atrb)intValue3, intValue4, _itemBonusDic, isSubtract);
-			AddItemAtrbValue((ItemUtil.Atrb)intValue5, intValue6, _itemBonusDic, isSubtract);
-			AddItemAtrbValue((ItemUtil.Atrb)intValue7, intValue8, _itemBonusDic, isSubtract);
-			AddItemAtrbValue((ItemUtil.Atrb)intValue9, intValue10, _itemBonusDic, isSubtract);
+			AddItemAtrbValue((ItemUtil.Atrb)mainType, mainValue, _itemBonusDic, isSubtract);
+			AddItemAtrbValue((ItemUtil.Atrb)sb1Type, sb1Value, _itemBonusDic, isSubtract);
+			AddItemAtrbValue((ItemUtil.Atrb)sb2Type, sb2Value, _itemBonusDic, isSubtract);
+			AddItemAtrbValue((ItemUtil.Atrb)sp1Type, sp1Value, _itemBonusDic, isSubtract);
+			AddItemAtrbValue((ItemUtil.Atrb)sp2Type, sp2Value, _itemBonusDic, isSubtract);
 
 			// The polish bonuses go into the same per-attribute totals as the table bonuses.
 			List<Polish> pList = itemData.GetPolish();
@@ -664,25 +663,26 @@ public class HeroData
 			hero._duringExpedition = _duringExpedition;
 			hero._mp = _mp;
 			hero._cherryStatProb = new Dictionary<string, int>();
-			foreach (KeyValuePair<string, int> item in _cherryStatProb)
+			foreach (KeyValuePair<string, int> statProb in _cherryStatProb)
 			{
-				hero._cherryStatProb[item.Key] = item.Value;
+				hero._cherryStatProb[statProb.Key] = statProb.Value;
 			}
 			hero._itemBonusDic = new Dictionary<ItemUtil.Atrb, int>();
-			foreach (KeyValuePair<ItemUtil.Atrb, int> item2 in _itemBonusDic)
+			foreach (KeyValuePair<ItemUtil.Atrb, int> itemBonus in _itemBonusDic)
 			{
-				hero._itemBonusDic[item2.Key] = item2.Value;
+				hero._itemBonusDic[itemBonus.Key] = itemBonus.Value;
 			}
 			hero._skillDataList = new ArrayList();
-			foreach (SkillData item3 in _skillDataList)
+			foreach (SkillData skillData in _skillDataList)
 			{
-				hero._skillDataList.Add(item3);
+				hero._skillDataList.Add(skillData);
 			}
 			hero._finalStatsBonusRate = new Dictionary<string, int>();
-			foreach (KeyValuePair<string, int> item4 in _finalStatsBonusRate)
+			foreach (KeyValuePair<string, int> bonusRate in _finalStatsBonusRate)
 			{
-				hero._finalStatsBonusRate[item4.Key] = item4.Value;
+				hero._finalStatsBonusRate[bonusRate.Key] = bonusRate.Value;
 			}
+
 			return hero;
 		}
 	}
