@@ -420,29 +420,27 @@ public class HeroData
 		public int GetTotalPower(List<ItemData.Item> itemList = null)
 		{
 			Dictionary<ItemUtil.Atrb, string> htCoreFinalStat = Formula.GetHtCoreFinalStat(this, itemList, true, true, true);
-			if (_classType == 1 || _classType == 2)
+			if (_classType == kClassKnight || _classType == kClassArcher)
 			{
-				float num = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.물공]);
-				float num2 = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.필공]);
-				float num3 = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.공속]);
-				float num4 = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.물방]);
-				float num5 = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.필방]);
-				float num6 = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.마방]);
-				float num7 = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.생명]);
-				float num8 = (num * 2f + num2) * 0.33f;
-				float num9 = num3;
-				float num10 = (num4 + num5 + num6) * 0.33f;
-				return (int)(num8 + num9 + num10 + num7 * 0.33f);
+				float physAtk = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.물공]);
+				float sprAtk = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.필공]);
+				float atkSpeed = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.공속]);
+				float physDef = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.물방]);
+				float sprDef = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.필방]);
+				float magDef = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.마방]);
+				float hp = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.생명]);
+				float atkPower = (physAtk * 2f + sprAtk) * 0.33f;
+				float defPower = (physDef + sprDef + magDef) * 0.33f;
+				return (int)(atkPower + atkSpeed + defPower + hp * 0.33f);
 			}
-			float num11 = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.마공]);
-			float num12 = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.공속]);
-			float num13 = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.물방]);
-			float num14 = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.필방]);
-			float num15 = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.마방]);
-			float num16 = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.생명]);
-			float num17 = num12;
-			float num18 = (num13 + num14 + num15) * 0.33f;
-			return (int)(num11 + num17 + num18 + num16 * 0.33f);
+			float magAtk = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.마공]);
+			float magAtkSpeed = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.공속]);
+			float magPhysDef = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.물방]);
+			float magSprDef = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.필방]);
+			float magMagDef = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.마방]);
+			float magHp = Convert.ToSingle(htCoreFinalStat[ItemUtil.Atrb.생명]);
+			float magDefPower = (magPhysDef + magSprDef + magMagDef) * 0.33f;
+			return (int)(magAtk + magAtkSpeed + magDefPower + magHp * 0.33f);
 		}
 
 		public void SetCherryBonusStatsValue(string stats, int value)
@@ -539,18 +537,19 @@ public class HeroData
 			string empty = null;
 			switch (classCode)
 			{
-			case 1:
+			case kClassKnight:
 				empty = "기사";
 				break;
-			case 2:
+			case kClassArcher:
 				empty = "궁수";
 				break;
-			case 3:
+			case kClassMagician:
 				empty = "마법사";
 				break;
-			case 4:
+			case kClassHelper:
 				empty = "보조";
 				break;
+
 			default:
 				Util.Assert(false, string.Empty);
 				break;
