@@ -877,10 +877,10 @@ namespace Protocol
                             nodeNode.SetAttribute("type", "normal");
 
                             {
-                                int num = (int)Pj1._dungeon._diceControlList[turn - 1];
-                                if (num > 0)
+                                int diceControl = (int)Pj1._dungeon._diceControlList[turn - 1];
+                                if (diceControl > 0)
                                 {
-                                    nodeNode.SetAttribute("dicecontrol", num.ToString());
+                                    nodeNode.SetAttribute("dicecontrol", diceControl.ToString());
                                 }
                             }
 
@@ -895,10 +895,10 @@ namespace Protocol
                             nodeNode.SetAttribute("type", "chest");
 
                             {
-                                int num = (int)Pj1._dungeon._diceControlList[turn - 1];
-                                if (num > 0)
+                                int diceControl = (int)Pj1._dungeon._diceControlList[turn - 1];
+                                if (diceControl > 0)
                                 {
-                                    nodeNode.SetAttribute("dicecontrol", num.ToString());
+                                    nodeNode.SetAttribute("dicecontrol", diceControl.ToString());
                                 }
                             }
                         }
@@ -911,10 +911,10 @@ namespace Protocol
                             nodeNode.SetAttribute("type", "special_chest");
 
                             {
-                                int num = (int)Pj1._dungeon._diceControlList[turn - 1];
-                                if (num > 0)
+                                int diceControl = (int)Pj1._dungeon._diceControlList[turn - 1];
+                                if (diceControl > 0)
                                 {
-                                    nodeNode.SetAttribute("dicecontrol", num.ToString());
+                                    nodeNode.SetAttribute("dicecontrol", diceControl.ToString());
                                 }
                             }
                         }
@@ -933,10 +933,10 @@ namespace Protocol
                             nodeNode.SetAttribute("type", "cherry");
 
                             {
-                                int num = (int)Pj1._dungeon._diceControlList[turn - 1];
-                                if (num > 0)
+                                int diceControl = (int)Pj1._dungeon._diceControlList[turn - 1];
+                                if (diceControl > 0)
                                 {
-                                    nodeNode.SetAttribute("dicecontrol", num.ToString());
+                                    nodeNode.SetAttribute("dicecontrol", diceControl.ToString());
                                 }
                             }
                         }
@@ -950,10 +950,10 @@ namespace Protocol
                             nodeNode.SetAttribute("type", "heropic");
 
                             {
-                                int num = (int)Pj1._dungeon._diceControlList[turn - 1];
-                                if (num > 0)
+                                int diceControl = (int)Pj1._dungeon._diceControlList[turn - 1];
+                                if (diceControl > 0)
                                 {
-                                    nodeNode.SetAttribute("dicecontrol", num.ToString());
+                                    nodeNode.SetAttribute("dicecontrol", diceControl.ToString());
                                 }
                             }
                         }
@@ -967,10 +967,10 @@ namespace Protocol
                             nodeNode.SetAttribute("type", "cheer");
 
                             {
-                                int num = (int)Pj1._dungeon._diceControlList[turn - 1];
-                                if (num > 0)
+                                int diceControl = (int)Pj1._dungeon._diceControlList[turn - 1];
+                                if (diceControl > 0)
                                 {
-                                    nodeNode.SetAttribute("dicecontrol", num.ToString());
+                                    nodeNode.SetAttribute("dicecontrol", diceControl.ToString());
                                 }
                             }
                         }
@@ -984,10 +984,10 @@ namespace Protocol
                             nodeNode.SetAttribute("type", "cure");
 
                             {
-                                int num = (int)Pj1._dungeon._diceControlList[turn - 1];
-                                if (num > 0)
+                                int diceControl = (int)Pj1._dungeon._diceControlList[turn - 1];
+                                if (diceControl > 0)
                                 {
-                                    nodeNode.SetAttribute("dicecontrol", num.ToString());
+                                    nodeNode.SetAttribute("dicecontrol", diceControl.ToString());
                                 }
                             }
                         }
@@ -1005,10 +1005,10 @@ namespace Protocol
                                 nodeNode.SetAttribute("hero_id", string.Format("{0}", node._ReviveHero));
 
                             {
-                                int num = (int)Pj1._dungeon._diceControlList[turn - 1];
-                                if (num > 0)
+                                int diceControl = (int)Pj1._dungeon._diceControlList[turn - 1];
+                                if (diceControl > 0)
                                 {
-                                    nodeNode.SetAttribute("dicecontrol", num.ToString());
+                                    nodeNode.SetAttribute("dicecontrol", diceControl.ToString());
                                 }
                             }
                         }
@@ -1059,10 +1059,10 @@ namespace Protocol
                             nodeNode.SetAttribute("type", "normal");
 
                             {
-                                int num = (int)Pj1._dungeon._diceControlList[turn - 1];
-                                if (num > 0)
+                                int diceControl = (int)Pj1._dungeon._diceControlList[turn - 1];
+                                if (diceControl > 0)
                                 {
-                                    nodeNode.SetAttribute("dicecontrol", num.ToString());
+                                    nodeNode.SetAttribute("dicecontrol", diceControl.ToString());
                                 }
                             }
 
