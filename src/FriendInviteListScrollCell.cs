@@ -43,11 +43,11 @@ public class FriendInviteListScrollCell : VerticalScrollCell
     /// </summary>
     public override void Uninit()
     {
-        UITexture component = this._verItemGo.transform.Find("FriendInfo/friends_ani/Sprite_Profile").GetComponent<UITexture>();
+        UITexture profileTexture = this._verItemGo.transform.Find("FriendInfo/friends_ani/Sprite_Profile").GetComponent<UITexture>();
 
-        if (component.mainTexture != null)
+        if (profileTexture.mainTexture != null)
         {
-            component.mainTexture = null;
+            profileTexture.mainTexture = null;
         }
         UnityEngine.Object.Destroy(this._verItemGo);
         this._verItemGo = null;
@@ -125,18 +125,18 @@ public class FriendInviteListScrollCell : VerticalScrollCell
         cellTr.Find("FriendInfo/friends_ani/Sprite_Profile_facebook").gameObject.SetActive(false);
         cellTr.Find("FriendInfo/friends_ani/Sprite_Profile_hive").gameObject.SetActive(false);
         cellTr.Find("FriendInfo/friends_ani/Sprite_Profile").gameObject.SetActive(true);
-        UITexture component = cellTr.Find("FriendInfo/friends_ani/Sprite_Profile").GetComponent<UITexture>();
-        if (component.mainTexture != null)
+        UITexture profileTexture = cellTr.Find("FriendInfo/friends_ani/Sprite_Profile").GetComponent<UITexture>();
+        if (profileTexture.mainTexture != null)
         {
-            component.mainTexture = null;
+            profileTexture.mainTexture = null;
         }
-        component.mainTexture = profileImage;
-        Rect uvRect = component.uvRect;
+        profileTexture.mainTexture = profileImage;
+        Rect uvRect = profileTexture.uvRect;
         uvRect.x = 0f;
         uvRect.y = 0f;
         uvRect.width = 1f;
         uvRect.height = 1f;
-        component.uvRect = uvRect;
+        profileTexture.uvRect = uvRect;
     }
 
     public override void Update()
