@@ -348,15 +348,15 @@ public class HeroBook
 	#region 각 페이지 별로 수집량 구하기
 	int CollectedCount(List<int> heroCodeList)
 	{
-		int num = 0;
+		int collectedCount = 0;
 
 		foreach(int code in heroCodeList)
 		{
 			if(true == CheckCollected(code))
-				num++;
+				collectedCount++;
 	
 		}
-		return num;
+		return collectedCount;
 	}
 	#endregion
 	/// <summary>
