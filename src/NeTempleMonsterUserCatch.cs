@@ -151,22 +151,22 @@ public class NeTempleMonsterUserCatch : NodeEvent
 	//==================================================
 	public bool OnGameEvent(Pj1.GameEvent gameEvent, object eventData)
 	{
-		bool flag = false;
+		bool isHandled = false;
 		switch (gameEvent)
 		{
 				
 		case Pj1.GameEvent.DailyDungeonGargoyle:
 		{
 			XmlDocument xmlDocument = eventData as XmlDocument;
-			XmlNode xmlNode1 = xmlDocument.DocumentElement;
+			XmlNode responseNode = xmlDocument.DocumentElement;
 			Pj1._dungeon._diceNoList.Clear();
 			// The returned dice string replaces the player's dice list. The guardian's dice follow
 			// as one digit per character, so every character must be a single digit or Convert
 			// throws.
-			XmlNode diceNode = xmlNode1.SelectSingleNode("./dailydungeon_gargoyle/dice");
+			XmlNode diceNode = responseNode.SelectSingleNode("./dailydungeon_gargoyle/dice");
 			string diceInfo = diceNode.InnerText;
 			Util.GetMarkerDiceList(diceInfo, Pj1._dungeon._diceNoList);
-			XmlNode gargoyleNode = xmlNode1.SelectSingleNode("./dailydungeon_gargoyle/dice_gargoyle");
+			XmlNode gargoyleNode = responseNode.SelectSingleNode("./dailydungeon_gargoyle/dice_gargoyle");
 			if (gargoyleNode != null)
 			{
 				string msg = gargoyleNode.InnerText;
@@ -180,14 +180,14 @@ public class NeTempleMonsterUserCatch : NodeEvent
 				Pj1._dungeon.GetTempleMonsterEventData()._curDiceNoIdx = 0;
 			}            
 			
-			flag = true;
+			isHandled = true;
 			// The event ends only when this response arrives, not when the animation finishes.
 			_isEnd = true;
 			break;
 		}
 			
 		}
-		return flag;
+		return isHandled;
 	}
 
 	/// <summary>
