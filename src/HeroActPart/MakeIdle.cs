@@ -33,10 +33,8 @@ namespace HeroActPart
 
         public override bool IsEnd()
         {
-            bool flag = true;
-
             // IsEnd may only be asked while the part is active.
-            Util.Assert(IsActive() == flag);
+            Util.Assert(IsActive());
 
             return true;
         }

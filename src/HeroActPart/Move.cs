@@ -75,8 +75,7 @@ namespace HeroActPart
 
         public override bool IsEnd()
         {
-            bool flag = true;
-            Util.Assert(IsActive() == flag);
+            Util.Assert(IsActive());
 
             if (Time.time >= _endTime)
             {
