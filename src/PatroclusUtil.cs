@@ -25,15 +25,15 @@ public class PatroclusUtil
         if (xmlNode != null)
         {
             string value = xmlNode.Attributes["effect"].Value;
-            List<string> list = Util.Split(value, " ");
-            for (int i = 0; i < list.Count; i++)
+            List<string> effectTokens = Util.Split(value, " ");
+            for (int i = 0; i < effectTokens.Count; i++)
             {
                 // Only the part before the first "(" is compared, so a token "name(3)" matches the
                 // attack entry "name".
-                string text = Util.Split(list[i], "(")[0];
+                string effectName = Util.Split(effectTokens[i], "(")[0];
                 for (int j = 0; j < apkStrList.Count; j++)
                 {
-                    if (text == apkStrList[j])
+                    if (effectName == apkStrList[j])
                     {
                         patroclusMotionType = PatroclusMotionType.Atk;
                         break;
