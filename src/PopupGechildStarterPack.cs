@@ -32,13 +32,13 @@ public class PopupGechildStarterPack {
       = string.Format(TableData.GetStr("db_text_ui", "remain_count", "text"), 1);
     {
       string markerID = "104";
-      string str1 = TableData.GetStr("db_marker", markerID, "func1");
-      string str2 = TableData.GetStr("db_marker", markerID, "func2");
-      if (str2 != string.Empty) {
-        str1 = string.Format("{0}\n{1}", str1, str2);
+      string desc = TableData.GetStr("db_marker", markerID, "func1");
+      string secondLine = TableData.GetStr("db_marker", markerID, "func2");
+      if (secondLine != string.Empty) {
+        desc = string.Format("{0}\n{1}", desc, secondLine);
       }
 
-      _pageTr.Find("Panel/contents/slot_Package001/Label_Desc").GetComponent<UILabel>().text = str1;
+      _pageTr.Find("Panel/contents/slot_Package001/Label_Desc").GetComponent<UILabel>().text = desc;
     }
     _pageTr.Find("Panel/contents/slot_Package002/Label_text_001").GetComponent<UILabel>().text
       = string.Format(TableData.GetStr("db_text_ui", "preminum_picture_count", "text"), 5);
