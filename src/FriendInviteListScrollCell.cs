@@ -81,35 +81,35 @@ public class FriendInviteListScrollCell : VerticalScrollCell
     private static void Set(GameObject itemGo, int cellDataIdx, Type cellType, string cellName, Dictionary<string, object> infoDict)
     {
         itemGo.name = cellName;
-        Transform transform = itemGo.transform;
+        Transform itemTr = itemGo.transform;
         if (cellType == Type.FacebookLogin)
         {
-            transform.Find("Bn_FACEBOOK_Login").gameObject.SetActive(true);
-            transform.Find("FriendInfo").gameObject.SetActive(false);
+            itemTr.Find("Bn_FACEBOOK_Login").gameObject.SetActive(true);
+            itemTr.Find("FriendInfo").gameObject.SetActive(false);
             return;
         }
-        transform.Find("Bn_FACEBOOK_Login").gameObject.SetActive(false);
-        transform.Find("FriendInfo").gameObject.SetActive(true);
+        itemTr.Find("Bn_FACEBOOK_Login").gameObject.SetActive(false);
+        itemTr.Find("FriendInfo").gameObject.SetActive(true);
         // All three picture variants are hidden first so a reused row never keeps the previous
         // contact's picture visible.
-        transform.Find("FriendInfo/friends_ani/Sprite_Profile_facebook").gameObject.SetActive(false);
-        transform.Find("FriendInfo/friends_ani/Sprite_Profile_hive").gameObject.SetActive(false);
-        transform.Find("FriendInfo/friends_ani/Sprite_Profile").gameObject.SetActive(false);
+        itemTr.Find("FriendInfo/friends_ani/Sprite_Profile_facebook").gameObject.SetActive(false);
+        itemTr.Find("FriendInfo/friends_ani/Sprite_Profile_hive").gameObject.SetActive(false);
+        itemTr.Find("FriendInfo/friends_ani/Sprite_Profile").gameObject.SetActive(false);
         // Any cell type other than FacebookFriend is shown with the HIVE placeholder and label.
         if (cellType == Type.FacebookFriend)
         {
-            transform.Find("FriendInfo/friends_ani/Sprite_Profile_facebook").gameObject.SetActive(true);
-            transform.Find("FriendInfo/friends_ani/Label_flatform").GetComponent<UILabel>().text = "Facebook";
+            itemTr.Find("FriendInfo/friends_ani/Sprite_Profile_facebook").gameObject.SetActive(true);
+            itemTr.Find("FriendInfo/friends_ani/Label_flatform").GetComponent<UILabel>().text = "Facebook";
         }
         else
         {
-            transform.Find("FriendInfo/friends_ani/Sprite_Profile_hive").gameObject.SetActive(true);
-            transform.Find("FriendInfo/friends_ani/Label_flatform").GetComponent<UILabel>().text = "HIVE";
+            itemTr.Find("FriendInfo/friends_ani/Sprite_Profile_hive").gameObject.SetActive(true);
+            itemTr.Find("FriendInfo/friends_ani/Label_flatform").GetComponent<UILabel>().text = "HIVE";
         }
         if (infoDict != null)
         {
             // Assumes "nickName" exists whenever the dictionary is non-null; a missing key throws.
-            transform.Find("FriendInfo/friends_ani/Label_Name").GetComponent<UILabel>().text = (infoDict["nickName"] as string);
+            itemTr.Find("FriendInfo/friends_ani/Label_Name").GetComponent<UILabel>().text = infoDict["nickName"] as string;
         }
         // Asks the game manager to fetch the picture for this data index; the result arrives later
         // through SetProfileImage.
