@@ -46,10 +46,10 @@ public class ItemEnchantResultPopup : MonoBehaviour {
     /// </summary>
     private void CreateEnchantPage() {
         _resultPopup = Util.AddUiPage( _tabGo.layer + 2, "UiPage/Popup/Popup_Enchant", true, true, true, true );
-        Transform transform = _resultPopup.transform;
-        transform.parent = _tabGo.transform;
-        transform.localPosition = Vector3.zero;
-        transform.localScale = Vector3.one;
+        Transform resultPopupTr = _resultPopup.transform;
+        resultPopupTr.parent = _tabGo.transform;
+        resultPopupTr.localPosition = Vector3.zero;
+        resultPopupTr.localScale = Vector3.one;
         _resultPopup.SetActive( false );
         _resultSuccess = _resultPopup.transform.FindChild( "Result_Success" ).gameObject;
         _resultSuccess.SetActive( false );
