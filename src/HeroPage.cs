@@ -434,7 +434,7 @@ public class HeroPage : BasePage {
         // If the hero is not found, selectIndex ends equal to the list count.
         int selectIndex = 0;
         foreach (HtHorScrollListItem hsli in _heroNaviPage._heroNaviScrollList._htHorScrollList._uiHeroList) {
-            if ((long)_hero._code == Convert.ToInt32(hsli._id))
+            if (_hero._code == Convert.ToInt32(hsli._id))
                 break;
             selectIndex++;
         }
