@@ -1242,39 +1242,39 @@ public class HeroPage : BasePage {
         // Arm type picks the hand icons. The rarm slot shows lHand, and the larm slot is hidden
         // when rHand is empty, for one-handed layouts.
         switch (_hero._armType) {
-            case 1: {
+            case (int)HeroDB.ArmType.기사_경: {
                     lHand = "icon_equip6";
                     rHand = "icon_equip3";
                     break;
                 }
-            case 2: {
+            case (int)HeroDB.ArmType.기사_암흑: {
                     lHand = "icon_equip6";
                     rHand = "icon_equip6";
                     break;
                 }
-            case 3: {
+            case (int)HeroDB.ArmType.기사_양손: {
                     lHand = "icon_equip6";
                     break;
                 }
-            case 4:
-            case 5: {
+            case (int)HeroDB.ArmType.도적_중:
+            case (int)HeroDB.ArmType.도적_장: {
                     lHand = "icon_equip9";
                     break;
                 }
-            case 6: {
+            case (int)HeroDB.ArmType.도적_투: {
                     lHand = "icon_equip8";
                     break;
                 }
-            case 7: {
+            case (int)HeroDB.ArmType.마법사_원: {
                     lHand = "icon_equip11";
                     rHand = "icon_equip12";
                     break;
                 }
-            case 8: {
+            case (int)HeroDB.ArmType.마법사_봉: {
                     lHand = "icon_equip10";
                     break;
                 }
-            case 9: {
+            case (int)HeroDB.ArmType.암흑기사_방패: {
                     lHand = "icon_equip11";
                     rHand = "icon_equip3";
                     break;
