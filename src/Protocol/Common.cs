@@ -540,7 +540,7 @@ namespace Protocol
 
             // Classes 1 and 2 start with 0 sp, and every other class starts with 100. The value is
             // reset on every update.
-            if (heroData._classType == 1 || heroData._classType == 2)
+            if (heroData._classType == HeroData.kClassKnight || heroData._classType == HeroData.kClassArcher)
             {
                 heroData._sp = 0;
             }
