@@ -10,10 +10,10 @@ public class FeedBackComponent : MonoBehaviour
 
 	public void EventCallBack(object sender, Spine.EventTriggeredArgs e)
 	{
-		string text = e.Event.Data.String;
-		if (_bActive && gameObject.activeInHierarchy && !string.IsNullOrEmpty(text) && text.StartsWith("sfx_"))
+		string eventString = e.Event.Data.String;
+		if (_bActive && gameObject.activeInHierarchy && !string.IsNullOrEmpty(eventString) && eventString.StartsWith("sfx_"))
 		{
-			Pj1._soundMgr.AddSound(text, false);
+			Pj1._soundMgr.AddSound(eventString, false);
 		}
 	}
 }
