@@ -534,27 +534,27 @@ public class HeroData
 
 		public string GetClassString(int classCode)
 		{
-			string empty = null;
+			string className = null;
 			switch (classCode)
 			{
 			case kClassKnight:
-				empty = "기사";
+				className = "기사";
 				break;
 			case kClassArcher:
-				empty = "궁수";
+				className = "궁수";
 				break;
 			case kClassMagician:
-				empty = "마법사";
+				className = "마법사";
 				break;
 			case kClassHelper:
-				empty = "보조";
+				className = "보조";
 				break;
 
 			default:
 				Util.Assert(false, string.Empty);
 				break;
 			}
-			return empty;
+			return className;
 		}
 
 		/// <summary>
@@ -837,50 +837,50 @@ public class HeroData
 	/// </summary>
 	public static Dictionary<string, double> MakeHeroPropDict(uint heroCode)
 	{
-		Dictionary<string, double> dictionary = new Dictionary<string, double>();
+		Dictionary<string, double> props = new Dictionary<string, double>();
 		Hero heroDataFromCode = GameData._heroData.GetHeroDataFromCode(heroCode);
 		heroDataFromCode.RecalcItemBonus();
-		dictionary["level"] = heroDataFromCode._level;
-		dictionary["class"] = heroDataFromCode._classType;
-		dictionary["arm_type"] = heroDataFromCode._armType;
-		dictionary["str"] = heroDataFromCode.GetBaseStat(ItemUtil.Atrb.힘);
-		dictionary["spd"] = heroDataFromCode.GetBaseStat(ItemUtil.Atrb.민);
-		dictionary["spr"] = heroDataFromCode.GetBaseStat(ItemUtil.Atrb.기);
-		dictionary["int"] = heroDataFromCode.GetBaseStat(ItemUtil.Atrb.지);
-		dictionary["vit"] = heroDataFromCode.GetBaseStat(ItemUtil.Atrb.체);
-		dictionary["str_bonus"] = heroDataFromCode._cherryBonusStr;
-		dictionary["spd_bonus"] = heroDataFromCode._cherryBonusSpd;
-		dictionary["spr_bonus"] = heroDataFromCode._cherryBonusSpr;
-		dictionary["int_bonus"] = heroDataFromCode._cherryBonusInt;
-		dictionary["vit_bonus"] = heroDataFromCode._cherryBonusVit;
-		dictionary["str_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.힘);
-		dictionary["spd_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.민);
-		dictionary["spr_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.기);
-		dictionary["int_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.지);
-		dictionary["vit_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.체);
-		dictionary["phy_atk_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.물공);
-		dictionary["phy_def_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.물방);
-		dictionary["spr_atk_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.필공);
-		dictionary["spr_def_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.필방);
-		dictionary["mag_atk_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.마공);
-		dictionary["mag_def_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.마방);
-		dictionary["hp_max_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.생명);
+		props["level"] = heroDataFromCode._level;
+		props["class"] = heroDataFromCode._classType;
+		props["arm_type"] = heroDataFromCode._armType;
+		props["str"] = heroDataFromCode.GetBaseStat(ItemUtil.Atrb.힘);
+		props["spd"] = heroDataFromCode.GetBaseStat(ItemUtil.Atrb.민);
+		props["spr"] = heroDataFromCode.GetBaseStat(ItemUtil.Atrb.기);
+		props["int"] = heroDataFromCode.GetBaseStat(ItemUtil.Atrb.지);
+		props["vit"] = heroDataFromCode.GetBaseStat(ItemUtil.Atrb.체);
+		props["str_bonus"] = heroDataFromCode._cherryBonusStr;
+		props["spd_bonus"] = heroDataFromCode._cherryBonusSpd;
+		props["spr_bonus"] = heroDataFromCode._cherryBonusSpr;
+		props["int_bonus"] = heroDataFromCode._cherryBonusInt;
+		props["vit_bonus"] = heroDataFromCode._cherryBonusVit;
+		props["str_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.힘);
+		props["spd_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.민);
+		props["spr_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.기);
+		props["int_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.지);
+		props["vit_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.체);
+		props["phy_atk_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.물공);
+		props["phy_def_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.물방);
+		props["spr_atk_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.필공);
+		props["spr_def_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.필방);
+		props["mag_atk_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.마공);
+		props["mag_def_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.마방);
+		props["hp_max_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.생명);
 		// This value is always written as zero, and the code has no source for it.
-		dictionary["ttc_item"] = 0.0;
-		dictionary["speed_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.공속);
-		dictionary["phy_atk_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_물공);
-		dictionary["mag_atk_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_마공);
-		dictionary["spr_atk_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_필공);
-		dictionary["phy_def_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_물방);
-		dictionary["mag_def_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_마방);
-		dictionary["spr_def_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_필방);
-		dictionary["hp_max_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_생명);
-		dictionary["str_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_힘);
-		dictionary["spd_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_민);
-		dictionary["spr_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_기);
-		dictionary["int_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_지);
-		dictionary["vit_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_체);
-		return dictionary;
+		props["ttc_item"] = 0.0;
+		props["speed_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.공속);
+		props["phy_atk_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_물공);
+		props["mag_atk_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_마공);
+		props["spr_atk_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_필공);
+		props["phy_def_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_물방);
+		props["mag_def_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_마방);
+		props["spr_def_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_필방);
+		props["hp_max_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_생명);
+		props["str_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_힘);
+		props["spd_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_민);
+		props["spr_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_기);
+		props["int_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_지);
+		props["vit_r_item"] = heroDataFromCode.GetItemBonus(ItemUtil.Atrb.연마_체);
+		return props;
 	}
 
 	/// <summary>
@@ -889,8 +889,8 @@ public class HeroData
 	/// </summary>
 	public static void SetHeroProps(XmlElement heroNode, uint heroCode)
 	{
-		Dictionary<string, double> dictionary = MakeHeroPropDict(heroCode);
-		Dictionary<string, double>.Enumerator enumerator = dictionary.GetEnumerator();
+		Dictionary<string, double> props = MakeHeroPropDict(heroCode);
+		Dictionary<string, double>.Enumerator enumerator = props.GetEnumerator();
 		while (enumerator.MoveNext())
 		{
 			heroNode.SetAttribute(enumerator.Current.Key, enumerator.Current.Value.ToString());
@@ -903,23 +903,23 @@ public class HeroData
 	/// </summary>
 	public static Dictionary<string, double> MakeMonsterPropDict(uint monsterId)
 	{
-		Dictionary<string, double> dictionary = new Dictionary<string, double>();
+		Dictionary<string, double> props = new Dictionary<string, double>();
 		string key = monsterId.ToString();
-		dictionary["class"] = TableData.GetInt("db_dispatch", key, "class");
-		dictionary["phy_atk"] = TableData.GetDouble("db_dispatch", key, "물리공격");
-		dictionary["phy_def"] = TableData.GetDouble("db_dispatch", key, "물리방어");
-		dictionary["spr_atk"] = TableData.GetDouble("db_dispatch", key, "필살공격");
-		dictionary["spr_def"] = TableData.GetDouble("db_dispatch", key, "필살방어");
-		dictionary["mag_atk"] = TableData.GetDouble("db_dispatch", key, "마법공격");
-		dictionary["mag_def"] = TableData.GetDouble("db_dispatch", key, "마법방어");
-		dictionary["hp"] = TableData.GetDouble("db_dispatch", key, "체력");
-		return dictionary;
+		props["class"] = TableData.GetInt("db_dispatch", key, "class");
+		props["phy_atk"] = TableData.GetDouble("db_dispatch", key, "물리공격");
+		props["phy_def"] = TableData.GetDouble("db_dispatch", key, "물리방어");
+		props["spr_atk"] = TableData.GetDouble("db_dispatch", key, "필살공격");
+		props["spr_def"] = TableData.GetDouble("db_dispatch", key, "필살방어");
+		props["mag_atk"] = TableData.GetDouble("db_dispatch", key, "마법공격");
+		props["mag_def"] = TableData.GetDouble("db_dispatch", key, "마법방어");
+		props["hp"] = TableData.GetDouble("db_dispatch", key, "체력");
+		return props;
 	}
 
 	public static void SetMonsterProps(XmlElement monsterNode, uint monsterId)
 	{
-		Dictionary<string, double> dictionary = MakeMonsterPropDict(monsterId);
-		Dictionary<string, double>.Enumerator enumerator = dictionary.GetEnumerator();
+		Dictionary<string, double> props = MakeMonsterPropDict(monsterId);
+		Dictionary<string, double>.Enumerator enumerator = props.GetEnumerator();
 		while (enumerator.MoveNext())
 		{
 			monsterNode.SetAttribute(enumerator.Current.Key, enumerator.Current.Value.ToString());
