@@ -96,13 +96,14 @@ public class HeroData
 			_sp = 100;
 			_mp = 100;
 			_itemBonusDic = new Dictionary<ItemUtil.Atrb, int>();
-			Dictionary<string, int> dictionary = new Dictionary<string, int>();
-			dictionary.Add("str", 0);
-			dictionary.Add("spd", 0);
-			dictionary.Add("spr", 0);
-			dictionary.Add("int", 0);
-			dictionary.Add("vit", 0);
-			_cherryStatProb = dictionary;
+			_cherryStatProb = new Dictionary<string, int>
+			{
+				{ "str", 0 },
+				{ "spd", 0 },
+				{ "spr", 0 },
+				{ "int", 0 },
+				{ "vit", 0 }
+			};
 			_cherryReqStr = -1;
 			_cherryReqSpd = -1;
 			_cherryReqSpr = -1;
