@@ -21,10 +21,10 @@ public class PatroclusUtil
     {
         PatroclusMotionType patroclusMotionType = PatroclusMotionType.Buff;
         List<string> apkStrList = BtUtil.GetAttackEffectStrList();
-        XmlNode xmlNode = Pj1._battlePlayer._dbSkillHtcoreDoc.SelectSingleNode (string.Format("./res/table/row[@skill_code='{0}'][@step='{1}']", skillCode, step));
-        if (xmlNode != null)
+        XmlNode skillRow = Pj1._battlePlayer._dbSkillHtcoreDoc.SelectSingleNode (string.Format("./res/table/row[@skill_code='{0}'][@step='{1}']", skillCode, step));
+        if (skillRow != null)
         {
-            string value = xmlNode.Attributes["effect"].Value;
+            string value = skillRow.Attributes["effect"].Value;
             List<string> effectTokens = Util.Split(value, " ");
             for (int i = 0; i < effectTokens.Count; i++)
             {
