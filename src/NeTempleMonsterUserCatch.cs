@@ -169,11 +169,11 @@ public class NeTempleMonsterUserCatch : NodeEvent
 			XmlNode gargoyleNode = responseNode.SelectSingleNode("./dailydungeon_gargoyle/dice_gargoyle");
 			if (gargoyleNode != null)
 			{
-				string msg = gargoyleNode.InnerText;
+				string gargoyleDice = gargoyleNode.InnerText;
 				Pj1._dungeon.GetTempleMonsterEventData()._diceNoList.Clear();
-				for (int i = 0; i < msg.Length; i++)
+				for (int i = 0; i < gargoyleDice.Length; i++)
 				{
-					string charNumber = msg[i].ToString();
+					string charNumber = gargoyleDice[i].ToString();
 					int number = Convert.ToInt32(charNumber);
 					Pj1._dungeon.GetTempleMonsterEventData()._diceNoList.Add(number);
 				}
