@@ -2003,7 +2003,7 @@ public class HeroPage : BasePage {
         ItemData.Item item = GameData.GetEqItemData((uint)ItemEnchantPage.ActiveSelectItemId);
         // Items at upgrade level 13 or higher are not sent to the upgrade page; the selection is
         // cleared and message 5 is shown.
-        if (item != null && item._level >= 13) {
+        if (item != null && item._level >= GameData.kMaxItemLevel) {
             ItemEnchantPage.ActiveSelectItemId = -1;
             CommonUi._basicMsgBox.Activate(null, 5);
             return;
