@@ -268,6 +268,12 @@ public class PicturePageTests : IDisposable
 	public void Dispose() { GameServer.Handlers.NewHeroPicRate = 25; _game.Dispose(); }
 
 	static string Text(string path) => GameObject.Find(path).GetComponent<UILabel>().text;
+	// The picture page's cell of a picture: the grid names its cells HtScrollList<n>Item_<picture id>.
+	static string PictureCell(XElement pic)
+	{
+		const string grid = "UI_Picture(Clone)/Anchor/Scroll_View/scroll_view_item_parent/UIGrid/";
+		return grid + GameObject.Find(grid).transform.Cast<Transform>().Single(t => t.name.EndsWith("Item_" + (string)pic.Attribute("id"))).name;
+	}
 	static void Await(string path) => Assert.True(GameClient.RunUntil(() => GameObject.Find(path) != null, 600), path + "\n" + string.Join("\n", Engine.Errors));
 
 	// Through the page: a picture sells, after the confirm box, for the gold the box names by its grade.
@@ -279,8 +285,7 @@ public class PicturePageTests : IDisposable
 		_game.ToCamp(_acc);
 		_game.Send("pic_list", Protocol.PicList.MakeInput());	// as the login chain asks
 		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_Picture");
-		const string grid = "UI_Picture(Clone)/Anchor/Scroll_View/scroll_view_item_parent/UIGrid/";	// its cells HtScrollList<n>Item_<picture id>
-		GameClient.ClickPath(grid + GameObject.Find(grid).transform.Cast<Transform>().Single(t => t.name.EndsWith("Item_" + (string)pic.Attribute("id"))).name);
+		GameClient.ClickPath(PictureCell(pic));
 		GameClient.ClickPath("UI_Picture(Clone)/Anchor/PictureMenu/Bn_Sell");
 		Assert.Equal("Sell the picture of Knight for 800 gold?", GameObject.Find("UI_MsgBox_Basic(Clone)/Anchor/MsgBox_BuyConfirm/Label_Msg").GetComponent<UILabel>().text);
 		GameClient.ClickPath("UI_MsgBox_Basic(Clone)/Anchor/MsgBox_BuyConfirm/Bn_MsgBox_02");
@@ -325,8 +330,7 @@ public class PicturePageTests : IDisposable
 		GameClient.ClickPath("UI_Top_CampPage(Clone)/Anchor/Frame/Bn_Close");
 
 		GameClient.ClickPath(Menu + "Bn_Picture");
-		var grid = GameObject.Find("UI_Picture(Clone)/Anchor/Scroll_View/scroll_view_item_parent/UIGrid").transform;	// the cell HtScrollList<n>Item_<picture id>
-		GameClient.ClickPath("UI_Picture(Clone)/Anchor/Scroll_View/scroll_view_item_parent/UIGrid/" + grid.Cast<Transform>().Single(t => t.name.EndsWith("Item_" + (string)_acc.HeroPics.Single().Attribute("id"))).name);
+		GameClient.ClickPath(PictureCell(_acc.HeroPics.Single()));
 		GameClient.ClickPath("UI_Picture(Clone)/Anchor/PictureMenu/Bn_Call");
 		GameClient.ClickPath(MsgBox + "MsgBox_Basic_Confirm/Bn_MsgBox_02");
 		Await(MsgBox + "MsgBox_Result_Confirm/UI/Bn_MsgBox_01");
@@ -350,8 +354,7 @@ public class PicturePageTests : IDisposable
 		_game.ToCamp(_acc);
 		_game.Send("pic_list", Protocol.PicList.MakeInput());
 		GameClient.ClickPath(Menu + "Bn_Picture");
-		const string grid = "UI_Picture(Clone)/Anchor/Scroll_View/scroll_view_item_parent/UIGrid/";
-		GameClient.ClickPath(grid + GameObject.Find(grid).transform.Cast<Transform>().Single(t => t.name.EndsWith("Item_" + (string)pic.Attribute("id"))).name);
+		GameClient.ClickPath(PictureCell(pic));
 		GameClient.ClickPath("UI_Picture(Clone)/Anchor/PictureMenu/Bn_Call");
 		_acc.HeroPics.Clear();
 		GameClient.ClickPath(MsgBox + "MsgBox_Basic_Confirm/Bn_MsgBox_02");

@@ -282,6 +282,13 @@ public class ShopPageTests : IDisposable
 		_game.Send("pic_list", PicList.MakeInput());
 	}
 
+	// The camp's storage button; the page links its 200 slots over frames behind the waiting popup.
+	static void PressStock()
+	{
+		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_Stock");
+		Assert.True(GameClient.RunUntil(() => !CommonUi._waitingPopup.activeSelf, 60));
+	}
+
 	static string Text(string path) => UnityEngine.GameObject.Find(path).GetComponent<UILabel>().text;
 
 	const string Camp = "UI_Camp_MainPage_Temp(Clone)/Anchor/ScrollView/", MsgBox = "UI_MsgBox_Basic(Clone)/Anchor/";
@@ -317,8 +324,7 @@ public class ShopPageTests : IDisposable
 	public void TheStockClosesTheTooltipOfTheItemItSold()
 	{
 		OpenCamp();
-		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_Stock");
-		Assert.True(GameClient.RunUntil(() => !CommonUi._waitingPopup.activeSelf, 60));	// the page links its 200 slots over frames behind the waiting popup
+		PressStock();
 		const string stock = "UI_Stock(Clone)/Anchor/", resale = stock + "Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B3";
 		for (int left = 2; left >= 1; left--)
 		{
@@ -335,8 +341,7 @@ public class ShopPageTests : IDisposable
 	public void TheStockGivesBackTheSilverOfItemsPickedButNotSold()
 	{
 		OpenCamp();
-		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_Stock");
-		Assert.True(GameClient.RunUntil(() => !CommonUi._waitingPopup.activeSelf, 60));
+		PressStock();
 		const string stock = "UI_Stock(Clone)/Anchor/";
 		int silver = GameData._userData._silver;
 		GameClient.ClickPath(stock + "item/Bn_sale");
@@ -354,13 +359,11 @@ public class ShopPageTests : IDisposable
 	{
 		OpenCamp();
 		const string stock = "UI_Stock(Clone)/Anchor/", resale = stock + "Tooltips/ItemInfo/iFrame/ItemInfo(Clone)/Bn_B3";
-		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_Stock");
-		Assert.True(GameClient.RunUntil(() => !CommonUi._waitingPopup.activeSelf, 60));
+		PressStock();
 		GameClient.ClickPath("UI_Top_CampPage(Clone)/Anchor/Cash/Silver/Bn_SilverPlus");
 		Assert.IsType<ShopCashPage>(Pj1._gameMgr._stageMgr._curStage._curPage);
 		GameClient.ClickPath("UI_Top_CampPage(Clone)/Anchor/Frame/Bn_Close");
-		GameClient.ClickPath("UI_Camp_MainPage_Temp(Clone)/Anchor/Menu/Bn_Stock");
-		Assert.True(GameClient.RunUntil(() => !CommonUi._waitingPopup.activeSelf, 60));
+		PressStock();
 		GameClient.ClickPath(stock + "item/scroll_view/scroll_view_item_parent/ItemSlot_0/Item_0");
 		GameClient.ClickPath(resale);
 		Assert.Equal(2, _acc.Items.Count);
