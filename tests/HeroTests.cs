@@ -330,6 +330,7 @@ public class PicturePageTests : IDisposable
 		GameClient.ClickPath("UI_Top_CampPage(Clone)/Anchor/Frame/Bn_Close");
 
 		GameClient.ClickPath(Menu + "Bn_Picture");
+		int code = (int)_acc.HeroPics.Single().Attribute("hero_code");
 		GameClient.ClickPath(PictureCell(_acc.HeroPics.Single()));
 		GameClient.ClickPath("UI_Picture(Clone)/Anchor/PictureMenu/Bn_Call");
 		GameClient.ClickPath(MsgBox + "MsgBox_Basic_Confirm/Bn_MsgBox_02");
@@ -341,6 +342,7 @@ public class PicturePageTests : IDisposable
 
 		GameClient.ClickPath("UI_Top_CampPage(Clone)/Anchor/Frame/Bn_Close");
 		GameClient.ClickPath(Menu + "Bn_Hero");
+		GameClient.ClickPath(HeroPageTests.NaviCell(code));	// the page opens on the first hero by level and grade; the drawn picture's grade varies
 		Assert.Equal("Lv 1 Sentinel", Text("UI_HeroPage(Clone)/Anchor/Hero/Label_LevelName"));
 		Assert.Empty(Engine.Errors);
 	}
@@ -412,7 +414,7 @@ public class HeroPageTests : IDisposable
 	const string Thessia = "UI_ThessiaPage(Clone)/Anchor/";
 
 	// The hero navigator's cell of a hero (HtScrollList<n>Item_<code>).
-	static string NaviCell(int code) => "UI_HeroNavi(Clone)/Anchor/hero_navi/hero_list/scroll_view/scroll_view_item_parent/"
+	internal static string NaviCell(int code) => "UI_HeroNavi(Clone)/Anchor/hero_navi/hero_list/scroll_view/scroll_view_item_parent/"
 		+ GameObject.Find("UI_HeroNavi(Clone)/Anchor/hero_navi/hero_list/scroll_view/scroll_view_item_parent").transform.Cast<Transform>().Single(t => t.name.EndsWith("Item_" + code)).name;
 
 	// Through the page: the Thessia page's fire tab lists the account's heroes; one in a team cannot be chosen, one out of every team
