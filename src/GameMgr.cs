@@ -8,7 +8,6 @@ using Spine;
 using GooglePlayGames;
 // using AssemblyCSharp;
 using VELSABEX;
-using System.Threading;
 
 public class GameMgr : MonoBehaviour
 {
@@ -475,8 +474,6 @@ public class GameMgr : MonoBehaviour
     {
         StartCoroutine(Init());
     }
-
-    private Thread _thread;
 
     /// <summary>
     /// Runs on the main thread from Init, which waits for it to finish. Each non-null
