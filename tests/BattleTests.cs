@@ -115,7 +115,7 @@ static class Game
 		Pj1._layerIdxToUnityLayerNoDict.Clear();
 		Pj1._unityLayerNoToLayerIdxDict.Clear();
 		TableData._tables.Clear();
-		foreach (Type t in new[] { typeof(CommonUi), typeof(OptionConfig), typeof(Friend), typeof(UiUtil), typeof(HtHiveMgr), typeof(Protocol.MemberLogin), typeof(Protocol.MemberSignUp), typeof(HtPID), typeof(FriendsInvite) })
+		foreach (Type t in new[] { typeof(CommonUi), typeof(OptionConfig), typeof(Friend), typeof(UiUtil), typeof(HtHiveMgr), typeof(Protocol.MemberLogin), typeof(Protocol.MemberSignUp), typeof(HtPID), typeof(FriendsInvite), typeof(TutorialGlobalData) })
 			t.TypeInitializer.Invoke(null, null);
 		Util._uiPageBuffer = Util._root = null;
 		Util._applicationQuit = false;

@@ -352,6 +352,8 @@ public class DungeonTests : IDisposable
 	}
 
 	// The battle the node started, played through the core (the player confirming each offered action) until the server's result is in.
+	// Chapter 1-1's story leaves a tutorial for the next board battle while the tutorial manager is up: its speech is tapped through
+	// and Auto pressed when it asks for it, as the player does.
 	internal static void PlayBattle()
 	{
 		Assert.True(WaitFor(() => Pj1._battlePlayer != null && Pj1._battlePlayer.IsActiveBattleSeq()), Errors);
@@ -359,8 +361,11 @@ public class DungeonTests : IDisposable
 		Assert.True(WaitFor(() =>
 		{
 			if (battle._btActionSelectPage.IsActive()) Player.Host.Execute("click UI_Battle(Clone)/Anchor/ActionSelect/Bn_DoAction");
+			if (GameObject.Find("UI_Tutorial(Clone)/Anchor/Tutorial_Bg") != null)
+				Player.Host.Execute(Pj1._tutorialMgr.GetTutorialEventPlayer().GetCurCmdList().Cast<TutorialCmd>().FirstOrDefault() is TutorialCmdButtonComplusion
+					? "click UI_Battle(Clone)/Anchor/Battle/Bn_BtPlay_Auto" : "click UI_Tutorial(Clone)/Anchor/Tutorial_Bg");
 			return battle._battleEndOutput_battleResultNode != null;
-		}, 60000), battle._curState?.GetStateType() + " " + Errors);
+		}, 60000), battle._curState?.GetStateType() + " " + battle._playOrder + " " + Errors);
 	}
 
 	// A battle node on the board: node_battle_start (the player's side named), the battle through the core, node_battle_end;

@@ -169,7 +169,7 @@ public class PvpTests : IDisposable
 		int silver = _acc.Silver;
 		var page = OpenRunningDispatch();
 		page._dispatchBattlePopup.OnResultMsgBox(BasicMsgBox.Button.Button02, "GiveupDispatch", null);
-		Settle();
+		Settle(() => page._slotDict[1]._state == DispatchSlot.State.Standby);
 		Assert.Equal(silver - GameData._gambleData._dispatchGiveupSilver, _acc.Silver);
 		Assert.Equal(_acc.Silver, GameData._userData._silver);
 		Assert.Equal((2, 0), (s.State, s.HeroIds.Count));
