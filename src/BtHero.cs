@@ -149,9 +149,10 @@ public class BtHero
 
 		// Knight/Warrior use sp and the u_skill column; every other class, and a Knight/Warrior
 		// without sp, falls through to mp and the m_skill column.
+		int? initSp = null;
 		if ((this._classType == (int)HeroData.Class.Knight || this._classType == (int)HeroData.Class.Warrior) && heroNode.Attributes["sp"] != null)
 		{
-			this.SetSp(Util.ToInt32(heroNode.Attributes["sp"].Value), true);
+			initSp = Util.ToInt32(heroNode.Attributes["sp"].Value);
 			if (heroNode.Attributes["sp_max"] != null)
 			{
 				this._maxSp = Util.ToInt32(heroNode.Attributes["sp_max"].Value);
@@ -161,7 +162,7 @@ public class BtHero
 		}
 		else if (heroNode.Attributes["mp"] != null)
 		{
-			this.SetSp(Util.ToInt32(heroNode.Attributes["mp"].Value), true);
+			initSp = Util.ToInt32(heroNode.Attributes["mp"].Value);
 			if (heroNode.Attributes ["mp_max"] != null) {
 				this._maxSp = Util.ToInt32(heroNode.Attributes["mp_max"].Value);
 			}
@@ -172,6 +173,12 @@ public class BtHero
 		if (this._skillCode != null && this._skillCode.Length > 0 && this._skillCode != "0")
 		{
 			this._skillCost = TableData.GetInt( "db_skill", this._skillCode.ToString(), "cost" );
+		}
+
+		// Set once the maximum and the skill cost are read, as the gauge and its sprite use both.
+		if (initSp != null)
+		{
+			this.SetSp(initSp.Value, true);
 		}
 
 		// Runs before the death check so a hero that loads dead is still hidden after the idle
