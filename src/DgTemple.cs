@@ -194,7 +194,7 @@ public class NeTempleCardOpen : NodeEvent
                     string gargoyleDiceString = gargoyleDice.InnerText;
 
                     // ガーゴイルの未使用ダイスを取得
-                    int idx = Pj1._dungeon.GetTempleMonsterEventData()._curDiceNoIdx + 1;
+                    int idx = Pj1._dungeon.GetTempleMonsterEventData()._curDiceNoIdx;
                     for (int i = 0; i < gargoyleDiceString.Length; ++i)
                     {
                         // Each character is one roll from 0 to 9; a character that is not a digit
@@ -354,7 +354,7 @@ public class NeTempleCherryAcuqire : NodeEvent
                     string gargoyleDiceString = gargoyleDice.InnerText;
 
                     // ガーゴイルの未使用ダイスを取得
-                    int idx = Pj1._dungeon.GetTempleMonsterEventData()._curDiceNoIdx + 1;
+                    int idx = Pj1._dungeon.GetTempleMonsterEventData()._curDiceNoIdx;
                     for (int i = 0; i < gargoyleDiceString.Length; ++i)
                     {
                         string s = gargoyleDiceString[i].ToString();
@@ -791,7 +791,7 @@ public class NeTempleExp : NodeEvent
                     string gargoyleDiceString = gargoyleDice.InnerText;
 
                     // ガーゴイルの未使用ダイスを取得
-                    int idx = Pj1._dungeon.GetTempleMonsterEventData()._curDiceNoIdx + 1;
+                    int idx = Pj1._dungeon.GetTempleMonsterEventData()._curDiceNoIdx;
                     for (int i = 0; i < gargoyleDiceString.Length; ++i)
                     {
                         string s = gargoyleDiceString[i].ToString();
