@@ -412,10 +412,12 @@ public class HeroPageGradeUp
 		if( _heroPage.GetHero() == null )
 			return;
 
-        // At the tutorial step the request is sent, and the method then goes on through the checks
-        // below. If they pass, it can send a second request.
+        // At the tutorial step the request is sent without the checks below.
         if( Pj1._tutorialMgr != null && TutorialGlobalData._outGame_Tutorial_Server_Step.Equals( 4 ) )
+        {
 	        Pj1.RequestWww("pic_consume", Protocol.PicConsume.MakeInput( _heroPage.GetHero()._id, _costSilver, _selectedPicList ), showWaitingPopup: true );
+	        return;
+        }
 		else
 
 		if( _heroPage.GetHero()._id == ulong.MaxValue )
