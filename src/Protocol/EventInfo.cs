@@ -9,9 +9,7 @@ namespace Protocol
 		public static XmlDocument MakeInput()
 		{
 			XmlDocument doc = new XmlDocument();
-			// The request type differs from the reply type checked below, which expects
-			// event_bonus_info_output.
-			XmlNode input = Common.WriteInputHeader(doc, "event_bonus_info_info_input", true, true);
+			XmlNode input = Common.WriteInputHeader(doc, "event_bonus_info_input", true, true);
 			
 			return doc;
 		}
