@@ -174,8 +174,7 @@ public class MapBackGround : MonoBehaviour
 
         // The camera is moved to the origin with no rotation, so the screen corners come out in
         // camera-local space. The plane is later placed relative to the camera, so its vertices
-        // have to be local. The camera pose is put back only inside the material branch, so
-        // without a material the camera stays at the origin.
+        // have to be local. The camera pose is put back at the end.
         cam.transform.position = new Vector3(0, 0, 0);
         cam.transform.rotation = Quaternion.Euler(new Vector3(0, 0, 0));
 
@@ -299,10 +298,10 @@ public class MapBackGround : MonoBehaviour
                 // render queue of every object using _material.
                 _meshRenderer.sharedMaterial.renderQueue = _renderQueue;
             }
-
-            cam.transform.position = new Vector3(camPos.x, camPos.y, camPos.z);
-            cam.transform.rotation = new Quaternion(camRot.x, camRot.y, camRot.z, camRot.w);
         }
+
+        cam.transform.position = new Vector3(camPos.x, camPos.y, camPos.z);
+        cam.transform.rotation = new Quaternion(camRot.x, camRot.y, camRot.z, camRot.w);
     }
 
     void LateUpdate()
